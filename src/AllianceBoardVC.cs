@@ -53,7 +53,7 @@ public class AllianceBoardVC : NetworkObject
 
     void Start()
     {
-        this.g.alliance_board_vc = this;
+        g.alliance_board_vc = this;
 
         setLang();
 
@@ -68,18 +68,18 @@ public class AllianceBoardVC : NetworkObject
 
     private void setLang()
     {
-        this.textTitle.text = this.g.sub_lang.getString("alliance_board");
+        this.textTitle.text = g.sub_lang.getString("alliance_board");
 
-        this.textContentsText.text = this.g.sub_lang.getString("board_contents");
-        this.textCompanyText.text = this.g.sub_lang.getString("company_name");
-        this.textDateText.text = this.g.sub_lang.getString("write_date");
+        this.textContentsText.text = g.sub_lang.getString("board_contents");
+        this.textCompanyText.text = g.sub_lang.getString("company_name");
+        this.textDateText.text = g.sub_lang.getString("write_date");
 
-        this.textButtonWrite.text = this.g.sub_lang.getString("write_memo");
+        this.textButtonWrite.text = g.sub_lang.getString("write_memo");
     }
 
     public void updateView()
     {
-        if(this.g.alliance_vc.user_position == 3)
+        if(g.alliance_vc.user_position == 3)
         {
             this.toggleAllCheck.gameObject.SetActive(true);
             this.buttonDeleteCheckedMemo.gameObject.SetActive(true);
@@ -96,7 +96,7 @@ public class AllianceBoardVC : NetworkObject
                 }
             }
         }
-        else if(this.g.alliance_vc.user_position == 2 && this.g.alliance_vc.sub_master_permission[5] > 0)
+        else if(g.alliance_vc.user_position == 2 && g.alliance_vc.sub_master_permission[5] > 0)
         {
             this.toggleAllCheck.gameObject.SetActive(true);
             this.buttonDeleteCheckedMemo.gameObject.SetActive(true);
@@ -180,7 +180,7 @@ public class AllianceBoardVC : NetworkObject
 
     public void OnWrite()
     {
-        this.g.gl.PlayEffect(SFX.OPEN_WINDOW);
+        g.gl.PlayEffect(SFX.OPEN_WINDOW);
 
         this.selected_memo_idx = -1;
         GameObject obj = Resources.Load<GameObject>("Subview/Alliance/AllianceMemoVC");
@@ -223,9 +223,9 @@ public class AllianceBoardVC : NetworkObject
                 Global.GetRequestID(),
                 check_memo_num,
                 sb.ToString(),
-                this.g.gl.CurrentTime,
-                this.g.gl.UserID,
-                this.g.gl.Passwd);
+                g.gl.CurrentTime,
+                g.gl.UserID,
+                g.gl.Passwd);
             RequestToServer("alliance/delete_alliance_post.php", send, true, (int)REQUEST.DELETE_CHECKED_MEMO);
         }
         else if (message_index == 230)
@@ -234,9 +234,9 @@ public class AllianceBoardVC : NetworkObject
                 Global.GetRequestID(),
                 1,
                 this.AllianceMemo[this.selected_memo_idx].idx,
-                this.g.gl.CurrentTime,
-                this.g.gl.UserID,
-                this.g.gl.Passwd);
+                g.gl.CurrentTime,
+                g.gl.UserID,
+                g.gl.Passwd);
             RequestToServer("alliance/delete_alliance_post.php", send, true, (int)REQUEST.DELETE_SELECTED_MEMO);
         }
     }
@@ -244,9 +244,9 @@ public class AllianceBoardVC : NetworkObject
     public void requestAlliancePosts()
     {
         string send = string.Format("{0}` {1}` {2}",
-            this.g.gl.CurrentTime,
-            this.g.gl.UserID,
-            this.g.gl.Passwd);
+            g.gl.CurrentTime,
+            g.gl.UserID,
+            g.gl.Passwd);
         RequestToServer("alliance/get_alliance_board.php", send, true, (int)REQUEST.GET_ALLIANCE_BOARD);
     }
 
@@ -262,7 +262,7 @@ public class AllianceBoardVC : NetworkObject
             {
                 // A successful load marks the alliance posts as read, so the new-post mark is
                 // refreshed below.
-                this.g.gl.IsNewAlliancePost = false;
+                g.gl.IsNewAlliancePost = false;
 
                 this.AllianceMemo.Clear();
                 int AllianceMemoNum = int.Parse(Rstring[temp_idx++]);
@@ -286,8 +286,8 @@ public class AllianceBoardVC : NetworkObject
                 // Re-sorts the list before rows are shown, so row indices match the sorted list.
                 this.scrollView.SetItemOrder(GetOrder());
 
-                this.g.alliance_vc.updateView();
-                this.g.game_main_vc.UpdateNewMark();
+                g.alliance_vc.updateView();
+                g.game_main_vc.UpdateNewMark();
             }
             else
             {
@@ -336,7 +336,7 @@ public class AllianceBoardVC : NetworkObject
 
     public void OnClose()
     {
-        this.g.alliance_board_vc = null;
+        g.alliance_board_vc = null;
         Destroy(this.gameObject);
     }
 }

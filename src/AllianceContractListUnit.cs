@@ -47,7 +47,7 @@ public class AllianceContractListUnit : ScrollViewUnit
 
         for (int i=0; i<2; i++)
         {
-            int item_idx = this.g.alliance_contract_list_vc.AllianceContractList[this.g.alliance_contract_list_vc.selected_tab][main_idx].item[i];
+            int item_idx = g.alliance_contract_list_vc.AllianceContractList[g.alliance_contract_list_vc.selected_tab][main_idx].item[i];
             imageItem[i].sprite = g.gl.ContractItem[item_idx];
             textItem[i].text = string.Format("{0}", g.sub_lang.getString(string.Format("item_{0}", item_idx)));
             // The due time is always displayed as 5 days, not the contract's period.

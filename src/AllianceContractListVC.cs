@@ -47,11 +47,11 @@ public class AllianceContractListVC : NetworkObject
 
     void Start()
     {
-        this.g.alliance_contract_list_vc = this;
+        g.alliance_contract_list_vc = this;
 
         this.updateView();
 
-        this.g.gl.PlayEffect(SFX.OPEN_WINDOW);
+        g.gl.PlayEffect(SFX.OPEN_WINDOW);
 
         this.getAllianceContract();
     }
@@ -64,15 +64,15 @@ public class AllianceContractListVC : NetworkObject
     private void getAllianceContract()
     {
         string send = string.Format("{0}` {1}` {2}",
-            this.g.gl.CurrentTime,
-            this.g.gl.UserID,
-            this.g.gl.Passwd);
+            g.gl.CurrentTime,
+            g.gl.UserID,
+            g.gl.Passwd);
         RequestToServer("alliance/get_alliance_contract.php", send, true, (int)REQUEST.GET_ALLIANCE_CONTRACT);
     }
 
     public void SelectedShipType(int ship_type)
     {
-        this.g.gl.PlayEffect(SFX.TAB);
+        g.gl.PlayEffect(SFX.TAB);
 
         this.selected_tab = ship_type;
         this.updateBiddingListScroll(this.selected_tab);
@@ -138,9 +138,9 @@ public class AllianceContractListVC : NetworkObject
             string send = string.Format("{0}` {1}` {2}` {3}` {4}",
                 Global.GetRequestID(),
                 this.AllianceContractList[this.selected_tab][this.selected_contract_arr_idx].idx,
-                this.g.gl.CurrentTime,
-                this.g.gl.UserID,
-                this.g.gl.Passwd);
+                g.gl.CurrentTime,
+                g.gl.UserID,
+                g.gl.Passwd);
             RequestToServer("alliance/select_alliance_contract.php", send, true, (int)REQUEST.BIDDING_ALLIANCE_CONTRACT);
         }
     }
@@ -224,40 +224,40 @@ public class AllianceContractListVC : NetworkObject
             {
                 // A won bid always fills two slots. Slot 1 is the reverse leg, with its idx one
                 // above the pair idx and its ports swapped.
-                this.g.gl.AllianceContractNum = 2;
-                for (int i = 0; i < this.g.gl.AllianceContractNum; i++)
+                g.gl.AllianceContractNum = 2;
+                for (int i = 0; i < g.gl.AllianceContractNum; i++)
                 {
-                    this.g.gl.AllianceContract[i].idx = AllianceContractList[this.selected_tab][this.selected_contract_arr_idx].idx + i;
+                    g.gl.AllianceContract[i].idx = AllianceContractList[this.selected_tab][this.selected_contract_arr_idx].idx + i;
                     if (i == 0)
                     {
-                        this.g.gl.AllianceContract[i].port_from = AllianceContractList[this.selected_tab][this.selected_contract_arr_idx].port_from;
-                        this.g.gl.AllianceContract[i].port_to = AllianceContractList[this.selected_tab][this.selected_contract_arr_idx].port_to;
+                        g.gl.AllianceContract[i].port_from = AllianceContractList[this.selected_tab][this.selected_contract_arr_idx].port_from;
+                        g.gl.AllianceContract[i].port_to = AllianceContractList[this.selected_tab][this.selected_contract_arr_idx].port_to;
                     }
                     else
                     {
-                        this.g.gl.AllianceContract[i].port_from = AllianceContractList[this.selected_tab][this.selected_contract_arr_idx].port_to;
-                        this.g.gl.AllianceContract[i].port_to = AllianceContractList[this.selected_tab][this.selected_contract_arr_idx].port_from;
+                        g.gl.AllianceContract[i].port_from = AllianceContractList[this.selected_tab][this.selected_contract_arr_idx].port_to;
+                        g.gl.AllianceContract[i].port_to = AllianceContractList[this.selected_tab][this.selected_contract_arr_idx].port_from;
                     }
-                    this.g.gl.AllianceContract[i].item = AllianceContractList[this.selected_tab][this.selected_contract_arr_idx].item[i];
-                    this.g.gl.AllianceContract[i].status = 2;
-                    this.g.gl.AllianceContract[i].period = AllianceContractList[this.selected_tab][this.selected_contract_arr_idx].period;
-                    this.g.gl.AllianceContract[i].weight = AllianceContractList[this.selected_tab][this.selected_contract_arr_idx].weight[i];
-                    this.g.gl.AllianceContract[i].fare = AllianceContractList[this.selected_tab][this.selected_contract_arr_idx].fare[i];
-                    this.g.gl.AllianceContract[i].complete_weight = 0;
-                    this.g.gl.AllianceContract[i].start_time = this.g.gl.CurrentServerTime;
+                    g.gl.AllianceContract[i].item = AllianceContractList[this.selected_tab][this.selected_contract_arr_idx].item[i];
+                    g.gl.AllianceContract[i].status = 2;
+                    g.gl.AllianceContract[i].period = AllianceContractList[this.selected_tab][this.selected_contract_arr_idx].period;
+                    g.gl.AllianceContract[i].weight = AllianceContractList[this.selected_tab][this.selected_contract_arr_idx].weight[i];
+                    g.gl.AllianceContract[i].fare = AllianceContractList[this.selected_tab][this.selected_contract_arr_idx].fare[i];
+                    g.gl.AllianceContract[i].complete_weight = 0;
+                    g.gl.AllianceContract[i].start_time = g.gl.CurrentServerTime;
                     // The end time is the period in days converted to seconds, for example 5 days
                     // = 432000 s.
-                    this.g.gl.AllianceContract[i].end_time = DateFunc.getTimeSince(this.g.gl.CurrentServerTime,
-                        this.g.gl.AllianceContract[i].period * 86400);
+                    g.gl.AllianceContract[i].end_time = DateFunc.getTimeSince(g.gl.CurrentServerTime,
+                        g.gl.AllianceContract[i].period * 86400);
 
                     // The reply carries one user-contract idx per leg, in leg order.
-                    this.g.gl.UserAllianceContract[i].idx = int.Parse(Rstring[temp_idx++]);
-                    this.g.gl.UserAllianceContract[i].complete_weight = 0;
-                    this.g.gl.UserAllianceContract[i].hold = 1;
+                    g.gl.UserAllianceContract[i].idx = int.Parse(Rstring[temp_idx++]);
+                    g.gl.UserAllianceContract[i].complete_weight = 0;
+                    g.gl.UserAllianceContract[i].hold = 1;
                 }
 
-                this.g.alliance_vc.updateAllianceContract();
-                this.g.alliance_vc.updateView();
+                g.alliance_vc.updateAllianceContract();
+                g.alliance_vc.updateView();
 
                 this.OnClose();
             }
@@ -276,7 +276,7 @@ public class AllianceContractListVC : NetworkObject
 
     public void OnClose()
     {
-        this.g.alliance_contract_list_vc = null;
+        g.alliance_contract_list_vc = null;
         Destroy(this.gameObject);
     }
 }

@@ -730,7 +730,7 @@ public class BuyShipVC : NetworkObject
 		// pending auctions cannot push the fleet past it.
 		if (g.gl.User.ship_num + pendingBidCount >= 100)
 		{
-			ShowMessageBox(1, 83, 100.ToString(), autoClose: false);
+			ShowMessageBox(1, 83, 100.ToString(), changeView: false);
 			return;
 		}
 		// Model 21 is capped at 14 owned units, counted across the whole fleet.
@@ -746,7 +746,7 @@ public class BuyShipVC : NetworkObject
 			}
 			if (rigCount >= 14)
 			{
-				ShowMessageBox(1, 84, 14.ToString(), autoClose: false);
+				ShowMessageBox(1, 84, 14.ToString(), changeView: false);
 				return;
 			}
 		}
@@ -801,7 +801,7 @@ public class BuyShipVC : NetworkObject
 		// Bidding checks only the owned ship count against the same 100-ship cap.
 		if (g.gl.User.ship_num >= 100)
 		{
-			ShowMessageBox(1, 83, 100.ToString(), autoClose: false);
+			ShowMessageBox(1, 83, 100.ToString(), changeView: false);
 			return;
 		}
 		if (selected_used_ship_type == 5)
@@ -816,7 +816,7 @@ public class BuyShipVC : NetworkObject
 			}
 			if (rigCount >= 14)
 			{
-				ShowMessageBox(1, 84, 14.ToString(), autoClose: false);
+				ShowMessageBox(1, 84, 14.ToString(), changeView: false);
 				return;
 			}
 		}
@@ -850,7 +850,7 @@ public class BuyShipVC : NetworkObject
 	public void OnWorldMap()
 	{
 		g.buy_ship_vc = null;
-		g.game_mgr.LoadGameMainScene();
+		g.game_mgr.LoadGameMainScene(0);
 	}
 
 	public void OnUsedMarket()
@@ -1113,7 +1113,7 @@ public class BuyShipVC : NetworkObject
 				{
 					// Only the urgent order shows message 82. Closing it resumes tutorial step 18
 					// in ChangeViewByMessageClose.
-					ShowMessageBox(0, 82, null, autoClose: true);
+					ShowMessageBox(0, 82, null, changeView: true);
 				}
 				else
 				{

@@ -291,7 +291,7 @@ public class CompanyStatusVC : NetworkObject {
 			g.tutorial_mgr.updateNextTutorial();
 		}
 		
-		g.game_mgr.OnSubviewClose(gameObject.GetInstanceID());
+		g.game_mgr.OnSubviewClose(gameObject.GetInstanceID(), true);
 		
 		Destroy(this.gameObject);
 	}

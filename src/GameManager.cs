@@ -910,11 +910,11 @@ public class GameManager : NetworkObject {
             //pass
         }
         else if (_request_idx == (int) REQUEST.CHECK_SERVER_0) {
-            Global.IP = "http://203.0.113.10:8286/ShipTycoon/";
+            Global.IP = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://203.0.113.10:8286/ShipTycoon/";
             RequestToServer("login/check_version.php", string.Empty, true, (int) REQUEST.CHECK_SERVER_1);
         }
         else if (_request_idx == (int) REQUEST.CHECK_SERVER_1) {
-            Global.IP = "http://game-server.example:8286/ShipTycoon/";
+            Global.IP = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://game-server.example:8286/ShipTycoon/";
             base.ResponseErrorFromServer(error, _request_idx);
         }
         else if (_request_idx == (int) REQUEST.GET_CONTRACT_BIDDING_RESULT) {

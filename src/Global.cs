@@ -18,6 +18,140 @@ public class Global : MonoBehaviour
     public static string IP;
     static int RequestID = 0;
 
+    public enum SHIP_STATUS
+    {
+        ORDERING = -2,
+        ORDER_DONE = -1,
+        ANCHOR = 0,
+        NAVIGATING = 1,
+        UNDER_MAINTENANCE = 2,
+        DONE_NAVIGATE = 3,
+        PROCEEDING = 4,
+        EVENT = 5,
+        USED_SHIP = 7,
+        EXPLORING = 8,
+        DRILLING = 9,
+        EXPLORING_DONE = 10
+    }
+
+    public enum SHIP_EVENT
+    {
+        PIRACY = 1,
+        STRIKE = 2,
+        STORM = 3,
+        PIRACY_REVERSE = 4
+    }
+
+    public enum SHIP_KIND
+    {
+        DRILL = 21
+    }
+
+    public enum SHIP_TYPE
+    {
+        MOTORLINER = 1,
+        SUPER_LINER = 2,
+        SUPER_TANKER = 3,
+        CONTAINER_LINER = 4,
+        SIZE = 5
+    }
+
+    public enum LT_STATUS
+    {
+        WAITING_EXECUTION = 0,
+        EXECUTING = 1,
+        COMPLETED = 2,
+        DISCONTINUED = 3
+    }
+
+    public enum CONTRACT_TYPE
+    {
+        LONG = 1,
+        ALLIANCE_OWNER = 2
+    }
+
+    public enum PLAY_MODE
+    {
+        MULTI_PLAY = 0,
+        SINGLE_PLAY = 1,
+        RANKING = 0,
+        STANDARD = 0,
+        HARD = 0
+    }
+
+    public enum MSGBOX_TYPE
+    {
+        OK = 1
+    }
+
+    public enum MESSAGE
+    {
+        MOVE_TO_FIRST_SCENE = 20,
+        WARNING_WHILE_FAST_FORWARDING = 21,
+        LACK_LICENSE_LEVEL = 120
+    }
+
+    public enum MAINBOTTOMBUTTON
+    {
+        LONG_CONTRACT_LIST = 0,
+        BUY_SHIP = 1,
+        REPORT = 2,
+        NEWS = 3,
+        STORE = 4,
+        LIVE_MARKET = 5,
+        USED_SHIP_MARKET = 6,
+        ALLIANCE = 7
+    }
+
+    public enum MAINUPPERBUTTON
+    {
+        RANK = 0,
+        ANNOUNCE_AND_ALARM = 1,
+        MAIL = 2
+    }
+
+    public enum LICENSE
+    {
+        OPERATIONS_OFFICE = 2
+    }
+
+    public enum LICENSE_TYPE
+    {
+        TRUST = 1
+    }
+
+    public static class ALARM_TYPE
+    {
+        public const int NOT_ENOUGH_SHIPMENT_WARNING = 2;
+        public const int NOT_ENOUGH_SHIPMENT = 3;
+        public const int SHIP_LIFETIME_OVER = 7;
+    }
+
+    public enum ALRAM
+    {
+        COMPLETE_LONG_CONTRACT = 6
+    }
+
+    public enum NEWS_DURATION
+    {
+        DAILY = 0
+    }
+
+    public enum NEWS_INDEX
+    {
+        RECEIVE_PORT = 1
+    }
+
+    public enum TIME_SPEED
+    {
+        NORMAL_SPEED = 1
+    }
+
+    public enum HELP_IDX
+    {
+        IN_APP = 2
+    }
+
     public const int PortNum = 90;
     public const int ShipNum = 22;
     public const int MaxUserShipNum = 100;
@@ -823,7 +957,7 @@ public class Global : MonoBehaviour
 
         // RequestID is seeded randomly in 0..ChangeUnit-1, so request numbering does not restart
         // from 0 on each launch.
-        IP = DynamicIP;
+        IP = Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? DynamicIP;
         RequestID = UnityEngine.Random.Range(0, ChangeUnit);
 
         // Arrays must be allocated here, before InitData and SetLanguageData write into them by

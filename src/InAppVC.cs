@@ -479,7 +479,7 @@ public class InAppVC : NetworkObject
 
 	public void OnClose()
 	{		
-		g.game_mgr.OnSubviewClose(this.gameObject.GetInstanceID());
+		g.game_mgr.OnSubviewClose(this.gameObject.GetInstanceID(), true);
 
 		Destroy(this.gameObject);
 	}

@@ -308,7 +308,7 @@ public class ShipList : NetworkObject
                 {
                     // The game timer is stopped while the request is in flight; restarting it is
                     // left to the network layer.
-                    g.game_timer.StopTimer();
+                    g.game_timer.StopTimer(0);
                     // Fields are separated by a backtick and a space, the same delimiter
                     // ResponseFromServer splits on.
                     string req_str = string.Format("{0}` {1}` {2}` {3}` {4}",

@@ -5,7 +5,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using DG.Tweening;
 using Vectrosity;
-using AssemblyCSharp;
 
 // 세계지도
 public class WorldMapVC : NetworkObject

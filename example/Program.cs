@@ -1,0 +1,256 @@
+// The player program: does the host's part for the game's scripts (start, player loop, input) and reads typed commands.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+public static class Program
+{
+    // Frames the game runs between two commands.
+    private const int Frames_Between_Commands = 3;
+
+    public static void Main()
+    {
+        Server.GameServer server = null;
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))
+        {
+            server = Server.GameServer.Start();
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
+        }
+        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_DATA_PATH")))
+        {
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.GetFullPath("data"));
+        }
+        Directory.CreateDirectory(Environment.GetEnvironmentVariable("GAME_DATA_PATH"));
+
+        Engine.Start("CompanyLogo");
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            line = line.Trim();
+            if (line.Length == 0 || line.StartsWith("#"))
+            {
+                continue;
+            }
+            if (line == "quit")
+            {
+                break;
+            }
+            try
+            {
+                RunCommand(line);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine("error: " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException : e));
+            }
+            for (int i = 0; i < Frames_Between_Commands; i++)
+            {
+                Engine.Step();
+            }
+            if (Engine.QuitRequested)
+            {
+                break;
+            }
+        }
+
+        if (server != null)
+        {
+            server.Stop();
+        }
+    }
+
+    private static void RunCommand(string line)
+    {
+        string[] parts = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        string arg = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+        switch (parts[0])
+        {
+            case "tap":
+                Tap(arg);
+                break;
+            case "set":
+                Set(arg);
+                break;
+            case "wait":
+                Engine.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture));
+                break;
+            case "show":
+                Show(arg);
+                break;
+            case "key":
+                Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
+                break;
+            case "pause":
+                Engine.SendApplicationPause(true);
+                break;
+            case "resume":
+                Engine.SendApplicationPause(false);
+                break;
+            default:
+                Console.WriteLine("unknown command: " + parts[0]);
+                break;
+        }
+    }
+
+    // tap <Type>.<Method> [args]
+    private static void Tap(string arg)
+    {
+        string[] words = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        string[] names = words[0].Split('.');
+        Component target = Newest(names[0]);
+        if (target == null)
+        {
+            return;
+        }
+        string[] args = words.Skip(1).ToArray();
+        MethodInfo method = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
+            .Where(m => m.Name == names[1] && m.GetParameters().Length >= args.Length
+                && m.GetParameters().Skip(args.Length).All(p => p.IsOptional))
+            .OrderBy(m => m.GetParameters().Length)
+            .FirstOrDefault();
+        if (method == null)
+        {
+            Console.WriteLine("no method " + words[0]);
+            return;
+        }
+        ParameterInfo[] parameters = method.GetParameters();
+        object[] values = new object[parameters.Length];
+        for (int i = 0; i < parameters.Length; i++)
+        {
+            values[i] = i < args.Length ? Convert(args[i], parameters[i].ParameterType) : parameters[i].DefaultValue;
+        }
+        method.Invoke(target, values);
+    }
+
+    // set <Type>.<field>[.<member>] <value>
+    private static void Set(string arg)
+    {
+        string[] words = arg.Split(' ', 2);
+        string[] names = words[0].Split('.');
+        string value = words.Length > 1 ? words[1] : string.Empty;
+        object target = Newest(names[0]);
+        if (target == null)
+        {
+            return;
+        }
+        for (int i = 1; i < names.Length - 1; i++)
+        {
+            target = GetMember(target, names[i]);
+            if (target == null)
+            {
+                Console.WriteLine("nothing at " + words[0]);
+                return;
+            }
+        }
+        SetMember(target, names[names.Length - 1], value);
+    }
+
+    // show [<Type>]
+    private static void Show(string arg)
+    {
+        if (arg.Length > 0)
+        {
+            Component target = Newest(arg);
+            if (target != null)
+            {
+                PrintView(target.gameObject);
+            }
+            return;
+        }
+        foreach (GameObject obj in Engine.Objects)
+        {
+            if (obj.activeInHierarchy && obj.GetComponents<MonoBehaviour>().Any(IsGameComponent))
+            {
+                PrintView(obj);
+            }
+        }
+    }
+
+    private static void PrintView(GameObject obj)
+    {
+        string types = string.Join(", ", obj.GetComponents<MonoBehaviour>().Where(IsGameComponent).Select(c => c.GetType().Name));
+        Console.WriteLine(obj.name + " (" + types + ")");
+        foreach (UnityEngine.UI.Text text in obj.GetComponentsInChildren<UnityEngine.UI.Text>())
+        {
+            if (!string.IsNullOrEmpty(text.text))
+            {
+                Console.WriteLine("  " + text.gameObject.name + ": " + text.text);
+            }
+        }
+    }
+
+    private static bool IsGameComponent(MonoBehaviour c)
+    {
+        return c != null && c.GetType().Assembly.GetName().Name == "Game";
+    }
+
+    // The newest active component of that type: the last active object, in creation order, having it.
+    private static Component Newest(string type_name)
+    {
+        Component found = null;
+        foreach (GameObject obj in Engine.Objects)
+        {
+            if (!obj.activeInHierarchy)
+            {
+                continue;
+            }
+            foreach (Component c in obj.GetComponents<Component>())
+            {
+                if (c != null && c.GetType().Name == type_name)
+                {
+                    found = c;
+                }
+            }
+        }
+        if (found == null)
+        {
+            Console.WriteLine("nothing open: " + type_name);
+        }
+        return found;
+    }
+
+    private static object GetMember(object target, string name)
+    {
+        Type type = target.GetType();
+        FieldInfo field = type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+        if (field != null)
+        {
+            return field.GetValue(target);
+        }
+        PropertyInfo property = type.GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
+        return property != null ? property.GetValue(target) : null;
+    }
+
+    private static void SetMember(object target, string name, string value)
+    {
+        Type type = target.GetType();
+        FieldInfo field = type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+        if (field != null)
+        {
+            field.SetValue(target, Convert(value, field.FieldType));
+            return;
+        }
+        PropertyInfo property = type.GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
+        if (property != null && property.CanWrite)
+        {
+            property.SetValue(target, Convert(value, property.PropertyType));
+            return;
+        }
+        Console.WriteLine("no member " + type.Name + "." + name);
+    }
+
+    private static object Convert(string text, Type type)
+    {
+        if (type == typeof(string))
+        {
+            return text;
+        }
+        if (type.IsEnum)
+        {
+            return Enum.Parse(type, text, true);
+        }
+        return System.Convert.ChangeType(text, type, System.Globalization.CultureInfo.InvariantCulture);
+    }
+}

@@ -1,0 +1,173 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Main view of the Port scene, g.port_vc. It lists the player's ships at g.gl.SelectedPortIdx by
+/// wharf slot and opens or closes the port panels: the contract list, the departure panel and the
+/// sub-building panel.
+/// </summary>
+public class PortVC : MonoBehaviour
+{
+    public ShipInfo _ShipInfo;
+    public PortManager _PortManager;
+    public PortInfo _PortInfo;
+    public PortSubBuildingInfo _PortSubBuildingInfo;
+    public PortCameraManager _PortCameraManager;
+    public CastOffVC _CastOff;
+    public ContractListVC _ContractList;
+
+    public GameObject ContractObjects;
+    public GameObject leftButtonObjects;
+    public GameObject rightButtonObjects;
+    public Animator aniButtonWorldMap;
+
+    [HideInInspector]
+    public bool show_contract_list = false;
+    [HideInInspector]
+    public bool show_cast_off = false;
+    [HideInInspector]
+    public bool show_port_sub_building = false;
+    // Set when the camera should wait one second before leaving the contract list view.
+    [HideInInspector]
+    public bool set_delay_camera_move = false;
+
+    /// <summary>
+    /// Wharf slot of the selected ship, and its index in that slot's list.
+    /// </summary>
+    [HideInInspector]
+    public int selected_ship_type = 0;
+    [HideInInspector]
+    public int selected_ship_idx = 0;
+    [HideInInspector]
+    public int totalShipNum = 0;
+
+    /// <summary>
+    /// UserShip indexes of the ships at this port, one list per wharf slot (4).
+    /// </summary>
+    [System.NonSerialized]
+    public List<int>[] currentPortShipsIdxList;
+
+    void Awake()
+    {
+        g.port_vc = this;
+
+        currentPortShipsIdxList = new List<int>[4];
+        for (int i = 0; i < currentPortShipsIdxList.Length; i++)
+            currentPortShipsIdxList[i] = new List<int>();
+    }
+
+    void Start()
+    {
+        updateCurrentPortData();
+
+        _PortManager.updatePortScene();
+        _PortInfo.updateView();
+
+        _ContractList.gameObject.SetActive(false);
+        _CastOff.gameObject.SetActive(false);
+        _PortSubBuildingInfo.gameObject.SetActive(false);
+
+        if (g.gl.SelectedShipIdx >= 0)
+        {
+            _ShipInfo.gameObject.SetActive(true);
+            _ShipInfo.updateView();
+            _PortCameraManager.SetDefaultShipCamera();
+        }
+        else
+        {
+            _ShipInfo.gameObject.SetActive(false);
+            _PortCameraManager.SetDefaultCameraView(0);
+        }
+    }
+
+    void OnDestroy()
+    {
+        if (g.port_vc == this)
+            g.port_vc = null;
+    }
+
+    /// <summary>
+    /// Rebuilds the per-slot ship lists with the same test PortManager uses for ships shown at the
+    /// port: the ship's current port is this one and its status is 0, -1, 2 or 3.
+    /// </summary>
+    public void updateCurrentPortData()
+    {
+        totalShipNum = 0;
+        for (int i = 0; i < currentPortShipsIdxList.Length; i++)
+            currentPortShipsIdxList[i].Clear();
+
+        for (int i = 0; i < g.gl.User.ship_num; i++)
+        {
+            if (g.gl.UserShip[i].port[1] == g.gl.SelectedPortIdx)
+            {
+                if (g.gl.UserShip[i].status == 0 || g.gl.UserShip[i].status == -1 || g.gl.UserShip[i].status == 2 || g.gl.UserShip[i].status == 3)
+                {
+                    // Types 0-2 keep their slot, type 3 shares slot 2 and type 4 uses slot 3.
+                    int ship_type = g.gl.ShipInfo[g.gl.UserShip[i].model].type;
+                    if (ship_type >= 3)
+                        ship_type--;
+
+                    if (i == g.gl.SelectedShipIdx)
+                    {
+                        selected_ship_type = ship_type;
+                        selected_ship_idx = currentPortShipsIdxList[ship_type].Count;
+                    }
+                    currentPortShipsIdxList[ship_type].Add(i);
+                    totalShipNum++;
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Opens the contract list; ShipInfo's shipping button calls it with 0.
+    /// </summary>
+    public void OnItems(int list_type)
+    {
+        show_contract_list = true;
+        _ContractList.gameObject.SetActive(true);
+        _PortCameraManager.SetContractListMode(true);
+    }
+
+    public void OnCloseContractList()
+    {
+        show_contract_list = false;
+        _ContractList.gameObject.SetActive(false);
+        _PortCameraManager.SetContractListMode(false);
+    }
+
+    /// <summary>
+    /// The departure panel opens with no destination chosen, that is this port.
+    /// </summary>
+    public void showCastOff(bool show)
+    {
+        show_cast_off = show;
+        _CastOff.gameObject.SetActive(show);
+        if (show)
+            _CastOff.updateView(g.gl.SelectedPortIdx);
+        else
+            _PortManager.ShowSelectedContractPointer(false);
+    }
+
+    /// <summary>
+    /// Switches between the ship view and the sub-building view of the port.
+    /// </summary>
+    public void OnPortSubBuilding()
+    {
+        show_port_sub_building = !show_port_sub_building;
+        _PortSubBuildingInfo.gameObject.SetActive(show_port_sub_building);
+
+        if (show_port_sub_building)
+        {
+            _PortSubBuildingInfo.updateView();
+            _ShipInfo.gameObject.SetActive(false);
+            _PortCameraManager.PortSubBuildingCameraView();
+        }
+        else
+        {
+            if (g.gl.SelectedShipIdx != -1)
+                _ShipInfo.gameObject.SetActive(true);
+            _PortCameraManager.SetDefaultCameraView(1);
+        }
+    }
+}

@@ -1,0 +1,500 @@
+// Stand-in for the game server's login and account php scripts.
+using System;
+using System.Collections.Generic;
+
+namespace Server
+{
+    internal class LoginHandlers : Handlers
+    {
+        private string route_block;
+
+        public LoginHandlers(GameServer server) : base(server)
+        {
+        }
+
+        public override void Register(Dictionary<string, Func<string[], string>> h)
+        {
+            h["login/check_version.php"] = CheckVersion;
+            h["login/check_account.php"] = CheckAccount;
+            h["account/copy_social_account.php"] = CopySocialAccount;
+            h["account/register_social_1.php"] = RegisterSocial;
+            h["login/check_login_3.php"] = CheckLogin;
+            h["login/update_user_data_4.php"] = UpdateUserData;
+            h["login/load_user_data1_10.php"] = LoadUserData1;
+            h["login/load_user_data2_5.php"] = LoadUserData2;
+            h["login/load_user_data3_13.php"] = LoadUserData3;
+            h["login/load_user_data4_3.php"] = LoadUserData4;
+            h["login/load_user_data5_8.php"] = LoadUserData5;
+            h["login/retry_daily_bonus.php"] = RetryDailyBonus;
+        }
+
+        private string CheckVersion(string[] f)
+        {
+            return Reply(server.VersionOverride ?? world.Setting("version"), world.Setting("maintenance_time"));
+        }
+
+        // 1` SocialID` UserID` Passwd
+        private string CheckAccount(string[] f)
+        {
+            string social_id = f[1];
+            Player by_social = world.Players.Find(p => p.SocialId == social_id);
+            Player by_id = PlayerOf(f);
+            if (by_social != null)
+            {
+                if (by_id == by_social)
+                {
+                    return "check_account_ok";
+                }
+                return Reply(by_social.Nickname, "exist_social_id");
+            }
+            if (by_id != null)
+            {
+                return "empty_social";
+            }
+            return "no_userid";
+        }
+
+        // 1` SocialID` UserID` Passwd
+        private string CopySocialAccount(string[] f)
+        {
+            Player p = world.Players.Find(x => x.SocialId == f[1]);
+            if (p == null)
+            {
+                return "no_userid";
+            }
+            return Reply(p.UserId, "copy_social_account_ok");
+        }
+
+        // 1` SocialID` 0|1` UserID` Passwd
+        private string RegisterSocial(string[] f)
+        {
+            Player p = PlayerOf(f);
+            if (p == null)
+            {
+                return "no_userid";
+            }
+            Player other = world.Players.Find(x => x.SocialId == f[1]);
+            if (other != null && other != p)
+            {
+                return "already_registered";
+            }
+            p.SocialId = f[1];
+            p.SocialRegistered = true;
+            return "register_social_ok";
+        }
+
+        // DeveloperLogin` PlayMode` 7` UserID` Passwd
+        private string CheckLogin(string[] f)
+        {
+            Player p = PlayerOf(f);
+            if (p == null)
+            {
+                return "no_userid";
+            }
+            return Reply(p.UserIdx, p.PlayMode, p.HasCompany ? "login_ok_ch_hq" : "login_ok_ch");
+        }
+
+        // RID` DeveloperLogin` UserID` Passwd
+        private string UpdateUserData(string[] f)
+        {
+            Player p = PlayerOf(f);
+            if (p == null)
+            {
+                return "no_userid";
+            }
+            return Reply(p.SkippedDays, "update_user_data_ok");
+        }
+
+        // 1` 0` Language` DeveloperLogin` UserID` Passwd
+        private string LoadUserData1(string[] f)
+        {
+            Player p = PlayerOf(f);
+            if (p == null)
+            {
+                return "no_userid";
+            }
+            p.Language = I(f[2]);
+            Alliance a = world.FindAlliance(Math.Abs(p.AllianceId));
+            Reply r = new Reply();
+            r.AddAll(p.TutorialDone, p.SocialRegistered, p.Star, p.PaidAccount, p.InAppSum);
+            r.Add(World.Now());
+            r.AddAll(world.Setting("space_num"), world.Setting("channel_num"), world.Setting("channel_version"), world.Setting("reward"));
+            r.Add(world.Setting("channel_proceed_time"));
+            string end = world.Setting("channel_end_time");
+            r.Add(end == "0" ? 0 : World.Clock(end));
+            r.AddAll(p.AllianceId, p.AllianceId > 0 && a != null ? a.Level : 0, p.AllianceId > 0 && a != null && a.Posts.Count > 0 ? 1 : 0);
+            r.AddAll(world.Setting("slow_channel"), world.Setting("play_end_time"));
+            r.AddAll(p.UserIdx, p.Nickname, p.CompanyName, p.Cash, p.Value, p.Credit, p.RewardCredit, p.MainPort);
+            r.AddAll(p.TotalVolume, p.TotalDistance, p.Color0, p.Color1, p.CurrentTime);
+            r.AddAll(p.Experience, p.Trust, p.License, p.TrustReward, p.BidBlockTime);
+            r.AddAll(p.CouponShip, p.CouponFuel, p.CouponMaintenance);
+            for (int j = 0; j < 38; j++)
+            {
+                r.Add(0);
+            }
+            r.Add(p.NewMail);
+            for (int j = 0; j < 41; j++)
+            {
+                r.Add(p.Value);
+            }
+            for (int j = 0; j < 41; j++)
+            {
+                r.Add(j == 0 ? p.TotalVolume : 0);
+            }
+            r.AddAll(p.LoginBonus, p.DailyBonusType, p.DailyBonusAmount, p.Rank, p.PreRank);
+            r.Add(0);
+            r.Add("load_ok");
+            return r.ToString();
+        }
+
+        // RoutePointsVersion` UserID` Passwd
+        private string LoadUserData2(string[] f)
+        {
+            Player p = PlayerOf(f);
+            if (p == null)
+            {
+                return "no_userid";
+            }
+            Reply r = new Reply();
+            string version = world.Setting("route_version");
+            r.Add(version);
+            string route = string.Empty;
+            if (f[0] != version)
+            {
+                route = RouteBlock();
+            }
+
+            Reply rest = new Reply();
+            List<ContractBid> bids = world.Bids.FindAll(b => b.UserIdx == p.UserIdx);
+            rest.Add(bids.Count);
+            foreach (ContractBid b in bids)
+            {
+                ContractOffer o = world.Offers.Find(x => x.Idx == b.ContractIdx);
+                rest.AddAll(o.Idx, o.From, o.To, o.Item, b.Price, b.BidEndPlayTime, b.Win, o.Period, o.WeightYear, o.MaxBidPrice, o.BidEndTime, o.WinCompanyNum, o.BidCount, o.EarnExperience);
+            }
+            List<LongContract> longs = world.LongContracts.FindAll(c => c.UserIdx == p.UserIdx);
+            rest.Add(longs.Count);
+            foreach (LongContract c in longs)
+            {
+                rest.AddAll(c.Idx, c.From, c.To, c.Item, c.Status, c.Period, c.WeightYear, c.FareYear, c.ContractTime, c.StartTime, c.CurrentPeriod, c.ShipmentWeight, c.CompleteWeight, c.EarnExperience, c.Hold, c.AllianceId, c.TransferCnt);
+            }
+            AddAllianceContracts(rest, p);
+            return route.Length > 0 ? r + "` " + route + "` " + rest + "` load_ok" : r + "` " + rest + "` load_ok";
+        }
+
+        /// <summary>
+        /// The alliance contracts the player takes part in (at most 2), with the player's share.
+        /// </summary>
+        public static void AddAllianceContracts(Reply r, Player p, World world)
+        {
+            Alliance a = p.AllianceId > 0 ? world.FindAlliance(p.AllianceId) : null;
+            List<AllianceContract> list = a == null ? new List<AllianceContract>() : a.Contracts.FindAll(c => c.Status == 2);
+            if (list.Count > 2)
+            {
+                list.RemoveRange(2, list.Count - 2);
+            }
+            AllianceMember me = a == null ? null : a.Members.Find(m => m.UserIdx == p.UserIdx);
+            r.Add(list.Count);
+            foreach (AllianceContract c in list)
+            {
+                r.AddAll(c.Idx, c.From, c.To, c.Item, c.Status, c.Period, c.Weight, c.Fare, c.StartTime, c.CompleteWeight);
+                r.AddAll(UserAllianceContractIdx(c), me == null ? 0 : me.CompleteWeight / 2, 0);
+            }
+        }
+
+        private void AddAllianceContracts(Reply r, Player p)
+        {
+            AddAllianceContracts(r, p, world);
+        }
+
+        public static int UserAllianceContractIdx(AllianceContract c)
+        {
+            return 500000 + c.Idx;
+        }
+
+        /// <summary>
+        /// Route points for every port pair i &lt; j: a straight line of points between the two
+        /// ports (or across the map's wrap, when that is shorter), and its length in nautical miles
+        /// measured the way Function.GetRouteDistance does.
+        /// </summary>
+        private string RouteBlock()
+        {
+            if (route_block != null)
+            {
+                return route_block;
+            }
+            Reply points = new Reply();
+            Reply distances = new Reply();
+            int point_count = 0;
+            int distance_count = 0;
+            for (int a = 0; a < 89; a++)
+            {
+                for (int b = a + 1; b < 90; b++)
+                {
+                    List<float[]> line = Route(world.Ports[a], world.Ports[b]);
+                    foreach (float[] pt in line)
+                    {
+                        points.AddAll(a, b, Math.Round(pt[0], 2), Math.Round(pt[1], 2));
+                        point_count++;
+                    }
+                    distances.AddAll(a, b, RouteDistance(line));
+                    distance_count++;
+                }
+            }
+            route_block = point_count + "` " + points + "` " + distance_count + "` " + distances;
+            return route_block;
+        }
+
+        public static List<float[]> Route(PortState pa, PortState pb)
+        {
+            float ax = pa.X, bx = pb.X;
+            float best = Length(ax, pa.Z, bx, pb.Z);
+            float sax = ax, sbx = bx;
+            if (ax >= bx && Length(ax - 267.8f, pa.Z, bx, pb.Z) < best)
+            {
+                best = Length(ax - 267.8f, pa.Z, bx, pb.Z);
+                sax = ax - 267.8f;
+            }
+            if (bx >= ax && Length(ax, pa.Z, bx - 267.8f, pb.Z) < best)
+            {
+                best = Length(ax, pa.Z, bx - 267.8f, pb.Z);
+                sbx = bx - 267.8f;
+            }
+            int n = Math.Max(2, (int)(best / 10) + 2);
+            List<float[]> line = new List<float[]>();
+            for (int k = 0; k < n; k++)
+            {
+                float t = k / (float)(n - 1);
+                line.Add(new float[] { sax + (sbx - sax) * t, pa.Z + (pb.Z - pa.Z) * t });
+            }
+            return line;
+        }
+
+        private static float Length(float x0, float z0, float x1, float z1)
+        {
+            return (float)Math.Sqrt((x0 - x1) * (x0 - x1) + (z0 - z1) * (z0 - z1));
+        }
+
+        public static int RouteDistance(List<float[]> line)
+        {
+            float distance = 0;
+            for (int i = 0; i < line.Count - 1; i++)
+            {
+                float cx = line[i][0] < -133.9f ? line[i][0] + 267.8f : line[i][0];
+                float nx = line[i + 1][0] < -133.9f ? line[i + 1][0] + 267.8f : line[i + 1][0];
+                distance += Distance(cx, line[i][1], nx, line[i + 1][1]);
+            }
+            return (int)(distance * 0.539957f);
+        }
+
+        private static int Distance(float x0, float z0, float x1, float z1)
+        {
+            double lng0 = (x0 + 8.83) / 267.8 * 2 * Math.PI;
+            double lng1 = (x1 + 8.83) / 267.8 * 2 * Math.PI;
+            double t0 = Math.Exp((z0 + 21.46) / 267.8 * 4 * Math.PI);
+            double t1 = Math.Exp((z1 + 21.46) / 267.8 * 4 * Math.PI);
+            double lat0 = Math.Asin((t0 - 1) / (t0 + 1));
+            double lat1 = Math.Asin((t1 - 1) / (t1 + 1));
+            double a = Math.Abs(lng0 - lng1) / 2;
+            double b = Math.Abs(lat0 - lat1) / 2;
+            double r = Math.Sqrt(Math.Pow(Math.Sin(b), 2) + Math.Cos(lat0) * Math.Cos(lat1) * Math.Pow(Math.Sin(a), 2));
+            return (int)(12756 * Math.Asin(r));
+        }
+
+        // UserID` Passwd
+        private string LoadUserData3(string[] f)
+        {
+            Player p = PlayerOf(f);
+            if (p == null)
+            {
+                return "no_userid";
+            }
+            Reply r = new Reply();
+            int model_count = 0;
+            Reply models = new Reply();
+            foreach (ShipModel m in world.Models)
+            {
+                if (m == null)
+                {
+                    continue;
+                }
+                model_count++;
+                models.AddAll(m.Idx, m.Type, m.Class, m.Price, m.Dwt, m.Speed, m.IntFuelTank, m.IntFuelConsumption, m.DailyCost, m.EntryFee, m.DockingFee, m.Length, m.Width, m.Delivery, m.ReleaseDate, m.UrgentBuyCredit, m.UpgradeCredit);
+            }
+            r.Add(model_count);
+            r.Add(models);
+            List<Ship> ships = world.Ships.FindAll(s => s.OwnerIdx == p.UserIdx);
+            r.Add(ships.Count);
+            foreach (Ship s in ships)
+            {
+                AddShip(r, s);
+            }
+            r.Add(0);
+            List<UsedShipBid> bids = world.UsedShipBids.FindAll(b => b.UserIdx == p.UserIdx);
+            r.Add(bids.Count);
+            foreach (UsedShipBid b in bids)
+            {
+                Ship s = world.Ships.Find(x => x.Idx == b.ShipIdx);
+                if (s == null)
+                {
+                    r.AddAll(b.ShipIdx, 0, 0, 0, b.Price, 0, p.CurrentTime, b.Win, string.Empty, 0, 0, 0, 0);
+                    continue;
+                }
+                int count = world.UsedShipBids.FindAll(x => x.ShipIdx == b.ShipIdx && x.Price > 0).Count;
+                long sum = 0;
+                world.UsedShipBids.FindAll(x => x.ShipIdx == b.ShipIdx && x.Price > 0).ForEach(x => sum += x.Price);
+                Company c = world.Companies.Find(x => x.UserIdx == s.OwnerIdx);
+                r.AddAll(s.Idx, s.Model, s.Value, s.IntLifetime, b.Price, s.BidEndTime, 0, b.Win, world.CompanyOf(s.OwnerIdx)[1], c == null ? 0 : c.Color0, c == null ? 0 : c.Color1, count == 0 ? 0 : sum / count, count);
+            }
+            r.Add("load_ok");
+            return r.ToString();
+        }
+
+        public static void AddShip(Reply r, Ship s)
+        {
+            r.AddAll(s.DbIdx, s.Idx, s.Model, s.Name, s.Value, s.IntLifetime, s.IntLifetime, s.Dwt, s.RegularSpeed, s.IntFuelConsumption, s.Upgrade, s.Status, s.RegularOperation);
+            for (int k = 0; k < 6; k++)
+            {
+                r.Add(s.Port[k]);
+            }
+            r.AddAll(s.Speed, s.Loads, s.RegularFare, s.IntFuelLevel, s.IntFuelLevel, s.AvgFuelCost, s.IntMaintenance, s.MaintenanceEndTime, s.IntMaintenance);
+            r.AddAll(s.DepartTime, s.ArrivalTime, s.NextPortStopTime, s.EveryPortStop, s.EventType, s.EventTime, s.EventPeriod, s.EventArg0);
+            r.AddAll(0, 0, s.TotalVolume, s.TotalDistance);
+            for (int k = 0; k < 26; k++)
+            {
+                r.Add(0);
+            }
+            for (int k = 0; k < 60; k++)
+            {
+                r.Add(0);
+            }
+            r.Add(s.BidEndTime);
+        }
+
+        // UserID` Passwd
+        private string LoadUserData4(string[] f)
+        {
+            Player p = PlayerOf(f);
+            if (p == null)
+            {
+                return "no_userid";
+            }
+            Reply r = new Reply();
+            r.Add(90);
+            for (int i = 0; i < 90; i++)
+            {
+                PortState s = world.Ports[i];
+                r.AddAll(i, s.Exist, s.Value, s.Pier[0], s.Pier[1], s.Pier[2], s.Pier[3], s.TrailerPrice, s.WarehousePrice);
+            }
+            r.Add(90);
+            for (int i = 0; i < 90; i++)
+            {
+                PortState s = world.Ports[i];
+                r.AddAll(i, s.Region, s.Business);
+                for (int k = 0; k < 10; k++)
+                {
+                    r.Add(s.ExportItems[k]);
+                }
+            }
+            for (int i = 0; i < 90; i++)
+            {
+                r.Add(i);
+                for (int k = 0; k < 12; k++)
+                {
+                    r.Add(world.Ports[i].FuelPrice);
+                }
+            }
+            List<Branch> branches = world.Branches.FindAll(b => b.UserIdx == p.UserIdx);
+            r.Add(branches.Count);
+            foreach (Branch b in branches)
+            {
+                r.AddAll(b.Port, b.Level, b.Workshop, b.FuelTank, b.Trailer, b.Warehouse, 0, 0, 0, 0, 0, 0, 0, 0);
+            }
+            r.Add(8);
+            for (int i = 0; i < 8; i++)
+            {
+                r.AddAll(i, world.RegionTrend[i, 0], world.RegionTrend[i, 1]);
+                for (int k = 0; k < 40; k++)
+                {
+                    r.Add(world.RegionValue[i]);
+                }
+            }
+            r.Add("load_ok");
+            return r.ToString();
+        }
+
+        private static readonly string[] Constants =
+        {
+            "BuyPortCredit", "CancelOrderShipCredit", "BuyFuelTankCredit", "BuyWorkshopCredit", "ChangeNameCredit",
+            "AddOrderShipCredit", "MonthlyFuelTankOperationCost", "MonthlyWorkshopOperationCost", "ResetBidBlockTimeCredit",
+            "SpecialBidCredit", "GetLicenseCredit", "LoginBonusCredit", "DiscountRateOfBuyShipCostCoupon",
+            "DiscountRateOfFuelPriceCoupon", "DiscountRateOfMaintenanceCostCoupon", "DailyBonusTryAgainCredit",
+            "MailToAllCredit", "OpenBranchCost", "BranchOperationCost",
+            "LicenseValue0", "LicenseValue1", "LicenseValue2", "LicenseValue3", "LicenseValue4", "LicenseValue5",
+            "TrustRewardcredit", "GameOverCash", "GameOverValuePercent", "BiddingUsedShipCredit", "LongContractCancelCredit",
+            "LongContractTimeAddCredit", "StartAllianceExperience", "StartAllianceTrust", "StartAllianceCredit",
+            "JoinAllianceTrust", "MaxAllianceMemberNum"
+        };
+
+        // UserID` Passwd
+        private string LoadUserData5(string[] f)
+        {
+            Player p = PlayerOf(f);
+            if (p == null)
+            {
+                return "no_userid";
+            }
+            Reply r = new Reply();
+            r.Add(world.News.Count);
+            foreach (News n in world.News)
+            {
+                r.AddAll(n.Msg, n.Arg0, n.Arg1, n.Arg2, n.Arg3, n.Date, n.PortNum);
+            }
+            r.Add(world.Alarms.Count);
+            foreach (Alarm a in world.Alarms)
+            {
+                r.AddAll(a.Idx, a.Msg, a.Arg0, a.Arg1, a.Arg2, a.Date);
+            }
+            r.Add(world.Notices.Count);
+            foreach (Notice n in world.Notices)
+            {
+                r.AddAll(n.Title, n.Msg, n.Date);
+            }
+            r.Add(0);
+            r.AddAll(world.Setting("ShipUpgradeDwtRatio"), world.Setting("ShipUpgradeFuelConsumptionRatio"), world.Setting("ShipUpgradeSpeedRatio"));
+            r.Add(20);
+            for (int i = 0; i < 4; i++)
+            {
+                for (int k = 0; k < 5; k++)
+                {
+                    r.AddAll(i, k, world.WharfMaxDwt[i, k], world.WharfValueRatio[i, k]);
+                }
+            }
+            r.Add(11);
+            for (int i = 0; i < 11; i++)
+            {
+                r.AddAll(i, world.AllianceLevels[i, 0], world.AllianceLevels[i, 1], world.AllianceLevels[i, 2], world.AllianceLevels[i, 3]);
+            }
+            foreach (string name in Constants)
+            {
+                r.Add(world.Setting(name));
+            }
+            r.Add("load_ok");
+            return r.ToString();
+        }
+
+        // RID` CurrentTime` UserID` Passwd
+        private string RetryDailyBonus(string[] f)
+        {
+            Player p = PlayerOf(f);
+            if (p == null)
+            {
+                return "no_userid";
+            }
+            p.Credit -= (int)world.SettingLong("DailyBonusTryAgainCredit");
+            p.DailyBonusType = 1;
+            p.DailyBonusAmount = 1000000;
+            return Reply(p.DailyBonusType, p.DailyBonusAmount, "retry_daily_bonus_ok");
+        }
+    }
+}

@@ -1,0 +1,670 @@
+// Stand-in for the game server's database: the in-memory world, seeded from world.txt.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+
+namespace Server
+{
+    public class Player
+    {
+        public string UserId;
+        public string Password;
+        public string SocialId;
+        public int UserIdx;
+        public string Nickname;
+        public string CompanyName;
+        public long Cash;
+        public long Value;
+        public int Credit;
+        public int RewardCredit;
+        public int MainPort;
+        public int License;
+        public int Experience;
+        public int Trust;
+        public bool TutorialDone;
+        public long CurrentTime;
+        public int PlayMode;
+        public int Color0;
+        public int Color1;
+        public int Star;
+        public int PaidAccount;
+        public int InAppSum;
+        public int TrustReward;
+        public int CouponShip;
+        public int CouponFuel;
+        public int CouponMaintenance;
+        public int Rank;
+        public int PreRank;
+        public int AllianceId;
+        public long BidBlockTime;
+        public int ExchangedCredit;
+        public bool SocialRegistered;
+        public bool NewMail;
+        public bool LoginBonus;
+        public int DailyBonusType;
+        public int DailyBonusAmount;
+        public long TotalVolume;
+        public long TotalDistance;
+        public float SkippedDays;
+        public int Language;
+        public bool HasCompany = true;
+        public long ReportMonth;
+        public int PendingPack = -1;
+    }
+
+    public class ShipModel
+    {
+        public int Idx;
+        public int Type;
+        public int Class;
+        public int Price;
+        public int Dwt;
+        public int Speed;
+        public long IntFuelTank;
+        public int IntFuelConsumption;
+        public int DailyCost;
+        public int EntryFee;
+        public int DockingFee;
+        public int Length;
+        public int Width;
+        public int Delivery;
+        public long ReleaseDate;
+        public int UrgentBuyCredit;
+        public int UpgradeCredit;
+    }
+
+    public class Ship
+    {
+        public int OwnerIdx;
+        public int DbIdx;
+        public int Idx;
+        public int Model;
+        public string Name;
+        public int Value;
+        public int IntLifetime;
+        public int Dwt;
+        public int RegularSpeed;
+        public int IntFuelConsumption;
+        public int Upgrade;
+        public int Status;
+        public int RegularOperation;
+        public int[] Port = new int[6];
+        public int Speed;
+        public int Loads;
+        public int RegularFare;
+        public long IntFuelLevel;
+        public float AvgFuelCost;
+        public int IntMaintenance;
+        public long MaintenanceEndTime;
+        public long DepartTime;
+        public long ArrivalTime;
+        public long NextPortStopTime;
+        public int EveryPortStop;
+        public int EventType;
+        public long EventTime;
+        public int EventPeriod;
+        public int EventArg0;
+        public long BidEndTime;
+        public long TotalVolume;
+        public long TotalDistance;
+    }
+
+    public class Company
+    {
+        public int UserIdx;
+        public string Nickname;
+        public string CompanyName;
+        public long Value;
+        public int Ships;
+        public long Traffic;
+        public long TotalTons;
+        public int License;
+        public int Color0;
+        public int Color1;
+        public int AllianceId;
+        public int Language;
+    }
+
+    public class PortState
+    {
+        public int Exist;
+        public long Value;
+        public int[] Pier = new int[4];
+        public int TrailerPrice;
+        public int WarehousePrice;
+        public int Region;
+        public int Business;
+        public int FuelPrice;
+        public int OwnerIdx;
+        public int[] ExportItems = new int[10];
+        public float X;
+        public float Z;
+    }
+
+    public class Branch
+    {
+        public int UserIdx;
+        public int Port;
+        public int Level;
+        public int Workshop;
+        public int FuelTank;
+        public int Trailer;
+        public int Warehouse;
+    }
+
+    public class UsedShipBid
+    {
+        public int UserIdx;
+        public int ShipIdx;
+        public int Price;
+        public int Win;
+    }
+
+    public class ShortContract
+    {
+        public int Port;
+        public int Pier;
+        public int Idx;
+        public int Item;
+        public int Weight;
+        public int Fare;
+        public int To;
+        public int Trust;
+        public int Exp;
+        public long Deadline;
+    }
+
+    public class ContractOffer
+    {
+        public int Idx;
+        public int From;
+        public int To;
+        public int Item;
+        public int Period;
+        public int WeightYear;
+        public int MaxBidPrice;
+        public long BidEndTime;
+        public int WinCompanyNum;
+        public int BidCount;
+        public int EarnExperience;
+    }
+
+    public class ContractBid
+    {
+        public int UserIdx;
+        public int ContractIdx;
+        public int Price;
+        public int Win;
+        public long BidEndPlayTime;
+    }
+
+    public class LongContract
+    {
+        public int UserIdx;
+        public int Idx;
+        public int From;
+        public int To;
+        public int Item;
+        public int Status;
+        public int Period;
+        public int WeightYear;
+        public int FareYear;
+        public long ContractTime;
+        public long StartTime;
+        public int CurrentPeriod;
+        public int ShipmentWeight;
+        public int CompleteWeight;
+        public int EarnExperience;
+        public int Hold;
+        public int AllianceId;
+        public int TransferCnt;
+    }
+
+    public class AllianceContract
+    {
+        public int Idx;
+        public int From;
+        public int To;
+        public int Item;
+        public int Status;
+        public int Period;
+        public int Weight;
+        public int Fare;
+        public long StartTime;
+        public int CompleteWeight;
+    }
+
+    public class AllianceMember
+    {
+        public int UserIdx;
+        public int Accepted;
+        public int CompleteWeight;
+    }
+
+    public class AlliancePost
+    {
+        public long Idx;
+        public int UserIdx;
+        public string Memo;
+        public long Date;
+        public int Type;
+    }
+
+    public class Alliance
+    {
+        public int Id;
+        public string Name;
+        public int MasterIdx;
+        public int SubMasterIdx;
+        public int Language;
+        public int Permission;
+        public int Point;
+        public int Level;
+        public string Notice;
+        public List<AllianceMember> Members = new List<AllianceMember>();
+        public List<AllianceContract> Contracts = new List<AllianceContract>();
+        public List<AlliancePost> Posts = new List<AlliancePost>();
+    }
+
+    public class AlliancePair
+    {
+        public int Idx;
+        public int From;
+        public int To;
+        public int Period;
+        public int[] Item = new int[2];
+        public int[] Weight = new int[2];
+        public int[] Fare = new int[2];
+    }
+
+    public class Alarm
+    {
+        public long Idx;
+        public int Msg;
+        public int Arg0;
+        public int Arg1;
+        public int Arg2;
+        public long Date;
+    }
+
+    public class News
+    {
+        public int Msg;
+        public long Arg0;
+        public long Arg1;
+        public long Arg2;
+        public long Arg3;
+        public long Date;
+        public int PortNum;
+    }
+
+    public class Notice
+    {
+        public string Title;
+        public string Msg;
+        public long Date;
+    }
+
+    /// <summary>
+    /// The server's world. world.txt holds one record a line, fields separated by '|'; '#' starts a
+    /// comment line and blank lines are skipped. Records (field order as listed):
+    ///   set|Name|value                         a setting (version, times, costs: see Setting names in use)
+    ///   player|user_id|password|social_id|user_idx|nickname|company_name|cash|value|credit|reward_credit|
+    ///         main_port|license|experience|trust|tutorial_done|current_time|play_mode|color0|color1|star|
+    ///         paid_account|in_app_sum|trust_reward|coupon_ship|coupon_fuel|coupon_maintenance|rank|alliance_id
+    ///   company|user_idx|nickname|company_name|value|ships|traffic|total_tons|license|color0|color1|alliance_id|language
+    ///   model|idx|type|class|price|dwt|speed|fuel_tank_t|fuel_t_per_day|daily_cost|entry_fee|docking_fee|
+    ///         length|width|delivery_days|release_date|urgent_buy_credit|upgrade_credit
+    ///   ship|owner_idx|db_idx|idx|model|name|status|regular_operation|port0..port5 (6 fields)|speed|
+    ///         lifetime_%|maintenance_%|fuel_%|depart_time|arrival_time|upgrade|loads|bid_end_time
+    ///   port|idx|exist|value|pier0|pier1|pier2|pier3|trailer_price|warehouse_price|region|business|
+    ///         fuel_price|owner_idx|export items (comma list)
+    ///   branch|user_idx|port|level|workshop|fuel_tank|trailer|warehouse
+    ///   short|port|pier|idx|item|weight|fare|to|trust|exp|deadline
+    ///   offer|idx|from|to|item|period|weight_year|max_bid_price|bid_end_time(yyyyMMddHHmm)|win_company_num|bid_count|earn_experience
+    ///   bid|user_idx|contract_idx|price|win
+    ///   long|user_idx|idx|from|to|item|status|period|weight_year|fare_year|contract_time|start_time|
+    ///         current_period|shipment_weight|complete_weight|earn_experience|hold|alliance_id|transfer_cnt
+    ///   alliance|id|name|master_idx|sub_master_idx|language|permission|point|level|notice
+    ///   member|alliance_id|user_idx|accepted|complete_weight
+    ///   acontract|alliance_id|idx|from|to|item|status|period|weight|fare|start_time(yyyyMMddHHmm)|complete_weight
+    ///   post|alliance_id|idx|user_idx|memo|date|type
+    ///   apair|idx|from|to|period|item|weight|fare|return_item|return_weight|return_fare   alliance contract pair on offer
+    ///   wharf|pier|level|max_dwt|value_ratio
+    ///   alevel|level|point|ship_discount|fuel_discount|point_decrease
+    ///   region|idx|trend0|trend1|value (one value, repeated 40 times)
+    ///   alarm|idx|msg|arg0|arg1|arg2|date
+    ///   news|msg|arg0|arg1|arg2|arg3|date|port_num
+    ///   notice|title|msg|date
+    /// Port positions come from Data/port.txt (columns 3 and 4), for the route points.
+    /// </summary>
+    public class World
+    {
+        public Dictionary<string, string> Settings = new Dictionary<string, string>();
+        public List<Player> Players = new List<Player>();
+        public List<Company> Companies = new List<Company>();
+        public ShipModel[] Models = new ShipModel[22];
+        public List<Ship> Ships = new List<Ship>();
+        public PortState[] Ports = new PortState[90];
+        public List<Branch> Branches = new List<Branch>();
+        public List<ShortContract> ShortContracts = new List<ShortContract>();
+        public List<ContractOffer> Offers = new List<ContractOffer>();
+        public List<ContractBid> Bids = new List<ContractBid>();
+        public List<LongContract> LongContracts = new List<LongContract>();
+        public List<Alliance> Alliances = new List<Alliance>();
+        public List<AlliancePair> AlliancePairs = new List<AlliancePair>();
+        public int[,] WharfMaxDwt = new int[4, 5];
+        public float[,] WharfValueRatio = new float[4, 5];
+        public int[,] AllianceLevels = new int[11, 4];
+        public int[,] RegionTrend = new int[8, 2];
+        public float[] RegionValue = new float[8];
+        public List<UsedShipBid> UsedShipBids = new List<UsedShipBid>();
+        public List<Alarm> Alarms = new List<Alarm>();
+        public List<News> News = new List<News>();
+        public List<Notice> Notices = new List<Notice>();
+        public int NextId = 100000;
+
+        public Player Player
+        {
+            get { return Players[0]; }
+        }
+
+        public static World Load(string world_path, string port_path)
+        {
+            World w = new World();
+            for (int i = 0; i < 90; i++)
+            {
+                w.Ports[i] = new PortState();
+            }
+            string[] port_lines = File.ReadAllText(port_path).Split('\n');
+            for (int i = 0; i < port_lines.Length - 1 && i < 90; i++)
+            {
+                string[] c = port_lines[i].Split('\t');
+                w.Ports[i].X = F(c[3]);
+                w.Ports[i].Z = F(c[4]);
+            }
+
+            foreach (string raw in File.ReadAllLines(world_path))
+            {
+                string line = raw.Trim();
+                if (line.Length == 0 || line.StartsWith("#"))
+                {
+                    continue;
+                }
+                string[] f = line.Split('|');
+                int k = 1;
+                switch (f[0])
+                {
+                    case "set":
+                        w.Settings[f[1]] = f[2];
+                        break;
+                    case "player":
+                        {
+                            Player p = new Player();
+                            p.UserId = f[k++]; p.Password = f[k++]; p.SocialId = f[k++]; p.UserIdx = I(f[k++]);
+                            p.Nickname = f[k++]; p.CompanyName = f[k++]; p.Cash = L(f[k++]); p.Value = L(f[k++]);
+                            p.Credit = I(f[k++]); p.RewardCredit = I(f[k++]); p.MainPort = I(f[k++]); p.License = I(f[k++]);
+                            p.Experience = I(f[k++]); p.Trust = I(f[k++]); p.TutorialDone = I(f[k++]) == 1;
+                            p.CurrentTime = L(f[k++]); p.PlayMode = I(f[k++]); p.Color0 = I(f[k++]); p.Color1 = I(f[k++]);
+                            p.Star = I(f[k++]); p.PaidAccount = I(f[k++]); p.InAppSum = I(f[k++]); p.TrustReward = I(f[k++]);
+                            p.CouponShip = I(f[k++]); p.CouponFuel = I(f[k++]); p.CouponMaintenance = I(f[k++]);
+                            p.Rank = I(f[k++]); p.PreRank = p.Rank; p.AllianceId = I(f[k++]);
+                            p.SocialRegistered = p.SocialId.Length > 0;
+                            p.ReportMonth = p.CurrentTime / 10000;
+                            w.Players.Add(p);
+                        }
+                        break;
+                    case "company":
+                        {
+                            Company c = new Company();
+                            c.UserIdx = I(f[k++]); c.Nickname = f[k++]; c.CompanyName = f[k++]; c.Value = L(f[k++]);
+                            c.Ships = I(f[k++]); c.Traffic = L(f[k++]); c.TotalTons = L(f[k++]); c.License = I(f[k++]);
+                            c.Color0 = I(f[k++]); c.Color1 = I(f[k++]); c.AllianceId = I(f[k++]); c.Language = I(f[k++]);
+                            w.Companies.Add(c);
+                        }
+                        break;
+                    case "model":
+                        {
+                            ShipModel m = new ShipModel();
+                            m.Idx = I(f[k++]); m.Type = I(f[k++]); m.Class = I(f[k++]); m.Price = I(f[k++]); m.Dwt = I(f[k++]);
+                            m.Speed = I(f[k++]); m.IntFuelTank = L(f[k++]) * 100000; m.IntFuelConsumption = (int)(F(f[k++]) * 100000);
+                            m.DailyCost = I(f[k++]); m.EntryFee = I(f[k++]); m.DockingFee = I(f[k++]); m.Length = I(f[k++]);
+                            m.Width = I(f[k++]); m.Delivery = I(f[k++]); m.ReleaseDate = L(f[k++]); m.UrgentBuyCredit = I(f[k++]);
+                            m.UpgradeCredit = I(f[k++]);
+                            w.Models[m.Idx] = m;
+                        }
+                        break;
+                    case "ship":
+                        {
+                            Ship s = new Ship();
+                            s.OwnerIdx = I(f[k++]); s.DbIdx = I(f[k++]); s.Idx = I(f[k++]); s.Model = I(f[k++]); s.Name = f[k++];
+                            s.Status = I(f[k++]); s.RegularOperation = I(f[k++]);
+                            for (int j = 0; j < 6; j++)
+                            {
+                                s.Port[j] = I(f[k++]);
+                            }
+                            s.Speed = I(f[k++]);
+                            int lifetime = I(f[k++]);
+                            s.IntLifetime = lifetime * 100000;
+                            s.IntMaintenance = I(f[k++]) * 100000;
+                            int fuel = I(f[k++]);
+                            s.DepartTime = L(f[k++]); s.ArrivalTime = L(f[k++]); s.Upgrade = I(f[k++]); s.Loads = I(f[k++]);
+                            s.BidEndTime = Clock(f[k++]);
+                            ShipModel m = w.Models[s.Model];
+                            s.Value = (int)((long)m.Price * lifetime / 100);
+                            s.Dwt = m.Dwt;
+                            s.RegularSpeed = m.Speed;
+                            s.IntFuelConsumption = m.IntFuelConsumption;
+                            s.IntFuelLevel = m.IntFuelTank * fuel / 100;
+                            s.AvgFuelCost = 500;
+                            w.Ships.Add(s);
+                        }
+                        break;
+                    case "port":
+                        {
+                            PortState p = w.Ports[I(f[k++])];
+                            p.Exist = I(f[k++]); p.Value = L(f[k++]);
+                            for (int j = 0; j < 4; j++)
+                            {
+                                p.Pier[j] = I(f[k++]);
+                            }
+                            p.TrailerPrice = I(f[k++]); p.WarehousePrice = I(f[k++]); p.Region = I(f[k++]); p.Business = I(f[k++]);
+                            p.FuelPrice = I(f[k++]); p.OwnerIdx = I(f[k++]);
+                            string[] items = f[k++].Split(',');
+                            for (int j = 0; j < items.Length && j < 10; j++)
+                            {
+                                p.ExportItems[j] = I(items[j]);
+                            }
+                        }
+                        break;
+                    case "branch":
+                        w.Branches.Add(new Branch { UserIdx = I(f[1]), Port = I(f[2]), Level = I(f[3]), Workshop = I(f[4]), FuelTank = I(f[5]), Trailer = I(f[6]), Warehouse = I(f[7]) });
+                        break;
+                    case "short":
+                        w.ShortContracts.Add(new ShortContract { Port = I(f[1]), Pier = I(f[2]), Idx = I(f[3]), Item = I(f[4]), Weight = I(f[5]), Fare = I(f[6]), To = I(f[7]), Trust = I(f[8]), Exp = I(f[9]), Deadline = L(f[10]) });
+                        break;
+                    case "offer":
+                        w.Offers.Add(new ContractOffer { Idx = I(f[1]), From = I(f[2]), To = I(f[3]), Item = I(f[4]), Period = I(f[5]), WeightYear = I(f[6]), MaxBidPrice = I(f[7]), BidEndTime = Clock(f[8]), WinCompanyNum = I(f[9]), BidCount = I(f[10]), EarnExperience = I(f[11]) });
+                        break;
+                    case "bid":
+                        w.Bids.Add(new ContractBid { UserIdx = I(f[1]), ContractIdx = I(f[2]), Price = I(f[3]), Win = I(f[4]) });
+                        break;
+                    case "long":
+                        {
+                            LongContract c = new LongContract();
+                            c.UserIdx = I(f[k++]); c.Idx = I(f[k++]); c.From = I(f[k++]); c.To = I(f[k++]); c.Item = I(f[k++]);
+                            c.Status = I(f[k++]); c.Period = I(f[k++]); c.WeightYear = I(f[k++]); c.FareYear = I(f[k++]);
+                            c.ContractTime = L(f[k++]); c.StartTime = L(f[k++]); c.CurrentPeriod = I(f[k++]);
+                            c.ShipmentWeight = I(f[k++]); c.CompleteWeight = I(f[k++]); c.EarnExperience = I(f[k++]);
+                            c.Hold = I(f[k++]); c.AllianceId = I(f[k++]); c.TransferCnt = I(f[k++]);
+                            w.LongContracts.Add(c);
+                        }
+                        break;
+                    case "alliance":
+                        w.Alliances.Add(new Alliance { Id = I(f[1]), Name = f[2], MasterIdx = I(f[3]), SubMasterIdx = I(f[4]), Language = I(f[5]), Permission = I(f[6]), Point = I(f[7]), Level = I(f[8]), Notice = f[9] });
+                        break;
+                    case "member":
+                        w.FindAlliance(I(f[1])).Members.Add(new AllianceMember { UserIdx = I(f[2]), Accepted = I(f[3]), CompleteWeight = I(f[4]) });
+                        break;
+                    case "acontract":
+                        w.FindAlliance(I(f[1])).Contracts.Add(new AllianceContract { Idx = I(f[2]), From = I(f[3]), To = I(f[4]), Item = I(f[5]), Status = I(f[6]), Period = I(f[7]), Weight = I(f[8]), Fare = I(f[9]), StartTime = Clock(f[10]), CompleteWeight = I(f[11]) });
+                        break;
+                    case "post":
+                        w.FindAlliance(I(f[1])).Posts.Add(new AlliancePost { Idx = L(f[2]), UserIdx = I(f[3]), Memo = f[4], Date = L(f[5]), Type = I(f[6]) });
+                        break;
+                    case "apair":
+                        w.AlliancePairs.Add(new AlliancePair { Idx = I(f[1]), From = I(f[2]), To = I(f[3]), Period = I(f[4]), Item = new int[] { I(f[5]), I(f[8]) }, Weight = new int[] { I(f[6]), I(f[9]) }, Fare = new int[] { I(f[7]), I(f[10]) } });
+                        break;
+                    case "wharf":
+                        w.WharfMaxDwt[I(f[1]), I(f[2])] = I(f[3]);
+                        w.WharfValueRatio[I(f[1]), I(f[2])] = F(f[4]);
+                        break;
+                    case "alevel":
+                        for (int j = 0; j < 4; j++)
+                        {
+                            w.AllianceLevels[I(f[1]), j] = I(f[2 + j]);
+                        }
+                        break;
+                    case "region":
+                        w.RegionTrend[I(f[1]), 0] = I(f[2]);
+                        w.RegionTrend[I(f[1]), 1] = I(f[3]);
+                        w.RegionValue[I(f[1])] = F(f[4]);
+                        break;
+                    case "alarm":
+                        w.Alarms.Add(new Alarm { Idx = L(f[1]), Msg = I(f[2]), Arg0 = I(f[3]), Arg1 = I(f[4]), Arg2 = I(f[5]), Date = L(f[6]) });
+                        break;
+                    case "news":
+                        w.News.Add(new News { Msg = I(f[1]), Arg0 = L(f[2]), Arg1 = L(f[3]), Arg2 = L(f[4]), Arg3 = L(f[5]), Date = L(f[6]), PortNum = I(f[7]) });
+                        break;
+                    case "notice":
+                        w.Notices.Add(new Notice { Title = f[1], Msg = f[2], Date = L(f[3]) });
+                        break;
+                    default:
+                        throw new FormatException("world.txt: unknown record " + f[0]);
+                }
+            }
+            return w;
+        }
+
+        public string Setting(string name)
+        {
+            return Settings[name];
+        }
+
+        public long SettingLong(string name)
+        {
+            return L(Settings[name]);
+        }
+
+        public Player FindPlayer(string user_id)
+        {
+            return Players.Find(p => p.UserId == user_id);
+        }
+
+        public Alliance FindAlliance(int id)
+        {
+            return Alliances.Find(a => a.Id == id);
+        }
+
+        /// <summary>
+        /// Name and company of a user index, whether a player or a rival company.
+        /// </summary>
+        public string[] CompanyOf(int user_idx)
+        {
+            Player p = Players.Find(x => x.UserIdx == user_idx);
+            if (p != null)
+            {
+                return new string[] { p.Nickname, p.CompanyName };
+            }
+            Company c = Companies.Find(x => x.UserIdx == user_idx);
+            if (c != null)
+            {
+                return new string[] { c.Nickname, c.CompanyName };
+            }
+            return new string[] { string.Empty, string.Empty };
+        }
+
+        public int NewId()
+        {
+            return ++NextId;
+        }
+
+        /// <summary>
+        /// The server clock now, as yyyyMMddHHmmss.
+        /// </summary>
+        public static long Now()
+        {
+            return long.Parse(DateTime.Now.ToString("yyyyMMddHHmmss", CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>
+        /// A server-clock time as yyyyMMddHHmm: a number, or "now" with an offset such as now+2d,
+        /// now-3h, now+30m.
+        /// </summary>
+        public static long Clock(string s)
+        {
+            s = s.Trim();
+            if (!s.StartsWith("now"))
+            {
+                return L(s);
+            }
+            DateTime t = DateTime.Now;
+            if (s.Length > 3)
+            {
+                double n = double.Parse(s.Substring(3, s.Length - 4), CultureInfo.InvariantCulture);
+                char unit = s[s.Length - 1];
+                t = unit == 'd' ? t.AddDays(n) : unit == 'h' ? t.AddHours(n) : t.AddMinutes(n);
+            }
+            return long.Parse(t.ToString("yyyyMMddHHmm", CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>
+        /// A game-clock time (yyyyMMdd and two digits of hundredths of a day) moved by days.
+        /// </summary>
+        public static long AddDays(long time, double days)
+        {
+            DateTime d = DateTime.ParseExact((time / 100).ToString(CultureInfo.InvariantCulture), "yyyyMMdd", CultureInfo.InvariantCulture);
+            double hundredths = time % 100 + days * 100;
+            int whole = (int)Math.Floor(hundredths / 100);
+            d = d.AddDays(whole);
+            int rest = (int)Math.Round(hundredths - whole * 100.0);
+            if (rest >= 100)
+            {
+                d = d.AddDays(1);
+                rest -= 100;
+            }
+            return long.Parse(d.ToString("yyyyMMdd", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture) * 100 + rest;
+        }
+
+        /// <summary>
+        /// Days from one game-clock time to another.
+        /// </summary>
+        public static double DaysBetween(long from, long to)
+        {
+            DateTime a = DateTime.ParseExact((from / 100).ToString(CultureInfo.InvariantCulture), "yyyyMMdd", CultureInfo.InvariantCulture);
+            DateTime b = DateTime.ParseExact((to / 100).ToString(CultureInfo.InvariantCulture), "yyyyMMdd", CultureInfo.InvariantCulture);
+            return (b - a).TotalDays + (to % 100 - from % 100) / 100.0;
+        }
+
+        public Ship FindShip(int owner_idx, int idx)
+        {
+            return Ships.Find(s => s.OwnerIdx == owner_idx && s.Idx == idx);
+        }
+
+        public static int I(string s)
+        {
+            return int.Parse(s.Trim(), CultureInfo.InvariantCulture);
+        }
+
+        public static long L(string s)
+        {
+            return long.Parse(s.Trim(), CultureInfo.InvariantCulture);
+        }
+
+        public static float F(string s)
+        {
+            return float.Parse(s.Trim(), CultureInfo.InvariantCulture);
+        }
+    }
+}

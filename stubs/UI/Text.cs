@@ -1,0 +1,46 @@
+// Stand-in for UnityEngine.UI's Text: keeps its text, alignment and font size; the preferred size is estimated from the text length.
+using System;
+
+namespace UnityEngine.UI
+{
+    public class Text : Graphic
+    {
+        public string text = "";
+        public TextAnchor alignment;
+        public int fontSize = 14;
+
+        // A character is taken as half the font size wide, a line as 1.2 times it high.
+        public float preferredWidth
+        {
+            get
+            {
+                int longest = 0;
+                foreach (string line in Lines())
+                {
+                    longest = Math.Max(longest, line.Length);
+                }
+                return longest * fontSize * 0.5f;
+            }
+        }
+
+        public float preferredHeight
+        {
+            get
+            {
+                float width = rectTransform.rect.width;
+                int line_count = 0;
+                foreach (string line in Lines())
+                {
+                    float line_width = line.Length * fontSize * 0.5f;
+                    line_count += width > 0f ? Math.Max(1, (int)Math.Ceiling(line_width / width)) : 1;
+                }
+                return line_count * fontSize * 1.2f;
+            }
+        }
+
+        private string[] Lines()
+        {
+            return (text ?? "").Split('\n');
+        }
+    }
+}

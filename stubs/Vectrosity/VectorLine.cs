@@ -1,0 +1,100 @@
+// Stand-in for Vectrosity's VectorLine, LineType and Joins: a line keeps its points, width and color on its own object under the "VectorCanvas"; drawing does nothing.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Vectrosity
+{
+    public enum LineType
+    {
+        Continuous = 0,
+        Discrete = 1,
+        Points = 2
+    }
+
+    public enum Joins
+    {
+        Fill = 0,
+        Weld = 1,
+        None = 2
+    }
+
+    public class VectorLine
+    {
+        private static Canvas m_Canvas;
+        internal static Camera camera_3d;
+
+        private readonly GameObject vector_object;
+
+        public string name;
+        public List<Vector2> points2;
+        public List<Vector3> points3;
+        public Texture texture;
+        public float lineWidth;
+        public LineType lineType;
+        public Joins joins = Joins.None;
+        public Color color = Color.white;
+
+        public VectorLine(string name, List<Vector2> points, Texture texture, float width, LineType lineType) : this(name, texture, width, lineType)
+        {
+            points2 = points;
+        }
+
+        public VectorLine(string name, List<Vector3> points, Texture texture, float width, LineType lineType) : this(name, texture, width, lineType)
+        {
+            points3 = points;
+        }
+
+        private VectorLine(string name, Texture texture, float width, LineType lineType)
+        {
+            this.name = name;
+            this.texture = texture;
+            lineWidth = width;
+            this.lineType = lineType;
+            vector_object = new GameObject(name);
+            vector_object.transform.SetParent(canvas.transform, false);
+        }
+
+        public static Canvas canvas
+        {
+            get
+            {
+                if (m_Canvas == null)
+                {
+                    GameObject canvas_object = new GameObject("VectorCanvas");
+                    m_Canvas = canvas_object.AddComponent<Canvas>();
+                    m_Canvas.sortingOrder = 1;
+                }
+                return m_Canvas;
+            }
+        }
+
+        public RectTransform rectTransform
+        {
+            get { return (RectTransform)vector_object.transform; }
+        }
+
+        public static void SetCanvasCamera(Camera cam)
+        {
+            canvas.renderMode = RenderMode.ScreenSpaceCamera;
+            canvas.worldCamera = cam;
+        }
+
+        public static void SetCamera3D(Camera camera)
+        {
+            camera_3d = camera;
+        }
+
+        public void SetColor(Color color)
+        {
+            this.color = color;
+        }
+
+        public void Draw()
+        {
+        }
+
+        public void Draw3D()
+        {
+        }
+    }
+}
