@@ -18,11 +18,19 @@ public static class Program
             server = Server.GameServer.Start();
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
         }
-        if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_DATA_PATH")))
+        System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+        System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+        bool seeded_device = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_DATA_PATH"));
+        if (seeded_device)
         {
             Environment.SetEnvironmentVariable("GAME_DATA_PATH", Path.GetFullPath("data"));
         }
         Directory.CreateDirectory(Environment.GetEnvironmentVariable("GAME_DATA_PATH"));
+        // The default data folder is the seeded player's device: it holds that player's user id, as an existing install does.
+        if (seeded_device && server != null && PlayerPrefs.GetString("CHECK_USER_ID", "") == "")
+        {
+            PlayerPrefs.SetString("CHECK_USER_ID", server.World.Player.UserId);
+        }
 
         Engine.Start("CompanyLogo");
         string line;
@@ -94,7 +102,7 @@ public static class Program
         }
     }
 
-    // tap <Type>.<Method> [args]
+    // tap <Type>.<Method> [args], or tap <Type>.<buttonField>
     private static void Tap(string arg)
     {
         string[] words = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -112,6 +120,13 @@ public static class Program
             .FirstOrDefault();
         if (method == null)
         {
+            // A Button field: press it, as the player would.
+            UnityEngine.UI.Button button = GetMember(target, names[1]) as UnityEngine.UI.Button;
+            if (button != null)
+            {
+                button.onClick.Invoke();
+                return;
+            }
             Console.WriteLine("no method " + words[0]);
             return;
         }

@@ -1,0 +1,126 @@
+extern alias server;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+using GameServer = server::Server.GameServer;
+
+/// <summary>
+/// Starts the server stand-in in-process once, and the game from its first scene through the
+/// engine stand-in, as the player program does, each time on a device (data folder) of its own.
+/// </summary>
+public class GameFixture : IDisposable
+{
+    public GameServer Server { get; private set; }
+    public List<string> Log { get; } = new List<string>();
+    int requests_seen;
+
+    /// <summary>The requests the server received since the game last started or MarkRequests was called.</summary>
+    public List<string> Requests
+    {
+        get { return Server.Requests.Skip(requests_seen).ToList(); }
+    }
+
+    public void MarkRequests()
+    {
+        requests_seen = Server.Requests.Count;
+    }
+
+    public GameFixture()
+    {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        Server = GameServer.Start();
+        Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
+        Engine.Logged += line => Log.Add(line);
+    }
+
+    /// <summary>
+    /// Starts the game anew: a fresh device, the statics of the game's scripts as a new run has
+    /// them, and the first scene. An existing player's device holds the seeded user id.
+    /// </summary>
+    public void StartGame(bool new_install = false, string player_id = null)
+    {
+        Engine.Reset();
+        ResetGameStatics();
+        Log.Clear();
+        MarkRequests();
+        string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(data);
+        Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
+        Environment.SetEnvironmentVariable("GAME_PLAYER_ID", player_id);
+        if (!new_install)
+        {
+            PlayerPrefs.SetString("CHECK_USER_ID", Server.World.Player.UserId);
+        }
+        Engine.Start("CompanyLogo");
+    }
+
+    /// <summary>Starts the seeded player's game and runs it until the main screen is up.</summary>
+    public void StartAtMainScreen()
+    {
+        StartGame();
+        Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "GameMain" && g.money_vc != null, 30), "the main screen did not open: " + string.Join("\n", Log));
+        Engine.Run(1);
+    }
+
+    public bool RunUntil(Func<bool> done, float max_seconds)
+    {
+        for (float t = 0; t < max_seconds; t += 1f / 30f)
+        {
+            if (done())
+            {
+                return true;
+            }
+            Engine.Step();
+        }
+        return done();
+    }
+
+    /// <summary>The newest active component of that type, as the player program finds it.</summary>
+    public T Find<T>() where T : Component
+    {
+        return Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<T>()).LastOrDefault(c => c != null);
+    }
+
+    // What a domain reload gives each run: every static field of the game's own types back to the value it had at the first start.
+    static readonly Dictionary<FieldInfo, object> initial_statics = new Dictionary<FieldInfo, object>();
+
+    static void ResetGameStatics()
+    {
+        if (initial_statics.Count == 0)
+        {
+            foreach (Type type in typeof(Global).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
+            {
+                System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    if (!field.IsLiteral && !field.IsInitOnly)
+                    {
+                        initial_statics[field] = field.GetValue(null);
+                    }
+                }
+            }
+        }
+        foreach (KeyValuePair<FieldInfo, object> pair in initial_statics)
+        {
+            pair.Key.SetValue(null, pair.Value);
+        }
+    }
+
+    public void Dispose()
+    {
+        Engine.Reset();
+        Server.Stop();
+    }
+}
+
+[CollectionDefinition("Game")]
+public class GameCollection : ICollectionFixture<GameFixture>
+{
+}

@@ -1,0 +1,46 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[Collection("Game")]
+public class StartTests
+{
+    readonly GameFixture game;
+
+    public StartTests(GameFixture game)
+    {
+        this.game = game;
+    }
+
+    [Fact]
+    public void SeededPlayerLogsInAndMainScreenShowsTheCompany()
+    {
+        game.StartAtMainScreen();
+
+        Assert.Equal(game.Server.World.Player.CompanyName, g.gl.User.company_name);
+        Assert.Equal(game.Server.World.Player.Cash, g.gl.User.company_cash);
+        Assert.Equal(game.Server.World.Player.CompanyName, g.money_vc.textCompanyName.text);
+        Assert.Equal(Currency.currencyL(game.Server.World.Player.Cash), g.money_vc.textCompanyCash.text);
+    }
+
+    [Fact]
+    public void ServerUnderMaintenanceShowsMessage11AndStaysOnTitle()
+    {
+        game.Server.VersionOverride = "0.0.0";
+        try
+        {
+            game.StartGame();
+            Assert.True(game.RunUntil(() => game.Find<MessageVC>() != null, 15), "no message box");
+            Engine.Run(3);
+        }
+        finally
+        {
+            game.Server.VersionOverride = null;
+        }
+
+        Assert.Equal("Title", SceneManager.GetActiveScene().name);
+        Assert.Contains(game.Requests, r => r.StartsWith("login/check_version.php"));
+        Assert.DoesNotContain(game.Requests, r => r.StartsWith("login/check_login_3.php"));
+        Assert.Equal(new Lang("Language/message", "message_1").getString("msg_11"), game.Find<MessageVC>().textMessage.text);
+    }
+}
