@@ -90,6 +90,16 @@ public static class Program
             case "key":
                 Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg));
                 break;
+            case "touch":
+                // touch <object path>: a finger taps that object in the 3D view (e.g. PortManager/ContractObjects/0/Item)
+                GameObject touched = GameObject.Find(arg);
+                if (touched == null || touched.GetComponent<Collider>() == null)
+                {
+                    Console.WriteLine("nothing to touch at " + arg);
+                    break;
+                }
+                Input.TapObject(touched.GetComponent<Collider>());
+                break;
             case "pause":
                 Engine.SendApplicationPause(true);
                 break;
@@ -122,6 +132,11 @@ public static class Program
         {
             // A Button field: press it, as the player would.
             UnityEngine.UI.Button button = GetMember(target, names[1]) as UnityEngine.UI.Button;
+            if (button != null && !button.interactable)
+            {
+                Console.WriteLine("button is off: " + words[0]);
+                return;
+            }
             if (button != null)
             {
                 button.onClick.Invoke();
@@ -146,20 +161,31 @@ public static class Program
         string[] names = words[0].Split('.');
         string value = words.Length > 1 ? words[1] : string.Empty;
         object target = Newest(names[0]);
-        if (target == null)
+        if (target != null)
         {
+            SetPath(target, names, 1, value, words[0]);
+        }
+    }
+
+    // Sets names[i..] below target; a struct on the way is written back, since it was changed as a copy.
+    private static void SetPath(object target, string[] names, int i, string value, string path)
+    {
+        if (i == names.Length - 1)
+        {
+            SetMember(target, names[i], value);
             return;
         }
-        for (int i = 1; i < names.Length - 1; i++)
+        object inner = GetMember(target, names[i]);
+        if (inner == null)
         {
-            target = GetMember(target, names[i]);
-            if (target == null)
-            {
-                Console.WriteLine("nothing at " + words[0]);
-                return;
-            }
+            Console.WriteLine("nothing at " + path);
+            return;
         }
-        SetMember(target, names[names.Length - 1], value);
+        SetPath(inner, names, i + 1, value, path);
+        if (inner.GetType().IsValueType)
+        {
+            SetMember(target, names[i], inner);
+        }
     }
 
     // show [<Type>]
@@ -238,19 +264,19 @@ public static class Program
         return property != null ? property.GetValue(target) : null;
     }
 
-    private static void SetMember(object target, string name, string value)
+    private static void SetMember(object target, string name, object value)
     {
         Type type = target.GetType();
         FieldInfo field = type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
         if (field != null)
         {
-            field.SetValue(target, Convert(value, field.FieldType));
+            field.SetValue(target, value is string ? Convert((string)value, field.FieldType) : value);
             return;
         }
         PropertyInfo property = type.GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
         if (property != null && property.CanWrite)
         {
-            property.SetValue(target, Convert(value, property.PropertyType));
+            property.SetValue(target, value is string ? Convert((string)value, property.PropertyType) : value);
             return;
         }
         Console.WriteLine("no member " + type.Name + "." + name);

@@ -275,6 +275,8 @@ public class AllianceVC : NetworkObject
                         g.gl.UserAllianceContract[i] = user_alliance_contract[i];
                     }
 
+                    // AllianceLevelUpVC shows the discounts of User.alliance_level.
+                    g.gl.User.alliance_level = alliance_level;
                     int level = PlayerPrefs.GetInt("ALLIANCE_LEVEL", 0);
                     // The level-up popup appears once per level rise above the stored value; level
                     // 1 never triggers it. The stored level is then updated unconditionally.
@@ -850,6 +852,7 @@ public class AllianceVC : NetworkObject
         GameObject popup = UnityEngine.Object.Instantiate(Resources.Load("Subview/Title/RegisterNicknameVC")) as GameObject;
         RegisterNicknameVC registerNicknameVC = popup.GetComponent<RegisterNicknameVC>();
         registerNicknameVC.InitView(RegisterNicknameVC.USE_CASE.AllianceName);
+        registerNicknameVC.AddRegisterDoneListener(name => { alliance_name = name; updateView(); });
     }
 
     public void OnSetAllianceLanguage()

@@ -6,17 +6,35 @@ using UnityEngine;
 /// </summary>
 public class BuyShipCameraManager : MonoBehaviour
 {
-    private bool used_market_mode;
-    private bool drilling_rig_ship;
+    public Transform _CameraObject;
+
+    Vector3 ShipyardCameraPosition = new Vector3(0f, 40f, -250f);
+    Vector3 ShipyardCameraRotation = new Vector3(8f, 0f, 0f);
+
+    Vector3 UsedMarketCameraPosition = new Vector3(0f, 60f, -300f);
+    Vector3 UsedMarketCameraRotation = new Vector3(10f, 20f, 0f);
+
+    // The rig is placed at (100, 20, 250) by BuyShipVC.changeModel.
+    Vector3 DrillingRigCameraPosition = new Vector3(100f, 90f, -50f);
+    Vector3 DrillingRigCameraRotation = new Vector3(12f, 0f, 0f);
 
     public void setCameraMode(bool _used_market_mode)
     {
-        used_market_mode = _used_market_mode;
-        drilling_rig_ship = false;
+        if (_used_market_mode)
+        {
+            _CameraObject.position = UsedMarketCameraPosition;
+            _CameraObject.eulerAngles = UsedMarketCameraRotation;
+        }
+        else
+        {
+            _CameraObject.position = ShipyardCameraPosition;
+            _CameraObject.eulerAngles = ShipyardCameraRotation;
+        }
     }
 
     public void setDrillingRigShip()
     {
-        drilling_rig_ship = true;
+        _CameraObject.position = DrillingRigCameraPosition;
+        _CameraObject.eulerAngles = DrillingRigCameraRotation;
     }
 }

@@ -334,11 +334,13 @@ public class GameMainManager : NetworkObject
             }
             if (!navigating)
             {
-                // Lost or sunk ships keep their object, but it is hidden, so indices in ships
-                // still match UserShip.
+                // Lost or sunk ships, and ships not yet deployed, keep their object, but it is
+                // hidden, so indices in ships still match UserShip.
                 if (g.gl.UserShip[i].status == (int)USER_SHIP_STATUS.LOST
                     || g.gl.UserShip[i].status == (int)USER_SHIP_STATUS.EVENT_SUNK_ON_SEA
-                    || g.gl.UserShip[i].status == (int)USER_SHIP_STATUS.EVENT_SANK_BY_HIJACKING) {
+                    || g.gl.UserShip[i].status == (int)USER_SHIP_STATUS.EVENT_SANK_BY_HIJACKING
+                    || g.gl.UserShip[i].status == (int)Global.SHIP_STATUS.ORDERING
+                    || g.gl.UserShip[i].status == (int)Global.SHIP_STATUS.USED_SHIP) {
                     ships[i].gameObject.SetActive(false);
                 } else {
                     if (g.gl.UserShip[i].model == DRILL_SHIP_MODEL) {
@@ -658,6 +660,7 @@ public class GameMainManager : NetworkObject
             }
             if (prev_selected_ship >= ary_idx)
                 prev_selected_ship--;
+            Destroy(ships[ary_idx].gameObject);
             ships.RemoveAt(ary_idx);
         }
     }

@@ -1645,7 +1645,7 @@ public class GameTimer : NetworkObject
 									"{0}` {1}` {2}` {3}` {4}` {5}` {6}` {7}` {8}",
 									Global.GetRequestID(),
 									g.gl.UserShip[i].idx, g.gl.UserShip[i].tmp_event_type, g.gl.UserShip[i].tmp_event_time,
-									g.gl.UserShip[i].tmp_event_period, g.gl.UserShip[i].event_arg0,
+									g.gl.UserShip[i].tmp_event_period, g.gl.UserShip[i].tmp_event_arg0,
 									current_time, g.gl.UserID, g.gl.Passwd);
 
 								RequestToServer("ship/make_event.php", request_data, true, (int)REQUEST.MAKE_EVENT);

@@ -250,7 +250,7 @@ public class LongTermContractAlarmVC : NetworkObject
                 // Fields are joined with a backquote and space, the same separator
                 // ResponseFromServer splits on.
                 string send_body = string.Format("{0}` {1}` {2}` {3}` {4}", Global.GetRequestID(), g.gl.UserLongContract[user_long_contract_idx].idx, g.gl.CurrentTime, g.gl.UserID, g.gl.Passwd);
-                RequestToServer("port/extend_long_term_contract_term.php", send_body, true);
+                RequestToServer("port/extend_long_term_contract_term.php", send_body, true, (int)REQUEST.EXTEND_LONG_TERM_CONTRACT_TERM);
             }
         }
     }

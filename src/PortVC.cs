@@ -58,6 +58,13 @@ public class PortVC : MonoBehaviour
 
     void Start()
     {
+        // GameCompleteVC.Next opens this scene for the ending.
+        if (g.gl.ShowEnding)
+        {
+            g.gl.ShowEnding = false;
+            Instantiate(Resources.Load<GameObject>("Subview/Port/EndingVC"));
+        }
+
         updateCurrentPortData();
 
         _PortManager.updatePortScene();
@@ -147,6 +154,11 @@ public class PortVC : MonoBehaviour
             _CastOff.updateView(g.gl.SelectedPortIdx);
         else
             _PortManager.ShowSelectedContractPointer(false);
+    }
+
+    public void OnWorldMap()
+    {
+        g.game_mgr.LoadGameMainScene(0);
     }
 
     /// <summary>

@@ -279,6 +279,7 @@ public class ShipList : NetworkObject
     public void ResetShitListUnit()
     {
         scrollView.SetItemOrder(GetOrder());
+        UpdateView();
     }
 
 
@@ -306,8 +307,8 @@ public class ShipList : NetworkObject
                 // under construction.
                 if (g.gl.UserShip[main_idx].status == -2)
                 {
-                    // The game timer is stopped while the request is in flight; restarting it is
-                    // left to the network layer.
+                    // The game timer is stopped while the request is in flight and resumed when
+                    // the cancel is answered.
                     g.game_timer.StopTimer(0);
                     // Fields are separated by a backtick and a space, the same delimiter
                     // ResponseFromServer splits on.
@@ -382,9 +383,10 @@ public class ShipList : NetworkObject
                 // left as it was and falls outside ship_num.
                 for (; i < g.gl.User.ship_num - 1; i++)
                 {
-                    g.gl.UserShip[i] = g.gl.UserShip[i + 1];
+                    g.gl.CopyUserShipData(i, i + 1);
                 }
                 g.gl.User.ship_num--;
+                gm_mgr.RemoveShipObject(main_idx);
 
                 // Every idx to slot mapping after the removed ship has moved, so the index is
                 // rebuilt from scratch.
@@ -393,6 +395,8 @@ public class ShipList : NetworkObject
 
                 scrollView.SelectedMainIdx = -1;
                 scrollView.SetItemOrder(GetOrder());
+                UpdateView();
+                g.game_timer.ResumeTimer(false);
             }
             else
                 ShowNetworkErrorMessage(content);

@@ -32,6 +32,14 @@ public class TitleVC : MonoBehaviour
     }
 
     /// <summary>
+    /// Touch to start: logs in again after a logout has brought the player back to Title.
+    /// </summary>
+    public void OnTouchStart()
+    {
+        g.game_mgr.RequestLogin();
+    }
+
+    /// <summary>
     /// Opens nickname registration for a new player. is_social is true when the player is signed
     /// in to a social account that has no game account yet.
     /// </summary>

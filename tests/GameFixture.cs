@@ -19,6 +19,7 @@ public class GameFixture : IDisposable
     public GameServer Server { get; private set; }
     public List<string> Log { get; } = new List<string>();
     int requests_seen;
+    readonly List<string> data_folders = new List<string>();
 
     /// <summary>The requests the server received since the game last started or MarkRequests was called.</summary>
     public List<string> Requests
@@ -52,6 +53,7 @@ public class GameFixture : IDisposable
         MarkRequests();
         string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(data);
+        data_folders.Add(data);
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
         Environment.SetEnvironmentVariable("GAME_PLAYER_ID", player_id);
         if (!new_install)
@@ -117,6 +119,10 @@ public class GameFixture : IDisposable
     {
         Engine.Reset();
         Server.Stop();
+        foreach (string data in data_folders)
+        {
+            Directory.Delete(data, true);
+        }
     }
 }
 

@@ -14,6 +14,9 @@ namespace Server
         {
             h["alliance/get_alliance_list.php"] = GetAllianceList;
             h["alliance/get_alliance_data_1.php"] = GetAllianceData;
+            h["alliance/create_alliance.php"] = CreateAlliance;
+            h["alliance/change_alliance_notice.php"] = ChangeAllianceNotice;
+            h["alliance/write_alliance_post.php"] = WriteAlliancePost;
             h["alliance/join_alliance.php"] = JoinAlliance;
             h["alliance/withdraw_alliance.php"] = WithdrawAlliance;
             h["alliance/change_alliance_language.php"] = ChangeAllianceLanguage;
@@ -126,7 +129,7 @@ namespace Server
             foreach (AllianceContract c in running)
             {
                 r.AddAll(c.Idx, c.From, c.To, c.Item, c.Status, c.Period, c.Weight, c.Fare, c.StartTime, c.CompleteWeight);
-                r.AddAll(own ? LoginHandlers.UserAllianceContractIdx(c) : 0, own && me != null ? me.CompleteWeight / 2 : 0, 0);
+                r.AddAll(own ? LoginHandlers.UserAllianceContractIdx(c) : 0, own && me != null ? me.CompleteWeight / 2 : 0, own && me != null ? me.Hold : 0);
             }
             List<LongContract> passed = world.LongContracts.FindAll(c => c.AllianceId == a.Id);
             r.Add(passed.Count);
@@ -136,6 +139,61 @@ namespace Server
             }
             r.Add("get_alliance_data_ok");
             return r.ToString();
+        }
+
+        /// <summary>
+        /// A new alliance with the player as its only member and master, for StartAllianceCredit
+        /// credits.
+        /// </summary>
+        // RID` name` CurrentTime` UserID` Passwd
+        private string CreateAlliance(string[] f)
+        {
+            Player p = PlayerOf(f);
+            if (p == null || p.AllianceId != 0)
+            {
+                return "already_alliance_member";
+            }
+            if (world.Alliances.Exists(x => x.Name == f[1]))
+            {
+                return "exist_alliance_name";
+            }
+            int credit = (int)world.SettingLong("StartAllianceCredit");
+            if (p.Credit < credit)
+            {
+                return "not_enough_credit";
+            }
+            p.Credit -= credit;
+            p.RewardCredit = Math.Max(0, Math.Min(p.RewardCredit, p.Credit));
+            Alliance a = new Alliance { Id = world.NewId(), Name = f[1], MasterIdx = p.UserIdx, Language = p.Language, Level = 1, Notice = string.Empty };
+            a.Members.Add(new AllianceMember { UserIdx = p.UserIdx, Accepted = 1 });
+            world.Alliances.Add(a);
+            p.AllianceId = a.Id;
+            return Reply(p.Credit, a.Id, "create_alliance_ok");
+        }
+
+        // RID` notice` CurrentTime` UserID` Passwd
+        private string ChangeAllianceNotice(string[] f)
+        {
+            Alliance a = AllianceOf(PlayerOf(f));
+            if (a == null)
+            {
+                return "not_alliance_member";
+            }
+            a.Notice = f[1];
+            return "change_alliance_notice_ok";
+        }
+
+        // RID` memo` CurrentTime` UserID` Passwd
+        private string WriteAlliancePost(string[] f)
+        {
+            Player p = PlayerOf(f);
+            Alliance a = AllianceOf(p);
+            if (a == null)
+            {
+                return "not_alliance_member";
+            }
+            a.Posts.Add(new AlliancePost { Idx = world.NewId(), UserIdx = p.UserIdx, Memo = f[1], Date = World.Now() });
+            return "write_alliance_post_ok";
         }
 
         // RID` alliance_idx` CurrentTime` UserID` Passwd
@@ -383,7 +441,7 @@ namespace Server
                 r.AddAll(c.Idx, c.From, c.To, c.Item, c.Status, c.Period, c.Weight, c.Fare, c.StartTime, c.CompleteWeight, c.CompleteWeight / 10, 1);
                 if (slot < 2)
                 {
-                    r.AddAll(LoginHandlers.UserAllianceContractIdx(c), me == null ? 0 : me.CompleteWeight / 2, 0);
+                    r.AddAll(LoginHandlers.UserAllianceContractIdx(c), me == null ? 0 : me.CompleteWeight / 2, me == null ? 0 : me.Hold);
                 }
                 List<AllianceMember> members = a.Members.FindAll(m => m.Accepted > 0);
                 r.Add(members.Count);

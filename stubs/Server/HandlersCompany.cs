@@ -1,6 +1,7 @@
 // Stand-in for the game server's company, info, message and in-app php scripts.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Server
 {
@@ -30,6 +31,8 @@ namespace Server
             h["info/delete_alarm_1.php"] = DeleteAlarm;
             h["info/get_rank_1.php"] = GetRank;
             h["info/get_finish_history_1.php"] = GetFinishHistory;
+            h["message/get_mail_list.php"] = GetMailList;
+            h["message/send_mail.php"] = SendMail;
             h["change_user_info/remove_userinfo_in_channel_1.php"] = RemoveUserInfoInChannel;
             h["change_user_info/continue_single_play.php"] = ContinueSinglePlay;
         }
@@ -97,6 +100,7 @@ namespace Server
             }
             long time = L(f[1]);
             bool new_month = time / 10000 != p.ReportMonth;
+            long last_time = p.CurrentTime;
             p.ReportMonth = time / 10000;
             p.CurrentTime = time;
             Reply r = new Reply();
@@ -119,7 +123,14 @@ namespace Server
             {
                 r.Add(world.Ports[i].FuelPrice);
             }
-            r.AddAll(0, 0, 0);
+            // The world's news dated since the last time the server heard of.
+            List<News> news = world.News.FindAll(n => n.Date > last_time / 100 && n.Date <= time / 100);
+            r.Add(news.Count);
+            foreach (News n in news)
+            {
+                r.AddAll(n.Msg, n.Arg0, n.Arg1, n.Arg2, n.Arg3, n.Date);
+            }
+            r.AddAll(0, 0);
             r.Add("update_company_data_ok");
             return r.ToString();
         }
@@ -134,6 +145,7 @@ namespace Server
             }
             p.License = I(f[1]);
             p.Credit += (int)world.SettingLong("GetLicenseCredit");
+            p.RewardCredit += (int)world.SettingLong("GetLicenseCredit");
             return Reply(p.License, "update_license_ok");
         }
 
@@ -147,6 +159,7 @@ namespace Server
             }
             p.TrustReward++;
             p.Credit += (int)world.SettingLong("TrustRewardcredit");
+            p.RewardCredit += (int)world.SettingLong("TrustRewardcredit");
             return Reply(p.TrustReward, "get_trust_reward_ok");
         }
 
@@ -188,13 +201,14 @@ namespace Server
         }
 
         /// <summary>
-        /// Grants the pack of the last save_try_to_buy; "0" means granted.
+        /// Grants the pack of the last save_try_to_buy when the receipt's payload is the buyer's user id
+        /// (the id the client gives the billing activity); "0" means granted.
         /// </summary>
         // RID` signature` signedData` payload` UserID` Passwd
         private string VerifyReceipt(string[] f)
         {
             Player p = PlayerOf(f);
-            if (p == null || p.PendingPack < 0 || p.PendingPack >= PackCredits.Length)
+            if (p == null || f[3] != p.UserId || p.PendingPack < 0 || p.PendingPack >= PackCredits.Length)
             {
                 return "1";
             }
@@ -272,7 +286,8 @@ namespace Server
             {
                 if (q.HasCompany)
                 {
-                    all.Add(new Company { UserIdx = q.UserIdx, Nickname = q.Nickname, CompanyName = q.CompanyName, Value = q.Value, Ships = world.Ships.FindAll(s => s.OwnerIdx == q.UserIdx).Count, Traffic = q.TotalVolume, TotalTons = q.TotalVolume });
+                    List<Ship> ships = world.Ships.FindAll(s => s.OwnerIdx == q.UserIdx);
+                    all.Add(new Company { UserIdx = q.UserIdx, Nickname = q.Nickname, CompanyName = q.CompanyName, Value = q.Value, Ships = ships.Count, Traffic = q.TotalVolume, TotalTons = ships.Sum(s => (long)s.Dwt), Star = q.Star });
                 }
             }
             List<Company> by_value = new List<Company>(all);
@@ -281,18 +296,79 @@ namespace Server
             by_traffic.Sort((a, b) => b.Traffic.CompareTo(a.Traffic));
             Reply r = new Reply();
             r.Add(p.UserIdx);
-            r.AddAll(p.TotalVolume, by_value.FindIndex(c => c.UserIdx == p.UserIdx) + 1, by_traffic.FindIndex(c => c.UserIdx == p.UserIdx) + 1, p.Star, p.TotalVolume);
+            r.AddAll(p.TotalVolume, by_value.FindIndex(c => c.UserIdx == p.UserIdx) + 1, by_traffic.FindIndex(c => c.UserIdx == p.UserIdx) + 1, p.Star, all.Find(c => c.UserIdx == p.UserIdx).TotalTons);
             foreach (List<Company> tab in new List<Company>[] { by_value, by_traffic })
             {
                 r.Add(tab.Count);
                 foreach (Company c in tab)
                 {
-                    r.AddAll(c.UserIdx, c.Nickname, c.CompanyName, c.Value, c.Ships, c.Traffic, 0, c.TotalTons);
+                    r.AddAll(c.UserIdx, c.Nickname, c.CompanyName, c.Value, c.Ships, c.Traffic, c.Star, c.TotalTons);
                 }
             }
             r.Add(all.Count);
             r.Add("get_rank_ok");
             return r.ToString();
+        }
+
+        /// <summary>
+        /// The player's mailbox, newest first; reading it clears the new-mail mark.
+        /// </summary>
+        // CurrentTime` UserID` Passwd
+        private string GetMailList(string[] f)
+        {
+            Player p = PlayerOf(f);
+            if (p == null)
+            {
+                return "no_userid";
+            }
+            p.NewMail = false;
+            List<Mail> mails = world.Mails.FindAll(m => m.ReceiverIdx == p.UserIdx);
+            mails.Sort((a, b) => b.Date.CompareTo(a.Date));
+            Reply r = new Reply();
+            r.Add(mails.Count);
+            foreach (Mail m in mails)
+            {
+                string[] sender = world.CompanyOf(m.SenderIdx);
+                r.AddAll(m.Idx, m.SenderIdx, sender[0], sender[1], m.Date, m.Message);
+            }
+            r.Add("get_mail_list_ok");
+            return r.ToString();
+        }
+
+        /// <summary>
+        /// A mail to one company, or to every other company for MailToAllCredit credits (receiver 0).
+        /// </summary>
+        // RID` receiver_idx` message` CurrentTime` UserID` Passwd
+        private string SendMail(string[] f)
+        {
+            Player p = PlayerOf(f);
+            if (p == null)
+            {
+                return "no_userid";
+            }
+            int receiver = I(f[1]);
+            List<int> receivers = new List<int>();
+            if (receiver == 0)
+            {
+                int cost = I(world.Setting("MailToAllCredit"));
+                if (p.Credit < cost)
+                {
+                    return "not_enough_credit";
+                }
+                p.Credit -= cost;
+                receivers.AddRange(world.Companies.Select(c => c.UserIdx));
+                receivers.AddRange(world.Players.Where(q => q.HasCompany && q != p).Select(q => q.UserIdx));
+            }
+            else
+            {
+                receivers.Add(receiver);
+            }
+            foreach (int idx in receivers)
+            {
+                world.Mails.Add(new Mail { Idx = world.NewId(), ReceiverIdx = idx, SenderIdx = p.UserIdx, Date = World.Clock("now"), Message = f[2] });
+                world.Players.FindAll(q => q.UserIdx == idx).ForEach(q => q.NewMail = true);
+            }
+            return Reply(p.Credit, "send_mail_ok");
         }
 
         // CurrentTime` UserID` Passwd
@@ -303,12 +379,20 @@ namespace Server
             {
                 return "no_userid";
             }
-            return Reply(0, "get_finish_history_ok");
+            Reply r = new Reply();
+            r.Add(p.FinishHistory.Count);
+            foreach (FinishedGame h in p.FinishHistory)
+            {
+                r.AddAll(h.Space, h.Channel, h.CompanyName, h.Rank, h.Value, h.Ships, h.Weight, h.Star, h.Date);
+            }
+            r.Add("get_finish_history_ok");
+            return r.ToString();
         }
 
         /// <summary>
         /// The company leaves the channel: its ships, branches, contracts and bids go, and the next
-        /// login starts a new company.
+        /// login starts a new company. Leaving a finished game (reason 2) keeps its results in the
+        /// finish history.
         /// </summary>
         // reason` UserID` Passwd
         private string RemoveUserInfoInChannel(string[] f)
@@ -318,7 +402,17 @@ namespace Server
             {
                 return "no_userid";
             }
+            if (I(f[0]) == 2)
+            {
+                p.FinishHistory.Add(new FinishedGame
+                {
+                    Space = I(world.Setting("space_num")), Channel = I(world.Setting("channel_num")), CompanyName = p.CompanyName,
+                    Rank = p.Rank, Value = p.Value, Ships = world.Ships.FindAll(s => s.OwnerIdx == p.UserIdx).Count,
+                    Weight = p.TotalVolume, Star = p.Star, Date = I(DateTime.Now.ToString("yyyyMMdd"))
+                });
+            }
             p.HasCompany = false;
+            p.GameEnd = false;
             world.Ships.RemoveAll(s => s.OwnerIdx == p.UserIdx);
             world.Branches.RemoveAll(b => b.UserIdx == p.UserIdx);
             world.LongContracts.RemoveAll(c => c.UserIdx == p.UserIdx);
@@ -329,10 +423,12 @@ namespace Server
         // RID` UserID` Passwd
         private string ContinueSinglePlay(string[] f)
         {
-            if (PlayerOf(f) == null)
+            Player p = PlayerOf(f);
+            if (p == null)
             {
                 return "no_userid";
             }
+            p.GameEnd = false;
             return "continue_single_play_ok";
         }
     }

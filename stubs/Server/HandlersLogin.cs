@@ -26,6 +26,14 @@ namespace Server
             h["login/load_user_data4_3.php"] = LoadUserData4;
             h["login/load_user_data5_8.php"] = LoadUserData5;
             h["login/retry_daily_bonus.php"] = RetryDailyBonus;
+            h["account/register_user.php"] = RegisterUser;
+            h["login/select_play_mode.php"] = SelectPlayMode;
+            h["company/update_company_profile.php"] = UpdateCompanyProfile;
+            h["company/select_headquarter.php"] = SelectHeadquarter;
+            h["company/tutorial_done.php"] = TutorialDone;
+            h["ship/change_ship_name.php"] = ChangeShipName;
+            h["change_user_info/change_nickname.php"] = ChangeNickname;
+            h["alliance/change_alliance_name.php"] = ChangeAllianceName;
         }
 
         private string CheckVersion(string[] f)
@@ -91,7 +99,151 @@ namespace Server
             {
                 return "no_userid";
             }
-            return Reply(p.UserIdx, p.PlayMode, p.HasCompany ? "login_ok_ch_hq" : "login_ok_ch");
+            if (p.PaidAccount == 1 && p.PlayMode < 0)
+            {
+                return Reply(p.UserIdx, p.PaidAccount, "login_ok");
+            }
+            return Reply(p.UserIdx, p.PlayMode, !p.HasCompany ? "login_ok_ch" : p.MainPort < 0 ? "login_ok_ch_co" : "login_ok_ch_hq");
+        }
+
+        private bool NicknameTaken(string nickname)
+        {
+            return world.Players.Exists(x => x.Nickname == nickname) || world.Companies.Exists(x => x.Nickname == nickname);
+        }
+
+        // nickname` SocialID (empty without sign-in)
+        private string RegisterUser(string[] f)
+        {
+            if (NicknameTaken(f[0]))
+            {
+                return "exist_name";
+            }
+            Player p = new Player();
+            p.UserIdx = world.Players.Count + 2000;
+            p.UserId = string.Format("ST{0:D8}", p.UserIdx);
+            p.Password = "pw" + world.NextId++;
+            p.Nickname = f[0];
+            p.SocialId = f[1];
+            p.SocialRegistered = f[1].Length > 0;
+            p.CompanyName = string.Empty;
+            p.HasCompany = false;
+            p.MainPort = -1;
+            world.Players.Add(p);
+            return Reply(p.UserId, p.Password, "register_user_ok");
+        }
+
+        // mode` UserID` Passwd
+        private string SelectPlayMode(string[] f)
+        {
+            Player p = PlayerOf(f);
+            if (p == null)
+            {
+                return "no_userid";
+            }
+            p.PlayMode = I(f[0]);
+            return "select_play_mode_ok";
+        }
+
+        /// <summary>
+        /// Names the company and sets its colours; a player without a company starts a new one,
+        /// with the start cash and time, still to choose its headquarters.
+        /// </summary>
+        // RID` company_name` color0` color1` UserID` Passwd
+        private string UpdateCompanyProfile(string[] f)
+        {
+            Player p = PlayerOf(f);
+            if (p == null)
+            {
+                return "no_userid";
+            }
+            if (world.Players.Exists(x => x != p && x.CompanyName == f[1]) || world.Companies.Exists(x => x.CompanyName == f[1]))
+            {
+                return "exist_name";
+            }
+            if (!p.HasCompany)
+            {
+                p.HasCompany = true;
+                p.MainPort = -1;
+                p.Cash = world.SettingLong("start_cash");
+                p.Value = p.Cash;
+                p.CurrentTime = world.SettingLong("start_time");
+                p.ReportMonth = p.CurrentTime / 10000;
+            }
+            p.CompanyName = f[1];
+            p.Color0 = I(f[2]);
+            p.Color1 = I(f[3]);
+            return "update_company_profile_ok";
+        }
+
+        // RID` port` UserID` Passwd
+        private string SelectHeadquarter(string[] f)
+        {
+            Player p = PlayerOf(f);
+            if (p == null)
+            {
+                return "no_userid";
+            }
+            p.MainPort = I(f[1]);
+            world.Branches.Add(new Branch { UserIdx = p.UserIdx, Port = p.MainPort, Level = 1 });
+            return "select_headquarter_ok";
+        }
+
+        // RID` UserID` Passwd
+        private string TutorialDone(string[] f)
+        {
+            Player p = PlayerOf(f);
+            if (p == null)
+            {
+                return "no_userid";
+            }
+            p.TutorialDone = true;
+            return "tutorial_done_ok";
+        }
+
+        // RID` ship idx` name` UserID` Passwd
+        private string ChangeShipName(string[] f)
+        {
+            Player p = PlayerOf(f);
+            Ship s = p == null ? null : world.Ships.Find(x => x.OwnerIdx == p.UserIdx && x.Idx == I(f[1]));
+            if (s == null)
+            {
+                return "no_ship";
+            }
+            s.Name = f[2];
+            return "change_ship_name_ok";
+        }
+
+        // RID` nickname` UserID` Passwd
+        private string ChangeNickname(string[] f)
+        {
+            Player p = PlayerOf(f);
+            if (p == null)
+            {
+                return "no_userid";
+            }
+            if (NicknameTaken(f[1]))
+            {
+                return "exist_name";
+            }
+            p.Nickname = f[1];
+            return "change_nickname_ok";
+        }
+
+        // RID` alliance_id` name` UserID` Passwd
+        private string ChangeAllianceName(string[] f)
+        {
+            Player p = PlayerOf(f);
+            Alliance a = world.FindAlliance(I(f[1]));
+            if (p == null || a == null || a.MasterIdx != p.UserIdx)
+            {
+                return "not_alliance_master";
+            }
+            if (world.Alliances.Exists(x => x.Name == f[2]))
+            {
+                return "exist_name";
+            }
+            a.Name = f[2];
+            return "change_alliance_name_ok";
         }
 
         // RID` DeveloperLogin` UserID` Passwd
@@ -130,20 +282,34 @@ namespace Server
             r.AddAll(p.CouponShip, p.CouponFuel, p.CouponMaintenance);
             for (int j = 0; j < 38; j++)
             {
-                r.Add(0);
+                r.Add(p.AccountBook != null ? p.AccountBook[j] : 0);
             }
             r.Add(p.NewMail);
             for (int j = 0; j < 41; j++)
             {
-                r.Add(p.Value);
+                r.Add(p.ValueHistory != null ? p.ValueHistory[j] : p.Value);
             }
             for (int j = 0; j < 41; j++)
             {
-                r.Add(j == 0 ? p.TotalVolume : 0);
+                r.Add(p.VolumeHistory != null ? p.VolumeHistory[j] : j == 0 ? p.TotalVolume : 0);
             }
             r.AddAll(p.LoginBonus, p.DailyBonusType, p.DailyBonusAmount, p.Rank, p.PreRank);
-            r.Add(0);
+            // A multiplayer game ends for everyone at the channel's end time; GameEnd marks a game
+            // that ended otherwise.
+            bool game_end = p.GameEnd || p.PlayMode == 0 && end != "0" && World.Clock(end) <= World.Clock("now");
+            r.Add(game_end);
+            if (game_end)
+            {
+                r.AddAll(world.Setting("reward"), p.Star);
+            }
             r.Add("load_ok");
+            if (p.LoginBonus)
+            {
+                p.Credit += (int)world.SettingLong("LoginBonusCredit");
+                p.RewardCredit += (int)world.SettingLong("LoginBonusCredit");
+                p.LoginBonus = false;
+            }
+            ApplyDailyBonus(p);
             return r.ToString();
         }
 
@@ -198,7 +364,7 @@ namespace Server
             foreach (AllianceContract c in list)
             {
                 r.AddAll(c.Idx, c.From, c.To, c.Item, c.Status, c.Period, c.Weight, c.Fare, c.StartTime, c.CompleteWeight);
-                r.AddAll(UserAllianceContractIdx(c), me == null ? 0 : me.CompleteWeight / 2, 0);
+                r.AddAll(UserAllianceContractIdx(c), me == null ? 0 : me.CompleteWeight / 2, me == null ? 0 : me.Hold);
             }
         }
 
@@ -416,7 +582,7 @@ namespace Server
                 r.AddAll(i, world.RegionTrend[i, 0], world.RegionTrend[i, 1]);
                 for (int k = 0; k < 40; k++)
                 {
-                    r.Add(world.RegionValue[i]);
+                    r.Add(world.RegionValue[i, k]);
                 }
             }
             r.Add("load_ok");
@@ -445,8 +611,10 @@ namespace Server
                 return "no_userid";
             }
             Reply r = new Reply();
-            r.Add(world.News.Count);
-            foreach (News n in world.News)
+            // News dated later come with the monthly report of their month.
+            List<News> news = world.News.FindAll(n => n.Date <= p.CurrentTime / 100);
+            r.Add(news.Count);
+            foreach (News n in news)
             {
                 r.AddAll(n.Msg, n.Arg0, n.Arg1, n.Arg2, n.Arg3, n.Date, n.PortNum);
             }
@@ -492,9 +660,36 @@ namespace Server
                 return "no_userid";
             }
             p.Credit -= (int)world.SettingLong("DailyBonusTryAgainCredit");
+            p.RewardCredit = Math.Max(0, p.RewardCredit - (int)world.SettingLong("DailyBonusTryAgainCredit"));
             p.DailyBonusType = 1;
             p.DailyBonusAmount = 1000000;
-            return Reply(p.DailyBonusType, p.DailyBonusAmount, "retry_daily_bonus_ok");
+            string reply = Reply(p.DailyBonusType, p.DailyBonusAmount, "retry_daily_bonus_ok");
+            ApplyDailyBonus(p);
+            return reply;
+        }
+
+        /// <summary>
+        /// The chest's prize, as the client adds it once shown: type 1 cash, 2-4 a coupon.
+        /// </summary>
+        private static void ApplyDailyBonus(Player p)
+        {
+            if (p.DailyBonusType == 1)
+            {
+                p.Cash += p.DailyBonusAmount;
+            }
+            else if (p.DailyBonusType == 2)
+            {
+                p.CouponShip++;
+            }
+            else if (p.DailyBonusType == 3)
+            {
+                p.CouponFuel++;
+            }
+            else if (p.DailyBonusType == 4)
+            {
+                p.CouponMaintenance++;
+            }
+            p.DailyBonusType = 0;
         }
     }
 }

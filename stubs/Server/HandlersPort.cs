@@ -17,6 +17,9 @@ namespace Server
             h["port/open_branch_1.php"] = OpenBranch;
             h["port/close_branch.php"] = CloseBranch;
             h["port/build_facility.php"] = BuildFacility;
+            h["port/upgrade_wharf.php"] = UpgradeWharf;
+            h["port/buy_port.php"] = BuyPort;
+            h["port/buy_subsidiary_business.php"] = BuySubsidiaryBusiness;
             h["port/get_all_contract_info.php"] = GetAllContractInfo;
             h["port/bid_contract_1.php"] = BidContract;
             h["port/change_bid_price.php"] = ChangeBidPrice;
@@ -66,6 +69,14 @@ namespace Server
             return list;
         }
 
+        /// <summary>
+        /// The offer while its auction is open: not yet settled and its end time not passed.
+        /// </summary>
+        private ContractOffer OpenOffer(int idx)
+        {
+            return world.Offers.Find(o => o.Idx == idx && !o.Closed && o.BidEndTime * 100 > World.Now());
+        }
+
         private static void AddOffer(Reply r, ContractOffer o)
         {
             r.AddAll(o.Item, o.To, o.Idx, o.Period, o.WeightYear, o.MaxBidPrice, o.BidEndTime, o.WinCompanyNum, o.BidCount, o.EarnExperience);
@@ -103,19 +114,21 @@ namespace Server
             {
                 r.AddAll(c.Pier, c.Idx, c.Item, c.Weight, c.Fare, c.To, c.Trust, c.Exp, c.Deadline, 1, 0);
             }
-            List<ContractOffer> offers = world.Offers.FindAll(o => o.From == port);
+            List<ContractOffer> offers = world.Offers.FindAll(o => o.From == port && !o.Closed);
             r.Add(offers.Count);
             foreach (ContractOffer o in offers)
             {
                 AddOffer(r, o);
             }
-            List<Ship> rivals = world.Ships.FindAll(x => x.OwnerIdx != p.UserIdx && x.Port[1] == port);
+            // One rival ship a wharf slot: types 0-2 keep their slot, type 3 shares slot 2 and type 4 uses slot 3.
             for (int k = 0; k < 4; k++)
             {
-                if (k < rivals.Count)
+                Ship rival = world.Ships.Find(x => x.OwnerIdx != p.UserIdx && x.Port[1] == port && x.Status == 0
+                    && world.Models[x.Model].Type - (world.Models[x.Model].Type >= 3 ? 1 : 0) == k);
+                if (rival != null)
                 {
-                    Company c = world.Companies.Find(x => x.UserIdx == rivals[k].OwnerIdx);
-                    r.AddAll(rivals[k].Model, rivals[k].Name, world.CompanyOf(rivals[k].OwnerIdx)[1], c == null ? 0 : c.Color0, c == null ? 0 : c.Color1);
+                    Company c = world.Companies.Find(x => x.UserIdx == rival.OwnerIdx);
+                    r.AddAll(rival.Model, rival.Name, world.CompanyOf(rival.OwnerIdx)[1], c == null ? 0 : c.Color0, c == null ? 0 : c.Color1);
                 }
                 else
                 {
@@ -141,12 +154,25 @@ namespace Server
             long tank = world.Models[s.Model].IntFuelTank;
             long target = (long)(tank * Math.Min(1.0, Math.Max(0.0, double.Parse(f[2].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture))));
             long added = Math.Max(0, target - s.IntFuelLevel);
-            int price = world.Ports[s.Port[1] >= 0 ? s.Port[1] : 0].FuelPrice;
+            int port = s.Port[1] >= 0 ? s.Port[1] : 0;
+            int price = world.Ports[port].FuelPrice;
+            // The discounts add up as the client shows them: coupon, 10% with a fuel tank there, alliance level.
+            long discount = 0;
             if (I(f[3]) == 1)
             {
-                price = (int)(price * (100 - world.SettingLong("DiscountRateOfFuelPriceCoupon")) / 100);
+                discount += world.SettingLong("DiscountRateOfFuelPriceCoupon");
                 p.CouponFuel--;
             }
+            if (world.Branches.Exists(b => b.UserIdx == p.UserIdx && b.Port == port && b.FuelTank > 0))
+            {
+                discount += 10;
+            }
+            Alliance a = world.FindAlliance(Math.Abs(p.AllianceId));
+            if (p.AllianceId > 0 && a != null)
+            {
+                discount += world.AllianceLevels[a.Level, 2];
+            }
+            price = (int)(price * (100 - discount) / 100);
             long charge = added * price / 100000;
             if (target > 0)
             {
@@ -212,6 +238,66 @@ namespace Server
             return Reply(credit, "build_facility_ok");
         }
 
+        // RID` port` type (3 warehouse, 4 trailer yard)` CurrentTime` UserID` Passwd
+        private string BuySubsidiaryBusiness(string[] f)
+        {
+            Player p = PlayerOf(f);
+            Branch b = p == null ? null : world.Branches.Find(x => x.UserIdx == p.UserIdx && x.Port == I(f[1]));
+            if (b == null)
+            {
+                return "no_branch";
+            }
+            PortState s = world.Ports[I(f[1])];
+            long cost;
+            if (I(f[2]) == 3)
+            {
+                b.Warehouse = 1;
+                cost = s.WarehousePrice;
+            }
+            else
+            {
+                b.Trailer = 1;
+                cost = s.TrailerPrice;
+            }
+            p.Cash -= cost;
+            return Reply(cost, "buy_subsidiary_business_ok");
+        }
+
+        /// <summary>
+        /// The owner raises a wharf one level for the value it adds to the port (value × the
+        /// wharf's value ratio), in cash.
+        /// </summary>
+        // RID` port` wharf type` CurrentTime` UserID` Passwd
+        private string UpgradeWharf(string[] f)
+        {
+            Player p = PlayerOf(f);
+            if (p == null)
+            {
+                return "no_userid";
+            }
+            PortState s = world.Ports[I(f[1])];
+            int type = I(f[2]);
+            long cost = (long)(s.Value * world.WharfValueRatio[type, 1]);
+            s.Pier[type]++;
+            p.Cash -= cost;
+            return Reply(cost, s.Pier[type], "upgrade_wharf_ok");
+        }
+
+        // RID` port` CurrentTime` UserID` Passwd
+        private string BuyPort(string[] f)
+        {
+            Player p = PlayerOf(f);
+            if (p == null)
+            {
+                return "no_userid";
+            }
+            int credit = (int)world.SettingLong("BuyPortCredit");
+            world.Ports[I(f[1])].OwnerIdx = p.UserIdx;
+            p.Credit -= credit;
+            p.RewardCredit = Math.Max(0, p.RewardCredit - credit);
+            return Reply(credit, "buy_port_ok");
+        }
+
         // CurrentTime` UserID` Passwd
         private string GetAllContractInfo(string[] f)
         {
@@ -222,7 +308,7 @@ namespace Server
             }
             Reply r = new Reply();
             List<int> ports = new List<int>();
-            foreach (ContractOffer o in world.Offers)
+            foreach (ContractOffer o in world.Offers.FindAll(x => !x.Closed))
             {
                 if (!ports.Contains(o.From))
                 {
@@ -232,7 +318,7 @@ namespace Server
             r.Add(ports.Count);
             foreach (int port in ports)
             {
-                List<ContractOffer> offers = world.Offers.FindAll(o => o.From == port);
+                List<ContractOffer> offers = world.Offers.FindAll(o => o.From == port && !o.Closed);
                 r.AddAll(port, offers.Count);
                 foreach (ContractOffer o in offers)
                 {
@@ -251,7 +337,7 @@ namespace Server
             {
                 return "no_userid";
             }
-            ContractOffer o = world.Offers.Find(x => x.Idx == I(f[1]));
+            ContractOffer o = OpenOffer(I(f[1]));
             if (o == null)
             {
                 return "cancelled_bid";
@@ -267,7 +353,7 @@ namespace Server
         {
             Player p = PlayerOf(f);
             ContractBid b = p == null ? null : world.Bids.Find(x => x.UserIdx == p.UserIdx && x.ContractIdx == I(f[1]));
-            if (b == null || !world.Offers.Exists(o => o.Idx == b.ContractIdx))
+            if (b == null || OpenOffer(b.ContractIdx) == null)
             {
                 return "already_finished";
             }
@@ -280,7 +366,7 @@ namespace Server
         {
             Player p = PlayerOf(f);
             ContractBid b = p == null ? null : world.Bids.Find(x => x.UserIdx == p.UserIdx && x.ContractIdx == I(f[1]));
-            if (b == null || !world.Offers.Exists(o => o.Idx == b.ContractIdx))
+            if (b == null || OpenOffer(b.ContractIdx) == null)
             {
                 return "already_finished";
             }
@@ -297,7 +383,7 @@ namespace Server
         private string BidContractSpecial(string[] f)
         {
             Player p = PlayerOf(f);
-            ContractOffer o = world.Offers.Find(x => x.Idx == I(f[1]));
+            ContractOffer o = OpenOffer(I(f[1]));
             if (p == null || o == null)
             {
                 return "already_finished";
@@ -332,7 +418,7 @@ namespace Server
         {
             Player p = PlayerOf(f);
             ContractOffer o = world.Offers.Find(x => x.Idx == I(f[1]));
-            if (p == null || o == null)
+            if (p == null || o == null || o.Closed)
             {
                 return "already_finished";
             }
@@ -385,7 +471,7 @@ namespace Server
                 mine.Win = player_won ? 1 : 2;
                 mine.BidEndPlayTime = L(f[2]);
             }
-            world.Offers.Remove(o);
+            o.Closed = true;
             r.Add("get_contract_bidding_result_ok");
             return r.ToString();
         }
@@ -419,7 +505,7 @@ namespace Server
             int credit = (int)world.SettingLong("LongContractCancelCredit");
             p.Credit -= credit;
             p.RewardCredit = Math.Max(0, Math.Min(p.RewardCredit, p.Credit));
-            c.Status = 3;
+            world.LongContracts.Remove(c);
             return Reply(credit, "cancel_long_term_contract_ok");
         }
 
@@ -435,7 +521,11 @@ namespace Server
             int credit = (int)world.SettingLong("LongContractTimeAddCredit");
             p.Credit -= credit;
             p.RewardCredit = Math.Max(0, Math.Min(p.RewardCredit, p.Credit));
-            if (c.StartTime > 0)
+            if (c.Status == 0)
+            {
+                c.ContractTime = World.AddDays(c.ContractTime, 15);
+            }
+            else if (c.Status == 1)
             {
                 c.StartTime = World.AddDays(c.StartTime, 15);
             }
@@ -459,6 +549,16 @@ namespace Server
                     return "not_exist_contract";
                 }
                 c.Hold = hold;
+            }
+            else
+            {
+                Alliance a = world.FindAlliance(p.AllianceId);
+                AllianceMember m = a == null ? null : a.Members.Find(x => x.UserIdx == p.UserIdx);
+                if (m == null)
+                {
+                    return "not_alliance_member";
+                }
+                m.Hold = hold;
             }
             return Reply(I(f[2]), hold, "hold_long_term_contract_ok");
         }

@@ -34,11 +34,12 @@ namespace Server
             h["ship/make_event.php"] = MakeEvent;
             h["ship/start_maintenance_2.php"] = StartMaintenance;
             h["ship/upgrade_ship_1.php"] = UpgradeShip;
+            h["ship/sell_ship.php"] = SellShip;
         }
 
-        private List<Ship> UsedShipsFor(Player p)
+        private List<Ship> UsedShips()
         {
-            return world.Ships.FindAll(s => s.Status == 6 && s.OwnerIdx != p.UserIdx);
+            return world.Ships.FindAll(s => s.Status == 6);
         }
 
         private int AverageBid(int ship_idx)
@@ -75,7 +76,7 @@ namespace Server
             {
                 return "no_userid";
             }
-            return Reply(UsedShipsFor(p).Count, "get_shipyard_data_ok");
+            return Reply(UsedShips().Count, "get_shipyard_data_ok");
         }
 
         /// <summary>
@@ -92,7 +93,7 @@ namespace Server
             }
             ShipModel m = world.Models[I(f[1])];
             int order_type = I(f[2]);
-            bool coupon = I(f[3]) == 1;
+            bool coupon = I(f[3]) == 1 && p.CouponShip > 0;
             long time = L(f[4]);
             long cost = coupon ? (long)m.Price * (100 - world.SettingLong("DiscountRateOfBuyShipCostCoupon")) / 100 : m.Price;
             int used_credit = order_type == 1 ? m.UrgentBuyCredit : order_type == 2 ? (int)world.SettingLong("AddOrderShipCredit") : 0;
@@ -172,7 +173,7 @@ namespace Server
             {
                 return "no_userid";
             }
-            List<Ship> ships = UsedShipsFor(p);
+            List<Ship> ships = UsedShips();
             Reply r = new Reply();
             r.Add(ships.Count);
             foreach (Ship s in ships)
@@ -446,6 +447,8 @@ namespace Server
 
         /// <summary>
         /// A repair cost (more than 1) is paid from cash; 1 and 0 are the storm's wait and resume.
+        /// Repair and waiting delay the event and the arrival by the event period; resuming loses
+        /// event_arg0 of maintenance and turns the event past.
         /// </summary>
         // RID` ship` cost|1|0` CurrentTime` UserID` Passwd
         private string ConfirmEvent(string[] f)
@@ -461,11 +464,18 @@ namespace Server
             {
                 p.Cash -= cost;
                 p.Value -= cost;
+            }
+            s.EventTime = World.AddDays(s.EventTime, s.EventPeriod / 100.0);
+            if (cost > 0)
+            {
                 s.Status = 5;
+                s.ArrivalTime = World.AddDays(s.ArrivalTime, s.EventPeriod / 100.0);
             }
             else
             {
-                s.Status = cost == 1 ? 5 : 1;
+                s.Status = 1;
+                s.IntMaintenance = Math.Max(0, s.IntMaintenance - s.EventArg0);
+                s.EventType = -s.EventType;
             }
             return Reply(s.Idx, "confirm_event_ok");
         }
@@ -487,7 +497,9 @@ namespace Server
         }
 
         /// <summary>
-        /// Restores the maintenance to 100: 0.3 day and 0.02% of the model's price a point.
+        /// Restores the maintenance to its cap (100, less 0.25 a point of lifetime below 80): 0.3 day
+        /// and 0.02% of the model's price a point, times the client's factor (coupon, unsink
+        /// upgrade, workshop at the port).
         /// </summary>
         // RID` ship` int_lifetime` coupon` UserID` Passwd
         private string StartMaintenance(string[] f)
@@ -498,15 +510,25 @@ namespace Server
             {
                 return "no_ship";
             }
-            bool coupon = I(f[3]) == 1;
-            double points = Math.Max(0, 100 - s.IntMaintenance / 100000.0);
-            int cost = (int)(world.Models[s.Model].Price * 0.0002 * points);
-            if (coupon)
+            s.IntLifetime = I(f[2]);
+            double lifetime = s.IntLifetime / 100000.0;
+            double max = lifetime >= 80 ? 100 : 100 - (80 - lifetime) * 0.25;
+            double points = Math.Max(0, max - s.IntMaintenance / 100000.0);
+            double factor = 1;
+            if (I(f[3]) == 1)
             {
-                cost = (int)(cost * (100 - world.SettingLong("DiscountRateOfMaintenanceCostCoupon")) / 100);
+                factor -= world.SettingLong("DiscountRateOfMaintenanceCostCoupon") * 0.01;
                 p.CouponMaintenance--;
             }
-            s.IntLifetime = I(f[2]);
+            if (s.Upgrade / 100 % 10 == 1)
+            {
+                factor += world.Setting("channel_version") == "0" || world.Models[s.Model].Type == 0 ? 0.2 : 0.15;
+            }
+            if (world.Branches.Exists(b => b.UserIdx == p.UserIdx && b.Port == s.Port[1] && b.Workshop > 0))
+            {
+                factor -= 0.5;
+            }
+            int cost = (int)(world.Models[s.Model].Price * 0.0002 * points * factor + 0.01);
             s.Status = 2;
             s.MaintenanceEndTime = World.AddDays(p.CurrentTime, points * 0.3);
             p.Cash -= cost;
@@ -549,6 +571,26 @@ namespace Server
                 s.Dwt = (int)(s.Dwt * (100 + world.SettingLong("ShipUpgradeDwtRatio")) / 100);
             }
             return Reply(p.Credit, s.RegularSpeed, s.IntFuelConsumption, s.Dwt, p.RewardCredit, "upgrade_ship_ok");
+        }
+
+        /// <summary>
+        /// Sells the ship at 80% of its value: the price goes to cash, the rest is lost from the
+        /// company value.
+        /// </summary>
+        // RID` ship` CurrentTime` UserID` Passwd
+        private string SellShip(string[] f)
+        {
+            Player p = PlayerOf(f);
+            Ship s = p == null ? null : world.FindShip(p.UserIdx, I(f[1]));
+            if (s == null)
+            {
+                return "no_ship";
+            }
+            int price = (int)(s.Value * 0.8f);
+            world.Ships.Remove(s);
+            p.Cash += price;
+            p.Value -= s.Value - price;
+            return Reply(price, s.Value - price, "sell_ship_ok");
         }
     }
 }

@@ -51,6 +51,39 @@ namespace Server
         public bool HasCompany = true;
         public long ReportMonth;
         public int PendingPack = -1;
+        public List<FinishedGame> FinishHistory = new List<FinishedGame>();
+        public bool GameEnd;
+        public long[] AccountBook;
+        public long[] ValueHistory;
+        public long[] VolumeHistory;
+    }
+
+    /// <summary>
+    /// A mail in a company's mailbox: one row of message/get_mail_list.php.
+    /// </summary>
+    public class Mail
+    {
+        public long Idx;
+        public int ReceiverIdx;
+        public int SenderIdx;
+        public long Date;
+        public string Message;
+    }
+
+    /// <summary>
+    /// A game the player finished and left: one row of info/get_finish_history_1.php.
+    /// </summary>
+    public class FinishedGame
+    {
+        public int Space;
+        public int Channel;
+        public string CompanyName;
+        public int Rank;
+        public long Value;
+        public int Ships;
+        public long Weight;
+        public int Star;
+        public int Date;
     }
 
     public class ShipModel
@@ -119,6 +152,7 @@ namespace Server
         public int Ships;
         public long Traffic;
         public long TotalTons;
+        public int Star;
         public int License;
         public int Color0;
         public int Color1;
@@ -188,6 +222,7 @@ namespace Server
         public int WinCompanyNum;
         public int BidCount;
         public int EarnExperience;
+        public bool Closed;
     }
 
     public class ContractBid
@@ -240,6 +275,7 @@ namespace Server
         public int UserIdx;
         public int Accepted;
         public int CompleteWeight;
+        public int Hold;
     }
 
     public class AlliancePost
@@ -323,17 +359,20 @@ namespace Server
     ///   branch|user_idx|port|level|workshop|fuel_tank|trailer|warehouse
     ///   short|port|pier|idx|item|weight|fare|to|trust|exp|deadline
     ///   offer|idx|from|to|item|period|weight_year|max_bid_price|bid_end_time(yyyyMMddHHmm)|win_company_num|bid_count|earn_experience
-    ///   bid|user_idx|contract_idx|price|win
+    ///   bid|user_idx|contract_idx|price|win[|bid_end_play_time]   a bid with win 1 or 2 closes its offer
     ///   long|user_idx|idx|from|to|item|status|period|weight_year|fare_year|contract_time|start_time|
     ///         current_period|shipment_weight|complete_weight|earn_experience|hold|alliance_id|transfer_cnt
     ///   alliance|id|name|master_idx|sub_master_idx|language|permission|point|level|notice
     ///   member|alliance_id|user_idx|accepted|complete_weight
     ///   acontract|alliance_id|idx|from|to|item|status|period|weight|fare|start_time(yyyyMMddHHmm)|complete_weight
-    ///   post|alliance_id|idx|user_idx|memo|date|type
+    ///   post|alliance_id|idx|user_idx|memo|date(yyyyMMddHHmmss)|type
     ///   apair|idx|from|to|period|item|weight|fare|return_item|return_weight|return_fare   alliance contract pair on offer
     ///   wharf|pier|level|max_dwt|value_ratio
     ///   alevel|level|point|ship_discount|fuel_discount|point_decrease
-    ///   region|idx|trend0|trend1|value (one value, repeated 40 times)
+    ///   books|user_idx|account book (38, comma list in the load order)|value history (41, comma list, newest
+    ///         first)|volume history (41, likewise)      a shorter list repeats its last number
+    ///   mail|idx|receiver_idx|sender_idx|date(yyyyMMddHHmm)|message   an unread mail: the receiver has new mail
+    ///   region|idx|trend0|trend1|values (comma list, newest first; the last repeats to 40 months)
     ///   alarm|idx|msg|arg0|arg1|arg2|date
     ///   news|msg|arg0|arg1|arg2|arg3|date|port_num
     ///   notice|title|msg|date
@@ -358,11 +397,12 @@ namespace Server
         public float[,] WharfValueRatio = new float[4, 5];
         public int[,] AllianceLevels = new int[11, 4];
         public int[,] RegionTrend = new int[8, 2];
-        public float[] RegionValue = new float[8];
+        public float[,] RegionValue = new float[8, 40];
         public List<UsedShipBid> UsedShipBids = new List<UsedShipBid>();
         public List<Alarm> Alarms = new List<Alarm>();
         public List<News> News = new List<News>();
         public List<Notice> Notices = new List<Notice>();
+        public List<Mail> Mails = new List<Mail>();
         public int NextId = 100000;
 
         public Player Player
@@ -488,7 +528,8 @@ namespace Server
                         w.Offers.Add(new ContractOffer { Idx = I(f[1]), From = I(f[2]), To = I(f[3]), Item = I(f[4]), Period = I(f[5]), WeightYear = I(f[6]), MaxBidPrice = I(f[7]), BidEndTime = Clock(f[8]), WinCompanyNum = I(f[9]), BidCount = I(f[10]), EarnExperience = I(f[11]) });
                         break;
                     case "bid":
-                        w.Bids.Add(new ContractBid { UserIdx = I(f[1]), ContractIdx = I(f[2]), Price = I(f[3]), Win = I(f[4]) });
+                        w.Bids.Add(new ContractBid { UserIdx = I(f[1]), ContractIdx = I(f[2]), Price = I(f[3]), Win = I(f[4]), BidEndPlayTime = f.Length > 5 ? L(f[5]) : 0 });
+                        w.Offers.Find(o => o.Idx == I(f[2])).Closed |= I(f[4]) != 0;
                         break;
                     case "long":
                         {
@@ -529,7 +570,25 @@ namespace Server
                     case "region":
                         w.RegionTrend[I(f[1]), 0] = I(f[2]);
                         w.RegionTrend[I(f[1]), 1] = I(f[3]);
-                        w.RegionValue[I(f[1])] = F(f[4]);
+                        {
+                            string[] values = f[4].Split(',');
+                            for (int j = 0; j < 40; j++)
+                            {
+                                w.RegionValue[I(f[1]), j] = F(values[Math.Min(j, values.Length - 1)]);
+                            }
+                        }
+                        break;
+                    case "books":
+                        {
+                            Player p = w.Players.Find(x => x.UserIdx == I(f[1]));
+                            p.AccountBook = Numbers(f[2], 38);
+                            p.ValueHistory = Numbers(f[3], 41);
+                            p.VolumeHistory = Numbers(f[4], 41);
+                        }
+                        break;
+                    case "mail":
+                        w.Mails.Add(new Mail { Idx = L(f[1]), ReceiverIdx = I(f[2]), SenderIdx = I(f[3]), Date = Clock(f[4]), Message = f[5] });
+                        w.Players.FindAll(x => x.UserIdx == I(f[2])).ForEach(x => x.NewMail = true);
                         break;
                     case "alarm":
                         w.Alarms.Add(new Alarm { Idx = L(f[1]), Msg = I(f[2]), Arg0 = I(f[3]), Arg1 = I(f[4]), Arg2 = I(f[5]), Date = L(f[6]) });
@@ -665,6 +724,20 @@ namespace Server
         public static float F(string s)
         {
             return float.Parse(s.Trim(), CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// A comma list of numbers, its last one repeated up to count numbers.
+        /// </summary>
+        private static long[] Numbers(string s, int count)
+        {
+            string[] items = s.Split(',');
+            long[] numbers = new long[count];
+            for (int i = 0; i < count; i++)
+            {
+                numbers[i] = L(items[Math.Min(i, items.Length - 1)]);
+            }
+            return numbers;
         }
     }
 }

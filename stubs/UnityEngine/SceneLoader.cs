@@ -10,6 +10,7 @@
 //            [N]                  an array or List of length N; its elements are then filled like unset fields
 //            [a,b,c]              an array or List of those values
 //            (1,2,3)              a Vector2, Vector3, Vector4 or Color
+//            none                 a reference left empty (None), also as a list item: the fill below leaves that field as it is
 //   Component types are found by simple name in the Game assembly first, then in the stand-ins (":Text" is UnityEngine.UI.Text).
 //   A prefab file holds one root object.
 //   Example:
@@ -332,7 +333,7 @@ namespace UnityEngine
             {
                 try
                 {
-                    FillFields(pair.Key, 0, built);
+                    FillFields(pair.Key, 0, built, pair.Value.values.FindAll(v => v.Value == "none" || (v.Value.StartsWith("[") && v.Value.EndsWith("]") && SplitItems(v.Value.Substring(1, v.Value.Length - 2)).Contains("none"))).ConvertAll(v => v.Key));
                 }
                 catch (Exception e)
                 {
@@ -430,6 +431,10 @@ namespace UnityEngine
                     list[i] = Convert(items[i], element, roots);
                 }
                 return list;
+            }
+            if (text == "none")
+            {
+                return null;
             }
             if (text.StartsWith("@"))
             {
@@ -584,7 +589,7 @@ namespace UnityEngine
             return fields;
         }
 
-        private static void FillFields(object target, int depth, List<GameObject> built)
+        private static void FillFields(object target, int depth, List<GameObject> built, List<string> kept_empty = null)
         {
             if (IsStubType(target.GetType()))
             {
@@ -593,6 +598,10 @@ namespace UnityEngine
             GameObject owner = target is Component ? ((Component)target).gameObject : null;
             foreach (FieldInfo field in SerializedFields(target.GetType()))
             {
+                if (kept_empty != null && kept_empty.Contains(field.Name))
+                {
+                    continue;
+                }
                 object value = field.GetValue(target);
                 object filled = FillValue(value, field.FieldType, field.Name, owner, depth, built);
                 if (!ReferenceEquals(filled, value))

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's WWW: sends the request with HttpClient at construction and waits for it, so it is done before the game first looks.
+// Stand-in for UnityEngine's WWW: sends the request with HttpClient at construction and waits for it; as in Unity, it is done from the next frame on.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -13,6 +13,7 @@ namespace UnityEngine
 
         private string m_Error;
         private byte[] m_Bytes = new byte[0];
+        private readonly float m_StartTime = Time.time;
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
@@ -58,7 +59,7 @@ namespace UnityEngine
 
         public bool isDone
         {
-            get { return true; }
+            get { return Time.time > m_StartTime; }
         }
 
         public float progress

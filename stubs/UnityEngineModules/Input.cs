@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Input, Touch, TouchPhase and KeyCode: no touches or mouse; the host presses keys with Input.PressKey.
+// Stand-in for UnityEngine's Input, Touch, TouchPhase and KeyCode: no mouse; the host presses keys with Input.PressKey and taps an object with Input.TapObject.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -32,14 +32,25 @@ namespace UnityEngine
         private static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
         private static float down_frame_time = float.NaN;
 
+        private static Collider tap_target;
+        private static bool tap_pending;
+        private static Touch[] tap_touches = new Touch[0];
+        private static float touch_frame_time = float.NaN;
+
+        // What a ray from the camera hits while the tap lasts: the tapped object's collider.
+        internal static Collider TappedCollider
+        {
+            get { return TouchesOfThisFrame().Length > 0 ? tap_target : null; }
+        }
+
         public static int touchCount
         {
-            get { return 0; }
+            get { return TouchesOfThisFrame().Length; }
         }
 
         public static Touch[] touches
         {
-            get { return new Touch[0]; }
+            get { return TouchesOfThisFrame(); }
         }
 
         public static Vector3 mousePosition
@@ -49,7 +60,37 @@ namespace UnityEngine
 
         public static Touch GetTouch(int index)
         {
-            return new Touch();
+            return TouchesOfThisFrame()[index];
+        }
+
+        // The host's part: one finger taps the object with that collider: the touch begins in the next frame and ends,
+        // unmoved, in the frame after.
+        public static void TapObject(Collider target)
+        {
+            tap_target = target;
+            tap_pending = true;
+        }
+
+        private static Touch[] TouchesOfThisFrame()
+        {
+            if (Time.time != touch_frame_time)
+            {
+                touch_frame_time = Time.time;
+                if (tap_pending)
+                {
+                    tap_pending = false;
+                    tap_touches = new Touch[] { new Touch { phase = TouchPhase.Began } };
+                }
+                else if (tap_touches.Length > 0 && tap_touches[0].phase == TouchPhase.Began)
+                {
+                    tap_touches = new Touch[] { new Touch { phase = TouchPhase.Ended } };
+                }
+                else
+                {
+                    tap_touches = new Touch[0];
+                }
+            }
+            return tap_touches;
         }
 
         // The host's part: a key the player presses (e.g. the Android back key, KeyCode.Escape)

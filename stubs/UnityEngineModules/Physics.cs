@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Physics, Ray, RaycastHit and LayerMask: there are no physics bodies, so rays hit nothing.
+// Stand-in for UnityEngine's Physics, Ray, RaycastHit and LayerMask: there are no physics bodies, so rays hit nothing but the object a tap (Input.TapObject) is on.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -51,7 +51,8 @@ namespace UnityEngine
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = new RaycastHit();
-            return false;
+            hitInfo.collider = Input.TappedCollider;
+            return hitInfo.collider != null;
         }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)

@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The staff credits, opened from the profile. The staff list is the text of the prefab's Staff
+/// child.
+/// </summary>
+public class CreditVC : MonoBehaviour
+{
+    public Text textTitle;
+
+    void Awake()
+    {
+        textTitle.text = g.sub_lang.getString("credits");
+    }
+
+    public void OnClose()
+    {
+        Destroy(gameObject);
+    }
+}
