@@ -13,11 +13,7 @@ public class AccountTests
     public AccountTests(GameFixture game)
     {
         this.game = game;
-    }
-
-    static string Message(int idx)
-    {
-        return new Lang("Language/message", "message_1").getString("msg_" + idx);
+        game.ResetWorld();
     }
 
     bool InScene(string name)
@@ -77,7 +73,7 @@ public class AccountTests
         vc.inputFieldName.text = "  ";
         vc.OnRegister();
         Engine.Run(1);
-        Assert.Equal(Message(4), game.Find<MessageVC>().textMessage.text);
+        Assert.Equal(game.Message(4), game.Find<MessageVC>().textMessage.text);
         Assert.DoesNotContain(game.Requests, r => r.StartsWith("account/register_user.php"));
         game.Find<MessageVC>().OnClose();
         Engine.Run(1);
@@ -85,7 +81,7 @@ public class AccountTests
         vc.inputFieldName.text = "Hans";
         vc.OnRegister();
         Assert.True(game.RunUntil(() => game.Find<MessageVC>() != null, 10), "no refusal");
-        Assert.Equal(Message(5), game.Find<MessageVC>().textMessage.text);
+        Assert.Equal(game.Message(5), game.Find<MessageVC>().textMessage.text);
         Assert.Equal(string.Empty, PlayerPrefs.GetString("CHECK_USER_ID", string.Empty));
         Assert.NotNull(game.Find<RegisterNicknameVC>());
     }
@@ -96,19 +92,11 @@ public class AccountTests
         ServerPlayer p = game.Server.World.Player;
         p.PaidAccount = 1;
         p.PlayMode = -1;
-        try
-        {
-            game.StartGame();
-            Assert.True(game.RunUntil(() => game.Find<SelectPlayModeVC>() != null, 20), "no play mode window");
-            Assert.Equal(1, g.gl.User.paid_account);
-            game.Find<SelectPlayModeVC>().OnSelectMode(1);
-            Assert.True(game.RunUntil(() => InScene("GameMain") && g.money_vc != null, 30), "the main screen did not open");
-        }
-        finally
-        {
-            p.PaidAccount = 0;
-            p.PlayMode = 0;
-        }
+        game.StartGame();
+        Assert.True(game.RunUntil(() => game.Find<SelectPlayModeVC>() != null, 20), "no play mode window");
+        Assert.Equal(1, g.gl.User.paid_account);
+        game.Find<SelectPlayModeVC>().OnSelectMode(1);
+        Assert.True(game.RunUntil(() => InScene("GameMain") && g.money_vc != null, 30), "the main screen did not open");
 
         Assert.Equal(1, g.gl.PlayMode);
         Assert.Contains(game.Requests, r => r.StartsWith("login/select_play_mode.php` 1` "));
@@ -202,7 +190,7 @@ public class AccountTests
     MessageVC WaitForMessage(int idx)
     {
         Assert.True(game.RunUntil(() => game.Find<MessageVC>() != null, 20), "no message " + idx + ": " + string.Join("\n", game.Log));
-        Assert.Equal(Message(idx).Replace("{0}", "").Substring(0, 8), game.Find<MessageVC>().textMessage.text.Substring(0, 8));
+        Assert.Equal(game.Message(idx).Replace("{0}", "").Substring(0, 8), game.Find<MessageVC>().textMessage.text.Substring(0, 8));
         return game.Find<MessageVC>();
     }
 
@@ -260,55 +248,40 @@ public class AccountTests
     {
         game.StartAtMainScreen();
         ServerPlayer p = game.Server.World.Player;
-        string nickname = p.Nickname;
-        var ship_names = game.Server.World.Ships.ToDictionary(s => s, s => s.Name);
-        string alliance_name = game.Server.World.FindAlliance(7).Name;
-        try
-        {
-            // InitView(4): the nickname, from the user profile.
-            g.game_main_vc.OnTouchSettingButton(2);
-            Engine.Run(0.5f);
-            game.Find<UserProfileVC>().OnChangeNickname();
-            Rename("Admiral Kim");
-            Assert.Equal("Admiral Kim", p.Nickname);
-            Assert.Equal("Admiral Kim", g.gl.User.nickname);
+        // InitView(4): the nickname, from the user profile.
+        g.game_main_vc.OnTouchSettingButton(2);
+        Engine.Run(0.5f);
+        game.Find<UserProfileVC>().OnChangeNickname();
+        Rename("Admiral Kim");
+        Assert.Equal("Admiral Kim", p.Nickname);
+        Assert.Equal("Admiral Kim", g.gl.User.nickname);
 
-            // InitView(3): a ship, from its detail window, whose listener shows the name.
-            g.gl.SelectedShipIdx = 0;
-            g.game_main_vc.OnLoadShipDetail1VC();
-            Engine.Run(0.5f);
-            game.Find<ShipDetail1VC>().OnChangeShipName();
-            Rename("Sea Dragon");
-            Assert.Equal("Sea Dragon", g.gl.UserShip[0].name);
-            Assert.Equal("Sea Dragon", game.Server.World.Ships.Find(s => s.OwnerIdx == p.UserIdx && s.Idx == g.gl.UserShip[0].idx).Name);
-            Assert.Contains(game.Requests, r => r.StartsWith("ship/change_ship_name.php") && r.Contains("` " + g.gl.UserShip[0].idx + "` Sea Dragon` "));
+        // InitView(3): a ship, from its detail window, whose listener shows the name.
+        g.gl.SelectedShipIdx = 0;
+        g.game_main_vc.OnLoadShipDetail1VC();
+        Engine.Run(0.5f);
+        game.Find<ShipDetail1VC>().OnChangeShipName();
+        Rename("Sea Dragon");
+        Assert.Equal("Sea Dragon", g.gl.UserShip[0].name);
+        Assert.Equal("Sea Dragon", game.Server.World.Ships.Find(s => s.OwnerIdx == p.UserIdx && s.Idx == g.gl.UserShip[0].idx).Name);
+        Assert.Contains(game.Requests, r => r.StartsWith("ship/change_ship_name.php") && r.Contains("` " + g.gl.UserShip[0].idx + "` Sea Dragon` "));
 
-            // InitView(2) names a drill ship and USE_CASE.AllianceName renames the alliance; a listener gets each name.
-            string heard = null;
-            g.gl.SelectedShipIdx = System.Array.FindIndex(g.gl.UserShip, s => s.model == 21);
-            GameObject go = Object.Instantiate(Resources.Load<GameObject>("Subview/Title/RegisterNicknameVC"));
-            go.GetComponent<RegisterNicknameVC>().AddRegisterDoneListener(name => heard = name);
-            go.GetComponent<RegisterNicknameVC>().InitView(2);
-            Rename("Deep Digger");
-            Assert.Equal("Deep Digger", heard);
-            Assert.Equal("Deep Digger", g.gl.UserShip[g.gl.SelectedShipIdx].name);
+        // InitView(2) names a drill ship and USE_CASE.AllianceName renames the alliance; a listener gets each name.
+        string heard = null;
+        g.gl.SelectedShipIdx = System.Array.FindIndex(g.gl.UserShip, s => s.model == 21);
+        GameObject go = Object.Instantiate(Resources.Load<GameObject>("Subview/Title/RegisterNicknameVC"));
+        go.GetComponent<RegisterNicknameVC>().AddRegisterDoneListener(name => heard = name);
+        go.GetComponent<RegisterNicknameVC>().InitView(2);
+        Rename("Deep Digger");
+        Assert.Equal("Deep Digger", heard);
+        Assert.Equal("Deep Digger", g.gl.UserShip[g.gl.SelectedShipIdx].name);
 
-            go = Object.Instantiate(Resources.Load<GameObject>("Subview/Title/RegisterNicknameVC"));
-            go.GetComponent<RegisterNicknameVC>().AddRegisterDoneListener(name => heard = name);
-            go.GetComponent<RegisterNicknameVC>().InitView(RegisterNicknameVC.USE_CASE.AllianceName);
-            Rename("Red Sea Union");
-            Assert.Equal("Red Sea Union", heard);
-            Assert.Equal("Red Sea Union", game.Server.World.FindAlliance(7).Name);
-        }
-        finally
-        {
-            p.Nickname = nickname;
-            foreach (var pair in ship_names)
-            {
-                pair.Key.Name = pair.Value;
-            }
-            game.Server.World.FindAlliance(7).Name = alliance_name;
-        }
+        go = Object.Instantiate(Resources.Load<GameObject>("Subview/Title/RegisterNicknameVC"));
+        go.GetComponent<RegisterNicknameVC>().AddRegisterDoneListener(name => heard = name);
+        go.GetComponent<RegisterNicknameVC>().InitView(RegisterNicknameVC.USE_CASE.AllianceName);
+        Rename("Red Sea Union");
+        Assert.Equal("Red Sea Union", heard);
+        Assert.Equal("Red Sea Union", game.Server.World.FindAlliance(7).Name);
     }
 
     void Rename(string name)

@@ -1,6 +1,4 @@
 extern alias server;
-using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -11,7 +9,7 @@ using AllianceMember = server::Server.AllianceMember;
 using World = server::Server.World;
 
 [Collection("Game")]
-public class AllianceTests : IDisposable
+public class AllianceTests
 {
     readonly GameFixture game;
     readonly World world;
@@ -19,28 +17,7 @@ public class AllianceTests : IDisposable
     public AllianceTests(GameFixture game)
     {
         this.game = game;
-        world = game.Server.World;
-    }
-
-    // Each test seeds the shared world; the seeded player, companies, ships, contracts and
-    // alliances are put back as world.txt has them.
-    public void Dispose()
-    {
-        World fresh = World.Load(Path.Combine(AppContext.BaseDirectory, "world.txt"), Path.Combine(AppContext.BaseDirectory, "port.txt"));
-        foreach (FieldInfo field in typeof(server::Server.Player).GetFields())
-        {
-            field.SetValue(world.Player, field.GetValue(fresh.Player));
-        }
-        world.Companies.Clear();
-        world.Companies.AddRange(fresh.Companies);
-        world.Ships.Clear();
-        world.Ships.AddRange(fresh.Ships);
-        world.LongContracts.Clear();
-        world.LongContracts.AddRange(fresh.LongContracts);
-        world.Alliances.Clear();
-        world.Alliances.AddRange(fresh.Alliances);
-        world.AlliancePairs.Clear();
-        world.AlliancePairs.AddRange(fresh.AlliancePairs);
+        world = game.ResetWorld();
     }
 
     Alliance Union
@@ -70,23 +47,6 @@ public class AllianceTests : IDisposable
         AllianceVC vc = game.Find<AllianceVC>();
         Assert.True(vc.Panel.activeSelf, string.Join("\n", game.Log));
         return vc;
-    }
-
-    void PressOk()
-    {
-        game.Find<MessageVC>().buttonOk.onClick.Invoke();
-        Engine.Run(1);
-    }
-
-    string ShownMessage()
-    {
-        MessageVC box = game.Find<MessageVC>();
-        return box == null ? null : box.textMessage.text;
-    }
-
-    static string Msg(int idx)
-    {
-        return new Lang("Language/message", "message_1").getString("msg_" + idx);
     }
 
     // A request to that php whose body holds those fields (after the request id, where there is one).
@@ -166,8 +126,8 @@ public class AllianceTests : IDisposable
         Assert.True(vc.buttonJoinAllinace.gameObject.activeSelf);
 
         vc.OnJoinAlliance();
-        Assert.Equal(Msg(227), ShownMessage());
-        PressOk();
+        Assert.Equal(game.Message(227), game.ShownMessage());
+        game.PressOk();
         Assert.True(Sent("alliance/join_alliance.php"));
         Assert.Equal(-7, g.gl.User.alliance_id);
         Assert.Equal(0, Union.Members.Find(m => m.UserIdx == world.Player.UserIdx).Accepted);
@@ -180,8 +140,8 @@ public class AllianceTests : IDisposable
         vc = game.Find<AllianceVC>();
         Assert.Equal(0, vc.user_position);
         vc.OnJoinAlliance();
-        Assert.Equal(Msg(228), ShownMessage());
-        PressOk();
+        Assert.Equal(game.Message(228), game.ShownMessage());
+        game.PressOk();
         Assert.True(Sent("alliance/withdraw_alliance.php"));
         Assert.Equal(0, g.gl.User.alliance_id);
         Assert.Null(Union.Members.Find(m => m.UserIdx == world.Player.UserIdx));
@@ -225,13 +185,13 @@ public class AllianceTests : IDisposable
     {
         AllianceVC vc = OpenOwnAlliance();
         vc.OnWithDraw();
-        Assert.Equal(Msg(225), ShownMessage());
-        PressOk();
+        Assert.Equal(game.Message(225), game.ShownMessage());
+        game.PressOk();
 
         Assert.True(Sent("alliance/withdraw_alliance.php"));
         Assert.Equal(0, g.gl.User.alliance_id);
         Assert.Equal(0, g.gl.AllianceContractNum);
-        Assert.Equal(Msg(226), ShownMessage());
+        Assert.Equal(game.Message(226), game.ShownMessage());
         Assert.Null(game.Find<AllianceVC>());
         Assert.Equal(0, world.Player.AllianceId);
         Assert.Equal(1002, Union.MasterIdx);
@@ -273,16 +233,16 @@ public class AllianceTests : IDisposable
         AllianceMemberDetailVC detail = game.Find<AllianceMemberDetailVC>();
         Assert.True(detail.buttonAccept.gameObject.activeSelf);
         detail.OnAccept();
-        Assert.Equal(Msg(222), ShownMessage());
-        PressOk();
+        Assert.Equal(game.Message(222), game.ShownMessage());
+        game.PressOk();
         Assert.True(Sent("alliance/approve_new_member.php", "1005` "));
         Assert.Equal(1, Union.Members.Find(m => m.UserIdx == 1005).Accepted);
         Assert.Equal("4 / 7", vc.textMember.text);
 
         TapMember("Sakura Kaiun");
         game.Find<AllianceMemberDetailVC>().OnReject();
-        Assert.Equal(Msg(223), ShownMessage());
-        PressOk();
+        Assert.Equal(game.Message(223), game.ShownMessage());
+        game.PressOk();
         Assert.True(Sent("alliance/deny_new_member.php", "1004` "));
         Assert.Null(Union.Members.Find(m => m.UserIdx == 1004));
         Assert.Equal("0", vc.textWaitingMember.text);
@@ -311,8 +271,8 @@ public class AllianceTests : IDisposable
 
         TapMember("Nordsee Lines");
         game.Find<AllianceMemberManagementVC>().OnExplusion();
-        Assert.Equal(Msg(224), ShownMessage());
-        PressOk();
+        Assert.Equal(game.Message(224), game.ShownMessage());
+        game.PressOk();
         Assert.True(Sent("alliance/ban_alliance_member.php", "1002` "));
         Assert.Null(Union.Members.Find(m => m.UserIdx == 1002));
         Assert.DoesNotContain(vc.AllianceMembers, m => m.user_idx == 1002);
@@ -343,14 +303,14 @@ public class AllianceTests : IDisposable
         rows.First(r => r.textMemo.text == "Welcome aboard, everyone.").OnCheckMemo();
         rows.First(r => r.textMemo.text == "Fuel is cheap in Singapore.").OnCheckMemo();
         board.OnDeleteCheckedMemo();
-        Assert.Equal(Msg(229), ShownMessage());
-        PressOk();
+        Assert.Equal(game.Message(229), game.ShownMessage());
+        game.PressOk();
         Assert.True(Sent("alliance/delete_alliance_post.php", "2` 0," + written + ",1` "));
         Assert.Equal(new long[] { 2 }, board.AllianceMemo.Select(m => m.idx));
 
         game.Find<AllianceBoardUnit>().OnDeleteMemo();
-        Assert.Equal(Msg(230), ShownMessage());
-        PressOk();
+        Assert.Equal(game.Message(230), game.ShownMessage());
+        game.PressOk();
         Assert.True(Sent("alliance/delete_alliance_post.php", "1` 2` "));
         Assert.Empty(board.AllianceMemo);
         Assert.Empty(Union.Posts);
@@ -371,8 +331,8 @@ public class AllianceTests : IDisposable
         Assert.Equal(new[] { 1, 1 }, list.AllianceContractList.Select(tab => tab.Count));
         list.SelectedShipType(1);
         game.Find<AllianceContractListUnit>().OnSelectUnit();
-        Assert.Equal(Msg(231), ShownMessage());
-        PressOk();
+        Assert.Equal(game.Message(231), game.ShownMessage());
+        game.PressOk();
 
         Assert.True(Sent("alliance/select_alliance_contract.php", "821` "));
         Assert.Equal(2, g.gl.AllianceContractNum);
@@ -442,20 +402,20 @@ public class AllianceTests : IDisposable
         Assert.Equal("Nordsee Lines", row.textCompanyName.text);
         row.OnSelectUnit();
         Assert.Equal(239, (int)typeof(MessageVC).GetField("message_index", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.Find<MessageVC>()));
-        PressOk();
+        game.PressOk();
         Assert.True(Sent("alliance/takeover_contract.php", "751` "));
         Assert.Equal(long_contracts + 1, g.gl.UserLongContractNum);
         Assert.Equal(751, g.gl.UserLongContract[long_contracts].idx);
         Assert.Equal(world.Player.UserIdx, world.LongContracts.Find(c => c.Idx == 751).UserIdx);
         Assert.Equal(301, Union.Point);
-        Assert.Equal(Msg(236), ShownMessage());
+        Assert.Equal(game.Message(236), game.ShownMessage());
         game.Find<MessageVC>().OnClose();
         Engine.Run(1);
 
         list.SelectedShipType(1);
         game.Find<AlliancePassContractListUnit>().OnSelectUnit();
-        Assert.Equal(Msg(241), ShownMessage());
-        PressOk();
+        Assert.Equal(game.Message(241), game.ShownMessage());
+        game.PressOk();
         Assert.True(Sent("alliance/cancel_transfer_contract.php", "702` "));
         Assert.Equal(0, own.AllianceId);
         Assert.Empty(list.PassContractList[1]);
@@ -483,7 +443,7 @@ public class AllianceTests : IDisposable
         // Leaving: a master with members and no sub-master must hand over first.
         Union.SubMasterIdx = 0;
         OpenOwnAlliance().OnWithDraw();
-        Assert.Equal(Msg(237), ShownMessage());
+        Assert.Equal(game.Message(237), game.ShownMessage());
 
         // Joining needs JoinAllianceTrust, creating needs StartAllianceExperience and Trust.
         SeedPlayerWithoutAlliance();
@@ -492,13 +452,13 @@ public class AllianceTests : IDisposable
         OpenAllianceButton();
         AllianceListVC list = game.Find<AllianceListVC>();
         list.OnCreateAlliance();
-        Assert.Equal(string.Format(Msg(221), 5000, 300), ShownMessage());
+        Assert.Equal(string.Format(game.Message(221), 5000, 300), game.ShownMessage());
         Assert.Null(game.Find<CreateAllianceVC>());
         game.Find<MessageVC>().OnClose();
         Engine.Run(1);
         game.Find<AllianceListUnit>().OnShowAlliance();
         Engine.Run(1);
         game.Find<AllianceVC>().OnJoinAlliance();
-        Assert.Equal(string.Format(Msg(244), 100), ShownMessage());
+        Assert.Equal(string.Format(game.Message(244), 100), game.ShownMessage());
     }
 }

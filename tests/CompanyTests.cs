@@ -1,90 +1,27 @@
 extern alias server;
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using Player = server::Server.Player;
-using World = server::Server.World;
 
 [Collection("Game")]
-public class CompanyTests : IDisposable
+public class CompanyTests
 {
     readonly GameFixture game;
     readonly Player player;
-    readonly Player saved_player = new Player();
-    readonly Dictionary<string, string> saved_settings;
-    readonly List<object[]> saved_lists = new List<object[]>();
-    readonly int saved_alliance_level;
 
-    // Each test seeds the shared world; what it changes is put back afterwards.
     public CompanyTests(GameFixture game)
     {
         this.game = game;
-        World world = game.Server.World;
-        player = world.Player;
-        CopyFields(player, saved_player);
-        saved_settings = new Dictionary<string, string>(world.Settings);
-        foreach (System.Collections.IList list in new System.Collections.IList[] { world.Players, world.Ships, world.Branches, world.LongContracts, world.Bids, player.FinishHistory })
-        {
-            object[] items = new object[list.Count];
-            list.CopyTo(items, 0);
-            saved_lists.Add(new object[] { list, items });
-        }
-        saved_alliance_level = world.FindAlliance(7).Level;
-    }
-
-    public void Dispose()
-    {
-        World world = game.Server.World;
-        CopyFields(saved_player, player);
-        world.Settings.Clear();
-        foreach (KeyValuePair<string, string> pair in saved_settings)
-        {
-            world.Settings[pair.Key] = pair.Value;
-        }
-        foreach (object[] saved in saved_lists)
-        {
-            System.Collections.IList list = (System.Collections.IList)saved[0];
-            list.Clear();
-            foreach (object item in (object[])saved[1])
-            {
-                list.Add(item);
-            }
-        }
-        world.FindAlliance(7).Level = saved_alliance_level;
-    }
-
-    static void CopyFields(Player from, Player to)
-    {
-        foreach (FieldInfo field in typeof(Player).GetFields())
-        {
-            field.SetValue(to, field.GetValue(from));
-        }
-    }
-
-    void PressOk()
-    {
-        game.Find<MessageVC>().buttonOk.onClick.Invoke();
-        Engine.Run(1);
+        player = game.ResetWorld().Player;
     }
 
     void PressClose()
     {
         game.Find<MessageVC>().buttonClose.onClick.Invoke();
         Engine.Run(1);
-    }
-
-    string ShownMessage()
-    {
-        MessageVC box = game.Find<MessageVC>();
-        return box == null ? null : box.textMessage.text;
-    }
-
-    static string Msg(int idx)
-    {
-        return new Lang("Language/message", "message_1").getString("msg_" + idx);
     }
 
     [Fact]
@@ -120,7 +57,7 @@ public class CompanyTests : IDisposable
 
         status.OnResetBidBlockTime();
         Engine.Run(1);
-        PressOk();
+        game.PressOk();
         Assert.Contains(game.Requests, r => r.StartsWith("company/reset_bid_block_time.php"));
         Assert.Equal(0, g.gl.User.bid_block_time);
         Assert.Equal(credit + 60, g.gl.User.credit);
@@ -143,9 +80,9 @@ public class CompanyTests : IDisposable
 
         status.OnResetBidBlockTime();
         Engine.Run(1);
-        PressOk();
-        Assert.Equal(Msg(31), ShownMessage());
-        PressOk();
+        game.PressOk();
+        Assert.Equal(game.Message(31), game.ShownMessage());
+        game.PressOk();
         Assert.NotNull(game.Find<InAppVC>());
         Assert.DoesNotContain(game.Requests, r => r.StartsWith("company/reset_bid_block_time.php"));
     }
@@ -163,11 +100,11 @@ public class CompanyTests : IDisposable
         game.StartAtMainScreen();
         int credit = g.gl.User.credit;
 
-        Assert.Equal(string.Format(Msg(16), "2.5"), ShownMessage());
+        Assert.Equal(string.Format(game.Message(16), "2.5"), game.ShownMessage());
         PressClose();
-        Assert.StartsWith(Msg(44).Substring(0, 10), ShownMessage());
+        Assert.StartsWith(game.Message(44).Substring(0, 10), game.ShownMessage());
         PressClose();
-        Assert.Equal(Msg(46), ShownMessage());
+        Assert.Equal(game.Message(46), game.ShownMessage());
         PressClose();
         game.Find<AllianceLevelUpVC>().OnClose();
         Engine.Run(1);
@@ -182,7 +119,7 @@ public class CompanyTests : IDisposable
         Assert.Equal(-1000 + 3000000, g.gl.User.company_cash);
         chest.OnTryAgain();
         Engine.Run(1);
-        PressOk();
+        game.PressOk();
         Assert.Contains(game.Requests, r => r.StartsWith("login/retry_daily_bonus.php"));
         Engine.Run(5);
         chest.OnTouchBox();
@@ -204,7 +141,7 @@ public class CompanyTests : IDisposable
         game.Server.World.Settings["channel_proceed_time"] = "2027040100";
         game.StartAtMainScreen();
 
-        Assert.Equal(Msg(19), ShownMessage());
+        Assert.Equal(game.Message(19), game.ShownMessage());
         PressClose();
         Assert.True(game.RunUntil(() => game.Find<DailyBonusVC>() != null, 5));
         DailyBonusVC chest = game.Find<DailyBonusVC>();
@@ -214,21 +151,11 @@ public class CompanyTests : IDisposable
         Assert.Equal("15% off", chest.textCouponValue.text);
         chest.OnTryAgain();
         Engine.Run(1);
-        PressOk();
-        Assert.Equal(Msg(31), ShownMessage());
-        PressOk();
+        game.PressOk();
+        Assert.Equal(game.Message(31), game.ShownMessage());
+        game.PressOk();
         Assert.NotNull(game.Find<InAppVC>());
         Assert.DoesNotContain(game.Requests, r => r.StartsWith("login/retry_daily_bonus.php"));
-    }
-
-    // The fixture starts each game on a new device; this starts the game again on the same one.
-    void RestartOnSameDevice()
-    {
-        Engine.Reset();
-        typeof(GameFixture).GetMethod("ResetGameStatics", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-        Engine.Start("CompanyLogo");
-        Assert.True(game.RunUntil(() => SceneManager.GetActiveScene().name == "GameMain" && g.money_vc != null, 30), "the main screen did not open");
-        Engine.Run(1);
     }
 
     [Fact]
@@ -249,7 +176,7 @@ public class CompanyTests : IDisposable
         option.OnShowGameTip();
         option.OnClose();
 
-        RestartOnSameDevice();
+        game.StartAtMainScreen(same_device: true);
         Assert.Equal(2, g.gl.GraphicLevel);
         Assert.Equal(0, g.gl.OnBGM);
         Assert.Equal(0.5f, g.gl.VolumeEffect);
@@ -297,9 +224,9 @@ public class CompanyTests : IDisposable
         Environment.SetEnvironmentVariable("GAME_PLAYER_ID", "player-0042");
         profile.OnSocialAccount();
         Engine.Run(1);
-        PressOk();
+        game.PressOk();
         Assert.Contains(game.Requests, r => r.StartsWith("account/register_social_1.php` 1` player-0042` 0"));
-        Assert.Equal(string.Format(Msg(14), "GooglePlay"), ShownMessage());
+        Assert.Equal(string.Format(game.Message(14), "GooglePlay"), game.ShownMessage());
         Assert.Equal("player-0042", player.SocialId);
         Assert.False(profile.buttonSocialAccount.gameObject.activeSelf);
         PressClose();
@@ -334,8 +261,8 @@ public class CompanyTests : IDisposable
         Environment.SetEnvironmentVariable("GAME_PLAYER_ID", "player-0099");
         profile.OnSocialAccount();
         Engine.Run(1);
-        PressOk();
-        Assert.Equal(string.Format(Msg(24), "GooglePlay"), ShownMessage());
+        game.PressOk();
+        Assert.Equal(string.Format(game.Message(24), "GooglePlay"), game.ShownMessage());
         Assert.Equal(string.Empty, player.SocialId);
         PressClose();
 
@@ -360,6 +287,7 @@ public class CompanyTests : IDisposable
     [Fact]
     public void StartOverWithNewGameBankruptcyWithdrawOrContinueAfterTheEnd()
     {
+        long value = player.Value;
         game.StartAtMainScreen();
         g.game_main_vc.OnTouchSettingButton(2);
         Engine.Run(1);
@@ -373,13 +301,13 @@ public class CompanyTests : IDisposable
         player.HasCompany = true;
         player.Value = -1;
         game.StartAtMainScreen();
-        Assert.Equal(Msg(45), ShownMessage());
+        Assert.Equal(game.Message(45), game.ShownMessage());
         PressClose();
         Assert.Equal("Title", SceneManager.GetActiveScene().name);
         Assert.Contains(game.Requests, r => r.StartsWith("change_user_info/remove_userinfo_in_channel_1.php` 1` ST00000001"));
 
         player.HasCompany = true;
-        player.Value = saved_player.Value;
+        player.Value = value;
         player.GameEnd = true;
         game.StartAtMainScreen();
         Assert.NotNull(game.Find<GameCompleteVC>());

@@ -1,6 +1,5 @@
 extern alias server;
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -12,23 +11,17 @@ using ServerShip = server::Server.Ship;
 
 /// <summary>
 /// Long-term contracts: the contracts on offer, bidding, auction results, the contract list,
-/// each contract's actions and the contract alarms. Each test starts from the seeded world's
-/// contracts and ships, and leaves them so.
+/// each contract's actions and the contract alarms.
 /// </summary>
 [Collection("Game")]
-public class ContractTests : IDisposable
+public class ContractTests
 {
     readonly GameFixture game;
 
     public ContractTests(GameFixture game)
     {
         this.game = game;
-        ResetWorldContracts();
-    }
-
-    public void Dispose()
-    {
-        ResetWorldContracts();
+        game.ResetWorld();
     }
 
     World world
@@ -36,40 +29,12 @@ public class ContractTests : IDisposable
         get { return game.Server.World; }
     }
 
-    void ResetWorldContracts()
-    {
-        World seed = World.Load(Path.Combine(AppContext.BaseDirectory, "world.txt"), Path.Combine(AppContext.BaseDirectory, "port.txt"));
-        World w = game.Server.World;
-        w.Offers.Clear();
-        w.Offers.AddRange(seed.Offers);
-        w.Bids.Clear();
-        w.Bids.AddRange(seed.Bids);
-        w.LongContracts.Clear();
-        w.LongContracts.AddRange(seed.LongContracts);
-        w.Ships.Clear();
-        w.Ships.AddRange(seed.Ships);
-        w.Player.Credit = seed.Player.Credit;
-        w.Player.RewardCredit = seed.Player.RewardCredit;
-        w.Player.BidBlockTime = seed.Player.BidBlockTime;
-    }
-
-    static string Message(int index)
-    {
-        return new Lang("Language/message", "message_1").getString("msg_" + index);
-    }
-
     void AssertMessage(int index)
     {
         Assert.True(game.RunUntil(() => game.Find<MessageVC>() != null, 5), "no message box " + index);
-        string text = Message(index);
+        string text = game.Message(index);
         int arg = text.IndexOf("{0}");
         Assert.StartsWith(arg < 0 ? text : text.Substring(0, arg), game.Find<MessageVC>().textMessage.text);
-    }
-
-    void PressOk()
-    {
-        game.Find<MessageVC>().buttonOk.onClick.Invoke();
-        Engine.Run(1);
     }
 
     /// <summary>The branch list's row for a port, selected as a player taps it; the bidding list opens.</summary>
@@ -197,14 +162,14 @@ public class ContractTests : IDisposable
         SetPrice(detail, 20000000);
         detail.OnBidding();
         AssertMessage(161);
-        PressOk();
+        game.PressOk();
         Assert.Equal(0, g.gl.User.bid_block_time);
         Assert.Equal(100, g.gl.User.credit);
         Assert.Equal(0, world.Player.BidBlockTime);
 
         detail.OnBidding();
         AssertMessage(121);
-        PressOk();
+        game.PressOk();
         Assert.Equal(20000000, world.Bids.Single(b => b.ContractIdx == 902).Price);
         Assert.Null(game.Find<BiddingDetailVC>());
 
@@ -217,7 +182,7 @@ public class ContractTests : IDisposable
         detail = OpenDetail(list, 902);
         detail.OnCancelBidding();
         AssertMessage(125);
-        PressOk();
+        game.PressOk();
         Assert.DoesNotContain(world.Bids, b => b.ContractIdx == 902);
         Assert.Equal(0, g.gl.ContractBid[Enumerable.Range(0, g.gl.ContractBidNum).First(i => g.gl.ContractBid[i].idx == 902)].bid_price);
 
@@ -229,7 +194,7 @@ public class ContractTests : IDisposable
         Assert.True(detail.buttonSpecialBidding.gameObject.activeSelf);
         detail.OnSpecialBidding();
         AssertMessage(162);
-        PressOk();
+        game.PressOk();
         Assert.Equal(50, g.gl.User.credit);
         Assert.Equal(20000000, world.Bids.Single(b => b.ContractIdx == 905).Price);
     }
@@ -355,7 +320,7 @@ public class ContractTests : IDisposable
         long start = g.gl.UserLongContract[LongContractIndex(701)].start_time;
         detail.OnContractTimeAdd();
         AssertMessage(116);
-        PressOk();
+        game.PressOk();
         Assert.Equal(DateFunc.getDateSince(start, 15), g.gl.UserLongContract[LongContractIndex(701)].start_time);
         Assert.Equal(g.gl.UserLongContract[LongContractIndex(701)].start_time, world.LongContracts.Single(c => c.Idx == 701).StartTime);
         Assert.Equal(90, g.gl.User.credit);
@@ -372,20 +337,20 @@ public class ContractTests : IDisposable
         detail = OpenContractDetail(702);
         detail.OnContractPass();
         AssertMessage(233);
-        PressOk();
+        game.PressOk();
         Assert.Equal(7, g.gl.UserLongContract[LongContractIndex(702)].alliance_id);
         Assert.Equal(7, world.LongContracts.Single(c => c.Idx == 702).AllianceId);
 
         detail = OpenContractDetail(702);
         detail.OnContractPass();
         AssertMessage(241);
-        PressOk();
+        game.PressOk();
         Assert.Equal(0, g.gl.UserLongContract[LongContractIndex(702)].alliance_id);
         Assert.Equal(0, world.LongContracts.Single(c => c.Idx == 702).AllianceId);
 
         detail.OnContractCancel();
         AssertMessage(115);
-        PressOk();
+        game.PressOk();
         Assert.Equal(-1, LongContractIndex(702));
         Assert.DoesNotContain(world.LongContracts, c => c.Idx == 702);
         Assert.Equal(40, g.gl.User.credit);
@@ -432,7 +397,7 @@ public class ContractTests : IDisposable
         long start = g.gl.UserLongContract[LongContractIndex(723)].start_time;
         alarm.OnContractTimeAdd();
         AssertMessage(116);
-        PressOk();
+        game.PressOk();
         Assert.Null(game.Find<LongTermContractAlarmVC>());
         Assert.Equal(90, g.gl.User.credit);
         Assert.Equal(DateFunc.getDateSince(start, 15), g.gl.UserLongContract[LongContractIndex(723)].start_time);

@@ -9,10 +9,12 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 using GameServer = server::Server.GameServer;
+using World = server::Server.World;
 
 /// <summary>
 /// Starts the server stand-in in-process once, and the game from its first scene through the
-/// engine stand-in, as the player program does, each time on a device (data folder) of its own.
+/// engine stand-in, as the player program does, each time on a device (data folder) of its own
+/// unless it restarts on the same one.
 /// </summary>
 public class GameFixture : IDisposable
 {
@@ -41,32 +43,43 @@ public class GameFixture : IDisposable
         Engine.Logged += line => Log.Add(line);
     }
 
+    /// <summary>Gives the server the world as world.txt and port.txt seed it, and returns it.</summary>
+    public World ResetWorld()
+    {
+        Server.World = World.Load(Path.Combine(AppContext.BaseDirectory, "world.txt"), Path.Combine(AppContext.BaseDirectory, "port.txt"));
+        return Server.World;
+    }
+
     /// <summary>
-    /// Starts the game anew: a fresh device, the statics of the game's scripts as a new run has
-    /// them, and the first scene. An existing player's device holds the seeded user id.
+    /// Starts the game anew: a fresh device (or the same one again), the statics of the game's
+    /// scripts as a new run has them, and the first scene. An existing player's new device holds
+    /// the seeded user id.
     /// </summary>
-    public void StartGame(bool new_install = false, string player_id = null)
+    public void StartGame(bool new_install = false, string player_id = null, bool same_device = false)
     {
         Engine.Reset();
         ResetGameStatics();
         Log.Clear();
         MarkRequests();
-        string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(data);
-        data_folders.Add(data);
-        Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
         Environment.SetEnvironmentVariable("GAME_PLAYER_ID", player_id);
-        if (!new_install)
+        if (!same_device)
         {
-            PlayerPrefs.SetString("CHECK_USER_ID", Server.World.Player.UserId);
+            string data = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(data);
+            data_folders.Add(data);
+            Environment.SetEnvironmentVariable("GAME_DATA_PATH", data);
+            if (!new_install)
+            {
+                PlayerPrefs.SetString("CHECK_USER_ID", Server.World.Player.UserId);
+            }
         }
         Engine.Start("CompanyLogo");
     }
 
     /// <summary>Starts the seeded player's game and runs it until the main screen is up.</summary>
-    public void StartAtMainScreen()
+    public void StartAtMainScreen(bool same_device = false)
     {
-        StartGame();
+        StartGame(same_device: same_device);
         Assert.True(RunUntil(() => SceneManager.GetActiveScene().name == "GameMain" && g.money_vc != null, 30), "the main screen did not open: " + string.Join("\n", Log));
         Engine.Run(1);
     }
@@ -88,6 +101,27 @@ public class GameFixture : IDisposable
     public T Find<T>() where T : Component
     {
         return Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<T>()).LastOrDefault(c => c != null);
+    }
+
+    /// <summary>The text of the game's message of that index, with its arguments filled in where given.</summary>
+    public string Message(int idx, params object[] args)
+    {
+        string text = new Lang("Language/message", "message_1").getString("msg_" + idx);
+        return args.Length == 0 ? text : string.Format(text, args);
+    }
+
+    /// <summary>The text of the message box that is open, or null.</summary>
+    public string ShownMessage()
+    {
+        MessageVC box = Find<MessageVC>();
+        return box == null ? null : box.textMessage.text;
+    }
+
+    /// <summary>Presses OK on the message box that is open.</summary>
+    public void PressOk()
+    {
+        Find<MessageVC>().buttonOk.onClick.Invoke();
+        Engine.Run(1);
     }
 
     // What a domain reload gives each run: every static field of the game's own types back to the value it had at the first start.

@@ -1,8 +1,5 @@
 extern alias server;
-using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using World = server::Server.World;
@@ -13,28 +10,10 @@ public class InfoTests
     readonly GameFixture game;
     readonly World world;
 
-    // Earlier tests change the shared world: the seeded player, companies, ships, branches and
-    // mailbox are put back as world.txt has them before each test.
     public InfoTests(GameFixture game)
     {
         this.game = game;
-        world = game.Server.World;
-        World fresh = World.Load(Path.Combine(AppContext.BaseDirectory, "world.txt"), Path.Combine(AppContext.BaseDirectory, "port.txt"));
-        lock (world)
-        {
-            foreach (FieldInfo field in typeof(server::Server.Player).GetFields())
-            {
-                field.SetValue(world.Player, field.GetValue(fresh.Player));
-            }
-            world.Companies.Clear();
-            world.Companies.AddRange(fresh.Companies);
-            world.Ships.Clear();
-            world.Ships.AddRange(fresh.Ships);
-            world.Branches.Clear();
-            world.Branches.AddRange(fresh.Branches);
-            world.Mails.Clear();
-            world.Mails.AddRange(fresh.Mails);
-        }
+        world = game.ResetWorld();
     }
 
     ReportVC OpenReport()
@@ -185,7 +164,7 @@ public class InfoTests
         Engine.Run(1);
         WorldEconomyGraphVC economy = game.Find<WorldEconomyGraphVC>();
         // One line a region on one scale from the lowest (0.875) to the highest (1.125) level.
-        Assert.Equal(8, economy._EconomyGraph._RectGraphFrame.GetComponentsInChildren<RectTransform>(true).Count(t => t.name == "graph point"));
+        Assert.Equal(8, economy._EconomyGraph._RectGraphFrame.GetComponentsInChildren<RectTransform>().Count(t => t.name == "graph point"));
         Assert.Equal("85", economy._EconomyGraph.textYGrid.First().text);
         Assert.Equal("115", economy._EconomyGraph.textYGrid.Last().text);
         economy.OnClose();
@@ -195,13 +174,13 @@ public class InfoTests
         CompanyGraphVC company = game.Find<CompanyGraphVC>();
         Assert.Equal("780,000,000", company.textValue.text);
         Assert.Equal("120,000", company.textWeight.text);
-        Assert.Equal(1, company._ValueGraph._RectGraphFrame.GetComponentsInChildren<RectTransform>(true).Count(t => t.name == "graph point"));
+        Assert.Equal(1, company._ValueGraph._RectGraphFrame.GetComponentsInChildren<RectTransform>().Count(t => t.name == "graph point"));
         Assert.Equal("500,000K", company._ValueGraph.textYGrid.First().text);
         Assert.Equal("800,000K", company._ValueGraph.textYGrid.Last().text);
         // Volume bars, oldest left: the last quarter (410,000 t) is the rightmost and tallest.
         float[] bars = company._TonGraph.stickGraph.Select(b => b.rectTransform.sizeDelta.y).ToArray();
         Assert.Equal(40, bars.Length);
-        Assert.True(bars[39] > bars[38] && bars[38] > bars[37] && bars[33] > 0, string.Join(",", bars));
-        Assert.Equal(0f, bars[32]);
+        Assert.True(bars[39] > bars[38] && bars[38] > bars[37] && bars[34] > 0, string.Join(",", bars));
+        Assert.Equal(0f, bars[33]);
     }
 }

@@ -1,6 +1,5 @@
 extern alias server;
 using System;
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -15,42 +14,7 @@ public class MainScreenTests
     public MainScreenTests(GameFixture game)
     {
         this.game = game;
-    }
-
-    string Msg(int idx)
-    {
-        return new Lang("Language/message", "message_1").getString("msg_" + idx);
-    }
-
-    /// <summary>
-    /// Starts at the main screen with the seeded player's company and ships as world.txt has them
-    /// (earlier tests move the clock on and bring ships in).
-    /// </summary>
-    void StartSeeded()
-    {
-        var seed = server::Server.World.Load(Path.Combine(AppContext.BaseDirectory, "world.txt"), Path.Combine(AppContext.BaseDirectory, "port.txt"));
-        var world = game.Server.World;
-        lock (world)
-        {
-            foreach (var field in typeof(server::Server.Player).GetFields())
-            {
-                field.SetValue(world.Player, field.GetValue(seed.Player));
-            }
-            foreach (var seeded in seed.Ships)
-            {
-                var ship = world.Ships.FirstOrDefault(s => s.DbIdx == seeded.DbIdx);
-                if (ship == null)
-                {
-                    world.Ships.Add(seeded);
-                    continue;
-                }
-                foreach (var field in typeof(server::Server.Ship).GetFields())
-                {
-                    field.SetValue(ship, field.GetValue(seeded));
-                }
-            }
-        }
-        game.StartAtMainScreen();
+        game.ResetWorld();
     }
 
     T Open<T>(Action open) where T : Component
@@ -65,56 +29,46 @@ public class MainScreenTests
     [Fact]
     public void GameTime()
     {
-        StartSeeded();
+        game.StartAtMainScreen();
         GameTimer timer = game.Find<GameTimer>();
         var player = game.Server.World.Player;
-        News april = new News { Msg = 5, Arg0 = 3, Date = 20250401 };
-        long cash = player.Cash;
         player.Cash += 1000000;
-        game.Server.World.News.Add(april);
-        try
-        {
-            timer.OnPlayPause();
-            Assert.Equal(1, GameTimer.GetGameSpeed());
-            timer.OnChangeGameSpeed(1);
-            timer.OnChangeGameSpeed(1);
-            timer.OnChangeGameSpeed(1);
-            Assert.Equal(4, GameTimer.GetGameSpeed());
-            timer.OnChangeGameSpeed(-1);
-            Assert.Equal(2, GameTimer.GetGameSpeed());
-            Engine.Run(4);
-            Assert.Equal("03/16/2025", g.money_vc.textDate.text);
+        game.Server.World.News.Add(new News { Msg = 5, Arg0 = 3, Date = 20250401 });
+        timer.OnPlayPause();
+        Assert.Equal(1, GameTimer.GetGameSpeed());
+        timer.OnChangeGameSpeed(1);
+        timer.OnChangeGameSpeed(1);
+        timer.OnChangeGameSpeed(1);
+        Assert.Equal(4, GameTimer.GetGameSpeed());
+        timer.OnChangeGameSpeed(-1);
+        Assert.Equal(2, GameTimer.GetGameSpeed());
+        Engine.Run(4);
+        Assert.Equal("03/16/2025", g.money_vc.textDate.text);
 
-            timer.OnPlayPause();
-            Engine.Run(1);
-            Assert.Equal(0, GameTimer.GetGameSpeed());
-            Assert.Contains(game.Requests, r => r.StartsWith("company/update_play_time.php` " + g.gl.CurrentTime + "` "));
-            Assert.Equal(g.gl.CurrentTime, player.CurrentTime);
-            timer.OnPlayPause();
-            Assert.Equal(2, GameTimer.GetGameSpeed());
+        timer.OnPlayPause();
+        Engine.Run(1);
+        Assert.Equal(0, GameTimer.GetGameSpeed());
+        Assert.Contains(game.Requests, r => r.StartsWith("company/update_play_time.php` " + g.gl.CurrentTime + "` "));
+        Assert.Equal(g.gl.CurrentTime, player.CurrentTime);
+        timer.OnPlayPause();
+        Assert.Equal(2, GameTimer.GetGameSpeed());
 
-            // The last hour of March: the next tick starts April and its monthly report.
-            g.gl.CurrentTime = 2025033199;
-            int news = g.gl.News.Count;
-            Assert.True(game.RunUntil(() => g.gl.User.company_cash == player.Cash, 5), "the monthly report was not booked");
-            Assert.Contains(game.Requests, r => r.StartsWith("company/update_company_data_2.php") && r.Contains("` 2025040100` "));
-            Assert.Equal("04/01/2025", g.money_vc.textDate.text);
-            Assert.Equal(player.Value, g.gl.User.value_history[1]);
-            Assert.Equal(game.Server.World.Ports[0].FuelPrice, g.gl.PortInfo[0].fuel_price[0]);
-            Assert.Equal(news + 1, g.gl.News.Count);
-            Assert.Equal(20250401, g.gl.News.Last().date);
-        }
-        finally
-        {
-            player.Cash = cash;
-            game.Server.World.News.Remove(april);
-        }
+        // The last hour of March: the next tick starts April and its monthly report.
+        g.gl.CurrentTime = 2025033199;
+        int news = g.gl.News.Count;
+        Assert.True(game.RunUntil(() => g.gl.User.company_cash == player.Cash, 5), "the monthly report was not booked");
+        Assert.Contains(game.Requests, r => r.StartsWith("company/update_company_data_2.php") && r.Contains("` 2025040100` "));
+        Assert.Equal("04/01/2025", g.money_vc.textDate.text);
+        Assert.Equal(player.Value, g.gl.User.value_history[1]);
+        Assert.Equal(game.Server.World.Ports[0].FuelPrice, g.gl.PortInfo[0].fuel_price[0]);
+        Assert.Equal(news + 1, g.gl.News.Count);
+        Assert.Equal(20250401, g.gl.News.Last().date);
     }
 
     [Fact]
     public void TheMap()
     {
-        StartSeeded();
+        game.StartAtMainScreen();
         GameMainVC main = g.game_main_vc;
         int sailing = Enumerable.Range(0, g.gl.User.ship_num).First(i => g.gl.UserShip[i].IsOnRoute() && g.gl.UserShip[i].model != 21);
 
@@ -147,7 +101,7 @@ public class MainScreenTests
     [Fact]
     public void FleetAndBranchLists()
     {
-        StartSeeded();
+        game.StartAtMainScreen();
         ShipList list = g.game_main_vc.ship_list;
         list.ShowList(true);
         Engine.Run(0.5f);
@@ -186,7 +140,7 @@ public class MainScreenTests
     [Fact]
     public void MainButtonsOpenTheirWindows()
     {
-        StartSeeded();
+        game.StartAtMainScreen();
         GameMainVC main = g.game_main_vc;
         game.Find<GameTimer>().OnPlayPause();
 
@@ -217,13 +171,13 @@ public class MainScreenTests
     [Fact]
     public void MainButtonsLicenceGateAndFastForwardWarning()
     {
-        StartSeeded();
+        game.StartAtMainScreen();
         GameMainVC main = g.game_main_vc;
         g.gl.User.license = 1;
         foreach (var button in new[] { Global.MAINBOTTOMBUTTON.LONG_CONTRACT_LIST, Global.MAINBOTTOMBUTTON.LIVE_MARKET, Global.MAINBOTTOMBUTTON.ALLIANCE })
         {
             MessageVC box = Open<MessageVC>(() => main.OnTouchBottomButton((int)button));
-            Assert.Equal(Msg((int)Global.MESSAGE.LACK_LICENSE_LEVEL), box.textMessage.text);
+            Assert.Equal(game.Message((int)Global.MESSAGE.LACK_LICENSE_LEVEL), box.textMessage.text);
             box.OnClose();
             Engine.Run(0.5f);
         }
@@ -236,7 +190,7 @@ public class MainScreenTests
         timer.OnChangeGameSpeed(1);
         game.MarkRequests();
         MessageVC warning = Open<MessageVC>(() => main.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.BUY_SHIP));
-        Assert.Equal(Msg((int)Global.MESSAGE.WARNING_WHILE_FAST_FORWARDING), warning.textMessage.text);
+        Assert.Equal(game.Message((int)Global.MESSAGE.WARNING_WHILE_FAST_FORWARDING), warning.textMessage.text);
         Assert.DoesNotContain(game.Requests, r => r.StartsWith("port/get_shipyard_data.php"));
         warning.buttonOk.onClick.Invoke();
         Assert.True(game.RunUntil(() => SceneManager.GetActiveScene().name == "BuyShip", 10), "the shipyard did not open");
@@ -246,7 +200,7 @@ public class MainScreenTests
     [Fact]
     public void Hud()
     {
-        StartSeeded();
+        game.StartAtMainScreen();
         var player = game.Server.World.Player;
         Assert.Equal(Currency.currencyL(player.Cash), g.money_vc.textCompanyCash.text);
         Assert.Equal(Currency.currencyL(player.Value), g.money_vc.textCompanyValue.text);
@@ -261,7 +215,7 @@ public class MainScreenTests
     [Fact]
     public void AlarmsAndNotices()
     {
-        StartSeeded();
+        game.StartAtMainScreen();
         int alarms = g.gl.Alarm.Count;
         AlarmVC view = Open<AlarmVC>(() => g.game_main_vc.OnTouchUpperButton((int)Global.MAINUPPERBUTTON.ANNOUNCE_AND_ALARM));
         // The seeded notice is newer than this device has seen: the notice tab opens.
@@ -291,7 +245,7 @@ public class MainScreenTests
     [Fact]
     public void News()
     {
-        StartSeeded();
+        game.StartAtMainScreen();
         // The ticker has slid the seeded news in.
         NewsAlarmVC ticker = game.Find<NewsAlarmVC>();
         Assert.Contains(ticker._NewsAlarmUnits, u => u.gameObject.activeSelf && u.textMsg.text.Length > 0);
@@ -308,10 +262,9 @@ public class MainScreenTests
     public void MailAlarmAndVersionPolling()
     {
         var world = game.Server.World;
-        var alarm = new server::Server.Alarm { Idx = 6900, Msg = 9, Arg0 = 35, Date = 2025031500 };
-        StartSeeded();
+        game.StartAtMainScreen();
         world.Player.NewMail = true;
-        world.Alarms.Add(alarm);
+        world.Alarms.Add(new server::Server.Alarm { Idx = 6900, Msg = 9, Arg0 = 35, Date = 2025031500 });
         try
         {
             Assert.True(game.RunUntil(() => game.Requests.Any(r => r.StartsWith("message/check_message_1.php")), 125), "no mail check in 120 s");
@@ -328,20 +281,18 @@ public class MainScreenTests
             game.Server.VersionOverride = "1.8.3";
             g.game_mgr.CheckNewMail();
             Assert.True(game.RunUntil(() => SceneManager.GetActiveScene().name == "Title" && game.Find<MessageVC>() != null, 10), "no logout on a newer version");
-            Assert.Equal(string.Format(Msg(10), "1.8.3"), game.Find<MessageVC>().textMessage.text);
+            Assert.Equal(string.Format(game.Message(10), "1.8.3"), game.Find<MessageVC>().textMessage.text);
         }
         finally
         {
             game.Server.VersionOverride = null;
-            world.Player.NewMail = false;
-            world.Alarms.Remove(alarm);
         }
     }
 
     [Fact]
     public void ServerMaintenanceLogsOutWithMessage11()
     {
-        StartSeeded();
+        game.StartAtMainScreen();
         game.Server.VersionOverride = "0.0.0";
         try
         {
@@ -352,13 +303,13 @@ public class MainScreenTests
         {
             game.Server.VersionOverride = null;
         }
-        Assert.Equal(Msg(11), game.Find<MessageVC>().textMessage.text);
+        Assert.Equal(game.Message(11), game.Find<MessageVC>().textMessage.text);
     }
 
     [Fact]
     public void ShipNotices()
     {
-        StartSeeded();
+        game.StartAtMainScreen();
         GameTimer timer = game.Find<GameTimer>();
         timer.OnPlayPause();
         Assert.True(game.RunUntil(() => g.ship_action_list_vc.IsActionExist(), 60), "no ship arrived");
@@ -384,7 +335,7 @@ public class MainScreenTests
     [Fact]
     public void HelpAndTips()
     {
-        StartSeeded();
+        game.StartAtMainScreen();
         g.gl.HelpIdx = 1;
         HelpVC help = Open<HelpVC>(() => g.game_mgr.LoadHelpVC());
         Assert.Equal(string.Format(g.sub_lang.getString("help_msg_1"), 100), help.textMessage[0].text);
@@ -401,16 +352,16 @@ public class MainScreenTests
     [Fact]
     public void Leaving()
     {
-        StartSeeded();
+        game.StartAtMainScreen();
         g.gl.CurrentTime += 5;
         MessageVC box = Open<MessageVC>(() => g.game_main_vc.OnTouchSettingButton(3));
-        Assert.Equal(Msg((int)Global.MESSAGE.MOVE_TO_FIRST_SCENE), box.textMessage.text);
+        Assert.Equal(game.Message((int)Global.MESSAGE.MOVE_TO_FIRST_SCENE), box.textMessage.text);
         game.MarkRequests();
         box.buttonOk.onClick.Invoke();
         Assert.True(game.RunUntil(() => SceneManager.GetActiveScene().name == "Title", 10), "did not leave to Title");
         Assert.Contains(game.Requests, r => r.StartsWith("company/update_play_time.php` " + g.gl.CurrentTime + "` "));
 
-        StartSeeded();
+        game.StartAtMainScreen();
         g.gl.CurrentTime += 5;
         Input.PressKey(KeyCode.Escape);
         Engine.Run(0.5f);

@@ -1,49 +1,16 @@
-extern alias server;
-using System;
-using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using ServerBranch = server::Server.Branch;
-using ServerPlayer = server::Server.Player;
 
 [Collection("Game")]
-public class PortTests : IDisposable
+public class PortTests
 {
     readonly GameFixture game;
-    // The world as the tests found it: what buying, building and upgrading here change in it.
-    readonly ServerPlayer player;
-    readonly long cash, value;
-    readonly int credit, reward_credit, license;
-    readonly int incheon_bulk_pier, rotterdam_owner;
-    readonly List<ServerBranch> branches;
 
     public PortTests(GameFixture game)
     {
         this.game = game;
-        player = game.Server.World.Player;
-        cash = player.Cash;
-        value = player.Value;
-        credit = player.Credit;
-        reward_credit = player.RewardCredit;
-        license = player.License;
-        incheon_bulk_pier = game.Server.World.Ports[1].Pier[0];
-        rotterdam_owner = game.Server.World.Ports[38].OwnerIdx;
-        branches = game.Server.World.Branches.Select(b => new ServerBranch { UserIdx = b.UserIdx, Port = b.Port, Level = b.Level, Workshop = b.Workshop, FuelTank = b.FuelTank, Trailer = b.Trailer, Warehouse = b.Warehouse }).ToList();
-    }
-
-    public void Dispose()
-    {
-        player.Cash = cash;
-        player.Value = value;
-        player.Credit = credit;
-        player.RewardCredit = reward_credit;
-        player.License = license;
-        game.Server.World.Ports[1].Pier[0] = incheon_bulk_pier;
-        game.Server.World.Ports[38].OwnerIdx = rotterdam_owner;
-        game.Server.World.Branches.Clear();
-        game.Server.World.Branches.AddRange(branches);
+        game.ResetWorld();
     }
 
     // The port of the selected port or ship, as PortSimpleInfo's Go-Port opens it.
@@ -61,18 +28,6 @@ public class PortTests : IDisposable
         game.Find<GameMainManager>().SelectPort(port);
         GoPort();
         game.MarkRequests();
-    }
-
-    // Presses OK on the confirm box that is open.
-    void ConfirmMessage()
-    {
-        game.Find<MessageVC>().buttonOk.onClick.Invoke();
-        Engine.Run(1);
-    }
-
-    static string Message(int n)
-    {
-        return new Lang("Language/message", "message_1").getString("msg_" + n);
     }
 
     [Fact]
@@ -170,8 +125,8 @@ public class PortTests : IDisposable
         g.port_vc.OnPortSubBuilding();
         g.port_vc._PortSubBuildingInfo.OnBranch();
         Engine.Run(1);
-        Assert.Equal(Message(132), game.Find<MessageVC>().textMessage.text);
-        ConfirmMessage();
+        Assert.Equal(game.Message(132), game.Find<MessageVC>().textMessage.text);
+        game.PressOk();
 
         Assert.Contains(game.Requests, r => r.StartsWith("port/close_branch.php"));
         Assert.Equal(0, g.gl.UserPort[67].branch);
@@ -181,12 +136,12 @@ public class PortTests : IDisposable
     [Fact]
     public void BranchNeedsTheLicenceAndTheCash()
     {
-        player.License = 1;
+        game.Server.World.Player.License = 1;
         EnterPort(1);
         g.port_vc.OnPortSubBuilding();
         g.port_vc._PortSubBuildingInfo.OnBranch();
         Engine.Run(1);
-        Assert.Equal(Message(133), game.Find<MessageVC>().textMessage.text);
+        Assert.Equal(game.Message(133), game.Find<MessageVC>().textMessage.text);
         Assert.Null(game.Find<BranchOpenVC>());
 
         g.gl.User.license = 4;
@@ -195,7 +150,7 @@ public class PortTests : IDisposable
         Engine.Run(1);
         game.Find<BranchOpenVC>().OnOpen();
         Engine.Run(1);
-        Assert.Equal(Message(30), game.Find<MessageVC>().textMessage.text);
+        Assert.Equal(game.Message(30), game.Find<MessageVC>().textMessage.text);
         Assert.DoesNotContain(game.Requests, r => r.StartsWith("port/open_branch_1.php"));
     }
 
@@ -209,7 +164,7 @@ public class PortTests : IDisposable
         Engine.Run(1);
         game.Find<PortFacilityVC>().OnBuild();
         Engine.Run(1);
-        ConfirmMessage();
+        game.PressOk();
 
         Assert.Contains(game.Requests, r => r.StartsWith("port/build_facility.php"));
         Assert.Equal(1, g.gl.UserPort[2].workshop);

@@ -1,17 +1,14 @@
 extern alias server;
-using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
 using News = server::Server.News;
-using Player = server::Server.Player;
 using ServerShip = server::Server.Ship;
 using World = server::Server.World;
 
 [Collection("Game")]
-public class ShipsAtSeaTests : IDisposable
+public class ShipsAtSeaTests
 {
     readonly GameFixture game;
     readonly World world;
@@ -19,23 +16,7 @@ public class ShipsAtSeaTests : IDisposable
     public ShipsAtSeaTests(GameFixture game)
     {
         this.game = game;
-        world = game.Server.World;
-    }
-
-    // Each test seeds the shared world; the player, ships, long-term contracts and news go back as world.txt has them.
-    public void Dispose()
-    {
-        World fresh = World.Load(Path.Combine(AppContext.BaseDirectory, "world.txt"), Path.Combine(AppContext.BaseDirectory, "port.txt"));
-        foreach (FieldInfo field in typeof(Player).GetFields())
-        {
-            field.SetValue(world.Player, field.GetValue(fresh.Player));
-        }
-        world.Ships.Clear();
-        world.Ships.AddRange(fresh.Ships);
-        world.LongContracts.Clear();
-        world.LongContracts.AddRange(fresh.LongContracts);
-        world.News.Clear();
-        world.News.AddRange(fresh.News);
+        world = game.ResetWorld();
     }
 
     // The seeded player's ship with that server idx: 1 Sea Pioneer, 2 Blue Horizon (at sea, Shanghai to Singapore),
@@ -145,7 +126,7 @@ public class ShipsAtSeaTests : IDisposable
         detail.OnUpdateSliderSpeed();
         Engine.Run(0.5f);
 
-        Assert.Equal(new Lang("Language/message", "message_1").getString("msg_107"), game.Find<MessageVC>().textMessage.text);
+        Assert.Equal(game.Message(107), game.Find<MessageVC>().textMessage.text);
         Assert.Equal(3, detail.sliderSpeed.value);
         Assert.Equal(3, Ship(2).speed);
         Assert.DoesNotContain(game.Requests, r => r.StartsWith("ship/change_speed_1.php"));

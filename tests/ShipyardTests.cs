@@ -2,65 +2,26 @@ extern alias server;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
-using Player = server::Server.Player;
 using ServerShip = server::Server.Ship;
 using UsedShipBid = server::Server.UsedShipBid;
 using World = server::Server.World;
 
 /// <summary>
-/// The shipyard and the used-ship market. Each test puts the server's world back as it found it.
+/// The shipyard and the used-ship market.
 /// </summary>
 [Collection("Game")]
-public class ShipyardTests : IDisposable
+public class ShipyardTests
 {
     readonly GameFixture game;
     readonly World world;
-    readonly List<ServerShip> saved_ships;
-    readonly List<UsedShipBid> saved_bids;
-    readonly Player saved_player;
 
     public ShipyardTests(GameFixture game)
     {
         this.game = game;
-        world = game.Server.World;
-        lock (world)
-        {
-            saved_ships = world.Ships.Select(Copy).ToList();
-            saved_bids = world.UsedShipBids.Select(Copy).ToList();
-            saved_player = Copy(world.Players[0]);
-        }
-    }
-
-    public void Dispose()
-    {
-        lock (world)
-        {
-            world.Ships.Clear();
-            world.Ships.AddRange(saved_ships);
-            world.UsedShipBids.Clear();
-            world.UsedShipBids.AddRange(saved_bids);
-            world.Players[0] = saved_player;
-        }
-    }
-
-    static T Copy<T>(T o)
-    {
-        T copy = (T)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, null);
-        if (copy is ServerShip s)
-        {
-            s.Port = (int[])s.Port.Clone();
-        }
-        return copy;
-    }
-
-    static string Message(int n, params object[] args)
-    {
-        string text = new Lang("Language/message", "message_1").getString("msg_" + n);
-        return args.Length == 0 ? text : string.Format(text, args);
+        world = game.ResetWorld();
     }
 
     MessageVC Box()
@@ -117,10 +78,17 @@ public class ShipyardTests : IDisposable
         return s;
     }
 
-    // The client's server clock jumps to a few seconds before a time (the auction's day passes).
-    static void SkipTo(long bid_end_time)
+    // The client's server clock jumps to a few seconds before the auction ends (its day passes);
+    // again if the mail check puts the clock back to the server's in between.
+    UsedShipBiddingResultVC WaitForResult(long bid_end_time)
     {
-        g.gl.CurrentServerTime = DateFunc.getTimeSince(bid_end_time, -3);
+        for (int i = 0; i < 3 && game.Find<UsedShipBiddingResultVC>() == null; i++)
+        {
+            g.gl.CurrentServerTime = DateFunc.getTimeSince(bid_end_time, -3);
+            game.RunUntil(() => game.Find<UsedShipBiddingResultVC>() != null, 5);
+        }
+        Assert.True(game.Find<UsedShipBiddingResultVC>() != null, "no auction result");
+        return game.Find<UsedShipBiddingResultVC>();
     }
 
     int ShipSlot(int idx)
@@ -175,7 +143,7 @@ public class ShipyardTests : IDisposable
         vc.OnSetCoupon();
         vc.OnConfirmBuy(0);
         Engine.Run(1);
-        Assert.Equal(Message(81, world.Models[0].Delivery), Box().textMessage.text);
+        Assert.Equal(game.Message(81, world.Models[0].Delivery), Box().textMessage.text);
         Ok();
         long discounted = world.Models[0].Price * (100L - g.gl.DiscountRateOfBuyShipCostCoupon) / 100;
         Assert.Equal(cash - discounted, g.gl.User.company_cash);
@@ -191,7 +159,7 @@ public class ShipyardTests : IDisposable
         vc.OnBuy();
         vc.OnConfirmBuy(1);
         Engine.Run(1);
-        Assert.Equal(Message(82), Box().textMessage.text);
+        Assert.Equal(game.Message(82), Box().textMessage.text);
         Ok();
         Assert.Equal(credit - world.Models[0].UrgentBuyCredit, g.gl.User.credit);
 
@@ -199,7 +167,7 @@ public class ShipyardTests : IDisposable
         vc.OnBuy();
         vc.OnConfirmBuy(0);
         Engine.Step();
-        Assert.Equal(Message(154, g.gl.AddOrderShipCredit), Box().textMessage.text);
+        Assert.Equal(game.Message(154, g.gl.AddOrderShipCredit), Box().textMessage.text);
         Ok();
         Ok();
         Assert.Equal(credit - world.Models[0].UrgentBuyCredit - g.gl.AddOrderShipCredit, g.gl.User.credit);
@@ -223,7 +191,7 @@ public class ShipyardTests : IDisposable
             vc.OnBuy();
             undo();
             Engine.Step();
-            Assert.Equal(Message(message, args), Box().textMessage.text);
+            Assert.Equal(game.Message(message, args), Box().textMessage.text);
             Box().OnClose();
             Engine.Step();
         }
@@ -246,7 +214,7 @@ public class ShipyardTests : IDisposable
         vc.OnConfirmBuy(1);
         g.gl.User.credit = credit;
         Engine.Step();
-        Assert.Equal(Message(31), Box().textMessage.text);
+        Assert.Equal(game.Message(31), Box().textMessage.text);
 
         Assert.DoesNotContain(game.Requests, r => r.StartsWith("ship/order_ship_2.php"));
     }
@@ -292,7 +260,7 @@ public class ShipyardTests : IDisposable
         UserShipBiddingDetailVC detail = game.Find<UserShipBiddingDetailVC>();
         detail.OnBidding();
         Engine.Step();
-        Assert.Equal(Message(85), Box().textMessage.text);
+        Assert.Equal(game.Message(85), Box().textMessage.text);
         Ok();
         int min_price = (int)(listed.Value * 0.8f);
         Assert.Contains(game.Requests, r => r.StartsWith("ship/bid_used_ship.php") && r.Contains("` " + listed.Idx + "` " + min_price + "` "));
@@ -315,7 +283,7 @@ public class ShipyardTests : IDisposable
         Engine.Step();
         game.Find<UserShipBiddingDetailVC>().OnCancelBidding();
         Engine.Step();
-        Assert.Equal(Message(125), Box().textMessage.text);
+        Assert.Equal(game.Message(125), Box().textMessage.text);
         Ok();
         Assert.Contains(game.Requests, r => r.StartsWith("ship/cancel_usedship_bid.php"));
         Assert.Equal(cash, g.gl.User.company_cash);
@@ -354,7 +322,7 @@ public class ShipyardTests : IDisposable
         Open(first).OnBidding();
         g.gl.User.company_cash = cash;
         Engine.Step();
-        Assert.Equal(Message(30), Box().textMessage.text);
+        Assert.Equal(game.Message(30), Box().textMessage.text);
         Box().OnClose();
         game.Find<UserShipBiddingDetailVC>().OnClose();
         Engine.Step();
@@ -369,7 +337,7 @@ public class ShipyardTests : IDisposable
         }
         Open(third).OnBidding();
         Engine.Step();
-        Assert.Equal(Message(86), Box().textMessage.text);
+        Assert.Equal(game.Message(86), Box().textMessage.text);
         Box().OnClose();
         game.Find<UserShipBiddingDetailVC>().OnClose();
         Engine.Step();
@@ -380,7 +348,7 @@ public class ShipyardTests : IDisposable
         Assert.False(last.buttonBidding.gameObject.activeSelf);
         last.OnBidding();
         Engine.Step();
-        Assert.Equal(Message(124), Box().textMessage.text);
+        Assert.Equal(game.Message(124), Box().textMessage.text);
 
         Assert.Equal(2, game.Requests.Count(r => r.StartsWith("ship/bid_used_ship.php")));
     }
@@ -445,7 +413,7 @@ public class ShipyardTests : IDisposable
 
         status.OnRegisterMarket();
         Engine.Step();
-        Assert.Equal(Message(95), Box().textMessage.text);
+        Assert.Equal(game.Message(95), Box().textMessage.text);
         Ok();
 
         Assert.Contains(game.Requests, r => r.StartsWith("ship/register_used_ship.php") && r.Contains("` " + seeded.Idx + "` 7000000` "));
@@ -456,13 +424,11 @@ public class ShipyardTests : IDisposable
         g.port_vc.OnWorldMap();
         Assert.True(game.RunUntil(() => SceneManager.GetActiveScene().name == "GameMain" && g.game_main_vc != null, 10));
         cash = g.gl.User.company_cash;
-        SkipTo(g.gl.UserShip[slot].bid_end_time);
-        Assert.True(game.RunUntil(() => game.Find<UsedShipBiddingResultVC>() != null, 10), "no auction result");
+        UsedShipBiddingResultVC result = WaitForResult(g.gl.UserShip[slot].bid_end_time);
 
         Assert.Contains(game.Requests, r => r.StartsWith("ship/get_usedship_bidding_result.php") && r.Contains("` " + seeded.DbIdx + "` 1` "));
         Assert.Equal(ships - 1, g.gl.User.ship_num);
         Assert.False(g.gl.UserShipArrayIndex.ContainsKey(seeded.Idx));
-        UsedShipBiddingResultVC result = game.Find<UsedShipBiddingResultVC>();
         Assert.Equal(world.Companies[0].CompanyName, result.textWinnerCompanyName.text);
         result.OnClose();
         Assert.Equal(cash + seeded.Value, g.gl.User.company_cash);
@@ -480,11 +446,9 @@ public class ShipyardTests : IDisposable
         int ships = g.gl.User.ship_num;
         int credit = g.gl.User.credit;
 
-        SkipTo(g.gl.UsedShipBid.Single(b => b.idx == listed.Idx).bid_end_time);
-        Assert.True(game.RunUntil(() => game.Find<UsedShipBiddingResultVC>() != null, 10), "no auction result");
+        UsedShipBiddingResultVC result = WaitForResult(g.gl.UsedShipBid.Single(b => b.idx == listed.Idx).bid_end_time);
 
         Assert.Contains(game.Requests, r => r.StartsWith("ship/get_usedship_bidding_result.php") && r.Contains("` " + listed.Idx + "` 0` "));
-        UsedShipBiddingResultVC result = game.Find<UsedShipBiddingResultVC>();
         Assert.Equal(g.sub_lang.getString("bid_success"), result.textSubtitle.text);
         Assert.Equal(ships + 1, g.gl.User.ship_num);
         Assert.Equal(listed.Idx, g.gl.UserShip[ships].idx);
@@ -508,10 +472,8 @@ public class ShipyardTests : IDisposable
         int ships = g.gl.User.ship_num;
         long cash = g.gl.User.company_cash;
 
-        SkipTo(g.gl.UsedShipBid.Single(b => b.idx == listed.Idx).bid_end_time);
-        Assert.True(game.RunUntil(() => game.Find<UsedShipBiddingResultVC>() != null, 10), "no auction result");
+        UsedShipBiddingResultVC result = WaitForResult(g.gl.UsedShipBid.Single(b => b.idx == listed.Idx).bid_end_time);
 
-        UsedShipBiddingResultVC result = game.Find<UsedShipBiddingResultVC>();
         Assert.Equal(g.sub_lang.getString("bid_fail"), result.textSubtitle.text);
         Assert.Equal("Atlantica Shipping", result.textWinnerCompanyName.text);
         Assert.Equal(ships, g.gl.User.ship_num);
@@ -539,11 +501,12 @@ public class ShipyardTests : IDisposable
 
         game.Find<ShipList>().SelectShipUnit(ships);
         Engine.Step();
-        Assert.Equal(Message(155, g.gl.CancelOrderShipCredit), Box().textMessage.text);
+        Assert.Equal(game.Message(155, g.gl.CancelOrderShipCredit), Box().textMessage.text);
         Ok();
 
         Assert.Contains(game.Requests, r => r.StartsWith("ship/cancel_order_ship_1.php"));
         Assert.Equal(ships, g.gl.User.ship_num);
+        Assert.EndsWith("(" + ships + ")", game.Find<ShipList>().textTitle.text);
         Assert.Equal(cash, g.gl.User.company_cash);
         Assert.Equal(credit - g.gl.CancelOrderShipCredit, g.gl.User.credit);
         Assert.Equal(ships, world.Ships.Count(s => s.OwnerIdx == world.Players[0].UserIdx));

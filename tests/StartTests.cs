@@ -10,6 +10,7 @@ public class StartTests
     public StartTests(GameFixture game)
     {
         this.game = game;
+        game.ResetWorld();
     }
 
     [Fact]
@@ -41,6 +42,6 @@ public class StartTests
         Assert.Equal("Title", SceneManager.GetActiveScene().name);
         Assert.Contains(game.Requests, r => r.StartsWith("login/check_version.php"));
         Assert.DoesNotContain(game.Requests, r => r.StartsWith("login/check_login_3.php"));
-        Assert.Equal(new Lang("Language/message", "message_1").getString("msg_11"), game.Find<MessageVC>().textMessage.text);
+        Assert.Equal(game.Message(11), game.Find<MessageVC>().textMessage.text);
     }
 }

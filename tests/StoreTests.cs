@@ -1,44 +1,19 @@
 extern alias server;
-using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 using Player = server::Server.Player;
 
 [Collection("Game")]
-public class StoreTests : IDisposable
+public class StoreTests
 {
     readonly GameFixture game;
     readonly Player player;
-    readonly long saved_cash, saved_value;
-    readonly int saved_credit, saved_exchanged, saved_in_app_sum;
 
-    // What a test changes in the seeded player is put back afterwards.
     public StoreTests(GameFixture game)
     {
         this.game = game;
-        player = game.Server.World.Player;
-        saved_cash = player.Cash;
-        saved_value = player.Value;
-        saved_credit = player.Credit;
-        saved_exchanged = player.ExchangedCredit;
-        saved_in_app_sum = player.InAppSum;
-    }
-
-    public void Dispose()
-    {
-        player.Cash = saved_cash;
-        player.Value = saved_value;
-        player.Credit = saved_credit;
-        player.ExchangedCredit = saved_exchanged;
-        player.InAppSum = saved_in_app_sum;
-        player.PendingPack = -1;
-        AndroidJavaObject.SucceedNextPurchase(null);
-    }
-
-    static string Message(int idx)
-    {
-        return new Lang("Language/message", "message_1").getString("msg_" + idx);
+        player = game.ResetWorld().Player;
     }
 
     // With the game clock running, the STORE button, up to the prices shown.
@@ -55,7 +30,7 @@ public class StoreTests : IDisposable
 
     MessageVC WaitForMessage(int idx)
     {
-        Assert.True(game.RunUntil(() => game.Find<MessageVC>() != null && game.Find<MessageVC>().textMessage.text == Message(idx), 20),
+        Assert.True(game.RunUntil(() => game.Find<MessageVC>() != null && game.Find<MessageVC>().textMessage.text == game.Message(idx), 20),
             "no message " + idx + ": " + string.Join("\n", game.Log));
         return game.Find<MessageVC>();
     }

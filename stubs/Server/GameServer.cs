@@ -18,7 +18,7 @@ namespace Server
         private Thread thread;
 
         public string Url { get; private set; }
-        public World World { get; private set; }
+        public World World { get; set; }
         public string VersionOverride { get; set; }
 
         /// <summary>

@@ -35,6 +35,8 @@ namespace Server
             h["ship/start_maintenance_2.php"] = StartMaintenance;
             h["ship/upgrade_ship_1.php"] = UpgradeShip;
             h["ship/sell_ship.php"] = SellShip;
+            h["ship/depart_ship.php"] = DepartShip;
+            h["ship/set_regular_operation.php"] = SetRegularOperation;
         }
 
         private List<Ship> UsedShips()
@@ -591,6 +593,56 @@ namespace Server
             p.Cash += price;
             p.Value -= s.Value - price;
             return Reply(price, s.Value - price, "sell_ship_ok");
+        }
+
+        /// <summary>
+        /// A tramp ship sails from its port with the short contracts it loaded there, which leave
+        /// the port's list.
+        /// </summary>
+        // RID` ship` port_to` speed` arrival_time` loads` n` contract idx×n` CurrentTime` UserID` Passwd
+        private string DepartShip(string[] f)
+        {
+            Player p = PlayerOf(f);
+            Ship s = p == null ? null : world.FindShip(p.UserIdx, I(f[1]));
+            if (s == null)
+            {
+                return "no_ship";
+            }
+            int from = s.Port[1];
+            int n = I(f[6]);
+            for (int i = 0; i < n; i++)
+            {
+                int idx = I(f[7 + i]);
+                world.ShortContracts.RemoveAll(c => c.Port == from && c.Idx == idx);
+            }
+            s.Port[0] = from;
+            s.Port[1] = I(f[2]);
+            s.Speed = I(f[3]);
+            s.ArrivalTime = L(f[4]);
+            s.Loads = I(f[5]);
+            s.DepartTime = L(f[7 + n]);
+            s.Status = 1;
+            return "depart_ship_ok";
+        }
+
+        /// <summary>
+        /// The ship turns liner on the route of ports a to d (c and d negative when unused).
+        /// </summary>
+        // RID` ship` port_a` port_b` port_c` port_d` CurrentTime` UserID` Passwd
+        private string SetRegularOperation(string[] f)
+        {
+            Player p = PlayerOf(f);
+            Ship s = p == null ? null : world.FindShip(p.UserIdx, I(f[1]));
+            if (s == null)
+            {
+                return "no_ship";
+            }
+            s.RegularOperation = 1;
+            for (int i = 0; i < 4; i++)
+            {
+                s.Port[2 + i] = I(f[2 + i]);
+            }
+            return "set_regular_operation_ok";
         }
     }
 }
