@@ -852,7 +852,6 @@ public class AllianceVC : NetworkObject
         GameObject popup = UnityEngine.Object.Instantiate(Resources.Load("Subview/Title/RegisterNicknameVC")) as GameObject;
         RegisterNicknameVC registerNicknameVC = popup.GetComponent<RegisterNicknameVC>();
         registerNicknameVC.InitView(RegisterNicknameVC.USE_CASE.AllianceName);
-        registerNicknameVC.AddRegisterDoneListener(name => { alliance_name = name; updateView(); });
     }
 
     public void OnSetAllianceLanguage()

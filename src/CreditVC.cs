@@ -2,8 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// The staff credits, opened from the profile. The staff list is the text of the prefab's Staff
-/// child.
+/// The staff credits, opened from the profile.
 /// </summary>
 public class CreditVC : MonoBehaviour
 {

@@ -7,13 +7,12 @@ using System.Text.RegularExpressions;
 /// </summary>
 public class HeadquarterVC : NetworkObject
 {
-    private WorldMapVC world_map_vc;
     private int selected_port = -1;
 
     void Start()
     {
         GameObject go = Instantiate(Resources.Load<GameObject>("Subview/Misc/WorldMapVC"));
-        world_map_vc = go.GetComponent<WorldMapVC>();
+        WorldMapVC world_map_vc = go.GetComponent<WorldMapVC>();
         world_map_vc.Init(WorldMapVC.MAP_MODE.SELECT_HEADQUARTER);
         world_map_vc.AddTouchPortListener(OnSelectPort);
         world_map_vc.AddTouchConfirmListener(OnConfirm);

@@ -20,8 +20,6 @@ public class MailVC : NetworkObject
     /// </summary>
     public struct mail_info
     {
-        public long idx;
-        public int sender_idx;
         public string nickname;
         public string company_name;
         public long date;
@@ -57,8 +55,8 @@ public class MailVC : NetworkObject
             for (int i = 0; i < mail_num; i++)
             {
                 mail_info mail = new mail_info();
-                mail.idx = long.Parse(st_input[j++]);
-                mail.sender_idx = int.Parse(st_input[j++]);
+                // idx and sender_idx are not shown.
+                j += 2;
                 mail.nickname = st_input[j++];
                 mail.company_name = st_input[j++];
                 mail.date = long.Parse(st_input[j++]);

@@ -32,8 +32,6 @@ public class RegularOperationConfigurationVC : NetworkObject
     [HideInInspector]
     public List<int> longTermContractList = new List<int>();
 
-    private WorldMapVC world_map_vc;
-
     void Awake()
     {
         g.regular_operation_vc = this;
@@ -130,7 +128,7 @@ public class RegularOperationConfigurationVC : NetworkObject
     {
         if (temp_port_a < 0 || temp_port_b < 0)
             return;
-        world_map_vc = Instantiate(Resources.Load<GameObject>("Subview/Misc/WorldMapVC")).GetComponent<WorldMapVC>();
+        WorldMapVC world_map_vc = Instantiate(Resources.Load<GameObject>("Subview/Misc/WorldMapVC")).GetComponent<WorldMapVC>();
         world_map_vc.Init(WorldMapVC.MAP_MODE.REGULAR_DEPARTURE);
         world_map_vc.SetPort(temp_port_a, temp_port_b, temp_port_c, temp_port_d);
         world_map_vc.AddTouchConfirmListener(world_map_vc.Close);

@@ -7,7 +7,8 @@ using UnityEngine.UI;
 /// </summary>
 public class SelectPlayModeVC : NetworkObject
 {
-    public Text textMultiPlay, textSinglePlay;
+    public Text textMultiPlay;
+    public Text textSinglePlay;
 
     private int play_mode;
 

@@ -187,13 +187,6 @@ public class AccountTests
         }
     }
 
-    MessageVC WaitForMessage(int idx)
-    {
-        Assert.True(game.RunUntil(() => game.Find<MessageVC>() != null, 20), "no message " + idx + ": " + string.Join("\n", game.Log));
-        Assert.Equal(game.Message(idx).Replace("{0}", "").Substring(0, 8), game.Find<MessageVC>().textMessage.text.Substring(0, 8));
-        return game.Find<MessageVC>();
-    }
-
     [Fact]
     public void GooglePlayAccountIsCheckedAtLogin()
     {
@@ -205,7 +198,7 @@ public class AccountTests
         // exist_social_id on a device with another account: confirm 12, then the typed "yes".
         SeedPlayer("ST00009001", "");
         StartSignedIn("ST00009001", "player-0001");
-        WaitForMessage(12).buttonOk.onClick.Invoke();
+        game.WaitForMessage(12).buttonOk.onClick.Invoke();
         Assert.True(game.RunUntil(() => game.Find<DoubleConfirmMessageVC>() != null, 5), "no double confirm");
         DoubleConfirmMessageVC confirm = game.Find<DoubleConfirmMessageVC>();
         confirm.inputFieldConfirm.text = "ok";
@@ -222,14 +215,14 @@ public class AccountTests
         // empty_social: confirm 13 links the account.
         ServerPlayer linked = SeedPlayer("ST00009002", "");
         StartSignedIn("ST00009002", "player-9002");
-        WaitForMessage(13).buttonOk.onClick.Invoke();
+        game.WaitForMessage(13).buttonOk.onClick.Invoke();
         Assert.True(game.RunUntil(() => linked.SocialId == "player-9002", 10), "not linked");
         Assert.Contains(game.Requests, r => r.StartsWith("account/register_social_1.php` 1` player-9002` 0` ST00009002"));
 
         // Declined: SOCIAL_REJECTED is kept and the login goes on without the account.
         SeedPlayer("ST00009003", "");
         StartSignedIn("ST00009003", "player-9003");
-        WaitForMessage(13).buttonCancel.onClick.Invoke();
+        game.WaitForMessage(13).buttonCancel.onClick.Invoke();
         Assert.True(game.RunUntil(() => InScene("GameMain") && g.money_vc != null, 30), "no login after declining");
         Assert.Equal(1, PlayerPrefs.GetInt("SOCIAL_REJECTED", 0));
         Assert.Equal("", ServerPlayerOf("ST00009003").SocialId);
@@ -248,11 +241,13 @@ public class AccountTests
     {
         game.StartAtMainScreen();
         ServerPlayer p = game.Server.World.Player;
-        // InitView(4): the nickname, from the user profile.
+        // InitView(4): the nickname, from the user profile, whose listener shows it. (InitView(2) is in
+        // ShipyardTests' drill ship delivery, USE_CASE.AllianceName in AllianceTests' rename.)
         g.game_main_vc.OnTouchSettingButton(2);
         Engine.Run(0.5f);
         game.Find<UserProfileVC>().OnChangeNickname();
-        Rename("Admiral Kim");
+        game.Rename("Admiral Kim");
+        Assert.Equal("Admiral Kim", game.Find<UserProfileVC>().textNickname.text);
         Assert.Equal("Admiral Kim", p.Nickname);
         Assert.Equal("Admiral Kim", g.gl.User.nickname);
 
@@ -261,35 +256,10 @@ public class AccountTests
         g.game_main_vc.OnLoadShipDetail1VC();
         Engine.Run(0.5f);
         game.Find<ShipDetail1VC>().OnChangeShipName();
-        Rename("Sea Dragon");
+        game.Rename("Sea Dragon");
+        Assert.Equal("Sea Dragon", game.Find<ShipDetail1VC>().textName.text);
         Assert.Equal("Sea Dragon", g.gl.UserShip[0].name);
         Assert.Equal("Sea Dragon", game.Server.World.Ships.Find(s => s.OwnerIdx == p.UserIdx && s.Idx == g.gl.UserShip[0].idx).Name);
         Assert.Contains(game.Requests, r => r.StartsWith("ship/change_ship_name.php") && r.Contains("` " + g.gl.UserShip[0].idx + "` Sea Dragon` "));
-
-        // InitView(2) names a drill ship and USE_CASE.AllianceName renames the alliance; a listener gets each name.
-        string heard = null;
-        g.gl.SelectedShipIdx = System.Array.FindIndex(g.gl.UserShip, s => s.model == 21);
-        GameObject go = Object.Instantiate(Resources.Load<GameObject>("Subview/Title/RegisterNicknameVC"));
-        go.GetComponent<RegisterNicknameVC>().AddRegisterDoneListener(name => heard = name);
-        go.GetComponent<RegisterNicknameVC>().InitView(2);
-        Rename("Deep Digger");
-        Assert.Equal("Deep Digger", heard);
-        Assert.Equal("Deep Digger", g.gl.UserShip[g.gl.SelectedShipIdx].name);
-
-        go = Object.Instantiate(Resources.Load<GameObject>("Subview/Title/RegisterNicknameVC"));
-        go.GetComponent<RegisterNicknameVC>().AddRegisterDoneListener(name => heard = name);
-        go.GetComponent<RegisterNicknameVC>().InitView(RegisterNicknameVC.USE_CASE.AllianceName);
-        Rename("Red Sea Union");
-        Assert.Equal("Red Sea Union", heard);
-        Assert.Equal("Red Sea Union", game.Server.World.FindAlliance(7).Name);
-    }
-
-    void Rename(string name)
-    {
-        Engine.Run(0.2f);
-        RegisterNicknameVC vc = game.Find<RegisterNicknameVC>();
-        vc.inputFieldName.text = name;
-        vc.OnRegister();
-        Assert.True(game.RunUntil(() => game.Find<RegisterNicknameVC>() == null, 10), "the name window did not close: " + string.Join("\n", game.Log));
     }
 }

@@ -1,8 +1,6 @@
 extern alias server;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
-using UnityEngine.Events;
 using Xunit;
 using Alliance = server::Server.Alliance;
 using AllianceMember = server::Server.AllianceMember;
@@ -172,12 +170,9 @@ public class AllianceTests
         Assert.Null(game.Find<CreateAllianceVC>());
 
         vc.OnChangeAllianceName();
-        Engine.Run(1);
-        RegisterNicknameVC rename = game.Find<RegisterNicknameVC>();
-        Assert.NotNull(rename);
-        // What the rename window tells its listeners once the server took the new name.
-        ((UnityEvent<string>)typeof(RegisterNicknameVC).GetField("register_done_event", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(rename)).Invoke("Haneul Alliance");
+        game.Rename("Haneul Alliance");
         Assert.Equal("Haneul Alliance", vc.textAllianceName.text);
+        Assert.Equal("Haneul Alliance", created.Name);
     }
 
     [Fact]
@@ -401,7 +396,7 @@ public class AllianceTests
         AlliancePassContractListUnit row = game.Find<AlliancePassContractListUnit>();
         Assert.Equal("Nordsee Lines", row.textCompanyName.text);
         row.OnSelectUnit();
-        Assert.Equal(239, (int)typeof(MessageVC).GetField("message_index", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.Find<MessageVC>()));
+        game.WaitForMessage(239);
         game.PressOk();
         Assert.True(Sent("alliance/takeover_contract.php", "751` "));
         Assert.Equal(long_contracts + 1, g.gl.UserLongContractNum);

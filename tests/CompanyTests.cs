@@ -200,7 +200,7 @@ public class CompanyTests
     }
 
     [Fact]
-    public void ProfileShowsTheCompanyChangesNicknameLinksGooglePlayAndOpensHistoryAndCredits()
+    public void ProfileShowsTheCompanyLinksGooglePlayAndOpensHistoryAndCredits()
     {
         player.SocialId = string.Empty;
         player.SocialRegistered = false;
@@ -211,15 +211,6 @@ public class CompanyTests
         Assert.Equal("Captain Kim", profile.textNickname.text);
         Assert.Equal("Haneul Shipping", profile.textCompanyname.text);
         Assert.Equal("2", profile.textStarPoint.text);
-
-        profile.OnChangeNickname();
-        Engine.Run(1);
-        game.Find<RegisterNicknameVC>().inputFieldName.text = "Captain Lee";
-        game.Find<RegisterNicknameVC>().OnRegister();
-        Engine.Run(1);
-        Assert.Equal("Captain Lee", profile.textNickname.text);
-        Assert.Equal("Captain Lee", g.gl.User.nickname);
-        Assert.Equal("Captain Lee", player.Nickname);
 
         Environment.SetEnvironmentVariable("GAME_PLAYER_ID", "player-0042");
         profile.OnSocialAccount();

@@ -29,14 +29,6 @@ public class ContractTests
         get { return game.Server.World; }
     }
 
-    void AssertMessage(int index)
-    {
-        Assert.True(game.RunUntil(() => game.Find<MessageVC>() != null, 5), "no message box " + index);
-        string text = game.Message(index);
-        int arg = text.IndexOf("{0}");
-        Assert.StartsWith(arg < 0 ? text : text.Substring(0, arg), game.Find<MessageVC>().textMessage.text);
-    }
-
     /// <summary>The branch list's row for a port, selected as a player taps it; the bidding list opens.</summary>
     BiddingListVC OpenBranchContracts(int port)
     {
@@ -161,14 +153,14 @@ public class ContractTests
         BiddingDetailVC detail = OpenDetail(list, 902);
         SetPrice(detail, 20000000);
         detail.OnBidding();
-        AssertMessage(161);
+        game.WaitForMessage(161);
         game.PressOk();
         Assert.Equal(0, g.gl.User.bid_block_time);
         Assert.Equal(100, g.gl.User.credit);
         Assert.Equal(0, world.Player.BidBlockTime);
 
         detail.OnBidding();
-        AssertMessage(121);
+        game.WaitForMessage(121);
         game.PressOk();
         Assert.Equal(20000000, world.Bids.Single(b => b.ContractIdx == 902).Price);
         Assert.Null(game.Find<BiddingDetailVC>());
@@ -181,7 +173,7 @@ public class ContractTests
 
         detail = OpenDetail(list, 902);
         detail.OnCancelBidding();
-        AssertMessage(125);
+        game.WaitForMessage(125);
         game.PressOk();
         Assert.DoesNotContain(world.Bids, b => b.ContractIdx == 902);
         Assert.Equal(0, g.gl.ContractBid[Enumerable.Range(0, g.gl.ContractBidNum).First(i => g.gl.ContractBid[i].idx == 902)].bid_price);
@@ -193,7 +185,7 @@ public class ContractTests
         detail = OpenDetail(list, 905);
         Assert.True(detail.buttonSpecialBidding.gameObject.activeSelf);
         detail.OnSpecialBidding();
-        AssertMessage(162);
+        game.WaitForMessage(162);
         game.PressOk();
         Assert.Equal(50, g.gl.User.credit);
         Assert.Equal(20000000, world.Bids.Single(b => b.ContractIdx == 905).Price);
@@ -208,7 +200,7 @@ public class ContractTests
         list.SelectedShipType(3);
         BiddingDetailVC detail = OpenDetail(list, 906);
         detail.OnBidding();
-        AssertMessage(120);
+        game.WaitForMessage(120);
 
         // 129: the auction ended on the server while the price was being changed.
         game.StartAtMainScreen();
@@ -217,7 +209,7 @@ public class ContractTests
         SetPrice(detail, 24000000);
         world.Offers.Single(o => o.Idx == 901).Closed = true;
         detail.OnBidding();
-        AssertMessage(129);
+        game.WaitForMessage(129);
 
         // 123: too many open bids for the fleet (6 ships: 8).
         for (int i = 0; i < 7; i++)
@@ -229,7 +221,7 @@ public class ContractTests
         list = OpenBranchContracts(0);
         detail = OpenDetail(list, 902);
         detail.OnBidding();
-        AssertMessage(123);
+        game.WaitForMessage(123);
 
         // 122: 400 contracts and open bids at most.
         for (int i = 0; i < 390; i++)
@@ -240,7 +232,7 @@ public class ContractTests
         list = OpenBranchContracts(0);
         detail = OpenDetail(list, 902);
         detail.OnBidding();
-        AssertMessage(122);
+        game.WaitForMessage(122);
     }
 
     [Fact]
@@ -319,7 +311,7 @@ public class ContractTests
 
         long start = g.gl.UserLongContract[LongContractIndex(701)].start_time;
         detail.OnContractTimeAdd();
-        AssertMessage(116);
+        game.WaitForMessage(116);
         game.PressOk();
         Assert.Equal(DateFunc.getDateSince(start, 15), g.gl.UserLongContract[LongContractIndex(701)].start_time);
         Assert.Equal(g.gl.UserLongContract[LongContractIndex(701)].start_time, world.LongContracts.Single(c => c.Idx == 701).StartTime);
@@ -336,20 +328,20 @@ public class ContractTests
 
         detail = OpenContractDetail(702);
         detail.OnContractPass();
-        AssertMessage(233);
+        game.WaitForMessage(233);
         game.PressOk();
         Assert.Equal(7, g.gl.UserLongContract[LongContractIndex(702)].alliance_id);
         Assert.Equal(7, world.LongContracts.Single(c => c.Idx == 702).AllianceId);
 
         detail = OpenContractDetail(702);
         detail.OnContractPass();
-        AssertMessage(241);
+        game.WaitForMessage(241);
         game.PressOk();
         Assert.Equal(0, g.gl.UserLongContract[LongContractIndex(702)].alliance_id);
         Assert.Equal(0, world.LongContracts.Single(c => c.Idx == 702).AllianceId);
 
         detail.OnContractCancel();
-        AssertMessage(115);
+        game.WaitForMessage(115);
         game.PressOk();
         Assert.Equal(-1, LongContractIndex(702));
         Assert.DoesNotContain(world.LongContracts, c => c.Idx == 702);
@@ -396,7 +388,7 @@ public class ContractTests
         Assert.True(alarm.buttonContractTimeAdd.gameObject.activeSelf);
         long start = g.gl.UserLongContract[LongContractIndex(723)].start_time;
         alarm.OnContractTimeAdd();
-        AssertMessage(116);
+        game.WaitForMessage(116);
         game.PressOk();
         Assert.Null(game.Find<LongTermContractAlarmVC>());
         Assert.Equal(90, g.gl.User.credit);

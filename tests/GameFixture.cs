@@ -103,6 +103,26 @@ public class GameFixture : IDisposable
         return Engine.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<T>()).LastOrDefault(c => c != null);
     }
 
+    /// <summary>Does what opens a window and returns the window.</summary>
+    public T Open<T>(Action open) where T : Component
+    {
+        open();
+        Engine.Run(0.5f);
+        T view = Find<T>();
+        Assert.True(view != null, typeof(T).Name + " did not open: " + string.Join("\n", Log));
+        return view;
+    }
+
+    /// <summary>Types the name into the open name window and registers it; the window closes.</summary>
+    public void Rename(string name)
+    {
+        Engine.Run(0.2f);
+        RegisterNicknameVC vc = Find<RegisterNicknameVC>();
+        vc.inputFieldName.text = name;
+        vc.OnRegister();
+        Assert.True(RunUntil(() => Find<RegisterNicknameVC>() == null, 10), "the name window did not close: " + string.Join("\n", Log));
+    }
+
     /// <summary>The text of the game's message of that index, with its arguments filled in where given.</summary>
     public string Message(int idx, params object[] args)
     {
@@ -115,6 +135,14 @@ public class GameFixture : IDisposable
     {
         MessageVC box = Find<MessageVC>();
         return box == null ? null : box.textMessage.text;
+    }
+
+    /// <summary>Runs until a message box shows the game's message of that index (its text up to the first argument), and returns the box.</summary>
+    public MessageVC WaitForMessage(int idx)
+    {
+        string text = Message(idx).Split("{0}")[0];
+        Assert.True(RunUntil(() => ShownMessage() != null && ShownMessage().StartsWith(text), 20), "no message " + idx + ": " + ShownMessage() + "\n" + string.Join("\n", Log));
+        return Find<MessageVC>();
     }
 
     /// <summary>Presses OK on the message box that is open.</summary>

@@ -17,15 +17,6 @@ public class MainScreenTests
         game.ResetWorld();
     }
 
-    T Open<T>(Action open) where T : Component
-    {
-        open();
-        Engine.Run(0.5f);
-        T view = game.Find<T>();
-        Assert.True(view != null, typeof(T).Name + " did not open: " + string.Join("\n", game.Log));
-        return view;
-    }
-
     [Fact]
     public void GameTime()
     {
@@ -144,28 +135,28 @@ public class MainScreenTests
         GameMainVC main = g.game_main_vc;
         game.Find<GameTimer>().OnPlayPause();
 
-        Open<LongTermContractListVC>(() => main.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.LONG_CONTRACT_LIST));
-        Open<ReportVC>(() => main.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.REPORT));
-        Open<NewsVC>(() => main.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.NEWS));
-        Open<BiddingListVC>(() => main.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.LIVE_MARKET));
-        Open<UsedShipBiddingListVC>(() => main.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.USED_SHIP_MARKET));
+        game.Open<LongTermContractListVC>(() => main.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.LONG_CONTRACT_LIST));
+        game.Open<ReportVC>(() => main.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.REPORT));
+        game.Open<NewsVC>(() => main.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.NEWS));
+        game.Open<BiddingListVC>(() => main.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.LIVE_MARKET));
+        game.Open<UsedShipBiddingListVC>(() => main.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.USED_SHIP_MARKET));
         Assert.Equal(1, GameTimer.GetGameSpeed());
 
         // Windows registered as subviews pause time until they close.
-        AllianceVC alliance = Open<AllianceVC>(() => main.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.ALLIANCE));
+        AllianceVC alliance = game.Open<AllianceVC>(() => main.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.ALLIANCE));
         Assert.Equal(0, GameTimer.GetGameSpeed());
         alliance.OnClose();
         Engine.Run(0.5f);
         Assert.Equal(1, GameTimer.GetGameSpeed());
 
-        RankVC rank = Open<RankVC>(() => main.OnTouchUpperButton((int)Global.MAINUPPERBUTTON.RANK));
+        RankVC rank = game.Open<RankVC>(() => main.OnTouchUpperButton((int)Global.MAINUPPERBUTTON.RANK));
         Assert.Equal(0, GameTimer.GetGameSpeed());
         rank.OnClose();
-        Open<AlarmVC>(() => main.OnTouchUpperButton((int)Global.MAINUPPERBUTTON.ANNOUNCE_AND_ALARM)).OnClose();
-        Open<MailVC>(() => main.OnTouchUpperButton((int)Global.MAINUPPERBUTTON.MAIL));
-        Open<OptionVC>(() => main.OnTouchSettingButton(1));
-        Open<UserProfileVC>(() => main.OnTouchSettingButton(2));
-        Open<InAppVC>(() => main.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.STORE));
+        game.Open<AlarmVC>(() => main.OnTouchUpperButton((int)Global.MAINUPPERBUTTON.ANNOUNCE_AND_ALARM)).OnClose();
+        game.Open<MailVC>(() => main.OnTouchUpperButton((int)Global.MAINUPPERBUTTON.MAIL));
+        game.Open<OptionVC>(() => main.OnTouchSettingButton(1));
+        game.Open<UserProfileVC>(() => main.OnTouchSettingButton(2));
+        game.Open<InAppVC>(() => main.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.STORE));
     }
 
     [Fact]
@@ -176,7 +167,7 @@ public class MainScreenTests
         g.gl.User.license = 1;
         foreach (var button in new[] { Global.MAINBOTTOMBUTTON.LONG_CONTRACT_LIST, Global.MAINBOTTOMBUTTON.LIVE_MARKET, Global.MAINBOTTOMBUTTON.ALLIANCE })
         {
-            MessageVC box = Open<MessageVC>(() => main.OnTouchBottomButton((int)button));
+            MessageVC box = game.Open<MessageVC>(() => main.OnTouchBottomButton((int)button));
             Assert.Equal(game.Message((int)Global.MESSAGE.LACK_LICENSE_LEVEL), box.textMessage.text);
             box.OnClose();
             Engine.Run(0.5f);
@@ -189,7 +180,7 @@ public class MainScreenTests
         timer.OnPlayPause();
         timer.OnChangeGameSpeed(1);
         game.MarkRequests();
-        MessageVC warning = Open<MessageVC>(() => main.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.BUY_SHIP));
+        MessageVC warning = game.Open<MessageVC>(() => main.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.BUY_SHIP));
         Assert.Equal(game.Message((int)Global.MESSAGE.WARNING_WHILE_FAST_FORWARDING), warning.textMessage.text);
         Assert.DoesNotContain(game.Requests, r => r.StartsWith("port/get_shipyard_data.php"));
         warning.buttonOk.onClick.Invoke();
@@ -207,7 +198,7 @@ public class MainScreenTests
         Assert.Equal(Currency.currency(player.Credit), g.money_vc.textCredit.text);
         Assert.Equal("03/15/2025", g.money_vc.textDate.text);
 
-        UserCreditVC credit = Open<UserCreditVC>(() => g.money_vc.OnLoadUserCreditVC());
+        UserCreditVC credit = game.Open<UserCreditVC>(() => g.money_vc.OnLoadUserCreditVC());
         Assert.Equal(Currency.currency(player.Credit - player.RewardCredit), credit.textPurchasedCreditValue.text);
         Assert.Equal(Currency.currency(player.RewardCredit), credit.textFreeCreditValue.text);
     }
@@ -217,7 +208,7 @@ public class MainScreenTests
     {
         game.StartAtMainScreen();
         int alarms = g.gl.Alarm.Count;
-        AlarmVC view = Open<AlarmVC>(() => g.game_main_vc.OnTouchUpperButton((int)Global.MAINUPPERBUTTON.ANNOUNCE_AND_ALARM));
+        AlarmVC view = game.Open<AlarmVC>(() => g.game_main_vc.OnTouchUpperButton((int)Global.MAINUPPERBUTTON.ANNOUNCE_AND_ALARM));
         // The seeded notice is newer than this device has seen: the notice tab opens.
         Assert.True(view.frameNotice.activeSelf);
         Assert.Equal(g.gl.Notice[0].date.ToString(), PlayerPrefs.GetString("NOTICE_DATE", ""));
@@ -238,7 +229,7 @@ public class MainScreenTests
 
         view.OnClose();
         Engine.Run(0.5f);
-        view = Open<AlarmVC>(() => g.game_main_vc.OnTouchUpperButton((int)Global.MAINUPPERBUTTON.ANNOUNCE_AND_ALARM));
+        view = game.Open<AlarmVC>(() => g.game_main_vc.OnTouchUpperButton((int)Global.MAINUPPERBUTTON.ANNOUNCE_AND_ALARM));
         Assert.True(view.frameAlarm.activeSelf);
     }
 
@@ -250,7 +241,7 @@ public class MainScreenTests
         NewsAlarmVC ticker = game.Find<NewsAlarmVC>();
         Assert.Contains(ticker._NewsAlarmUnits, u => u.gameObject.activeSelf && u.textMsg.text.Length > 0);
 
-        NewsVC view = Open<NewsVC>(() => g.game_main_vc.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.NEWS));
+        NewsVC view = game.Open<NewsVC>(() => g.game_main_vc.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.NEWS));
         int shown = g.gl.News.Count(n => n.date <= g.gl.CurrentTime / 100 && n.date / 10000 >= g.gl.CurrentTime / 1000000 - 5);
         Assert.True(shown > 0);
         Assert.Equal(shown, Engine.Objects.Count(o => o.activeInHierarchy && o.GetComponent<NewsListUnit>() != null));
@@ -282,28 +273,19 @@ public class MainScreenTests
             g.game_mgr.CheckNewMail();
             Assert.True(game.RunUntil(() => SceneManager.GetActiveScene().name == "Title" && game.Find<MessageVC>() != null, 10), "no logout on a newer version");
             Assert.Equal(string.Format(game.Message(10), "1.8.3"), game.Find<MessageVC>().textMessage.text);
-        }
-        finally
-        {
-            game.Server.VersionOverride = null;
-        }
-    }
 
-    [Fact]
-    public void ServerMaintenanceLogsOutWithMessage11()
-    {
-        game.StartAtMainScreen();
-        game.Server.VersionOverride = "0.0.0";
-        try
-        {
+            // "0.0.0": the server is under maintenance.
+            game.Server.VersionOverride = null;
+            game.StartAtMainScreen();
+            game.Server.VersionOverride = "0.0.0";
             g.game_mgr.CheckNewMail();
             Assert.True(game.RunUntil(() => SceneManager.GetActiveScene().name == "Title" && game.Find<MessageVC>() != null, 10), "no logout on maintenance");
+            Assert.Equal(game.Message(11), game.Find<MessageVC>().textMessage.text);
         }
         finally
         {
             game.Server.VersionOverride = null;
         }
-        Assert.Equal(game.Message(11), game.Find<MessageVC>().textMessage.text);
     }
 
     [Fact]
@@ -337,12 +319,12 @@ public class MainScreenTests
     {
         game.StartAtMainScreen();
         g.gl.HelpIdx = 1;
-        HelpVC help = Open<HelpVC>(() => g.game_mgr.LoadHelpVC());
+        HelpVC help = game.Open<HelpVC>(() => g.game_mgr.LoadHelpVC());
         Assert.Equal(string.Format(g.sub_lang.getString("help_msg_1"), 100), help.textMessage[0].text);
         help.OnClose();
 
         g.gl.GameTipIdx = 10;
-        GameTipVC tip = Open<GameTipVC>(() => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Subview/Misc/GameTipVC")));
+        GameTipVC tip = game.Open<GameTipVC>(() => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Subview/Misc/GameTipVC")));
         Assert.Equal(g.sub_lang.getString("game_tip_10"), tip.textMessage.text);
         tip.toggleGameTipShow.isOn = true;
         tip.OnToggle();
@@ -354,14 +336,17 @@ public class MainScreenTests
     {
         game.StartAtMainScreen();
         g.gl.CurrentTime += 5;
-        MessageVC box = Open<MessageVC>(() => g.game_main_vc.OnTouchSettingButton(3));
+        MessageVC box = game.Open<MessageVC>(() => g.game_main_vc.OnTouchSettingButton(3));
         Assert.Equal(game.Message((int)Global.MESSAGE.MOVE_TO_FIRST_SCENE), box.textMessage.text);
         game.MarkRequests();
         box.buttonOk.onClick.Invoke();
         Assert.True(game.RunUntil(() => SceneManager.GetActiveScene().name == "Title", 10), "did not leave to Title");
         Assert.Contains(game.Requests, r => r.StartsWith("company/update_play_time.php` " + g.gl.CurrentTime + "` "));
 
-        game.StartAtMainScreen();
+        // Touch to start logs in again from Title.
+        game.Find<TitleVC>().OnTouchStart();
+        Assert.True(game.RunUntil(() => SceneManager.GetActiveScene().name == "GameMain" && g.money_vc != null, 30), "did not log in again");
+        Engine.Run(1);
         g.gl.CurrentTime += 5;
         Input.PressKey(KeyCode.Escape);
         Engine.Run(0.5f);

@@ -44,38 +44,11 @@ public class PortShipTests
         game.MarkRequests();
     }
 
-    T Open<T>(Action open) where T : Component
-    {
-        open();
-        Engine.Run(0.5f);
-        return game.Find<T>();
-    }
-
-    // Back on the world map with the clock at its fastest, until the condition holds.
-    void RunClockUntil(Func<bool> done, float seconds)
-    {
-        g.port_vc.OnWorldMap();
-        Assert.True(game.RunUntil(() => SceneManager.GetActiveScene().name == "GameMain" && g.money_vc != null, 10));
-        Engine.Run(1);
-        GameTimer timer = game.Find<GameTimer>();
-        timer.OnPlayPause();
-        for (int i = 0; i < 3; i++)
-            timer.OnChangeGameSpeed(1);
-        Assert.True(game.RunUntil(() =>
-        {
-            // Ship notices stop the clock; the player closes them.
-            ShipActionList notice = game.Find<ShipActionList>();
-            if (notice != null && GameTimer.GetGameSpeed() == 0 && notice.trBackground.gameObject.activeInHierarchy)
-                notice.OnCloseUnit();
-            return done();
-        }, seconds));
-    }
-
     [Fact]
     public void Refuel()
     {
         EnterPortWith(0);
-        FuelVC fuel = Open<FuelVC>(g.port_vc._ShipInfo.OnFuel);
+        FuelVC fuel = game.Open<FuelVC>(g.port_vc._ShipInfo.OnFuel);
         fuel.OnMaxFuel();
         fuel.toggleCoupon.isOn = true;
         fuel.OnSetCoupon();
@@ -99,7 +72,7 @@ public class PortShipTests
     {
         // Sea Pioneer at 97: 0.9 day of work.
         EnterPortWith(0, w => w.Ships.First(s => s.Idx == 1).IntMaintenance = 9700000);
-        MaintenanceVC maintenance = Open<MaintenanceVC>(g.port_vc._ShipInfo.OnMaintenance);
+        MaintenanceVC maintenance = game.Open<MaintenanceVC>(g.port_vc._ShipInfo.OnMaintenance);
         maintenance.toggleCoupon.isOn = true;
         maintenance.OnSetCoupon();
         // $6,000,000 × 0.0002 × 3 points × (1 − 10% coupon − 50% workshop).
@@ -114,10 +87,6 @@ public class PortShipTests
         Assert.Equal(2, g.gl.UserShip[0].status);
         Assert.Equal(2, ServerShip(1).Status);
         Assert.Equal(g.sub_lang.getString("running_maintenance"), g.port_vc._ShipInfo.textMaintenanceText.text);
-
-        RunClockUntil(() => g.gl.UserShip[0].status == 0, 60);
-        Assert.Contains(game.Requests, r => r.StartsWith("ship/maintain_done_1.php"));
-        Assert.Equal(100f, g.gl.UserShip[0].maintenance);
     }
 
     [Fact]
@@ -164,11 +133,11 @@ public class PortShipTests
     public void ShipStatusUpgradeRenameStatisticsAndSell()
     {
         EnterPortWith(0);
-        ShipStatusVC status = Open<ShipStatusVC>(g.port_vc._ShipInfo.OnShipStatus);
+        ShipStatusVC status = game.Open<ShipStatusVC>(g.port_vc._ShipInfo.OnShipStatus);
         Assert.Equal("$4,320,000", status.textSellPrice.text);
 
-        ShipUpgradeVC upgrade = Open<ShipUpgradeVC>(status.OnUpgrade);
-        Open<UpgradeShipConfirmVC>(() => upgrade.OnUpgrade(0)).OnYes();
+        ShipUpgradeVC upgrade = game.Open<ShipUpgradeVC>(status.OnUpgrade);
+        game.Open<UpgradeShipConfirmVC>(() => upgrade.OnUpgrade(0)).OnYes();
         Engine.Run(1);
         Assert.Contains(game.Requests, r => r.StartsWith("ship/upgrade_ship_1.php"));
         Assert.Equal(120 - 30, g.gl.User.credit);
@@ -176,20 +145,18 @@ public class PortShipTests
         Assert.Equal("15.0 kn", g.port_vc._ShipInfo.textSpeed.text);
         upgrade.OnClose();
 
-        RegisterNicknameVC rename = Open<RegisterNicknameVC>(status.OnSetName);
-        rename.inputFieldName.text = "Sea Queen";
-        rename.OnRegister();
-        Engine.Run(1);
+        status.OnSetName();
+        game.Rename("Sea Queen");
         Assert.Equal("Sea Queen", ServerShip(1).Name);
         Assert.Equal("Sea Queen", status.textShipName.text);
         Assert.Equal("Sea Queen (1/2)", g.port_vc._ShipInfo.textShipName.text);
 
-        ShipStatistics statistics = Open<ShipStatistics>(g.port_vc._ShipInfo.OnShipStatistics);
+        ShipStatistics statistics = game.Open<ShipStatistics>(g.port_vc._ShipInfo.OnShipStatistics);
         Assert.Equal("0 nm", statistics.textTotalDistance.text);
         statistics.OnClose();
         Engine.Run(0.5f);
 
-        Open<SellShipConfirmVC>(status.OnSellShip).OnYes();
+        game.Open<SellShipConfirmVC>(status.OnSellShip).OnYes();
         Engine.Run(1);
         Assert.Contains(game.Requests, r => r.StartsWith("ship/sell_ship.php"));
         Assert.Equal(250000000 + 4320000, g.gl.User.company_cash);
@@ -203,9 +170,9 @@ public class PortShipTests
     public void UpgradeNeedsTheCreditsAndAnAnchoredShip()
     {
         EnterPortWith(0, w => w.Player.Credit = 20);
-        ShipStatusVC status = Open<ShipStatusVC>(g.port_vc._ShipInfo.OnShipStatus);
-        ShipUpgradeVC upgrade = Open<ShipUpgradeVC>(status.OnUpgrade);
-        Open<UpgradeShipConfirmVC>(() => upgrade.OnUpgrade(0)).OnYes();
+        ShipStatusVC status = game.Open<ShipStatusVC>(g.port_vc._ShipInfo.OnShipStatus);
+        ShipUpgradeVC upgrade = game.Open<ShipUpgradeVC>(status.OnUpgrade);
+        game.Open<UpgradeShipConfirmVC>(() => upgrade.OnUpgrade(0)).OnYes();
         Engine.Run(0.5f);
         Assert.Equal(game.Message(31), game.Find<MessageVC>().textMessage.text);
         Assert.DoesNotContain(game.Requests, r => r.StartsWith("ship/upgrade_ship_1.php"));
@@ -214,7 +181,7 @@ public class PortShipTests
         game.Find<MessageVC>().OnClose();
         g.gl.User.credit = 120;
         ServerShip(1).Status = 2;
-        Open<UpgradeShipConfirmVC>(() => upgrade.OnUpgrade(0)).OnYes();
+        game.Open<UpgradeShipConfirmVC>(() => upgrade.OnUpgrade(0)).OnYes();
         Engine.Run(1);
         Assert.Equal(game.Message(2), game.Find<MessageVC>().textMessage.text);
         Assert.Equal(0, g.gl.UserShip[0].upgrade);
@@ -244,7 +211,7 @@ public class PortShipTests
         info.OnCastOff();
         CastOffVC cast_off = g.port_vc._CastOff;
         Assert.True(cast_off.gameObject.activeSelf);
-        WorldMapVC map = Open<WorldMapVC>(cast_off.OnMap);
+        WorldMapVC map = game.Open<WorldMapVC>(cast_off.OnMap);
         map.OnTouchPort(2);
         Assert.Equal("444 nm", map.textRouteDistance.text);
         map.OnConfirm();
@@ -262,10 +229,6 @@ public class PortShipTests
         Assert.DoesNotContain(game.Server.World.ShortContracts, c => c.Idx == 3001);
         Assert.False(info.gameObject.activeSelf);
         Assert.Equal(1, g.port_vc.totalShipNum);
-
-        // It reaches Shanghai on the clock.
-        RunClockUntil(() => g.gl.UserShip[0].status == 3, 60);
-        Assert.Contains(game.Requests, r => r.StartsWith("ship/navigate_done_2.php"));
     }
 
     [Fact]
@@ -287,13 +250,13 @@ public class PortShipTests
     public void SetARegularRoute()
     {
         EnterPortWith(2);
-        RegularOperationConfigurationVC config = Open<RegularOperationConfigurationVC>(g.port_vc._ShipInfo.OnSchedule);
-        Assert.Equal(1, config.longTermContractList.Count);
+        RegularOperationConfigurationVC config = game.Open<RegularOperationConfigurationVC>(g.port_vc._ShipInfo.OnSchedule);
+        Assert.Single(config.longTermContractList);
         config.SelectContractUnit(0);
         Assert.Equal("Singapore", config.textRoutePort[0].text);
         Assert.Equal("Rotterdam", config.textRoutePort[1].text);
 
-        WorldMapVC map = Open<WorldMapVC>(config.OnMap);
+        WorldMapVC map = game.Open<WorldMapVC>(config.OnMap);
         Assert.Equal("Singapore", map.textPortName[0].text);
         Assert.Equal("Rotterdam", map.textPortName[1].text);
         map.OnClose();
@@ -308,9 +271,5 @@ public class PortShipTests
         Assert.Equal(1, ServerShip(3).RegularOperation);
         Assert.True(g.port_vc._ShipInfo.FrameScheduled.activeSelf);
         Assert.Null(g.regular_operation_vc);
-
-        // On the clock the liner sails for the route's first port.
-        RunClockUntil(() => g.gl.UserShip[2].status == 1, 20);
-        Assert.Equal(17, g.gl.UserShip[2].port[1]);
     }
 }

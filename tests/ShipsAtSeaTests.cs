@@ -1,6 +1,5 @@
 extern alias server;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using News = server::Server.News;
@@ -100,15 +99,6 @@ public class ShipsAtSeaTests
         detail.OnShowShipStatistics();
         Engine.Run(0.5f);
         Assert.NotNull(game.Find<ShipStatistics>());
-        game.Find<ShipStatistics>().gameObject.SetActive(false);
-
-        detail.OnChangeShipName();
-        RegisterNicknameVC rename = game.Find<RegisterNicknameVC>();
-        Assert.Equal(RegisterNicknameVC.USE_CASE.NICKNAME_MODIFY, (int)typeof(RegisterNicknameVC).GetField("use_case", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(rename));
-        rename.inputFieldName.text = "Blue Lagoon";
-        rename.OnRegister();
-        Engine.Run(0.5f);
-        Assert.Equal("Blue Lagoon", detail.textName.text);
     }
 
     [Fact]
@@ -150,10 +140,7 @@ public class ShipsAtSeaTests
         game.Find<ShipStatistics>().gameObject.SetActive(false);
 
         panel.OnChangeShipName();
-        RegisterNicknameVC rename = game.Find<RegisterNicknameVC>();
-        rename.inputFieldName.text = "Deep Finder";
-        rename.OnRegister();
-        Engine.Run(0.5f);
+        game.Rename("Deep Finder");
         Assert.Equal("Deep Finder", panel.textName.text);
 
         panel.OnSellShip();

@@ -57,13 +57,6 @@ public class ShipyardTests
         Engine.Run(1);
     }
 
-    void BackToWorldMap()
-    {
-        g.buy_ship_vc.OnWorldMap();
-        Assert.True(game.RunUntil(() => SceneManager.GetActiveScene().name == "GameMain" && g.game_main_vc != null, 10));
-        Engine.Run(1);
-    }
-
     ServerShip AddListing(int owner_idx, int model, long bid_end_time)
     {
         ServerShip s = new ServerShip { OwnerIdx = owner_idx, DbIdx = world.NewId(), Idx = world.NewId(), Model = model, Name = "Listed", Status = 6, IntLifetime = 6000000, IntMaintenance = 7000000, Speed = 3, BidEndTime = bid_end_time };
@@ -71,6 +64,21 @@ public class ShipyardTests
         s.Dwt = world.Models[model].Dwt;
         s.RegularSpeed = world.Models[model].Speed;
         s.Port[0] = s.Port[1] = 38;
+        lock (world)
+        {
+            world.Ships.Add(s);
+        }
+        return s;
+    }
+
+    // A ship of that model under construction until that game time, as an order leaves it.
+    ServerShip SeedOrder(int model, long arrival_time)
+    {
+        ServerShip s = new ServerShip { OwnerIdx = world.Players[0].UserIdx, DbIdx = world.NewId(), Idx = world.NewId(), Model = model, Name = "Building", Status = -2, Value = world.Models[model].Price, IntLifetime = 10000000, IntMaintenance = 10000000, Dwt = world.Models[model].Dwt, RegularSpeed = world.Models[model].Speed, IntFuelConsumption = world.Models[model].IntFuelConsumption, IntFuelLevel = world.Models[model].IntFuelTank, Speed = 3, ArrivalTime = arrival_time };
+        for (int i = 0; i < 6; i++)
+        {
+            s.Port[i] = -1;
+        }
         lock (world)
         {
             world.Ships.Add(s);
@@ -121,7 +129,8 @@ public class ShipyardTests
         Assert.Equal(21, vc.selected_ship_model);
         Assert.NotEqual(ship_view, vc._BuyShipCamera.transform.position);
 
-        BackToWorldMap();
+        vc.OnWorldMap();
+        Assert.True(game.RunUntil(() => SceneManager.GetActiveScene().name == "GameMain" && g.game_main_vc != null, 10));
         Assert.Null(g.buy_ship_vc);
     }
 
@@ -485,45 +494,34 @@ public class ShipyardTests
     [Fact]
     public void CancelAShipUnderConstruction()
     {
+        ServerShip order = SeedOrder(0, World.AddDays(world.Players[0].CurrentTime, 30));
         game.StartAtMainScreen();
         long cash = g.gl.User.company_cash;
         int credit = g.gl.User.credit;
         int ships = g.gl.User.ship_num;
-        OpenShipyard();
-        g.buy_ship_vc.OnBuy();
-        g.buy_ship_vc.OnConfirmBuy(0);
-        Engine.Run(1);
-        Ok();
-        BackToWorldMap();
         GameTimer timer = game.Find<GameTimer>();
         timer.OnPlayPause();
         Assert.True(GameTimer.GetGameSpeed() > 0);
 
-        game.Find<ShipList>().SelectShipUnit(ships);
+        game.Find<ShipList>().SelectShipUnit(ShipSlot(order.Idx));
         Engine.Step();
         Assert.Equal(game.Message(155, g.gl.CancelOrderShipCredit), Box().textMessage.text);
         Ok();
 
         Assert.Contains(game.Requests, r => r.StartsWith("ship/cancel_order_ship_1.php"));
-        Assert.Equal(ships, g.gl.User.ship_num);
-        Assert.EndsWith("(" + ships + ")", game.Find<ShipList>().textTitle.text);
-        Assert.Equal(cash, g.gl.User.company_cash);
+        Assert.Equal(ships - 1, g.gl.User.ship_num);
+        Assert.EndsWith("(" + (ships - 1) + ")", game.Find<ShipList>().textTitle.text);
+        Assert.Equal(cash + world.Models[0].Price, g.gl.User.company_cash);
         Assert.Equal(credit - g.gl.CancelOrderShipCredit, g.gl.User.credit);
-        Assert.Equal(ships, world.Ships.Count(s => s.OwnerIdx == world.Players[0].UserIdx));
+        Assert.DoesNotContain(world.Ships, s => s.Idx == order.Idx);
         Assert.True(GameTimer.GetGameSpeed() > 0, "the timer did not resume");
     }
 
     [Fact]
     public void TakeDeliveryAndDeploy()
     {
+        ServerShip order = SeedOrder(0, world.Players[0].CurrentTime);
         game.StartAtMainScreen();
-        int ships = g.gl.User.ship_num;
-        OpenShipyard();
-        g.buy_ship_vc.OnBuy();
-        g.buy_ship_vc.OnConfirmBuy(1);
-        Engine.Run(1);
-        Ok();
-        BackToWorldMap();
         game.Find<GameTimer>().OnPlayPause();
         Assert.True(game.RunUntil(() => game.Find<ShipActionListUnit>() != null, 5), "no delivery notice");
 
@@ -534,25 +532,17 @@ public class ShipyardTests
         map.OnConfirm();
         Assert.True(game.RunUntil(() => SceneManager.GetActiveScene().name == "Port" && g.port_vc != null, 10), "the port did not open");
 
-        Assert.Contains(game.Requests, r => r.StartsWith("ship/deploy_new_ship.php") && r.Contains("` " + g.gl.UserShip[ships].idx + "` 0` "));
-        Assert.Equal(-1, g.gl.UserShip[ships].status);
-        Assert.Equal(0, g.gl.UserShip[ships].port[1]);
+        Assert.Contains(game.Requests, r => r.StartsWith("ship/deploy_new_ship.php") && r.Contains("` " + order.Idx + "` 0` "));
+        Assert.Equal(-1, g.gl.UserShip[ShipSlot(order.Idx)].status);
+        Assert.Equal(0, g.gl.UserShip[ShipSlot(order.Idx)].port[1]);
         Assert.Equal(0, g.gl.SelectedPortIdx);
-        Assert.Equal(0, world.Ships.Find(s => s.Idx == g.gl.UserShip[ships].idx).Port[1]);
+        Assert.Equal(0, order.Port[1]);
     }
 
     [Fact]
     public void ADrillShipIsDeployedToAnOilFieldAndNamed()
     {
-        ServerShip rig = new ServerShip { OwnerIdx = world.Players[0].UserIdx, DbIdx = world.NewId(), Idx = world.NewId(), Model = 21, Name = "Building", Status = -2, IntLifetime = 10000000, IntMaintenance = 10000000, Speed = 3, ArrivalTime = world.Players[0].CurrentTime };
-        for (int i = 0; i < 6; i++)
-        {
-            rig.Port[i] = -1;
-        }
-        lock (world)
-        {
-            world.Ships.Add(rig);
-        }
+        ServerShip rig = SeedOrder(21, world.Players[0].CurrentTime);
         game.StartAtMainScreen();
         game.Find<GameTimer>().OnPlayPause();
         Assert.True(game.RunUntil(() => game.Find<ShipActionListUnit>() != null, 5), "no delivery notice");
@@ -568,5 +558,7 @@ public class ShipyardTests
         Assert.Equal(1, g.gl.UserOilField[0].status);
         Assert.Equal(0, g.gl.UserShip[ShipSlot(rig.Idx)].port[0]);
         Assert.Equal(g.sub_lang.getString("ship_name_text"), game.Find<RegisterNicknameVC>().textTitle.text);
+        game.Rename("Deep Digger");
+        Assert.Equal("Deep Digger", g.gl.UserShip[ShipSlot(rig.Idx)].name);
     }
 }

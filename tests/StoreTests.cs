@@ -28,13 +28,6 @@ public class StoreTests
         return game.Find<InAppVC>();
     }
 
-    MessageVC WaitForMessage(int idx)
-    {
-        Assert.True(game.RunUntil(() => game.Find<MessageVC>() != null && game.Find<MessageVC>().textMessage.text == game.Message(idx), 20),
-            "no message " + idx + ": " + string.Join("\n", game.Log));
-        return game.Find<MessageVC>();
-    }
-
     [Fact]
     public void OpenTheStore()
     {
@@ -77,7 +70,7 @@ public class StoreTests
 
         // As the billing stand-in is, the purchase comes back unpaid.
         store.OnBuyCredit(2);
-        WaitForMessage(183).OnClose();
+        game.WaitForMessage(183).OnClose();
         Assert.All(store.buttonBuys, b => Assert.True(b.enabled));
         Assert.DoesNotContain(game.Requests, r => r.StartsWith("in_app/save_try_to_buy_android.php"));
         Assert.Equal(credit, player.Credit);
@@ -85,7 +78,7 @@ public class StoreTests
         // Paid: the receipt carries the buyer's user id as its payload.
         AndroidJavaObject.SucceedNextPurchase("sig-1` data-1` " + player.UserId);
         store.OnBuyCredit(2);
-        WaitForMessage(182);
+        game.WaitForMessage(182);
         Engine.Run(1);
 
         Assert.Contains(game.Requests, r => r.StartsWith("in_app/save_try_to_buy_android.php` ") && r.Split("` ")[2] == "2");
@@ -93,18 +86,14 @@ public class StoreTests
         Assert.Equal(credit + 440, player.Credit);
         Assert.Equal(player.Credit, g.gl.User.credit);
         Assert.All(store.buttonBuys, b => Assert.True(b.enabled));
-    }
 
-    [Fact]
-    public void ReceiptTheServerCannotCheckIsRetriedThreeTimesThenMessage184()
-    {
-        InAppVC store = OpenStore();
-        int credit = player.Credit;
-
+        // A receipt the server cannot check is tried three times more, then message 184.
+        game.Find<MessageVC>().OnClose();
+        game.MarkRequests();
+        credit = player.Credit;
         AndroidJavaObject.SucceedNextPurchase("sig-2` data-2` someone-else");
         store.OnBuyCredit(0);
-        WaitForMessage(184);
-
+        game.WaitForMessage(184);
         Assert.Equal(4, game.Requests.Count(r => r.StartsWith("in_app/verify_receipt_android.php")));
         Assert.Equal(credit, player.Credit);
         Assert.All(store.buttonBuys, b => Assert.True(b.enabled));
@@ -124,8 +113,8 @@ public class StoreTests
         store.OnMinus();
         Assert.Equal("4", store.textExchangeCredits.text);
         store.OnExchange();
-        WaitForMessage(181).buttonOk.onClick.Invoke();
-        WaitForMessage(180);
+        game.WaitForMessage(181).buttonOk.onClick.Invoke();
+        game.WaitForMessage(180);
         Engine.Run(1);
 
         Assert.Contains(game.Requests, r => r.StartsWith("in_app/exchange_credit.php` ") && r.Split("` ")[2] == "4");

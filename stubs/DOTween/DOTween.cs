@@ -18,15 +18,6 @@ namespace DG.Tweening
             return sequence;
         }
 
-        public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
-        {
-            return Play(null, () =>
-            {
-                float start = getter();
-                return t => setter(start + (endValue - start) * t);
-            }, duration);
-        }
-
         public static Tweener To(DOGetter<int> getter, DOSetter<int> setter, int endValue, float duration)
         {
             return Play(null, () =>

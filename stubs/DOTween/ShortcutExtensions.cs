@@ -15,7 +15,7 @@ namespace DG.Tweening
             }, duration);
         }
 
-        public static Tweener DOMoveY(this Transform target, float endValue, float duration, bool snapping = false)
+        public static Tweener DOMoveY(this Transform target, float endValue, float duration)
         {
             return DOTween.Play(target, () =>
             {
@@ -57,8 +57,8 @@ namespace DG.Tweening
             }, duration);
         }
 
-        // Each angle turns the short way round, as RotateMode.Fast does.
-        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast)
+        // Each angle turns the short way round, as DOTween's default RotateMode.Fast does.
+        public static Tweener DORotate(this Transform target, Vector3 endValue, float duration)
         {
             return DOTween.Play(target, () =>
             {
@@ -96,7 +96,7 @@ namespace DG.Tweening
             }, duration);
         }
 
-        public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
+        public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration)
         {
             return DOTween.Play(target, () =>
             {
@@ -123,7 +123,7 @@ namespace DG.Tweening
             }, duration);
         }
 
-        public static Tweener DOSizeDelta(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
+        public static Tweener DOSizeDelta(this RectTransform target, Vector2 endValue, float duration)
         {
             return DOTween.Play(target, () =>
             {

@@ -5,16 +5,12 @@ namespace MirzaBeig.VFX
 {
     public class ParticleSystems : MonoBehaviour
     {
-        public bool isPlaying { get; private set; }
-
         public void play()
         {
-            isPlaying = true;
         }
 
         public void stop()
         {
-            isPlaying = false;
         }
     }
 }

@@ -22,7 +22,8 @@ namespace Server
         public string VersionOverride { get; set; }
 
         /// <summary>
-        /// Each request received, as "php path` decoded body". A copy, taken under a lock.
+        /// Each request received, as "php path` decoded body". A copy, taken under the lock that
+        /// each request is answered under.
         /// </summary>
         public List<string> Requests
         {
@@ -89,7 +90,7 @@ namespace Server
                 {
                     return;
                 }
-                ThreadPool.QueueUserWorkItem(_ => Answer(context));
+                Answer(context);
             }
         }
 
@@ -112,8 +113,8 @@ namespace Server
                 lock (requests)
                 {
                     requests.Add(path + "` " + body);
+                    reply = Handle(path, body);
                 }
-                reply = Handle(path, body);
             }
             catch (Exception e)
             {
@@ -165,11 +166,7 @@ namespace Server
             {
                 return "unknown_request";
             }
-            string[] fields = body.Length == 0 ? new string[0] : body.Split(new string[] { "` " }, StringSplitOptions.None);
-            lock (World)
-            {
-                return handler(fields);
-            }
+            return handler(body.Length == 0 ? new string[0] : body.Split(new string[] { "` " }, StringSplitOptions.None));
         }
     }
 }

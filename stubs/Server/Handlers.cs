@@ -43,22 +43,94 @@ namespace Server
             return World.L(s);
         }
 
-        protected static float F(string s)
-        {
-            return World.F(s);
-        }
-
         /// <summary>
         /// Joins the reply fields with "` ".
         /// </summary>
         protected static string Reply(params object[] fields)
         {
-            Reply r = new Reply();
-            foreach (object o in fields)
+            return new Reply().AddAll(fields).ToString();
+        }
+
+        /// <summary>
+        /// Credit gained (or spent, when negative) counts as free credit too, as the client counts
+        /// it; free credit is not left below zero.
+        /// </summary>
+        protected static void AddCredit(Player p, int credit)
+        {
+            p.Credit += credit;
+            p.RewardCredit = Math.Max(0, p.RewardCredit + credit);
+        }
+
+        /// <summary>
+        /// The standing bids on a used ship (a cancelled bid keeps its row at price 0).
+        /// </summary>
+        protected List<UsedShipBid> BidsOn(int ship_idx)
+        {
+            return world.UsedShipBids.FindAll(b => b.ShipIdx == ship_idx && b.Price > 0);
+        }
+
+        protected int AverageBid(int ship_idx)
+        {
+            List<UsedShipBid> bids = BidsOn(ship_idx);
+            long sum = 0;
+            bids.ForEach(b => sum += b.Price);
+            return bids.Count == 0 ? 0 : (int)(sum / bids.Count);
+        }
+
+        protected void AddAlarms(Reply r)
+        {
+            r.Add(world.Alarms.Count);
+            foreach (Alarm a in world.Alarms)
             {
-                r.Add(o);
+                r.AddAll(a.Idx, a.Msg, a.Arg0, a.Arg1, a.Arg2, a.Date);
             }
-            return r.ToString();
+        }
+
+        /// <summary>
+        /// The player's own long-term contracts passed to the alliance: their count and indexes.
+        /// </summary>
+        protected void AddPassedContracts(Reply r, Player p)
+        {
+            List<LongContract> passed = world.LongContracts.FindAll(c => c.UserIdx == p.UserIdx && c.AllianceId > 0);
+            r.Add(passed.Count);
+            foreach (LongContract c in passed)
+            {
+                r.Add(c.Idx);
+            }
+        }
+
+        /// <summary>
+        /// The alliance's running contracts (at most 2); in the player's own alliance with the
+        /// player's contract index, share of the weight and hold.
+        /// </summary>
+        protected static void AddRunningContracts(Reply r, Alliance a, Player p, bool own)
+        {
+            List<AllianceContract> running = a == null ? new List<AllianceContract>() : a.Contracts.FindAll(c => c.Status == 2);
+            if (running.Count > 2)
+            {
+                running.RemoveRange(2, running.Count - 2);
+            }
+            AllianceMember me = own && a != null ? a.Members.Find(m => m.UserIdx == p.UserIdx) : null;
+            r.Add(running.Count);
+            foreach (AllianceContract c in running)
+            {
+                r.AddAll(c.Idx, c.From, c.To, c.Item, c.Status, c.Period, c.Weight, c.Fare, c.StartTime, c.CompleteWeight);
+                AddShare(r, own ? c : null, me);
+            }
+        }
+
+        /// <summary>
+        /// The player's part of an alliance contract: its own contract index (0 for none), the
+        /// member's share of the weight and its hold.
+        /// </summary>
+        protected static void AddShare(Reply r, AllianceContract c, AllianceMember me)
+        {
+            r.AddAll(c == null ? 0 : UserAllianceContractIdx(c), me == null ? 0 : me.CompleteWeight / 2, me == null ? 0 : me.Hold);
+        }
+
+        protected static int UserAllianceContractIdx(AllianceContract c)
+        {
+            return 500000 + c.Idx;
         }
     }
 
@@ -93,11 +165,6 @@ namespace Server
                 Add(o);
             }
             return this;
-        }
-
-        public int Count
-        {
-            get { return fields.Count; }
         }
 
         public override string ToString()

@@ -49,33 +49,6 @@ namespace Server
             {
                 p.AllianceId = alliance_id;
             }
-            Company c = world.Companies.Find(x => x.UserIdx == user_idx);
-            if (c != null)
-            {
-                c.AllianceId = alliance_id;
-            }
-        }
-
-        private long ValueOf(int user_idx)
-        {
-            Player p = world.Players.Find(x => x.UserIdx == user_idx);
-            if (p != null)
-            {
-                return p.Value;
-            }
-            Company c = world.Companies.Find(x => x.UserIdx == user_idx);
-            return c == null ? 0 : c.Value;
-        }
-
-        private int LicenseOf(int user_idx)
-        {
-            Player p = world.Players.Find(x => x.UserIdx == user_idx);
-            if (p != null)
-            {
-                return p.License;
-            }
-            Company c = world.Companies.Find(x => x.UserIdx == user_idx);
-            return c == null ? 1 : c.License;
         }
 
         // CurrentTime` UserID` Passwd
@@ -90,7 +63,7 @@ namespace Server
             foreach (Alliance a in world.Alliances)
             {
                 int members = a.Members.FindAll(m => m.Accepted > 0).Count;
-                r.AddAll(a.Id, a.Name, a.MasterIdx, world.CompanyOf(a.MasterIdx)[0], members, a.Language, a.Level, members);
+                r.AddAll(a.Id, a.Name, a.MasterIdx, world.CompanyOf(a.MasterIdx).Nickname, members, a.Language, a.Level, members);
             }
             r.Add("get_alliance_list_ok");
             return r.ToString();
@@ -114,23 +87,11 @@ namespace Server
             r.Add(a.Members.Count);
             foreach (AllianceMember m in a.Members)
             {
-                string[] names = world.CompanyOf(m.UserIdx);
-                r.AddAll(m.UserIdx, world.Setting("channel_num"), names[0], names[1], ValueOf(m.UserIdx), p.CurrentTime, m.Accepted,
-                    world.Ships.FindAll(s => s.OwnerIdx == m.UserIdx).Count, LicenseOf(m.UserIdx), World.Clock("now"), 1, 0);
+                Company c = world.CompanyOf(m.UserIdx);
+                r.AddAll(m.UserIdx, world.Setting("channel_num"), c.Nickname, c.CompanyName, c.Value, p.CurrentTime, m.Accepted,
+                    world.Ships.FindAll(s => s.OwnerIdx == m.UserIdx).Count, c.License, World.Clock("now"), 1, 0);
             }
-            bool own = p.AllianceId == a.Id;
-            List<AllianceContract> running = a.Contracts.FindAll(c => c.Status == 2);
-            if (running.Count > 2)
-            {
-                running.RemoveRange(2, running.Count - 2);
-            }
-            AllianceMember me = a.Members.Find(m => m.UserIdx == p.UserIdx);
-            r.Add(running.Count);
-            foreach (AllianceContract c in running)
-            {
-                r.AddAll(c.Idx, c.From, c.To, c.Item, c.Status, c.Period, c.Weight, c.Fare, c.StartTime, c.CompleteWeight);
-                r.AddAll(own ? LoginHandlers.UserAllianceContractIdx(c) : 0, own && me != null ? me.CompleteWeight / 2 : 0, own && me != null ? me.Hold : 0);
-            }
+            AddRunningContracts(r, a, p, p.AllianceId == a.Id);
             List<LongContract> passed = world.LongContracts.FindAll(c => c.AllianceId == a.Id);
             r.Add(passed.Count);
             foreach (LongContract c in passed)
@@ -162,8 +123,7 @@ namespace Server
             {
                 return "not_enough_credit";
             }
-            p.Credit -= credit;
-            p.RewardCredit = Math.Max(0, Math.Min(p.RewardCredit, p.Credit));
+            AddCredit(p, -credit);
             Alliance a = new Alliance { Id = world.NewId(), Name = f[1], MasterIdx = p.UserIdx, Language = p.Language, Level = 1, Notice = string.Empty };
             a.Members.Add(new AllianceMember { UserIdx = p.UserIdx, Accepted = 1 });
             world.Alliances.Add(a);
@@ -238,12 +198,10 @@ namespace Server
                 }
             }
             p.AllianceId = 0;
-            List<LongContract> kept = world.LongContracts.FindAll(c => c.UserIdx == p.UserIdx && c.AllianceId > 0);
             Reply r = new Reply();
-            r.Add(kept.Count);
-            foreach (LongContract c in kept)
+            AddPassedContracts(r, p);
+            foreach (LongContract c in world.LongContracts.FindAll(x => x.UserIdx == p.UserIdx))
             {
-                r.Add(c.Idx);
                 c.AllianceId = 0;
             }
             r.Add("withdraw_alliance_ok");
@@ -342,8 +300,8 @@ namespace Server
             r.Add(a.Posts.Count);
             foreach (AlliancePost post in a.Posts)
             {
-                string[] names = world.CompanyOf(post.UserIdx);
-                r.AddAll(post.Idx, post.UserIdx, names[0], names[1], post.Memo, post.Date, post.Type);
+                Company c = world.CompanyOf(post.UserIdx);
+                r.AddAll(post.Idx, post.UserIdx, c.Nickname, c.CompanyName, post.Memo, post.Date, post.Type);
             }
             r.Add("get_alliance_board_ok");
             return r.ToString();
@@ -411,7 +369,7 @@ namespace Server
             AllianceContract c1 = new AllianceContract { Idx = pair.Idx + 1, From = pair.To, To = pair.From, Item = pair.Item[1], Status = 2, Period = pair.Period, Weight = pair.Weight[1], Fare = pair.Fare[1], StartTime = start };
             a.Contracts.Add(c0);
             a.Contracts.Add(c1);
-            return Reply(LoginHandlers.UserAllianceContractIdx(c0), LoginHandlers.UserAllianceContractIdx(c1), "select_alliance_contract_ok");
+            return Reply(UserAllianceContractIdx(c0), UserAllianceContractIdx(c1), "select_alliance_contract_ok");
         }
 
         // CurrentTime` UserID` Passwd
@@ -441,13 +399,13 @@ namespace Server
                 r.AddAll(c.Idx, c.From, c.To, c.Item, c.Status, c.Period, c.Weight, c.Fare, c.StartTime, c.CompleteWeight, c.CompleteWeight / 10, 1);
                 if (slot < 2)
                 {
-                    r.AddAll(LoginHandlers.UserAllianceContractIdx(c), me == null ? 0 : me.CompleteWeight / 2, me == null ? 0 : me.Hold);
+                    AddShare(r, c, me);
                 }
                 List<AllianceMember> members = a.Members.FindAll(m => m.Accepted > 0);
                 r.Add(members.Count);
                 foreach (AllianceMember m in members)
                 {
-                    r.AddAll(m.UserIdx, m.CompleteWeight / 2, world.CompanyOf(m.UserIdx)[1]);
+                    r.AddAll(m.UserIdx, m.CompleteWeight / 2, world.CompanyOf(m.UserIdx).CompanyName);
                 }
             }
             r.Add("get_alliance_contract_detail_ok");
@@ -467,7 +425,7 @@ namespace Server
             r.Add(passed.Count);
             foreach (LongContract c in passed)
             {
-                r.AddAll(c.Idx, c.UserIdx, c.From, c.To, c.Item, c.Period, c.WeightYear, c.FareYear, c.EarnExperience, world.CompanyOf(c.UserIdx)[1]);
+                r.AddAll(c.Idx, c.UserIdx, c.From, c.To, c.Item, c.Period, c.WeightYear, c.FareYear, c.EarnExperience, world.CompanyOf(c.UserIdx).CompanyName);
             }
             r.Add("get_transfer_contract_ok");
             return r.ToString();
@@ -547,13 +505,8 @@ namespace Server
             {
                 return "not_alliance_member";
             }
-            List<LongContract> passed = world.LongContracts.FindAll(c => c.UserIdx == p.UserIdx && c.AllianceId > 0);
             Reply r = new Reply();
-            r.Add(passed.Count);
-            foreach (LongContract c in passed)
-            {
-                r.Add(c.Idx);
-            }
+            AddPassedContracts(r, p);
             r.Add("check_transfer_contract_ok");
             return r.ToString();
         }

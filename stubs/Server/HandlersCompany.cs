@@ -1,4 +1,4 @@
-// Stand-in for the game server's company, info, message and in-app php scripts.
+// Stand-in for the game server's company, info, message, in-app and leave-channel php scripts.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -59,17 +59,8 @@ namespace Server
             Reply r = new Reply();
             r.AddAll(World.Now(), world.Setting("channel_proceed_time"), p.NewMail, a != null && a.Posts.Count > 0);
             r.AddAll(server.VersionOverride ?? world.Setting("version"), world.Setting("maintenance_time"), a != null ? a.Level : 0);
-            List<LongContract> passed = world.LongContracts.FindAll(c => c.UserIdx == p.UserIdx && c.AllianceId > 0);
-            r.Add(passed.Count);
-            foreach (LongContract c in passed)
-            {
-                r.Add(c.Idx);
-            }
-            r.Add(world.Alarms.Count);
-            foreach (Alarm al in world.Alarms)
-            {
-                r.AddAll(al.Idx, al.Msg, al.Arg0, al.Arg1, al.Arg2, al.Date);
-            }
+            AddPassedContracts(r, p);
+            AddAlarms(r);
             r.Add("check_message_ok");
             return r.ToString();
         }
@@ -144,8 +135,7 @@ namespace Server
                 return "no_userid";
             }
             p.License = I(f[1]);
-            p.Credit += (int)world.SettingLong("GetLicenseCredit");
-            p.RewardCredit += (int)world.SettingLong("GetLicenseCredit");
+            AddCredit(p, (int)world.SettingLong("GetLicenseCredit"));
             return Reply(p.License, "update_license_ok");
         }
 
@@ -158,8 +148,7 @@ namespace Server
                 return "no_userid";
             }
             p.TrustReward++;
-            p.Credit += (int)world.SettingLong("TrustRewardcredit");
-            p.RewardCredit += (int)world.SettingLong("TrustRewardcredit");
+            AddCredit(p, (int)world.SettingLong("TrustRewardcredit"));
             return Reply(p.TrustReward, "get_trust_reward_ok");
         }
 
@@ -282,14 +271,7 @@ namespace Server
                 return "no_userid";
             }
             List<Company> all = new List<Company>(world.Companies);
-            foreach (Player q in world.Players)
-            {
-                if (q.HasCompany)
-                {
-                    List<Ship> ships = world.Ships.FindAll(s => s.OwnerIdx == q.UserIdx);
-                    all.Add(new Company { UserIdx = q.UserIdx, Nickname = q.Nickname, CompanyName = q.CompanyName, Value = q.Value, Ships = ships.Count, Traffic = q.TotalVolume, TotalTons = ships.Sum(s => (long)s.Dwt), Star = q.Star });
-                }
-            }
+            all.AddRange(world.Players.Where(q => q.HasCompany).Select(q => world.CompanyOf(q.UserIdx)));
             List<Company> by_value = new List<Company>(all);
             by_value.Sort((a, b) => b.Value.CompareTo(a.Value));
             List<Company> by_traffic = new List<Company>(all);
@@ -328,8 +310,8 @@ namespace Server
             r.Add(mails.Count);
             foreach (Mail m in mails)
             {
-                string[] sender = world.CompanyOf(m.SenderIdx);
-                r.AddAll(m.Idx, m.SenderIdx, sender[0], sender[1], m.Date, m.Message);
+                Company sender = world.CompanyOf(m.SenderIdx);
+                r.AddAll(m.Idx, m.SenderIdx, sender.Nickname, sender.CompanyName, m.Date, m.Message);
             }
             r.Add("get_mail_list_ok");
             return r.ToString();

@@ -1,4 +1,4 @@
-// Stand-in for the game server's login and account php scripts.
+// Stand-in for the game server's login, account, new-company and renaming php scripts.
 using System;
 using System.Collections.Generic;
 
@@ -204,7 +204,7 @@ namespace Server
         private string ChangeShipName(string[] f)
         {
             Player p = PlayerOf(f);
-            Ship s = p == null ? null : world.Ships.Find(x => x.OwnerIdx == p.UserIdx && x.Idx == I(f[1]));
+            Ship s = p == null ? null : world.FindShip(p.UserIdx, I(f[1]));
             if (s == null)
             {
                 return "no_ship";
@@ -305,8 +305,7 @@ namespace Server
             r.Add("load_ok");
             if (p.LoginBonus)
             {
-                p.Credit += (int)world.SettingLong("LoginBonusCredit");
-                p.RewardCredit += (int)world.SettingLong("LoginBonusCredit");
+                AddCredit(p, (int)world.SettingLong("LoginBonusCredit"));
                 p.LoginBonus = false;
             }
             ApplyDailyBonus(p);
@@ -344,38 +343,8 @@ namespace Server
             {
                 rest.AddAll(c.Idx, c.From, c.To, c.Item, c.Status, c.Period, c.WeightYear, c.FareYear, c.ContractTime, c.StartTime, c.CurrentPeriod, c.ShipmentWeight, c.CompleteWeight, c.EarnExperience, c.Hold, c.AllianceId, c.TransferCnt);
             }
-            AddAllianceContracts(rest, p);
+            AddRunningContracts(rest, p.AllianceId > 0 ? world.FindAlliance(p.AllianceId) : null, p, true);
             return route.Length > 0 ? r + "` " + route + "` " + rest + "` load_ok" : r + "` " + rest + "` load_ok";
-        }
-
-        /// <summary>
-        /// The alliance contracts the player takes part in (at most 2), with the player's share.
-        /// </summary>
-        public static void AddAllianceContracts(Reply r, Player p, World world)
-        {
-            Alliance a = p.AllianceId > 0 ? world.FindAlliance(p.AllianceId) : null;
-            List<AllianceContract> list = a == null ? new List<AllianceContract>() : a.Contracts.FindAll(c => c.Status == 2);
-            if (list.Count > 2)
-            {
-                list.RemoveRange(2, list.Count - 2);
-            }
-            AllianceMember me = a == null ? null : a.Members.Find(m => m.UserIdx == p.UserIdx);
-            r.Add(list.Count);
-            foreach (AllianceContract c in list)
-            {
-                r.AddAll(c.Idx, c.From, c.To, c.Item, c.Status, c.Period, c.Weight, c.Fare, c.StartTime, c.CompleteWeight);
-                r.AddAll(UserAllianceContractIdx(c), me == null ? 0 : me.CompleteWeight / 2, me == null ? 0 : me.Hold);
-            }
-        }
-
-        private void AddAllianceContracts(Reply r, Player p)
-        {
-            AddAllianceContracts(r, p, world);
-        }
-
-        public static int UserAllianceContractIdx(AllianceContract c)
-        {
-            return 500000 + c.Idx;
         }
 
         /// <summary>
@@ -411,7 +380,7 @@ namespace Server
             return route_block;
         }
 
-        public static List<float[]> Route(PortState pa, PortState pb)
+        private static List<float[]> Route(PortState pa, PortState pb)
         {
             float ax = pa.X, bx = pb.X;
             float best = Length(ax, pa.Z, bx, pb.Z);
@@ -441,7 +410,7 @@ namespace Server
             return (float)Math.Sqrt((x0 - x1) * (x0 - x1) + (z0 - z1) * (z0 - z1));
         }
 
-        public static int RouteDistance(List<float[]> line)
+        private static int RouteDistance(List<float[]> line)
         {
             float distance = 0;
             for (int i = 0; i < line.Count - 1; i++)
@@ -506,17 +475,14 @@ namespace Server
                     r.AddAll(b.ShipIdx, 0, 0, 0, b.Price, 0, p.CurrentTime, b.Win, string.Empty, 0, 0, 0, 0);
                     continue;
                 }
-                int count = world.UsedShipBids.FindAll(x => x.ShipIdx == b.ShipIdx && x.Price > 0).Count;
-                long sum = 0;
-                world.UsedShipBids.FindAll(x => x.ShipIdx == b.ShipIdx && x.Price > 0).ForEach(x => sum += x.Price);
-                Company c = world.Companies.Find(x => x.UserIdx == s.OwnerIdx);
-                r.AddAll(s.Idx, s.Model, s.Value, s.IntLifetime, b.Price, s.BidEndTime, 0, b.Win, world.CompanyOf(s.OwnerIdx)[1], c == null ? 0 : c.Color0, c == null ? 0 : c.Color1, count == 0 ? 0 : sum / count, count);
+                Company c = world.CompanyOf(s.OwnerIdx);
+                r.AddAll(s.Idx, s.Model, s.Value, s.IntLifetime, b.Price, s.BidEndTime, 0, b.Win, c.CompanyName, c.Color0, c.Color1, AverageBid(s.Idx), BidsOn(s.Idx).Count);
             }
             r.Add("load_ok");
             return r.ToString();
         }
 
-        public static void AddShip(Reply r, Ship s)
+        private static void AddShip(Reply r, Ship s)
         {
             r.AddAll(s.DbIdx, s.Idx, s.Model, s.Name, s.Value, s.IntLifetime, s.IntLifetime, s.Dwt, s.RegularSpeed, s.IntFuelConsumption, s.Upgrade, s.Status, s.RegularOperation);
             for (int k = 0; k < 6; k++)
@@ -618,11 +584,7 @@ namespace Server
             {
                 r.AddAll(n.Msg, n.Arg0, n.Arg1, n.Arg2, n.Arg3, n.Date, n.PortNum);
             }
-            r.Add(world.Alarms.Count);
-            foreach (Alarm a in world.Alarms)
-            {
-                r.AddAll(a.Idx, a.Msg, a.Arg0, a.Arg1, a.Arg2, a.Date);
-            }
+            AddAlarms(r);
             r.Add(world.Notices.Count);
             foreach (Notice n in world.Notices)
             {
@@ -659,8 +621,7 @@ namespace Server
             {
                 return "no_userid";
             }
-            p.Credit -= (int)world.SettingLong("DailyBonusTryAgainCredit");
-            p.RewardCredit = Math.Max(0, p.RewardCredit - (int)world.SettingLong("DailyBonusTryAgainCredit"));
+            AddCredit(p, -(int)world.SettingLong("DailyBonusTryAgainCredit"));
             p.DailyBonusType = 1;
             p.DailyBonusAmount = 1000000;
             string reply = Reply(p.DailyBonusType, p.DailyBonusAmount, "retry_daily_bonus_ok");

@@ -77,6 +77,16 @@ namespace Server
             return world.Offers.Find(o => o.Idx == idx && !o.Closed && o.BidEndTime * 100 > World.Now());
         }
 
+        /// <summary>
+        /// The player's bid on the offer, in place of an earlier one.
+        /// </summary>
+        private void PlaceBid(Player p, ContractOffer o, int price)
+        {
+            world.Bids.RemoveAll(b => b.UserIdx == p.UserIdx && b.ContractIdx == o.Idx);
+            world.Bids.Add(new ContractBid { UserIdx = p.UserIdx, ContractIdx = o.Idx, Price = price });
+            o.BidCount++;
+        }
+
         private static void AddOffer(Reply r, ContractOffer o)
         {
             r.AddAll(o.Item, o.To, o.Idx, o.Period, o.WeightYear, o.MaxBidPrice, o.BidEndTime, o.WinCompanyNum, o.BidCount, o.EarnExperience);
@@ -95,7 +105,7 @@ namespace Server
             PortState s = world.Ports[port];
             Reply r = new Reply();
             r.AddAll(World.Now(), world.Setting("channel_proceed_time"));
-            r.AddAll(s.Value, s.OwnerIdx, world.CompanyOf(s.OwnerIdx)[1]);
+            r.AddAll(s.Value, s.OwnerIdx, world.CompanyOf(s.OwnerIdx).CompanyName);
             for (int k = 0; k < 4; k++)
             {
                 r.Add(s.Pier[k]);
@@ -127,8 +137,8 @@ namespace Server
                     && world.Models[x.Model].Type - (world.Models[x.Model].Type >= 3 ? 1 : 0) == k);
                 if (rival != null)
                 {
-                    Company c = world.Companies.Find(x => x.UserIdx == rival.OwnerIdx);
-                    r.AddAll(rival.Model, rival.Name, world.CompanyOf(rival.OwnerIdx)[1], c == null ? 0 : c.Color0, c == null ? 0 : c.Color1);
+                    Company c = world.CompanyOf(rival.OwnerIdx);
+                    r.AddAll(rival.Model, rival.Name, c.CompanyName, c.Color0, c.Color1);
                 }
                 else
                 {
@@ -233,8 +243,7 @@ namespace Server
             {
                 b.FuelTank = 1;
             }
-            p.Credit -= credit;
-            p.RewardCredit = Math.Max(0, p.RewardCredit - credit);
+            AddCredit(p, -credit);
             return Reply(credit, "build_facility_ok");
         }
 
@@ -293,8 +302,7 @@ namespace Server
             }
             int credit = (int)world.SettingLong("BuyPortCredit");
             world.Ports[I(f[1])].OwnerIdx = p.UserIdx;
-            p.Credit -= credit;
-            p.RewardCredit = Math.Max(0, p.RewardCredit - credit);
+            AddCredit(p, -credit);
             return Reply(credit, "buy_port_ok");
         }
 
@@ -342,9 +350,7 @@ namespace Server
             {
                 return "cancelled_bid";
             }
-            world.Bids.RemoveAll(b => b.UserIdx == p.UserIdx && b.ContractIdx == o.Idx);
-            world.Bids.Add(new ContractBid { UserIdx = p.UserIdx, ContractIdx = o.Idx, Price = I(f[2]) });
-            o.BidCount++;
+            PlaceBid(p, o, I(f[2]));
             return "bid_contract_ok";
         }
 
@@ -389,11 +395,8 @@ namespace Server
                 return "already_finished";
             }
             int credit = (int)world.SettingLong("SpecialBidCredit");
-            p.Credit -= credit;
-            p.RewardCredit = Math.Max(0, Math.Min(p.RewardCredit, p.Credit));
-            world.Bids.RemoveAll(b => b.UserIdx == p.UserIdx && b.ContractIdx == o.Idx);
-            world.Bids.Add(new ContractBid { UserIdx = p.UserIdx, ContractIdx = o.Idx, Price = o.MaxBidPrice });
-            o.BidCount++;
+            AddCredit(p, -credit);
+            PlaceBid(p, o, o.MaxBidPrice);
             return Reply(p.Credit, o.MaxBidPrice, p.RewardCredit, "bid_contract_special_ok");
         }
 
@@ -428,7 +431,7 @@ namespace Server
             bids.Sort((a, b) => a.Price.CompareTo(b.Price));
             foreach (ContractBid b in bids)
             {
-                names.Add(world.CompanyOf(b.UserIdx)[1]);
+                names.Add(world.CompanyOf(b.UserIdx).CompanyName);
                 prices.Add(b.Price);
             }
             foreach (Company c in world.Companies)
@@ -503,8 +506,7 @@ namespace Server
                 return "not_exist_contract";
             }
             int credit = (int)world.SettingLong("LongContractCancelCredit");
-            p.Credit -= credit;
-            p.RewardCredit = Math.Max(0, Math.Min(p.RewardCredit, p.Credit));
+            AddCredit(p, -credit);
             world.LongContracts.Remove(c);
             return Reply(credit, "cancel_long_term_contract_ok");
         }
@@ -519,8 +521,7 @@ namespace Server
                 return "not_exist_contract";
             }
             int credit = (int)world.SettingLong("LongContractTimeAddCredit");
-            p.Credit -= credit;
-            p.RewardCredit = Math.Max(0, Math.Min(p.RewardCredit, p.Credit));
+            AddCredit(p, -credit);
             if (c.Status == 0)
             {
                 c.ContractTime = World.AddDays(c.ContractTime, 15);

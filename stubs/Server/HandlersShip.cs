@@ -44,32 +44,6 @@ namespace Server
             return world.Ships.FindAll(s => s.Status == 6);
         }
 
-        private int AverageBid(int ship_idx)
-        {
-            List<UsedShipBid> bids = world.UsedShipBids.FindAll(b => b.ShipIdx == ship_idx && b.Price > 0);
-            if (bids.Count == 0)
-            {
-                return 0;
-            }
-            long sum = 0;
-            foreach (UsedShipBid b in bids)
-            {
-                sum += b.Price;
-            }
-            return (int)(sum / bids.Count);
-        }
-
-        private int[] ColoursOf(int user_idx)
-        {
-            Player p = world.Players.Find(x => x.UserIdx == user_idx);
-            if (p != null)
-            {
-                return new int[] { p.Color0, p.Color1 };
-            }
-            Company c = world.Companies.Find(x => x.UserIdx == user_idx);
-            return c == null ? new int[] { 0, 0 } : new int[] { c.Color0, c.Color1 };
-        }
-
         // RID` CurrentTime` UserID` Passwd
         private string GetShipyardData(string[] f)
         {
@@ -126,7 +100,7 @@ namespace Server
 
             p.Cash -= cost;
             p.Value += m.Price - cost;
-            p.Credit -= used_credit;
+            AddCredit(p, -used_credit);
             if (coupon)
             {
                 p.CouponShip--;
@@ -146,8 +120,7 @@ namespace Server
             long refund = world.Models[s.Model].Price;
             world.Ships.Remove(s);
             p.Cash += refund;
-            p.Credit -= (int)world.SettingLong("CancelOrderShipCredit");
-            p.RewardCredit = Math.Max(0, p.RewardCredit - (int)world.SettingLong("CancelOrderShipCredit"));
+            AddCredit(p, -(int)world.SettingLong("CancelOrderShipCredit"));
             return Reply(refund, 0, "cancel_order_ship_ok");
         }
 
@@ -180,9 +153,8 @@ namespace Server
             r.Add(ships.Count);
             foreach (Ship s in ships)
             {
-                int[] colours = ColoursOf(s.OwnerIdx);
-                r.AddAll(s.Model, s.Idx, s.OwnerIdx, world.CompanyOf(s.OwnerIdx)[1], s.IntLifetime, s.Value, colours[0], colours[1], AverageBid(s.Idx), s.BidEndTime,
-                    world.UsedShipBids.FindAll(b => b.ShipIdx == s.Idx && b.Price > 0).Count);
+                Company c = world.CompanyOf(s.OwnerIdx);
+                r.AddAll(s.Model, s.Idx, s.OwnerIdx, c.CompanyName, s.IntLifetime, s.Value, c.Color0, c.Color1, AverageBid(s.Idx), s.BidEndTime, BidsOn(s.Idx).Count);
             }
             r.Add("get_used_ship_ok");
             return r.ToString();
@@ -297,9 +269,8 @@ namespace Server
             int id = I(f[1]);
             bool owner = I(f[2]) == 1;
             Ship s = owner ? world.Ships.Find(x => x.OwnerIdx == p.UserIdx && x.DbIdx == id) : world.Ships.Find(x => x.Idx == id);
-            List<UsedShipBid> bids = s == null ? new List<UsedShipBid>() : world.UsedShipBids.FindAll(b => b.ShipIdx == s.Idx && b.Price > 0);
+            List<UsedShipBid> bids = s == null ? new List<UsedShipBid>() : BidsOn(s.Idx);
             bids.Sort((a, b) => b.Price.CompareTo(a.Price));
-            string winner;
             int winner_price;
             int winner_idx;
             if (bids.Count > 0)
@@ -312,7 +283,7 @@ namespace Server
                 winner_idx = world.Companies.Count > 0 ? world.Companies[0].UserIdx : 0;
                 winner_price = s == null ? 0 : s.Value;
             }
-            winner = world.CompanyOf(winner_idx)[1];
+            string winner = world.CompanyOf(winner_idx).CompanyName;
             if (owner)
             {
                 if (s == null)
@@ -341,7 +312,7 @@ namespace Server
                 s.Status = 7;
                 s.Speed = 3;
                 s.BidEndTime = 0;
-                p.Credit -= (int)world.SettingLong("BiddingUsedShipCredit");
+                AddCredit(p, -(int)world.SettingLong("BiddingUsedShipCredit"));
                 r.AddAll(s.DbIdx, s.Idx, s.Model, s.Name, s.IntLifetime, s.Value, s.Dwt, s.RegularSpeed, s.IntFuelConsumption, s.Status, s.Speed, s.IntFuelLevel, s.IntMaintenance);
             }
             else if (mine != null)
@@ -557,8 +528,7 @@ namespace Server
             }
             int idx = I(f[2]);
             int credit = world.Models[s.Model].UpgradeCredit;
-            p.Credit -= credit;
-            p.RewardCredit = Math.Min(p.RewardCredit, p.Credit);
+            AddCredit(p, -credit);
             s.Upgrade += (int)Math.Pow(10, idx);
             if (idx == 0)
             {

@@ -156,8 +156,6 @@ namespace Server
         public int License;
         public int Color0;
         public int Color1;
-        public int AllianceId;
-        public int Language;
     }
 
     public class PortState
@@ -344,12 +342,14 @@ namespace Server
 
     /// <summary>
     /// The server's world. world.txt holds one record a line, fields separated by '|'; '#' starts a
-    /// comment line and blank lines are skipped. Records (field order as listed):
-    ///   set|Name|value                         a setting (version, times, costs: see Setting names in use)
+    /// comment line and blank lines are skipped. Server-clock times (yyyyMMddHHmm: bid_end_time,
+    /// acontract start_time, mail date, the channel_end_time setting) may be written relative to the
+    /// server's start as now, now+2d, now-3h, now+30m. Records (field order as listed):
+    ///   set|Name|value                         a setting (version, times, costs), by the name the handlers read
     ///   player|user_id|password|social_id|user_idx|nickname|company_name|cash|value|credit|reward_credit|
     ///         main_port|license|experience|trust|tutorial_done|current_time|play_mode|color0|color1|star|
     ///         paid_account|in_app_sum|trust_reward|coupon_ship|coupon_fuel|coupon_maintenance|rank|alliance_id
-    ///   company|user_idx|nickname|company_name|value|ships|traffic|total_tons|license|color0|color1|alliance_id|language
+    ///   company|user_idx|nickname|company_name|value|ships|traffic|total_tons|license|color0|color1
     ///   model|idx|type|class|price|dwt|speed|fuel_tank_t|fuel_t_per_day|daily_cost|entry_fee|docking_fee|
     ///         length|width|delivery_days|release_date|urgent_buy_credit|upgrade_credit
     ///   ship|owner_idx|db_idx|idx|model|name|status|regular_operation|port0..port5 (6 fields)|speed|
@@ -460,7 +460,7 @@ namespace Server
                             Company c = new Company();
                             c.UserIdx = I(f[k++]); c.Nickname = f[k++]; c.CompanyName = f[k++]; c.Value = L(f[k++]);
                             c.Ships = I(f[k++]); c.Traffic = L(f[k++]); c.TotalTons = L(f[k++]); c.License = I(f[k++]);
-                            c.Color0 = I(f[k++]); c.Color1 = I(f[k++]); c.AllianceId = I(f[k++]); c.Language = I(f[k++]);
+                            c.Color0 = I(f[k++]); c.Color1 = I(f[k++]);
                             w.Companies.Add(c);
                         }
                         break;
@@ -627,21 +627,24 @@ namespace Server
         }
 
         /// <summary>
-        /// Name and company of a user index, whether a player or a rival company.
+        /// The company of a user index: a rival company, or a player's company with its ships
+        /// counted from the world (an unknown index gives empty names).
         /// </summary>
-        public string[] CompanyOf(int user_idx)
+        public Company CompanyOf(int user_idx)
         {
             Player p = Players.Find(x => x.UserIdx == user_idx);
-            if (p != null)
+            if (p == null)
             {
-                return new string[] { p.Nickname, p.CompanyName };
+                return Companies.Find(x => x.UserIdx == user_idx) ?? new Company { UserIdx = user_idx, Nickname = string.Empty, CompanyName = string.Empty };
             }
-            Company c = Companies.Find(x => x.UserIdx == user_idx);
-            if (c != null)
+            List<Ship> ships = Ships.FindAll(s => s.OwnerIdx == user_idx);
+            long tons = 0;
+            ships.ForEach(s => tons += s.Dwt);
+            return new Company
             {
-                return new string[] { c.Nickname, c.CompanyName };
-            }
-            return new string[] { string.Empty, string.Empty };
+                UserIdx = user_idx, Nickname = p.Nickname, CompanyName = p.CompanyName, Value = p.Value, Ships = ships.Count, Traffic = p.TotalVolume,
+                TotalTons = tons, Star = p.Star, License = p.License, Color0 = p.Color0, Color1 = p.Color1
+            };
         }
 
         public int NewId()

@@ -24,7 +24,6 @@ namespace UnityEngine.UI
                 }
                 return m_Image;
             }
-            set { m_Image = value; }
         }
     }
 }

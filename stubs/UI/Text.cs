@@ -1,15 +1,16 @@
-// Stand-in for UnityEngine.UI's Text: keeps its text, alignment and font size; the preferred size is estimated from the text length.
+// Stand-in for UnityEngine.UI's Text: keeps its text and alignment; the preferred size is estimated from the text length.
 using System;
 
 namespace UnityEngine.UI
 {
     public class Text : Graphic
     {
+        // A character is taken as half the font size wide, a line as 1.2 times it high.
+        private const int FontSize = 14;
+
         public string text = "";
         public TextAnchor alignment;
-        public int fontSize = 14;
 
-        // A character is taken as half the font size wide, a line as 1.2 times it high.
         public float preferredWidth
         {
             get
@@ -19,7 +20,7 @@ namespace UnityEngine.UI
                 {
                     longest = Math.Max(longest, line.Length);
                 }
-                return longest * fontSize * 0.5f;
+                return longest * FontSize * 0.5f;
             }
         }
 
@@ -31,10 +32,10 @@ namespace UnityEngine.UI
                 int line_count = 0;
                 foreach (string line in Lines())
                 {
-                    float line_width = line.Length * fontSize * 0.5f;
+                    float line_width = line.Length * FontSize * 0.5f;
                     line_count += width > 0f ? Math.Max(1, (int)Math.Ceiling(line_width / width)) : 1;
                 }
-                return line_count * fontSize * 1.2f;
+                return line_count * FontSize * 1.2f;
             }
         }
 

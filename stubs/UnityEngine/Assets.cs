@@ -39,28 +39,13 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        private int m_Width;
-        private int m_Height;
-
         internal Texture()
         {
         }
 
-        public int width
-        {
-            get { return m_Width; }
-        }
+        public int width { get; internal set; }
 
-        public int height
-        {
-            get { return m_Height; }
-        }
-
-        internal void SetSize(int width, int height)
-        {
-            m_Width = width;
-            m_Height = height;
-        }
+        public int height { get; internal set; }
     }
 
     public sealed class Texture2D : Texture
@@ -71,7 +56,8 @@ namespace UnityEngine
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
-            SetSize(width, height);
+            this.width = width;
+            this.height = height;
         }
 
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
@@ -107,12 +93,14 @@ namespace UnityEngine
 
         public RenderTexture(int width, int height, int depth)
         {
-            SetSize(width, height);
+            this.width = width;
+            this.height = height;
         }
 
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
-            SetSize(width, height);
+            this.width = width;
+            this.height = height;
         }
     }
 
@@ -122,11 +110,6 @@ namespace UnityEngine
 
         internal Material()
         {
-        }
-
-        internal Material(string name)
-        {
-            this.name = name;
         }
 
         public Texture mainTexture;

@@ -26,12 +26,6 @@ namespace UnityEngine
             set { game_object.name = value; }
         }
 
-        public string tag
-        {
-            get { return game_object.tag; }
-            set { game_object.tag = value; }
-        }
-
         public bool CompareTag(string tag)
         {
             return game_object.CompareTag(tag);

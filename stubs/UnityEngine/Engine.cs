@@ -319,16 +319,24 @@ namespace UnityEngine
             go.components.Add(c);
             if (runLifecycle && go.activeInHierarchy)
             {
-                c.awoken = true;
-                Call(c, "Awake");
-                Behaviour b = c as Behaviour;
-                if (b != null && b.enabled && !b.enable_called && !b.destroyed && go.activeInHierarchy)
-                {
-                    b.enable_called = true;
-                    Call(b, "OnEnable");
-                }
+                AwakeAndEnable(c);
             }
             return c;
+        }
+
+        private static void AwakeAndEnable(Component c)
+        {
+            if (!c.awoken)
+            {
+                c.awoken = true;
+                Call(c, "Awake");
+            }
+            Behaviour b = c as Behaviour;
+            if (b != null && b.enabled && !b.enable_called && !b.destroyed && c.gameObject.activeInHierarchy)
+            {
+                b.enable_called = true;
+                Call(b, "OnEnable");
+            }
         }
 
         internal static void ActiveChanged(GameObject go, bool nowActive)
@@ -351,20 +359,9 @@ namespace UnityEngine
                 {
                     return;
                 }
-                if (c.destroyed || c is Transform)
+                if (!c.destroyed && !(c is Transform))
                 {
-                    continue;
-                }
-                if (!c.awoken)
-                {
-                    c.awoken = true;
-                    Call(c, "Awake");
-                }
-                Behaviour b = c as Behaviour;
-                if (b != null && b.enabled && !b.enable_called && !b.destroyed && go.activeInHierarchy)
-                {
-                    b.enable_called = true;
-                    Call(b, "OnEnable");
+                    AwakeAndEnable(c);
                 }
             }
             foreach (Transform child in go.transform.children.ToArray())

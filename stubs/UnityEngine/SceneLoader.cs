@@ -333,7 +333,7 @@ namespace UnityEngine
             {
                 try
                 {
-                    FillFields(pair.Key, 0, built, pair.Value.values.FindAll(v => v.Value == "none" || (v.Value.StartsWith("[") && v.Value.EndsWith("]") && SplitItems(v.Value.Substring(1, v.Value.Length - 2)).Contains("none"))).ConvertAll(v => v.Key));
+                    FillFields(pair.Key, pair.Key.gameObject, 0, built, pair.Value.values.FindAll(v => v.Value == "none" || (v.Value.StartsWith("[") && v.Value.EndsWith("]") && SplitItems(v.Value.Substring(1, v.Value.Length - 2)).Contains("none"))).ConvertAll(v => v.Key));
                 }
                 catch (Exception e)
                 {
@@ -589,13 +589,12 @@ namespace UnityEngine
             return fields;
         }
 
-        private static void FillFields(object target, int depth, List<GameObject> built, List<string> kept_empty = null)
+        private static void FillFields(object target, GameObject owner, int depth, List<GameObject> built, List<string> kept_empty = null)
         {
             if (IsStubType(target.GetType()))
             {
                 return;
             }
-            GameObject owner = target is Component ? ((Component)target).gameObject : null;
             foreach (FieldInfo field in SerializedFields(target.GetType()))
             {
                 if (kept_empty != null && kept_empty.Contains(field.Name))
@@ -656,7 +655,7 @@ namespace UnityEngine
                 Component c = Engine.AddComponent(child, type, false);
                 if (c != null)
                 {
-                    FillFields(c, depth + 1, built);
+                    FillFields(c, child, depth + 1, built);
                 }
                 return c;
             }
@@ -664,34 +663,21 @@ namespace UnityEngine
             {
                 return Resources.Placeholder(type, name);
             }
-            if (type.Namespace != null && type.Namespace.StartsWith("System"))
-            {
-                return value;
-            }
-            if (depth >= FillDepth || !(type.IsDefined(typeof(SerializableAttribute), false) || IsStubType(type)) || type.GetConstructor(AnyInstance & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) == null)
+            if (depth >= FillDepth || !IsPlainClass(type))
             {
                 return value;
             }
             object instance = Activator.CreateInstance(type, true);
-            FillPlainFields(instance, owner, depth + 1, built);
+            FillFields(instance, owner, depth + 1, built);
             return instance;
         }
 
-        private static void FillPlainFields(object target, GameObject owner, int depth, List<GameObject> built)
+        // A [Serializable] class of the game (or a stand-in's class) that Unity builds with its parameterless constructor.
+        private static bool IsPlainClass(Type type)
         {
-            if (IsStubType(target.GetType()))
-            {
-                return;
-            }
-            foreach (FieldInfo field in SerializedFields(target.GetType()))
-            {
-                object value = field.GetValue(target);
-                object filled = FillValue(value, field.FieldType, field.Name, owner, depth, built);
-                if (!ReferenceEquals(filled, value))
-                {
-                    field.SetValue(target, filled);
-                }
-            }
+            return !(type.Namespace != null && type.Namespace.StartsWith("System"))
+                && (type.IsDefined(typeof(SerializableAttribute), false) || IsStubType(type))
+                && type.GetConstructor(AnyInstance & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null;
         }
 
         // Instantiate of a live object or a part of a prefab: a new tree of the same objects and components, each copying the
@@ -840,11 +826,7 @@ namespace UnityEngine
                 }
                 return copy;
             }
-            if ((type.Namespace != null && type.Namespace.StartsWith("System")) || !(type.IsDefined(typeof(SerializableAttribute), false) || IsStubType(type)))
-            {
-                return Skip;
-            }
-            if (type.GetConstructor(AnyInstance & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) == null)
+            if (!IsPlainClass(type))
             {
                 return Skip;
             }

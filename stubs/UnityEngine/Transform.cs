@@ -58,11 +58,6 @@ namespace UnityEngine
             get { return parent_transform == null ? this : parent_transform.root; }
         }
 
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
         public Transform GetChild(int index)
         {
             return children[index];

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's WWW: sends the request with HttpClient at construction and waits for it; as in Unity, it is done from the next frame on.
+// Stand-in for UnityEngine's WWW: posts the form with HttpClient at construction and waits for the answer; as in Unity, it is done from the next frame on.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -17,27 +17,17 @@ namespace UnityEngine
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            HttpRequestMessage request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
-            if (postData != null)
+            HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, url);
+            request.Content = new ByteArrayContent(postData);
+            foreach (KeyValuePair<string, string> header in headers)
             {
-                request.Content = new ByteArrayContent(postData);
-                request.Content.Headers.ContentType = MediaTypeHeaderValue.Parse("application/x-www-form-urlencoded");
-            }
-            if (headers != null)
-            {
-                foreach (KeyValuePair<string, string> header in headers)
+                if (header.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))
                 {
-                    if (header.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase))
-                    {
-                        if (request.Content != null)
-                        {
-                            request.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(header.Value);
-                        }
-                    }
-                    else
-                    {
-                        request.Headers.TryAddWithoutValidation(header.Key, header.Value);
-                    }
+                    request.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(header.Value);
+                }
+                else
+                {
+                    request.Headers.TryAddWithoutValidation(header.Key, header.Value);
                 }
             }
             try

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Animation, AnimationState and WrapMode: keep play state and per-clip settings; nothing moves.
+// Stand-in for UnityEngine's Animation, AnimationState and WrapMode: keep per-clip settings; nothing moves.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -6,8 +6,7 @@ namespace UnityEngine
     public enum WrapMode
     {
         Once = 1,
-        Loop = 2,
-        Default = 0
+        Loop = 2
     }
 
     public class AnimationState
@@ -25,8 +24,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 
-        public bool isPlaying { get; private set; }
-
         public AnimationState this[string name]
         {
             get
@@ -42,18 +39,13 @@ namespace UnityEngine
             }
         }
 
+        // Plays the clip named after the object, from its start.
         public bool Play()
         {
-            return Play(name);
-        }
-
-        public bool Play(string animation)
-        {
-            AnimationState state = this[animation];
+            AnimationState state = this[name];
             state.enabled = true;
             state.weight = 1f;
             state.normalizedTime = 0f;
-            isPlaying = true;
             return true;
         }
     }

@@ -3,25 +3,17 @@ namespace UnityEngine.AI
 {
     public class NavMeshPath
     {
-        private Vector3[] m_Corners = new Vector3[0];
-
-        public Vector3[] corners
-        {
-            get { return m_Corners; }
-            internal set { m_Corners = value; }
-        }
+        public Vector3[] corners { get; internal set; } = new Vector3[0];
 
         public void ClearCorners()
         {
-            m_Corners = new Vector3[0];
+            corners = new Vector3[0];
         }
     }
 
     public class NavMeshAgent : Behaviour
     {
-        public Vector3 destination { get; private set; }
-
-        public NavMeshPath path { get; set; } = new NavMeshPath();
+        public NavMeshPath path { get; } = new NavMeshPath();
 
         public bool pathPending
         {
@@ -30,7 +22,6 @@ namespace UnityEngine.AI
 
         public bool SetDestination(Vector3 target)
         {
-            destination = target;
             return CalculatePath(target, path);
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's ParticleSystem: keeps its main and emission settings and play state; emits nothing.
+// Stand-in for UnityEngine's ParticleSystem: keeps its main and emission settings; plays and emits nothing.
 namespace UnityEngine
 {
     public class ParticleSystem : Component
@@ -8,10 +8,6 @@ namespace UnityEngine
         public MinMaxCurve startLifetime = 5f;
         public MinMaxCurve startSize = 1f;
         public MinMaxCurve rateOverTime = 10f;
-
-        public bool isPlaying { get; private set; }
-
-        public float time { get; private set; }
 
         public MainModule main
         {
@@ -25,12 +21,10 @@ namespace UnityEngine
 
         public void Play()
         {
-            isPlaying = true;
         }
 
         public void Pause()
         {
-            isPlaying = false;
         }
 
         public void Clear()
@@ -39,7 +33,6 @@ namespace UnityEngine
 
         public void Simulate(float t, bool withChildren = true, bool restart = true)
         {
-            time = restart ? t : time + t;
         }
 
         public struct MainModule

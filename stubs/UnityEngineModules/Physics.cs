@@ -29,11 +29,6 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, int> layers = new Dictionary<string, int>
         {
-            { "Default", 0 },
-            { "TransparentFX", 1 },
-            { "Ignore Raycast", 2 },
-            { "Water", 4 },
-            { "UI", 5 },
             { "Entity", 8 },
             { "Terrain", 9 },
             { "ShipDetail3D", 10 }

@@ -1,16 +1,10 @@
-// Stand-in for UnityEngine's TextAnchor: the alignment values of a Text.
+// Stand-in for UnityEngine's TextAnchor: the alignment values the game gives a Text.
 namespace UnityEngine
 {
     public enum TextAnchor
     {
-        UpperLeft = 0,
-        UpperCenter = 1,
-        UpperRight = 2,
         MiddleLeft = 3,
         MiddleCenter = 4,
-        MiddleRight = 5,
-        LowerLeft = 6,
-        LowerCenter = 7,
-        LowerRight = 8
+        MiddleRight = 5
     }
 }

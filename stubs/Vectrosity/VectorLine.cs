@@ -1,4 +1,4 @@
-// Stand-in for Vectrosity's VectorLine, LineType and Joins: a line keeps its points, width and color on its own object under the "VectorCanvas"; drawing does nothing.
+// Stand-in for Vectrosity's VectorLine, LineType and Joins: a line keeps its points and color on its own object under the "VectorCanvas"; drawing does nothing.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -6,31 +6,24 @@ namespace Vectrosity
 {
     public enum LineType
     {
-        Continuous = 0,
-        Discrete = 1,
-        Points = 2
+        Continuous = 0
     }
 
     public enum Joins
     {
         Fill = 0,
-        Weld = 1,
         None = 2
     }
 
     public class VectorLine
     {
         private static Canvas m_Canvas;
-        internal static Camera camera_3d;
 
         private readonly GameObject vector_object;
 
         public string name;
         public List<Vector2> points2;
         public List<Vector3> points3;
-        public Texture texture;
-        public float lineWidth;
-        public LineType lineType;
         public Joins joins = Joins.None;
         public Color color = Color.white;
 
@@ -47,9 +40,6 @@ namespace Vectrosity
         private VectorLine(string name, Texture texture, float width, LineType lineType)
         {
             this.name = name;
-            this.texture = texture;
-            lineWidth = width;
-            this.lineType = lineType;
             vector_object = new GameObject(name);
             vector_object.transform.SetParent(canvas.transform, false);
         }
@@ -81,7 +71,6 @@ namespace Vectrosity
 
         public static void SetCamera3D(Camera camera)
         {
-            camera_3d = camera;
         }
 
         public void SetColor(Color color)
