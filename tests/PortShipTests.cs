@@ -229,6 +229,14 @@ public class PortShipTests
         Assert.DoesNotContain(game.Server.World.ShortContracts, c => c.Idx == 3001);
         Assert.False(info.gameObject.activeSelf);
         Assert.Equal(1, g.port_vc.totalShipNum);
+
+        // The ship at sea keeps its cargo through a new login.
+        game.StartAtMainScreen(same_device: true);
+        Assert.Equal(1, g.gl.UserShip[0].status);
+        Assert.Equal(8000, g.gl.UserShip[0].loads);
+        Assert.Equal(1, g.gl.UserShip[0].contract_num);
+        Assert.Equal(3001, g.gl.UserShip[0].contract_id[0]);
+        Assert.Equal(5, g.gl.UserShip[0].contract_item[0]);
     }
 
     [Fact]

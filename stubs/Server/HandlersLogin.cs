@@ -482,6 +482,13 @@ namespace Server
             return r.ToString();
         }
 
+        // A ship's contract slot fields in the order the client reads them, six slots each: item,
+        // weight, fare, from, to, deadline, trust, exp, contract id and type (0, a short contract).
+        private static readonly Func<ShortContract, long>[] SlotFields =
+        {
+            c => c.Item, c => c.Weight, c => c.Fare, c => c.Port, c => c.To, c => c.Deadline, c => c.Trust, c => c.Exp, c => c.Idx, c => 0
+        };
+
         private static void AddShip(Reply r, Ship s)
         {
             r.AddAll(s.DbIdx, s.Idx, s.Model, s.Name, s.Value, s.IntLifetime, s.IntLifetime, s.Dwt, s.RegularSpeed, s.IntFuelConsumption, s.Upgrade, s.Status, s.RegularOperation);
@@ -496,9 +503,12 @@ namespace Server
             {
                 r.Add(0);
             }
-            for (int k = 0; k < 60; k++)
+            foreach (Func<ShortContract, long> field in SlotFields)
             {
-                r.Add(0);
+                for (int k = 0; k < 6; k++)
+                {
+                    r.Add(k < s.Cargo.Count ? field(s.Cargo[k]) : 0);
+                }
             }
             r.Add(s.BidEndTime);
         }

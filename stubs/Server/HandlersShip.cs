@@ -566,8 +566,8 @@ namespace Server
         }
 
         /// <summary>
-        /// A tramp ship sails from its port with the short contracts it loaded there, which leave
-        /// the port's list.
+        /// A tramp ship sails from its port with the short contracts it names: those it loaded
+        /// there leave the port's list, those already aboard stay in their slots.
         /// </summary>
         // RID` ship` port_to` speed` arrival_time` loads` n` contract idx×n` CurrentTime` UserID` Passwd
         private string DepartShip(string[] f)
@@ -580,11 +580,18 @@ namespace Server
             }
             int from = s.Port[1];
             int n = I(f[6]);
+            List<ShortContract> cargo = new List<ShortContract>();
             for (int i = 0; i < n; i++)
             {
                 int idx = I(f[7 + i]);
-                world.ShortContracts.RemoveAll(c => c.Port == from && c.Idx == idx);
+                ShortContract c = s.Cargo.Find(x => x.Idx == idx) ?? world.ShortContracts.Find(x => x.Port == from && x.Idx == idx);
+                if (c != null)
+                {
+                    cargo.Add(c);
+                }
+                world.ShortContracts.RemoveAll(x => x.Port == from && x.Idx == idx);
             }
+            s.Cargo = cargo;
             s.Port[0] = from;
             s.Port[1] = I(f[2]);
             s.Speed = I(f[3]);

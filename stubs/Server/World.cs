@@ -141,6 +141,8 @@ namespace Server
         public long BidEndTime;
         public long TotalVolume;
         public long TotalDistance;
+        // The short contracts aboard, in the ship's slot order; a contract's Port is where it was loaded.
+        public List<ShortContract> Cargo = new List<ShortContract>();
     }
 
     public class Company
