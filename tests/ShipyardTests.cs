@@ -520,16 +520,7 @@ public class ShipyardTests
     [Fact]
     public void TakeDeliveryAndDeploy()
     {
-        ServerShip order = SeedOrder(0, world.Players[0].CurrentTime);
-        game.StartAtMainScreen();
-        game.Find<GameTimer>().OnPlayPause();
-        Assert.True(game.RunUntil(() => game.Find<ShipActionListUnit>() != null, 5), "no delivery notice");
-
-        g.ship_action_list_vc.OnCofirmUnit();
-        Engine.Step();
-        WorldMapVC map = game.Find<WorldMapVC>();
-        map.OnTouchPort(0);
-        map.OnConfirm();
+        ServerShip order = DeployDelivered(0);
         Assert.True(game.RunUntil(() => SceneManager.GetActiveScene().name == "Port" && g.port_vc != null, 10), "the port did not open");
 
         Assert.Contains(game.Requests, r => r.StartsWith("ship/deploy_new_ship.php") && r.Contains("` " + order.Idx + "` 0` "));
@@ -542,7 +533,21 @@ public class ShipyardTests
     [Fact]
     public void ADrillShipIsDeployedToAnOilFieldAndNamed()
     {
-        ServerShip rig = SeedOrder(21, world.Players[0].CurrentTime);
+        ServerShip rig = DeployDelivered(21);
+        Assert.True(game.RunUntil(() => game.Find<RegisterNicknameVC>() != null, 5), "no naming window");
+
+        Assert.Contains(game.Requests, r => r.StartsWith("ship/deploy_new_ship.php") && r.Contains("` " + rig.Idx + "` 0` "));
+        Assert.Equal(1, g.gl.UserOilField[0].status);
+        Assert.Equal(0, g.gl.UserShip[ShipSlot(rig.Idx)].port[0]);
+        Assert.Equal(g.sub_lang.getString("ship_name_text"), game.Find<RegisterNicknameVC>().textTitle.text);
+        game.Rename("Deep Digger");
+        Assert.Equal("Deep Digger", g.gl.UserShip[ShipSlot(rig.Idx)].name);
+    }
+
+    // A finished order of that model: its notice's confirm, then port (or oil field) 0 on the world map.
+    ServerShip DeployDelivered(int model)
+    {
+        ServerShip order = SeedOrder(model, world.Players[0].CurrentTime);
         game.StartAtMainScreen();
         game.Find<GameTimer>().OnPlayPause();
         Assert.True(game.RunUntil(() => game.Find<ShipActionListUnit>() != null, 5), "no delivery notice");
@@ -552,13 +557,6 @@ public class ShipyardTests
         WorldMapVC map = game.Find<WorldMapVC>();
         map.OnTouchPort(0);
         map.OnConfirm();
-        Assert.True(game.RunUntil(() => game.Find<RegisterNicknameVC>() != null, 5), "no naming window");
-
-        Assert.Contains(game.Requests, r => r.StartsWith("ship/deploy_new_ship.php") && r.Contains("` " + rig.Idx + "` 0` "));
-        Assert.Equal(1, g.gl.UserOilField[0].status);
-        Assert.Equal(0, g.gl.UserShip[ShipSlot(rig.Idx)].port[0]);
-        Assert.Equal(g.sub_lang.getString("ship_name_text"), game.Find<RegisterNicknameVC>().textTitle.text);
-        game.Rename("Deep Digger");
-        Assert.Equal("Deep Digger", g.gl.UserShip[ShipSlot(rig.Idx)].name);
+        return order;
     }
 }
