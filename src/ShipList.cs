@@ -307,8 +307,8 @@ public class ShipList : NetworkObject
                 // under construction.
                 if (g.gl.UserShip[main_idx].status == -2)
                 {
-                    // The game timer is stopped while the request is in flight and resumed when
-                    // the cancel is answered.
+                    // The game timer is stopped while the request is in flight and resumed only
+                    // when the cancel succeeds.
                     g.game_timer.StopTimer(0);
                     // Fields are separated by a backtick and a space, the same delimiter
                     // ResponseFromServer splits on.

@@ -13,7 +13,6 @@ namespace DG.Tweening
 
     public enum LoopType
     {
-        Restart = 0,
         Yoyo = 1
     }
 }

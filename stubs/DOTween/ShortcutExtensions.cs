@@ -1,4 +1,5 @@
 // Stand-in for DOTween's shortcut extensions on Transform, RectTransform, Graphic, CanvasGroup, AudioSource and Light: each tweens one value of its target.
+using System;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,44 +18,17 @@ namespace DG.Tweening
 
         public static Tweener DOMoveY(this Transform target, float endValue, float duration)
         {
-            return DOTween.Play(target, () =>
-            {
-                float start = target.position.y;
-                return t =>
-                {
-                    Vector3 position = target.position;
-                    position.y = Lerp(start, endValue, t);
-                    target.position = position;
-                };
-            }, duration);
+            return Play(target, () => target.position.y, value => { Vector3 position = target.position; position.y = value; target.position = position; }, endValue, duration);
         }
 
         public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration, bool snapping = false)
         {
-            return DOTween.Play(target, () =>
-            {
-                float start = target.localPosition.x;
-                return t =>
-                {
-                    Vector3 position = target.localPosition;
-                    position.x = Lerp(start, endValue, t);
-                    target.localPosition = position;
-                };
-            }, duration);
+            return Play(target, () => target.localPosition.x, value => { Vector3 position = target.localPosition; position.x = value; target.localPosition = position; }, endValue, duration);
         }
 
         public static Tweener DOLocalMoveZ(this Transform target, float endValue, float duration, bool snapping = false)
         {
-            return DOTween.Play(target, () =>
-            {
-                float start = target.localPosition.z;
-                return t =>
-                {
-                    Vector3 position = target.localPosition;
-                    position.z = Lerp(start, endValue, t);
-                    target.localPosition = position;
-                };
-            }, duration);
+            return Play(target, () => target.localPosition.z, value => { Vector3 position = target.localPosition; position.z = value; target.localPosition = position; }, endValue, duration);
         }
 
         // Each angle turns the short way round, as DOTween's default RotateMode.Fast does.
@@ -84,16 +58,7 @@ namespace DG.Tweening
 
         public static Tweener DOScaleY(this Transform target, float endValue, float duration)
         {
-            return DOTween.Play(target, () =>
-            {
-                float start = target.localScale.y;
-                return t =>
-                {
-                    Vector3 scale = target.localScale;
-                    scale.y = Lerp(start, endValue, t);
-                    target.localScale = scale;
-                };
-            }, duration);
+            return Play(target, () => target.localScale.y, value => { Vector3 scale = target.localScale; scale.y = value; target.localScale = scale; }, endValue, duration);
         }
 
         public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration)
@@ -107,20 +72,12 @@ namespace DG.Tweening
 
         public static Tweener DOAnchorPosX(this RectTransform target, float endValue, float duration, bool snapping = false)
         {
-            return DOTween.Play(target, () =>
-            {
-                float start = target.anchoredPosition.x;
-                return t => target.anchoredPosition = new Vector2(Lerp(start, endValue, t), target.anchoredPosition.y);
-            }, duration);
+            return Play(target, () => target.anchoredPosition.x, value => target.anchoredPosition = new Vector2(value, target.anchoredPosition.y), endValue, duration);
         }
 
         public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration, bool snapping = false)
         {
-            return DOTween.Play(target, () =>
-            {
-                float start = target.anchoredPosition.y;
-                return t => target.anchoredPosition = new Vector2(target.anchoredPosition.x, Lerp(start, endValue, t));
-            }, duration);
+            return Play(target, () => target.anchoredPosition.y, value => target.anchoredPosition = new Vector2(target.anchoredPosition.x, value), endValue, duration);
         }
 
         public static Tweener DOSizeDelta(this RectTransform target, Vector2 endValue, float duration)
@@ -134,16 +91,7 @@ namespace DG.Tweening
 
         public static Tweener DOFade(this Graphic target, float endValue, float duration)
         {
-            return DOTween.Play(target, () =>
-            {
-                float start = target.color.a;
-                return t =>
-                {
-                    Color color = target.color;
-                    color.a = Lerp(start, endValue, t);
-                    target.color = color;
-                };
-            }, duration);
+            return Play(target, () => target.color.a, value => { Color color = target.color; color.a = value; target.color = color; }, endValue, duration);
         }
 
         public static Tweener DOColor(this Graphic target, Color endValue, float duration)
@@ -157,34 +105,32 @@ namespace DG.Tweening
 
         public static Tweener DOFade(this CanvasGroup target, float endValue, float duration)
         {
-            return DOTween.Play(target, () =>
-            {
-                float start = target.alpha;
-                return t => target.alpha = Lerp(start, endValue, t);
-            }, duration);
+            return Play(target, () => target.alpha, value => target.alpha = value, endValue, duration);
         }
 
         public static Tweener DOFade(this AudioSource target, float endValue, float duration)
         {
-            return DOTween.Play(target, () =>
-            {
-                float start = target.volume;
-                return t => target.volume = Lerp(start, endValue, t);
-            }, duration);
+            return Play(target, () => target.volume, value => target.volume = value, endValue, duration);
         }
 
         public static Tweener DOIntensity(this Light target, float endValue, float duration)
         {
-            return DOTween.Play(target, () =>
-            {
-                float start = target.intensity;
-                return t => target.intensity = Lerp(start, endValue, t);
-            }, duration);
+            return Play(target, () => target.intensity, value => target.intensity = value, endValue, duration);
         }
 
         public static int DOKill(this Component target, bool complete = false)
         {
             return DOTween.Kill(target, complete);
+        }
+
+        // Tweens one value of the target from what it holds when the tween starts to endValue.
+        private static Tweener Play(object target, Func<float> get, Action<float> set, float endValue, float duration)
+        {
+            return DOTween.Play(target, () =>
+            {
+                float start = get();
+                return t => set(Lerp(start, endValue, t));
+            }, duration);
         }
 
         private static float Lerp(float a, float b, float t)

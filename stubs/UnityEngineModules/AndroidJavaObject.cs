@@ -1,6 +1,4 @@
-// Stand-in for UnityEngine's AndroidJavaObject: the game's Android Java activity (billing and local notifications), answering as the Java side would through UnitySendMessage.
-using System.Collections.Generic;
-
+// Stand-in for UnityEngine's AndroidJavaObject: the game's Android Java activity (billing, answering as the Java side would through UnitySendMessage; local notifications do nothing).
 namespace UnityEngine
 {
     public class AndroidJavaObject
@@ -12,9 +10,6 @@ namespace UnityEngine
         private const string InAppPrices = "0` $0.99` $4.99` $9.99` $19.99` $49.99` $99.99";
 
         private static string next_purchase_receipt;
-
-        // Every javaPostNotification / javaCancelNotification call: the method name, then its arguments.
-        public static readonly List<string[]> Notifications = new List<string[]>();
 
         public AndroidJavaObject(string className, params object[] args)
         {
@@ -45,16 +40,6 @@ namespace UnityEngine
                     {
                         SendToUnity(InAppReceiver, "unityInAppPurchaseFail", null);
                     }
-                    break;
-                case "javaPostNotification":
-                case "javaCancelNotification":
-                    string[] call = new string[args.Length + 1];
-                    call[0] = methodName;
-                    for (int i = 0; i < args.Length; i++)
-                    {
-                        call[i + 1] = args[i].ToString();
-                    }
-                    Notifications.Add(call);
                     break;
             }
         }

@@ -1,4 +1,4 @@
-// Stand-in for Vectrosity's VectorLine, LineType and Joins: a line keeps its points and color on its own object under the "VectorCanvas"; drawing does nothing.
+// Stand-in for Vectrosity's VectorLine, LineType and Joins: a line keeps its color on its own object under the "VectorCanvas"; drawing does nothing.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -22,19 +22,15 @@ namespace Vectrosity
         private readonly GameObject vector_object;
 
         public string name;
-        public List<Vector2> points2;
-        public List<Vector3> points3;
         public Joins joins = Joins.None;
         public Color color = Color.white;
 
         public VectorLine(string name, List<Vector2> points, Texture texture, float width, LineType lineType) : this(name, texture, width, lineType)
         {
-            points2 = points;
         }
 
         public VectorLine(string name, List<Vector3> points, Texture texture, float width, LineType lineType) : this(name, texture, width, lineType)
         {
-            points3 = points;
         }
 
         private VectorLine(string name, Texture texture, float width, LineType lineType)
