@@ -1,8 +1,14 @@
-// Stand-in for UnityEngine.UI's InputField: keeps the text the player typed.
+// Stand-in for UnityEngine.UI's InputField: keeps the text the player typed ("" when set to null).
 namespace UnityEngine.UI
 {
     public class InputField : Selectable
     {
-        public string text = "";
+        private string m_Text = "";
+
+        public string text
+        {
+            get { return m_Text; }
+            set { m_Text = value ?? ""; }
+        }
     }
 }
