@@ -63,10 +63,11 @@ public class MainScreenTests
         GameMainVC main = g.game_main_vc;
         int sailing = Enumerable.Range(0, g.gl.User.ship_num).First(i => g.gl.UserShip[i].IsOnRoute() && g.gl.UserShip[i].model != 21);
 
-        // A tap on its row follows the ship (zooming in); a tap on the ship opens its voyage.
+        // A tap on its row follows the ship (zooming in); a finger tap on the ship opens its voyage, one on a port dot its info.
         g.gm_mgr.SelectShipOnShipList(sailing);
         Assert.False(main.ship_simple.gameObject.activeSelf);
-        g.gm_mgr.SelectShipOnMap(sailing);
+        Input.TapObject(GameObject.Find("GameMainManager/trShipParent/" + sailing + "/ShipClone(Clone)").GetComponent<Collider>());
+        Engine.Run(0.2f);
         Assert.True(main.ship_simple.gameObject.activeSelf);
         Assert.Equal(g.gl.PortInfo[g.gl.UserShip[sailing].port[0]].name, main.ship_simple.textPortName[0].text);
         Assert.Equal(g.gl.PortInfo[g.gl.UserShip[sailing].port[1]].name, main.ship_simple.textPortName[1].text);
@@ -74,7 +75,8 @@ public class MainScreenTests
         Assert.False(main.ship_simple.gameObject.activeSelf);
 
         int port = Enumerable.Range(0, 90).First(p => g.gl.PortInfo[p].export_items[0] > 0 && g.gl.PortInfo[p].pier_level[g.gl.PortInfo[p].export_items[0] / 30] > 0);
-        g.gm_mgr.SelectPort(port);
+        Input.TapObject(GameObject.Find("GameMainManager/worldMaps[1]/" + port).GetComponent<Collider>());
+        Engine.Run(0.2f);
         Assert.True(main.port_simple_info.gameObject.activeSelf);
         Assert.Equal(-1, g.gl.SelectedShipIdx);
         Assert.Equal(g.gl.PortInfo[port].name, main.port_simple_info.textPortName.text);

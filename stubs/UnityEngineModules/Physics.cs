@@ -58,7 +58,8 @@ namespace UnityEngine
 
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask)
         {
-            return new RaycastHit[0];
+            RaycastHit hitInfo;
+            return Raycast(ray, out hitInfo, maxDistance) ? new RaycastHit[] { hitInfo } : new RaycastHit[0];
         }
     }
 }
