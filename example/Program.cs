@@ -9,6 +9,8 @@ public static class Program
 {
     // Frames the game runs between two commands.
     private const int Frames_Between_Commands = 3;
+    // What a player types, ticks or drags.
+    private static readonly string[] Control_Values = { "InputField.text", "Toggle.isOn", "Slider.value" };
 
     public static void Main()
     {
@@ -101,10 +103,12 @@ public static class Program
                 Input.TapObject(touched.GetComponent<Collider>());
                 break;
             case "pause":
+                Engine.SendApplicationFocus(false);
                 Engine.SendApplicationPause(true);
                 break;
             case "resume":
                 Engine.SendApplicationPause(false);
+                Engine.SendApplicationFocus(true);
                 break;
             default:
                 Console.WriteLine("unknown command: " + parts[0]);
@@ -112,7 +116,7 @@ public static class Program
         }
     }
 
-    // tap <Type>.<Method> [args], or tap <Type>.<buttonField>
+    // tap <Type>.<Method> [args] (a public method the game's class declares), or tap <Type>.<buttonField>
     private static void Tap(string arg)
     {
         string[] words = arg.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -124,7 +128,8 @@ public static class Program
         }
         string[] args = words.Skip(1).ToArray();
         MethodInfo method = target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance)
-            .Where(m => m.Name == names[1] && m.GetParameters().Length >= args.Length
+            .Where(m => m.Name == names[1] && !m.IsSpecialName && m.DeclaringType.Assembly.GetName().Name == "Game"
+                && m.GetParameters().Length >= args.Length
                 && m.GetParameters().Skip(args.Length).All(p => p.IsOptional))
             .OrderBy(m => m.GetParameters().Length)
             .FirstOrDefault();
@@ -132,7 +137,7 @@ public static class Program
         {
             // A Button field: press it, as the player would.
             UnityEngine.UI.Button button = GetMember(target, names[1]) as UnityEngine.UI.Button;
-            if (button != null && !button.interactable)
+            if (button != null && !IsOn(button))
             {
                 Console.WriteLine("button is off: " + words[0]);
                 return;
@@ -142,7 +147,7 @@ public static class Program
                 button.onClick.Invoke();
                 return;
             }
-            Console.WriteLine("no method " + words[0]);
+            Console.WriteLine("no public method of the game's class or button: " + words[0]);
             return;
         }
         ParameterInfo[] parameters = method.GetParameters();
@@ -154,38 +159,37 @@ public static class Program
         method.Invoke(target, values);
     }
 
-    // set <Type>.<field>[.<member>] <value>
+    // set <Type>.<controlField>.<member> <value>: the value of a UI control that a window holds in a public field
     private static void Set(string arg)
     {
         string[] words = arg.Split(' ', 2);
         string[] names = words[0].Split('.');
         string value = words.Length > 1 ? words[1] : string.Empty;
-        object target = Newest(names[0]);
-        if (target != null)
+        Component target = Newest(names[0]);
+        if (target == null)
         {
-            SetPath(target, names, 1, value, words[0]);
+            return;
         }
+        FieldInfo field = names.Length == 3 ? target.GetType().GetField(names[1], BindingFlags.Public | BindingFlags.Instance) : null;
+        UnityEngine.UI.Selectable control = field != null ? field.GetValue(target) as UnityEngine.UI.Selectable : null;
+        if (control == null || !Control_Values.Contains(control.GetType().Name + "." + names[2]))
+        {
+            Console.WriteLine("not the value of a UI control in a public field (InputField.text, Toggle.isOn, Slider.value): " + words[0]);
+            return;
+        }
+        if (!IsOn(control))
+        {
+            Console.WriteLine("control is off: " + words[0]);
+            return;
+        }
+        PropertyInfo property = control.GetType().GetProperty(names[2]);
+        property.SetValue(control, Convert(value, property.PropertyType));
     }
 
-    // Sets names[i..] below target; a struct on the way is written back, since it was changed as a copy.
-    private static void SetPath(object target, string[] names, int i, string value, string path)
+    // A control the player can reach: shown, enabled and interactable.
+    private static bool IsOn(UnityEngine.UI.Selectable control)
     {
-        if (i == names.Length - 1)
-        {
-            SetMember(target, names[i], value);
-            return;
-        }
-        object inner = GetMember(target, names[i]);
-        if (inner == null)
-        {
-            Console.WriteLine("nothing at " + path);
-            return;
-        }
-        SetPath(inner, names, i + 1, value, path);
-        if (inner.GetType().IsValueType)
-        {
-            SetMember(target, names[i], inner);
-        }
+        return control.gameObject.activeInHierarchy && control.enabled && control.interactable;
     }
 
     // show [<Type>]
@@ -262,24 +266,6 @@ public static class Program
         }
         PropertyInfo property = type.GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
         return property != null ? property.GetValue(target) : null;
-    }
-
-    private static void SetMember(object target, string name, object value)
-    {
-        Type type = target.GetType();
-        FieldInfo field = type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
-        if (field != null)
-        {
-            field.SetValue(target, value is string ? Convert((string)value, field.FieldType) : value);
-            return;
-        }
-        PropertyInfo property = type.GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
-        if (property != null && property.CanWrite)
-        {
-            property.SetValue(target, value is string ? Convert((string)value, property.PropertyType) : value);
-            return;
-        }
-        Console.WriteLine("no member " + type.Name + "." + name);
     }
 
     private static object Convert(string text, Type type)
