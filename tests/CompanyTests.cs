@@ -124,7 +124,7 @@ public class CompanyTests
         Engine.Run(5);
         chest.OnTouchBox();
         Engine.Run(4);
-        Assert.Equal(-1000 + 3000000 + 1000000, g.gl.User.company_cash);
+        Assert.Equal(-1000 + 3000000 + (g.gl.DailyBonusType == 1 ? g.gl.DailyBonusAmount : 0), g.gl.User.company_cash);
         Assert.Equal(credit + 5 - 10, g.gl.User.credit);
         Assert.Equal(g.gl.User.company_cash, player.Cash);
         Assert.False(chest.buttonTryAgain.gameObject.activeSelf);
@@ -156,6 +156,93 @@ public class CompanyTests
         game.PressOk();
         Assert.NotNull(game.Find<InAppVC>());
         Assert.DoesNotContain(game.Requests, r => r.StartsWith("login/retry_daily_bonus.php"));
+    }
+
+    // The server judges each claim by its own figures, here at times lower than the client was shown.
+    [Fact]
+    public void CreditAndCashAreRefusedPastTheGamesRules()
+    {
+        player.Experience = 12000;
+        player.Trust = 40000;
+        player.InAppSum = 3;
+        player.TrustReward = 0;
+        player.LoginBonus = true;
+        player.DailyBonusType = 1;
+        player.DailyBonusAmount = 3000000;
+        game.StartAtMainScreen();
+        player.Credit = 5;
+        player.Experience = 11999;
+        long cash = player.Cash;
+        void CloseMessage()
+        {
+            game.Find<MessageVC>().OnClose();
+            Engine.Run(1);
+        }
+
+        Assert.True(game.RunUntil(() => game.Find<DailyBonusVC>() != null, 5));
+        DailyBonusVC chest = game.Find<DailyBonusVC>();
+        Engine.Run(5);
+        chest.OnTouchBox();
+        Engine.Run(4);
+        chest.OnTryAgain();
+        Engine.Run(1);
+        game.PressOk();
+        Assert.EndsWith("[not_enough_credit]", game.ShownMessage());
+        CloseMessage();
+        chest.OnClose();
+        Engine.Run(1);
+
+        g.money_vc.OnLoadCompanyStatusVC();
+        Engine.Run(1);
+        CompanyStatusVC status = game.Find<CompanyStatusVC>();
+        status.OnGet();
+        Engine.Run(1);
+        Assert.EndsWith("[license_not_earned]", game.ShownMessage());
+        CloseMessage();
+        // A second tap before the reply asks for the same licence again.
+        player.Experience = 12000;
+        status.OnGet();
+        status.OnGet();
+        Engine.Run(1);
+        Assert.EndsWith("[license_not_earned]", game.ShownMessage());
+        CloseMessage();
+        Assert.Equal(5, player.License);
+        Assert.Equal(5 + 50, player.Credit);
+        player.Trust = 39999;
+        status.OnGet();
+        Engine.Run(1);
+        Assert.EndsWith("[trust_reward_not_earned]", game.ShownMessage());
+        CloseMessage();
+        Assert.Equal(0, player.TrustReward);
+
+        g.game_mgr.LoadInAppVC(-1);
+        Assert.True(game.RunUntil(() => game.Find<InAppVC>() != null && game.Find<InAppVC>().textCost[0].text != "", 10));
+        InAppVC store = game.Find<InAppVC>();
+        store.OnEditCredit();
+        Engine.Run(1);
+        Assert.EndsWith("[unknown_request]", game.ShownMessage());
+        CloseMessage();
+        store.OnEditCash();
+        Engine.Run(1);
+        CloseMessage();
+        player.Credit = 5;
+        store.OnPlus();
+        store.OnPlus();
+        store.OnPlus();
+        store.OnExchange();
+        game.WaitForMessage(181).buttonOk.onClick.Invoke();
+        Engine.Run(1);
+        Assert.EndsWith("[not_enough_credit]", game.ShownMessage());
+        CloseMessage();
+        player.Credit = 100;
+        player.ExchangedCredit = 995;
+        store.OnExchange();
+        game.WaitForMessage(181).buttonOk.onClick.Invoke();
+        Engine.Run(1);
+        Assert.EndsWith("[over_exchange_limit]", game.ShownMessage());
+
+        Assert.Equal(100, player.Credit);
+        Assert.Equal(cash, player.Cash);
     }
 
     [Fact]

@@ -83,7 +83,7 @@ public class StoreTests
 
         Assert.Contains(game.Requests, r => r.StartsWith("in_app/save_try_to_buy_android.php` ") && r.Split("` ")[2] == "2");
         Assert.Contains(game.Requests, r => r.StartsWith("in_app/verify_receipt_android.php` ") && r.Contains("` sig-1` data-1` "));
-        Assert.Equal(credit + 440, player.Credit);
+        Assert.Equal(credit + 440 + 44, player.Credit);
         Assert.Equal(player.Credit, g.gl.User.credit);
         Assert.All(store.buttonBuys, b => Assert.True(b.enabled));
 
@@ -102,6 +102,7 @@ public class StoreTests
     [Fact]
     public void ExchangeCreditsForCash()
     {
+        player.Credit = 42;
         InAppVC store = OpenStore();
         long cash = g.gl.User.company_cash;
         long value = g.gl.User.company_value;
@@ -121,6 +122,7 @@ public class StoreTests
         Assert.Equal(cash + 40000, g.gl.User.company_cash);
         Assert.Equal(value + 40000, g.gl.User.company_value);
         Assert.Equal(credit - 4, player.Credit);
+        Assert.Equal(credit - 4, player.RewardCredit);
         Assert.Equal(player.Credit, g.gl.User.credit);
         Assert.Equal("0", store.textExchangeCredits.text);
     }

@@ -26,8 +26,6 @@ namespace Server
             h["in_app/save_try_to_buy_android.php"] = SaveTryToBuy;
             h["in_app/verify_receipt_android.php"] = VerifyReceipt;
             h["in_app/exchange_credit.php"] = ExchangeCredit;
-            h["in_app/edit_cash.php"] = EditCash;
-            h["in_app/edit_credit.php"] = EditCredit;
             h["info/delete_alarm_1.php"] = DeleteAlarm;
             h["info/get_rank_1.php"] = GetRank;
             h["info/get_finish_history_1.php"] = GetFinishHistory;
@@ -134,7 +132,11 @@ namespace Server
             {
                 return "no_userid";
             }
-            p.License = I(f[1]);
+            if (I(f[1]) != p.License + 1 || !NextLicenseEarned(p))
+            {
+                return "license_not_earned";
+            }
+            p.License++;
             AddCredit(p, (int)world.SettingLong("GetLicenseCredit"));
             return Reply(p.License, "update_license_ok");
         }
@@ -147,9 +149,22 @@ namespace Server
             {
                 return "no_userid";
             }
+            if ((p.PaidAccount != 1 && p.InAppSum < 3) || p.TrustReward % 10 != 0 || p.Trust < world.SettingLong("LicenseValue5") || NextLicenseEarned(p))
+            {
+                return "trust_reward_not_earned";
+            }
             p.TrustReward++;
             AddCredit(p, (int)world.SettingLong("TrustRewardcredit"));
             return Reply(p.TrustReward, "get_trust_reward_ok");
+        }
+
+        /// <summary>
+        /// Whether the next licence is earned, as CompanyStatusVC offers it: the experience (for the
+        /// licence at index 1, the trust) that the licence table asks for.
+        /// </summary>
+        private bool NextLicenseEarned(Player p)
+        {
+            return p.License < 5 && (p.License == 1 ? p.Trust : p.Experience) >= world.SettingLong("LicenseValue" + p.License);
         }
 
         // RID` CurrentTime` UserID` Passwd
@@ -190,8 +205,9 @@ namespace Server
         }
 
         /// <summary>
-        /// Grants the pack of the last save_try_to_buy when the receipt's payload is the buyer's user id
-        /// (the id the client gives the billing activity); "0" means granted.
+        /// Grants the pack of the last save_try_to_buy, with the bonus the store shows, when the
+        /// receipt's payload is the buyer's user id (the id the client gives the billing activity);
+        /// "0" means granted.
         /// </summary>
         // RID` signature` signedData` payload` UserID` Passwd
         private string VerifyReceipt(string[] f)
@@ -201,7 +217,8 @@ namespace Server
             {
                 return "1";
             }
-            p.Credit += PackCredits[p.PendingPack];
+            int credits = PackCredits[p.PendingPack];
+            p.Credit += credits + (int)(credits * world.SettingLong("in_app_bonus_percent") * 0.01f + 0.5f);
             p.InAppSum++;
             p.PendingPack = -1;
             return "0";
@@ -216,37 +233,17 @@ namespace Server
                 return "no_userid";
             }
             int credits = I(f[1]);
+            if (credits > p.Credit || p.ExchangedCredit + credits > world.SettingLong("max_exchange_credit"))
+            {
+                return credits > p.Credit ? "not_enough_credit" : "over_exchange_limit";
+            }
             long cash = credits * world.SettingLong("cash_per_credit");
             p.Credit -= credits;
+            p.RewardCredit = Math.Min(p.RewardCredit, p.Credit);
             p.ExchangedCredit += credits;
             p.Cash += cash;
             p.Value += cash;
             return Reply(p.Credit, p.Cash, "exchange_credit_ok");
-        }
-
-        // UserID` Passwd
-        private string EditCash(string[] f)
-        {
-            Player p = PlayerOf(f);
-            if (p == null)
-            {
-                return "no_userid";
-            }
-            p.Cash += 10000000;
-            p.Value += 10000000;
-            return "edit_cash_ok";
-        }
-
-        // UserID` Passwd
-        private string EditCredit(string[] f)
-        {
-            Player p = PlayerOf(f);
-            if (p == null)
-            {
-                return "no_userid";
-            }
-            p.Credit += 1000;
-            return "edit_credit_ok";
         }
 
         // RID` alarm_idx` msg` arg0` CurrentTime` UserID` Passwd

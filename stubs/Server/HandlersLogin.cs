@@ -7,6 +7,8 @@ namespace Server
     internal class LoginHandlers : Handlers
     {
         private string route_block;
+        // Seeded, so that runs repeat.
+        private readonly Random random = new Random(0);
 
         public LoginHandlers(GameServer server) : base(server)
         {
@@ -631,12 +633,28 @@ namespace Server
             {
                 return "no_userid";
             }
-            AddCredit(p, -(int)world.SettingLong("DailyBonusTryAgainCredit"));
-            p.DailyBonusType = 1;
-            p.DailyBonusAmount = 1000000;
+            int cost = (int)world.SettingLong("DailyBonusTryAgainCredit");
+            if (p.Credit < cost)
+            {
+                return "not_enough_credit";
+            }
+            AddCredit(p, -cost);
+            DrawDailyBonus(p);
             string reply = Reply(p.DailyBonusType, p.DailyBonusAmount, "retry_daily_bonus_ok");
             ApplyDailyBonus(p);
             return reply;
+        }
+
+        /// <summary>
+        /// Draws the chest's prize: cash (type 1), one of the daily_bonus_cash amounts, or a coupon
+        /// (types 2-4) of the discount rate that coupon gives.
+        /// </summary>
+        private void DrawDailyBonus(Player p)
+        {
+            string[] cash = world.Setting("daily_bonus_cash").Split(',');
+            string[] rates = { "DiscountRateOfBuyShipCostCoupon", "DiscountRateOfFuelPriceCoupon", "DiscountRateOfMaintenanceCostCoupon" };
+            p.DailyBonusType = random.Next(1, 5);
+            p.DailyBonusAmount = I(p.DailyBonusType == 1 ? cash[random.Next(cash.Length)] : world.Setting(rates[p.DailyBonusType - 2]));
         }
 
         /// <summary>
