@@ -205,6 +205,12 @@ namespace Server
             int port = I(f[1]);
             long cost = world.SettingLong("OpenBranchCost");
             world.Branches.RemoveAll(b => b.UserIdx == p.UserIdx && b.Port == port);
+            // From the 11th branch on, 100000 more for each pair, as the branch window shows.
+            int branch_num = world.Branches.FindAll(b => b.UserIdx == p.UserIdx && b.Level == 2).Count + 1;
+            if (world.SettingLong("channel_version") > 0 && branch_num >= 11)
+            {
+                cost += ((branch_num - 11) / 2 + 1) * 100000;
+            }
             world.Branches.Add(new Branch { UserIdx = p.UserIdx, Port = port, Level = 2 });
             p.Cash -= cost;
             p.Value -= cost;
@@ -415,13 +421,14 @@ namespace Server
         /// <summary>
         /// Settles the auction: the lowest bids win (up to the contract's number of winners), the
         /// rival companies bidding the maximum price; a winning player gets the long-term contract.
+        /// An auction settled before answers the same result, with the contract it gave.
         /// </summary>
         // RID` idx` CurrentTime` UserID` Passwd
         private string GetContractBiddingResult(string[] f)
         {
             Player p = PlayerOf(f);
             ContractOffer o = world.Offers.Find(x => x.Idx == I(f[1]));
-            if (p == null || o == null || o.Closed)
+            if (p == null || o == null)
             {
                 return "already_finished";
             }
@@ -453,7 +460,9 @@ namespace Server
                 r.Add(k < winners && k < prices.Count ? prices[k] : 0);
             }
             ContractBid mine = bids.Find(b => b.UserIdx == p.UserIdx);
-            if (player_won)
+            bool settled = mine != null && mine.Win != 0;
+            LongContract contract = settled ? world.LongContracts.Find(x => x.UserIdx == p.UserIdx && x.From == o.From && x.Item == o.Item && x.ContractTime == mine.BidEndPlayTime) : null;
+            if (player_won && contract == null)
             {
                 LongContract c = new LongContract();
                 c.UserIdx = p.UserIdx;
@@ -467,9 +476,13 @@ namespace Server
                 c.ContractTime = L(f[2]);
                 c.EarnExperience = o.EarnExperience;
                 world.LongContracts.Add(c);
-                r.AddAll(c.Idx, o.EarnExperience);
+                contract = c;
             }
-            if (mine != null)
+            if (player_won)
+            {
+                r.AddAll(contract.Idx, o.EarnExperience);
+            }
+            if (mine != null && !settled)
             {
                 mine.Win = player_won ? 1 : 2;
                 mine.BidEndPlayTime = L(f[2]);
