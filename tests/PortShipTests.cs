@@ -142,7 +142,9 @@ public class PortShipTests
         Assert.Contains(game.Requests, r => r.StartsWith("ship/upgrade_ship_1.php"));
         Assert.Equal(120 - 30, g.gl.User.credit);
         Assert.Equal(1, g.gl.UserShip[0].upgrade);
-        Assert.Equal("15.0 kn", g.port_vc._ShipInfo.textSpeed.text);
+        // A bulk carrier's 14 kn, +15% as the window shows.
+        Assert.Equal("+15%", upgrade.textUpgradeSpeed.text);
+        Assert.Equal("16.0 kn", g.port_vc._ShipInfo.textSpeed.text);
         upgrade.OnClose();
 
         status.OnSetName();

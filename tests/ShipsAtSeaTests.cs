@@ -4,6 +4,7 @@ using UnityEngine;
 using Xunit;
 using News = server::Server.News;
 using ServerShip = server::Server.Ship;
+using ShortContract = server::Server.ShortContract;
 using World = server::Server.World;
 
 [Collection("Game")]
@@ -164,7 +165,15 @@ public class ShipsAtSeaTests
     [Fact]
     public void TrampVoyageEnds()
     {
-        WorldShip(2).ArrivalTime = 2025031510;
+        // Blue Horizon's 32,000 t: cargo for Singapore, where it arrives, and for Rotterdam.
+        ServerShip s = WorldShip(2);
+        s.ArrivalTime = 2025031510;
+        WorldShip(4).ArrivalTime = 2025041050;
+        s.Cargo.Add(new ShortContract { Port = 2, Idx = 3101, Item = 5, Weight = 20000, Fare = 600000, To = 17, Trust = 3, Exp = 40 });
+        s.Cargo.Add(new ShortContract { Port = 2, Idx = 3102, Item = 7, Weight = 12000, Fare = 400000, To = 38, Trust = 2, Exp = 30 });
+        long cash = world.Player.Cash;
+        int trust = world.Player.Trust;
+        int experience = world.Player.Experience;
         game.StartAtMainScreen();
         Play();
         Assert.True(game.RunUntil(() => Ship(2).status == (int)Global.SHIP_STATUS.DONE_NAVIGATE, 10), "Blue Horizon did not arrive");
@@ -177,6 +186,15 @@ public class ShipsAtSeaTests
         ShipActionListUnit notice = game.Find<ShipActionListUnit>();
         Assert.Equal(ShipActionListUnit.ShipActionType.NavigationDone, notice.ActionType);
         Assert.Equal("Blue Horizon has arrived at Singapore.", notice.textMessage.text);
+
+        // The Singapore cargo is unloaded: its fare comes with the next monthly report.
+        Assert.Equal(3102, s.Cargo.Single().Idx);
+        Assert.Equal(12000, s.Loads);
+        Assert.Equal(trust + 3, world.Player.Trust);
+        Assert.Equal(experience + 40, world.Player.Experience);
+        g.gl.CurrentTime = 2025033199;
+        Play();
+        Assert.True(game.RunUntil(() => g.gl.User.company_cash == cash + 600000, 5), "the fare was not booked");
     }
 
     [Fact]
@@ -200,7 +218,9 @@ public class ShipsAtSeaTests
     [Fact]
     public void MaintenanceEnds()
     {
+        // At lifetime 40 the maintenance reaches 90.
         ServerShip s = WorldShip(1);
+        s.IntLifetime = 4000000;
         s.Status = 2;
         s.IntMaintenance = 4000000;
         s.MaintenanceEndTime = 2025031510;
@@ -210,7 +230,7 @@ public class ShipsAtSeaTests
         Engine.Run(0.5f);
 
         Assert.Contains(game.Requests, r => r.StartsWith("ship/maintain_done_1.php"));
-        Assert.Equal(10000000, Ship(1).int_maintenance);
+        Assert.Equal(9000000, Ship(1).int_maintenance);
         Assert.Equal(0, Ship(1).maintenance_end_time);
         Assert.Equal(0, s.Status);
         Assert.Equal(ShipActionListUnit.ShipActionType.MaintainDone, game.Find<ShipActionListUnit>().ActionType);

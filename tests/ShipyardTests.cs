@@ -74,7 +74,7 @@ public class ShipyardTests
     // A ship of that model under construction until that game time, as an order leaves it.
     ServerShip SeedOrder(int model, long arrival_time)
     {
-        ServerShip s = new ServerShip { OwnerIdx = world.Players[0].UserIdx, DbIdx = world.NewId(), Idx = world.NewId(), Model = model, Name = "Building", Status = -2, Value = world.Models[model].Price, IntLifetime = 10000000, IntMaintenance = 10000000, Dwt = world.Models[model].Dwt, RegularSpeed = world.Models[model].Speed, IntFuelConsumption = world.Models[model].IntFuelConsumption, IntFuelLevel = world.Models[model].IntFuelTank, Speed = 3, ArrivalTime = arrival_time };
+        ServerShip s = new ServerShip { OwnerIdx = world.Players[0].UserIdx, DbIdx = world.NewId(), Idx = world.NewId(), Model = model, Name = "Building", Status = -2, Value = world.Models[model].Price, IntLifetime = 10000000, IntMaintenance = 10000000, Dwt = world.Models[model].Dwt, RegularSpeed = world.Models[model].Speed, IntFuelConsumption = world.Models[model].IntFuelConsumption, Speed = 3, ArrivalTime = arrival_time };
         for (int i = 0; i < 6; i++)
         {
             s.Port[i] = -1;
@@ -494,26 +494,41 @@ public class ShipyardTests
     [Fact]
     public void CancelAShipUnderConstruction()
     {
-        ServerShip order = SeedOrder(0, World.AddDays(world.Players[0].CurrentTime, 30));
         game.StartAtMainScreen();
         long cash = g.gl.User.company_cash;
+        long value = g.gl.User.company_value;
         int credit = g.gl.User.credit;
         int ships = g.gl.User.ship_num;
+        // Ordered at the coupon price: the cancel gives back what was paid and the value the discount added.
+        OpenShipyard();
+        g.buy_ship_vc.OnBuy();
+        g.buy_ship_vc.toggleCoupon.isOn = true;
+        g.buy_ship_vc.OnSetCoupon();
+        g.buy_ship_vc.OnConfirmBuy(0);
+        Engine.Run(1);
+        Ok();
+        Assert.NotEqual(cash, g.gl.User.company_cash);
+        g.buy_ship_vc.OnWorldMap();
+        Assert.True(game.RunUntil(() => SceneManager.GetActiveScene().name == "GameMain" && g.game_main_vc != null, 10));
+        Engine.Run(1);
+        int order = g.gl.UserShip[ships].idx;
         GameTimer timer = game.Find<GameTimer>();
         timer.OnPlayPause();
         Assert.True(GameTimer.GetGameSpeed() > 0);
 
-        game.Find<ShipList>().SelectShipUnit(ShipSlot(order.Idx));
+        game.Find<ShipList>().SelectShipUnit(ShipSlot(order));
         Engine.Step();
         Assert.Equal(game.Message(155, g.gl.CancelOrderShipCredit), Box().textMessage.text);
         Ok();
 
         Assert.Contains(game.Requests, r => r.StartsWith("ship/cancel_order_ship_1.php"));
-        Assert.Equal(ships - 1, g.gl.User.ship_num);
-        Assert.EndsWith("(" + (ships - 1) + ")", game.Find<ShipList>().textTitle.text);
-        Assert.Equal(cash + world.Models[0].Price, g.gl.User.company_cash);
+        Assert.Equal(ships, g.gl.User.ship_num);
+        Assert.EndsWith("(" + ships + ")", game.Find<ShipList>().textTitle.text);
+        Assert.Equal(cash, g.gl.User.company_cash);
+        Assert.Equal(value, g.gl.User.company_value);
+        Assert.Equal(world.Players[0].Cash, g.gl.User.company_cash);
         Assert.Equal(credit - g.gl.CancelOrderShipCredit, g.gl.User.credit);
-        Assert.DoesNotContain(world.Ships, s => s.Idx == order.Idx);
+        Assert.DoesNotContain(world.Ships, s => s.Idx == order);
         Assert.True(GameTimer.GetGameSpeed() > 0, "the timer did not resume");
     }
 

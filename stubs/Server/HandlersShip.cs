@@ -87,7 +87,7 @@ namespace Server
             s.Dwt = m.Dwt;
             s.RegularSpeed = m.Speed;
             s.IntFuelConsumption = m.IntFuelConsumption;
-            s.IntFuelLevel = m.IntFuelTank;
+            s.IntFuelLevel = 0;
             s.Status = -2;
             s.Speed = 3;
             for (int k = 0; k < 6; k++)
@@ -96,6 +96,7 @@ namespace Server
             }
             s.DepartTime = time;
             s.ArrivalTime = arrival;
+            s.Paid = cost;
             world.Ships.Add(s);
 
             p.Cash -= cost;
@@ -117,11 +118,12 @@ namespace Server
             {
                 return "no_ship";
             }
-            long refund = world.Models[s.Model].Price;
+            long value_drop = world.Models[s.Model].Price - s.Paid;
             world.Ships.Remove(s);
-            p.Cash += refund;
+            p.Cash += s.Paid;
+            p.Value -= value_drop;
             AddCredit(p, -(int)world.SettingLong("CancelOrderShipCredit"));
-            return Reply(refund, 0, "cancel_order_ship_ok");
+            return Reply(s.Paid, value_drop, "cancel_order_ship_ok");
         }
 
         // RID` ship` port (or oil field)` CurrentTime` UserID` Passwd
@@ -373,6 +375,10 @@ namespace Server
             return Reply(s.ArrivalTime, "change_speed_ok");
         }
 
+        /// <summary>
+        /// The tramp unloads the contracts bound for the port it reached: their fares go to cash and
+        /// value, their trust and experience to the company.
+        /// </summary>
         // RID` ship` int_lifetime` int_maintenance` int_fuel_level` CurrentTime` UserID` Passwd
         private string NavigateDone(string[] f)
         {
@@ -387,6 +393,15 @@ namespace Server
             s.IntFuelLevel = L(f[4]);
             s.Status = 3;
             s.Port[0] = s.Port[1];
+            foreach (ShortContract c in s.Cargo.FindAll(x => x.To == s.Port[1]))
+            {
+                s.Cargo.Remove(c);
+                s.Loads -= c.Weight;
+                p.Cash += c.Fare;
+                p.Value += c.Fare;
+                p.Trust += c.Trust;
+                p.Experience += c.Exp;
+            }
             return Reply(s.Idx, "navigate_done_ok");
         }
 
@@ -400,7 +415,7 @@ namespace Server
                 return "no_ship";
             }
             s.Status = 0;
-            s.IntMaintenance = 10000000;
+            s.IntMaintenance = (int)Math.Round(MaintenanceCap(s) * 100000);
             s.MaintenanceEndTime = 0;
             return Reply(s.Idx, s.IntMaintenance, "maintain_done_ok");
         }
@@ -469,6 +484,13 @@ namespace Server
             return Reply(s.Idx, "make_event_ok");
         }
 
+        // 100, less 0.25 a point of lifetime below 80.
+        private static double MaintenanceCap(Ship s)
+        {
+            double lifetime = s.IntLifetime / 100000.0;
+            return lifetime >= 80 ? 100 : 100 - (80 - lifetime) * 0.25;
+        }
+
         /// <summary>
         /// Restores the maintenance to its cap (100, less 0.25 a point of lifetime below 80): 0.3 day
         /// and 0.02% of the model's price a point, times the client's factor (coupon, unsink
@@ -484,9 +506,7 @@ namespace Server
                 return "no_ship";
             }
             s.IntLifetime = I(f[2]);
-            double lifetime = s.IntLifetime / 100000.0;
-            double max = lifetime >= 80 ? 100 : 100 - (80 - lifetime) * 0.25;
-            double points = Math.Max(0, max - s.IntMaintenance / 100000.0);
+            double points = Math.Max(0, MaintenanceCap(s) - s.IntMaintenance / 100000.0);
             double factor = 1;
             if (I(f[3]) == 1)
             {
@@ -511,7 +531,8 @@ namespace Server
 
         /// <summary>
         /// Upgrade 0 speed, 1 fuel use, 2 load, 3 refrigeration, 4 radiation shield; the first
-        /// three change the ship by the upgrade ratios (%).
+        /// three change the ship by the upgrade ratios (%): 15, 15 and 20 for a bulk carrier, as the
+        /// upgrade window shows.
         /// </summary>
         // RID` ship` upgrade_idx` CurrentTime` UserID` Passwd
         private string UpgradeShip(string[] f)
@@ -530,17 +551,18 @@ namespace Server
             int credit = world.Models[s.Model].UpgradeCredit;
             AddCredit(p, -credit);
             s.Upgrade += (int)Math.Pow(10, idx);
+            bool bulk = world.Models[s.Model].Type == 0;
             if (idx == 0)
             {
-                s.RegularSpeed = (int)(s.RegularSpeed * (100 + world.SettingLong("ShipUpgradeSpeedRatio")) / 100);
+                s.RegularSpeed = (int)(s.RegularSpeed * (100 + (bulk ? 15 : world.SettingLong("ShipUpgradeSpeedRatio"))) / 100);
             }
             else if (idx == 1)
             {
-                s.IntFuelConsumption = (int)(s.IntFuelConsumption * (100 - world.SettingLong("ShipUpgradeFuelConsumptionRatio")) / 100);
+                s.IntFuelConsumption = (int)(s.IntFuelConsumption * (100 - (bulk ? 15 : world.SettingLong("ShipUpgradeFuelConsumptionRatio"))) / 100);
             }
             else if (idx == 2)
             {
-                s.Dwt = (int)(s.Dwt * (100 + world.SettingLong("ShipUpgradeDwtRatio")) / 100);
+                s.Dwt = (int)(s.Dwt * (100 + (bulk ? 20 : world.SettingLong("ShipUpgradeDwtRatio"))) / 100);
             }
             return Reply(p.Credit, s.RegularSpeed, s.IntFuelConsumption, s.Dwt, p.RewardCredit, "upgrade_ship_ok");
         }

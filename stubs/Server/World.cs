@@ -139,6 +139,7 @@ namespace Server
         public int EventPeriod;
         public int EventArg0;
         public long BidEndTime;
+        public long Paid;
         public long TotalVolume;
         public long TotalDistance;
         // The short contracts aboard, in the ship's slot order; a contract's Port is where it was loaded.
