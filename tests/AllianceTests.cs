@@ -383,6 +383,7 @@ public class AllianceTests
     {
         server::Server.LongContract own = world.LongContracts.Find(c => c.Idx == 702);
         own.AllianceId = 7;
+        Union.Point = 499;
         AllianceVC vc = OpenOwnAlliance();
         int long_contracts = g.gl.UserLongContractNum;
         vc.OnPassContractList();
@@ -402,7 +403,8 @@ public class AllianceTests
         Assert.Equal(long_contracts + 1, g.gl.UserLongContractNum);
         Assert.Equal(751, g.gl.UserLongContract[long_contracts].idx);
         Assert.Equal(world.Player.UserIdx, world.LongContracts.Find(c => c.Idx == 751).UserIdx);
-        Assert.Equal(301, Union.Point);
+        Assert.Equal(500, Union.Point);
+        Assert.Equal(2, Union.Level);
         Assert.Equal(game.Message(236), game.ShownMessage());
         game.Find<MessageVC>().OnClose();
         Engine.Run(1);

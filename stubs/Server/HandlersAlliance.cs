@@ -448,6 +448,10 @@ namespace Server
             c.Status = 0;
             c.ContractTime = L(f[2]);
             a.Point++;
+            while (a.Level < 10 && a.Point >= world.AllianceLevels[a.Level + 1, 0])
+            {
+                a.Level++;
+            }
             return Reply(c.ContractTime, "takeover_contract_ok");
         }
 

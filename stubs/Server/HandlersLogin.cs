@@ -75,7 +75,7 @@ namespace Server
             return Reply(p.UserId, "copy_social_account_ok");
         }
 
-        // 1` SocialID` 0|1` UserID` Passwd
+        // 1` SocialID` 0|1 (1: take the sign-in id from the player it is linked to)` UserID` Passwd
         private string RegisterSocial(string[] f)
         {
             Player p = PlayerOf(f);
@@ -84,9 +84,14 @@ namespace Server
                 return "no_userid";
             }
             Player other = world.Players.Find(x => x.SocialId == f[1]);
-            if (other != null && other != p)
+            if (other != null && other != p && f[2] != "1")
             {
                 return "already_registered";
+            }
+            if (other != null && other != p)
+            {
+                other.SocialId = string.Empty;
+                other.SocialRegistered = false;
             }
             p.SocialId = f[1];
             p.SocialRegistered = true;

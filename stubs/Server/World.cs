@@ -440,7 +440,7 @@ namespace Server
                 switch (f[0])
                 {
                     case "set":
-                        w.Settings[f[1]] = f[2];
+                        w.Settings[f[1]] = f[2].StartsWith("now") ? Clock(f[2]).ToString(CultureInfo.InvariantCulture) : f[2];
                         break;
                     case "player":
                         {
