@@ -62,6 +62,29 @@ namespace Server
         }
 
         /// <summary>
+        /// The player leaves its alliance (or withdraws its application); the sub-master takes over
+        /// from a leaving master.
+        /// </summary>
+        protected void LeaveAlliance(Player p)
+        {
+            Alliance a = world.FindAlliance(Math.Abs(p.AllianceId));
+            if (a != null)
+            {
+                a.Members.RemoveAll(m => m.UserIdx == p.UserIdx);
+                if (a.SubMasterIdx == p.UserIdx)
+                {
+                    a.SubMasterIdx = 0;
+                }
+                if (a.MasterIdx == p.UserIdx)
+                {
+                    a.MasterIdx = a.SubMasterIdx;
+                    a.SubMasterIdx = 0;
+                }
+            }
+            p.AllianceId = 0;
+        }
+
+        /// <summary>
         /// The standing bids on a used ship (a cancelled bid keeps its row at price 0).
         /// </summary>
         protected List<UsedShipBid> BidsOn(int ship_idx)

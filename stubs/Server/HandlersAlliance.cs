@@ -183,21 +183,7 @@ namespace Server
             {
                 return "no_userid";
             }
-            Alliance a = world.FindAlliance(Math.Abs(p.AllianceId));
-            if (a != null)
-            {
-                a.Members.RemoveAll(m => m.UserIdx == p.UserIdx);
-                if (a.SubMasterIdx == p.UserIdx)
-                {
-                    a.SubMasterIdx = 0;
-                }
-                if (a.MasterIdx == p.UserIdx)
-                {
-                    a.MasterIdx = a.SubMasterIdx;
-                    a.SubMasterIdx = 0;
-                }
-            }
-            p.AllianceId = 0;
+            LeaveAlliance(p);
             Reply r = new Reply();
             AddPassedContracts(r, p);
             foreach (LongContract c in world.LongContracts.FindAll(x => x.UserIdx == p.UserIdx))

@@ -88,9 +88,9 @@ namespace Server
                 return "no_userid";
             }
             long time = L(f[1]);
-            bool new_month = time / 10000 != p.ReportMonth;
-            long last_time = p.CurrentTime;
-            p.ReportMonth = time / 10000;
+            bool new_month = time / 10000 != p.ReportTime / 10000;
+            long last_time = p.ReportTime;
+            p.ReportTime = time;
             p.CurrentTime = time;
             Reply r = new Reply();
             r.AddAll(world.Setting("channel_proceed_time"), new_month, p.Cash, p.Value);
@@ -112,7 +112,7 @@ namespace Server
             {
                 r.Add(world.Ports[i].FuelPrice);
             }
-            // The world's news dated since the last time the server heard of.
+            // The world's news dated since the last report.
             List<News> news = world.News.FindAll(n => n.Date > last_time / 100 && n.Date <= time / 100);
             r.Add(news.Count);
             foreach (News n in news)
@@ -369,8 +369,8 @@ namespace Server
         }
 
         /// <summary>
-        /// The company leaves the channel: its ships, branches, contracts and bids go, and the next
-        /// login starts a new company. Leaving a finished game (reason 2) keeps its results in the
+        /// The company leaves the channel: its ships, branches, contracts, bids, alliance, licence,
+        /// experience, trust, coupons and books go, and the next login starts a new company. Leaving a finished game (reason 2) keeps its results in the
         /// finish history.
         /// </summary>
         // reason` UserID` Passwd
@@ -392,6 +392,10 @@ namespace Server
             }
             p.HasCompany = false;
             p.GameEnd = false;
+            p.License = p.Experience = p.Trust = p.TrustReward = p.CouponShip = p.CouponFuel = p.CouponMaintenance = 0;
+            p.TotalVolume = p.TotalDistance = p.BidBlockTime = 0;
+            p.AccountBook = p.ValueHistory = p.VolumeHistory = null;
+            LeaveAlliance(p);
             world.Ships.RemoveAll(s => s.OwnerIdx == p.UserIdx);
             world.Branches.RemoveAll(b => b.UserIdx == p.UserIdx);
             world.LongContracts.RemoveAll(c => c.UserIdx == p.UserIdx);
@@ -408,6 +412,7 @@ namespace Server
                 return "no_userid";
             }
             p.GameEnd = false;
+            p.ContinuedSinglePlay = true;
             return "continue_single_play_ok";
         }
     }

@@ -174,7 +174,7 @@ namespace Server
                 p.Cash = world.SettingLong("start_cash");
                 p.Value = p.Cash;
                 p.CurrentTime = world.SettingLong("start_time");
-                p.ReportMonth = p.CurrentTime / 10000;
+                p.ReportTime = p.CurrentTime;
             }
             p.CompanyName = f[1];
             p.Color0 = I(f[2]);
@@ -279,7 +279,7 @@ namespace Server
             r.Add(World.Now());
             r.AddAll(world.Setting("space_num"), world.Setting("channel_num"), world.Setting("channel_version"), world.Setting("reward"));
             r.Add(world.Setting("channel_proceed_time"));
-            string end = world.Setting("channel_end_time");
+            string end = p.ContinuedSinglePlay ? "0" : world.Setting("channel_end_time");
             r.Add(end == "0" ? 0 : World.Clock(end));
             r.AddAll(p.AllianceId, p.AllianceId > 0 && a != null ? a.Level : 0, p.AllianceId > 0 && a != null && a.Posts.Count > 0 ? 1 : 0);
             r.AddAll(world.Setting("slow_channel"), world.Setting("play_end_time"));
@@ -301,9 +301,9 @@ namespace Server
                 r.Add(p.VolumeHistory != null ? p.VolumeHistory[j] : j == 0 ? p.TotalVolume : 0);
             }
             r.AddAll(p.LoginBonus, p.DailyBonusType, p.DailyBonusAmount, p.Rank, p.PreRank);
-            // A multiplayer game ends for everyone at the channel's end time; GameEnd marks a game
-            // that ended otherwise.
-            bool game_end = p.GameEnd || p.PlayMode == 0 && end != "0" && World.Clock(end) <= World.Clock("now");
+            // A game ends for everyone at the channel's end time, a single play one until it is
+            // continued; GameEnd marks a game that ended otherwise.
+            bool game_end = p.GameEnd || end != "0" && World.Clock(end) <= World.Clock("now");
             r.Add(game_end);
             if (game_end)
             {

@@ -49,7 +49,9 @@ namespace Server
         public float SkippedDays;
         public int Language;
         public bool HasCompany = true;
-        public long ReportMonth;
+        public long ReportTime;
+        public long LastLoginDay;
+        public bool ContinuedSinglePlay;
         public int PendingPack = -1;
         public List<FinishedGame> FinishHistory = new List<FinishedGame>();
         public bool GameEnd;
@@ -351,7 +353,8 @@ namespace Server
     ///   set|Name|value                         a setting (version, times, costs), by the name the handlers read
     ///   player|user_id|password|social_id|user_idx|nickname|company_name|cash|value|credit|reward_credit|
     ///         main_port|license|experience|trust|tutorial_done|current_time|play_mode|color0|color1|star|
-    ///         paid_account|in_app_sum|trust_reward|coupon_ship|coupon_fuel|coupon_maintenance|rank|alliance_id
+    ///         paid_account|in_app_sum|trust_reward|coupon_ship|coupon_fuel|coupon_maintenance|rank|alliance_id[|last_login]
+    ///         (an empty company_name: no company yet; last_login on the server clock, unset: never)
     ///   company|user_idx|nickname|company_name|value|ships|traffic|total_tons|license|color0|color1
     ///   model|idx|type|class|price|dwt|speed|fuel_tank_t|fuel_t_per_day|daily_cost|entry_fee|docking_fee|
     ///         length|width|delivery_days|release_date|urgent_buy_credit|upgrade_credit
@@ -453,8 +456,10 @@ namespace Server
                             p.Star = I(f[k++]); p.PaidAccount = I(f[k++]); p.InAppSum = I(f[k++]); p.TrustReward = I(f[k++]);
                             p.CouponShip = I(f[k++]); p.CouponFuel = I(f[k++]); p.CouponMaintenance = I(f[k++]);
                             p.Rank = I(f[k++]); p.PreRank = p.Rank; p.AllianceId = I(f[k++]);
+                            p.LastLoginDay = f.Length > k ? Clock(f[k++]) / 10000 : 0;
                             p.SocialRegistered = p.SocialId.Length > 0;
-                            p.ReportMonth = p.CurrentTime / 10000;
+                            p.HasCompany = p.CompanyName.Length > 0;
+                            p.ReportTime = p.CurrentTime;
                             w.Players.Add(p);
                         }
                         break;
