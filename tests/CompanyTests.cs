@@ -131,6 +131,23 @@ public class CompanyTests
     }
 
     [Fact]
+    public void FirstLoginOfARealDayBringsTheDaysAwayTheLoginBonusAndTheChestOnce()
+    {
+        player.LastLoginDay = long.Parse(DateTime.Now.AddDays(-2).ToString("yyyyMMdd"));
+        game.StartAtMainScreen();
+        Assert.Equal(string.Format(game.Message(16), "2.0"), game.ShownMessage());
+        Assert.Equal(2025031700, g.gl.CurrentTime);
+        PressClose();
+        Assert.NotNull(game.Find<CreditBonusVC>());
+        Assert.True(game.RunUntil(() => game.Find<DailyBonusVC>() != null, 5));
+
+        game.StartAtMainScreen();
+        Assert.Null(game.ShownMessage());
+        Assert.Null(game.Find<CreditBonusVC>());
+        Assert.Equal(2025031700, g.gl.CurrentTime);
+    }
+
+    [Fact]
     public void StartingPopupsShowTimePassAndSendRetryWithoutCreditToTheStore()
     {
         player.Credit = 2;

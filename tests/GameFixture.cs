@@ -43,10 +43,14 @@ public class GameFixture : IDisposable
         Engine.Logged += line => Log.Add(line);
     }
 
-    /// <summary>Gives the server the world as world.txt and port.txt seed it, and returns it.</summary>
+    /// <summary>
+    /// Gives the server the world as world.txt and port.txt seed it, its players logged in today
+    /// (no login bonus, daily chest or skipped days unless a test gives them), and returns it.
+    /// </summary>
     public World ResetWorld()
     {
         Server.World = World.Load(Path.Combine(AppContext.BaseDirectory, "world.txt"), Path.Combine(AppContext.BaseDirectory, "port.txt"));
+        Server.World.Players.ForEach(p => p.LastLoginDay = World.Clock("now") / 10000);
         return Server.World;
     }
 

@@ -261,7 +261,25 @@ namespace Server
             {
                 return "no_userid";
             }
-            return Reply(p.SkippedDays, "update_user_data_ok");
+            // A company's first login of a real day brings the login bonus, the daily chest and, in
+            // multi play, the game days of the real days away (no further than the channel's time).
+            long today = World.Clock("now") / 10000;
+            if (p.LastLoginDay != today)
+            {
+                p.LoginBonus = true;
+                p.DailyBonusType = 1;
+                p.DailyBonusAmount = 1000000;
+                if (p.LastLoginDay > 0 && p.PlayMode == 0)
+                {
+                    float days = (float)Math.Max(0, Math.Min(World.DaysBetween(p.LastLoginDay * 100, today * 100), World.DaysBetween(p.CurrentTime, L(world.Setting("channel_proceed_time")))));
+                    p.CurrentTime = World.AddDays(p.CurrentTime, days);
+                    p.SkippedDays += days;
+                }
+                p.LastLoginDay = today;
+            }
+            string reply = Reply(p.SkippedDays, "update_user_data_ok");
+            p.SkippedDays = 0;
+            return reply;
         }
 
         // 1` 0` Language` DeveloperLogin` UserID` Passwd
