@@ -370,8 +370,8 @@ namespace Server
 
         /// <summary>
         /// The company leaves the channel: its ships, branches, contracts, bids, alliance, licence,
-        /// experience, trust, coupons and books go, and the next login starts a new company. Leaving a finished game (reason 2) keeps its results in the
-        /// finish history.
+        /// experience, trust, coupons and books go, and the next login starts a new company. Leaving
+        /// a finished game (reason 2) keeps its results in the finish history.
         /// </summary>
         // reason` UserID` Passwd
         private string RemoveUserInfoInChannel(string[] f)
