@@ -267,8 +267,7 @@ namespace Server
             if (p.LastLoginDay != today)
             {
                 p.LoginBonus = true;
-                p.DailyBonusType = 1;
-                p.DailyBonusAmount = 1000000;
+                DrawDailyBonus(p);
                 if (p.LastLoginDay > 0 && p.PlayMode == 0)
                 {
                     float days = (float)Math.Max(0, Math.Min(World.DaysBetween(p.LastLoginDay * 100, today * 100), World.DaysBetween(p.CurrentTime, L(world.Setting("channel_proceed_time")))));
