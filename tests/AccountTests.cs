@@ -114,6 +114,7 @@ public class AccountTests
         Assert.Equal("Park Lines", g.money_vc.textCompanyName.text);
         Assert.Equal(3, g.gl.User.main_port);
         Assert.Equal(3, p.MainPort);
+        Assert.Equal(game.Server.World.SettingLong("start_credit"), g.gl.User.credit);
         Assert.Equal(p.Color0, g.gl.User.company_ship_color[0, 0] + g.gl.User.company_ship_color[0, 1] * 256 + g.gl.User.company_ship_color[0, 2] * 65536);
 
         // The same view in game, from the settings panel.

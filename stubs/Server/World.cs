@@ -350,7 +350,7 @@ namespace Server
     /// comment line and blank lines are skipped. Server-clock times (yyyyMMddHHmm: bid_end_time,
     /// acontract start_time, mail date, the channel_end_time setting) may be written relative to the
     /// server's start as now, now+2d, now-3h, now+30m. Records (field order as listed):
-    ///   set|Name|value                         a setting (version, times, costs), by the name the handlers read
+    ///   set|Name|value                         a setting (version, times, costs, start values), by the name the handlers read
     ///   player|user_id|password|social_id|user_idx|nickname|company_name|cash|value|credit|reward_credit|
     ///         main_port|license|experience|trust|tutorial_done|current_time|play_mode|color0|color1|star|
     ///         paid_account|in_app_sum|trust_reward|coupon_ship|coupon_fuel|coupon_maintenance|rank|alliance_id[|last_login]
