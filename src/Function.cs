@@ -195,11 +195,11 @@ public static class Function
         if(comp != null) { comp.SetAnimation(ship_array_idx, animation_type, shipping_weight); }
     }
 
-    public static void BulkShipHatchAnimation(int animation_type)
+    public static void BulkShipHatchAnimation(int ship_array_idx, int animation_type)
     {
         if(g.port_vc == null) return;
 
-        string modelObjName = string.Format("ship_model_{0}",g.gl.UserShip[g.gl.SelectedShipIdx].model);
+        string modelObjName = string.Format("ship_model_{0}",g.gl.UserShip[ship_array_idx].model);
         ShipAnimationByBulk comp = GameObject.Find("PortManager/"+modelObjName).GetComponent<ShipAnimationByBulk>();
         if(comp != null) { comp.SetAnimation(animation_type); }
     }

@@ -231,7 +231,7 @@ public class PortManager : MonoBehaviour {
                     _Ships[ship_type] = _SelectedShipObject;
 
                     if (ship_type == 0) {
-                        Function.BulkShipHatchAnimation (2);
+                        Function.BulkShipHatchAnimation (g.gl.SelectedShipIdx, 2);
                         // Draft is changed only when loads > 0, so an empty ship keeps its spawn
                         // height rather than the 0.5 step.
                         if (g.gl.UserShip [g.gl.SelectedShipIdx].loads > 0) {
@@ -301,7 +301,7 @@ public class PortManager : MonoBehaviour {
                             _ShipObject.SendMessage ("UpdateShipNameTexture", g.gl.UserShip [i].idx, SendMessageOptions.DontRequireReceiver);
 
                             if (ship_type == 0) {
-                                Function.BulkShipHatchAnimation (2);
+                                Function.BulkShipHatchAnimation (i, 2);
                             } else if (ship_type == 1) {
                                 Function.ContainerShipShippingAnimation (i, 1);
                             } else if (ship_type == 3) {
@@ -596,7 +596,7 @@ public class PortManager : MonoBehaviour {
         }
 
         if (ship_type == 0) {
-            Function.BulkShipHatchAnimation (2);
+            Function.BulkShipHatchAnimation (g.gl.SelectedShipIdx, 2);
             if (g.gl.UserShip [g.gl.SelectedShipIdx].loads > 0) {
                 float w = (float)g.gl.UserShip [g.gl.SelectedShipIdx].loads / (float)g.gl.UserShip [g.gl.SelectedShipIdx].dwt;
                 setShipPositionByWeight (ship_type, w);

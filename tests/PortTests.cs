@@ -52,6 +52,20 @@ public class PortTests
     }
 
     [Fact]
+    public void EnterAPortWithNoShipSelected()
+    {
+        // Busan chosen on the map: Sea Pioneer (bulk) lies there unselected.
+        EnterPort(0);
+
+        Assert.Equal(-1, g.gl.SelectedShipIdx);
+        Assert.NotNull(GameObject.Find("PortManager/ship_model_1"));
+        Assert.Equal("Busan", g.port_vc._PortInfo.textPortName.text);
+        Assert.False(g.port_vc._ContractList.gameObject.activeSelf);
+        Assert.False(g.port_vc._CastOff.gameObject.activeSelf);
+        Assert.False(g.port_vc._ShipInfo.gameObject.activeSelf);
+    }
+
+    [Fact]
     public void PortInformationAndDetail()
     {
         EnterPort(0);
