@@ -2,8 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Details of one contract box tapped in the port, prefab "Subview/Port/ContractDetailVC". It shows
-/// either a contract offered at the port or a contract already loaded on a ship.
+/// Details of one contract box tapped in the port, prefab "Subview/Port/ContractDetailVC": a
+/// contract loaded on a ship.
 /// </summary>
 public class ContractDetailVC : MonoBehaviour
 {
@@ -13,12 +13,11 @@ public class ContractDetailVC : MonoBehaviour
     public Text textFare;
 
     /// <summary>
-    /// id indexes g.gl.SelectedContractList, the contracts offered at this port.
+    /// id is the cargo slot of the selected ship, tapped while the contract list is open.
     /// </summary>
     public void updateView(int id)
     {
-        showContract(g.gl.SelectedContractList[id].item, g.gl.SelectedContractList[id].port_to,
-            g.gl.SelectedContractList[id].weight, g.gl.SelectedContractList[id].fare);
+        updateView(g.gl.SelectedShipIdx, id);
     }
 
     /// <summary>

@@ -4,7 +4,8 @@ using UnityEngine.UI;
 /// <summary>
 /// Contract loading panel of the port, PortVC._ContractList, open while PortVC.show_contract_list
 /// is set. The rows are g.gl.SelectedContractList, the contracts at the selected ship's wharf that
-/// its type can carry; ticked ones are loaded onto the ship, which takes them along at departure.
+/// its type can carry and no ship carries yet; ticked ones are loaded onto the ship, which takes
+/// them along at departure.
 /// </summary>
 public class ContractListVC : MonoBehaviour
 {
@@ -26,7 +27,7 @@ public class ContractListVC : MonoBehaviour
         g.gl.SelectedContractListNum = 0;
         for (int i = 0; i < g.gl.PortContractNum[pier]; i++)
         {
-            if (Function.IsValidShipment(g.gl.UserShip[ship_idx].model, g.gl.PortContract[pier, i].item))
+            if (Function.IsValidShipment(g.gl.UserShip[ship_idx].model, g.gl.PortContract[pier, i].item) && !isAboard(g.gl.PortContract[pier, i].idx))
             {
                 g.gl.SelectedContractList[g.gl.SelectedContractListNum] = g.gl.PortContract[pier, i];
                 g.gl.SelectedContractList[g.gl.SelectedContractListNum].selected = false;
@@ -48,6 +49,23 @@ public class ContractListVC : MonoBehaviour
         for (int i = 0; i < order.Length; i++)
             order[i] = i;
         scrollView.Init(this, 10, order.Length, order);
+    }
+
+    /// <summary>
+    /// Loaded cargo stays on the device until the ship sails, so the port's list, downloaded again
+    /// on entering, still holds it.
+    /// </summary>
+    bool isAboard(int contract_idx)
+    {
+        for (int i = 0; i < g.gl.User.ship_num; i++)
+        {
+            for (int k = 0; k < g.gl.UserShip[i].contract_num; k++)
+            {
+                if (g.gl.UserShip[i].contract_type[k] == 0 && g.gl.UserShip[i].contract_id[k] == contract_idx)
+                    return true;
+            }
+        }
+        return false;
     }
 
     /// <summary>

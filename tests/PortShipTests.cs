@@ -242,6 +242,42 @@ public class PortShipTests
     }
 
     [Fact]
+    public void CargoAboardIsNotOfferedAgainAndItsBoxShowsIt()
+    {
+        // Manganese ore for Singapore (contract 3002) loaded, then the port left and entered again before sailing.
+        EnterPortWith(0);
+        g.port_vc._ShipInfo.OnShipping();
+        g.port_vc._ContractList.OnSelectContract(1);
+        g.port_vc._ContractList.OnShipping();
+        g.port_vc.OnWorldMap();
+        Assert.True(game.RunUntil(() => SceneManager.GetActiveScene().name == "GameMain" && g.money_vc != null, 10));
+        game.Find<GameMainManager>().SelectShipOnMap(0);
+        game.Find<GameMainVC>().OnGoPort();
+        Assert.True(game.RunUntil(() => SceneManager.GetActiveScene().name == "Port" && g.port_vc != null, 10));
+        Engine.Run(1);
+
+        g.port_vc._ShipInfo.OnShipping();
+        Assert.Equal(1, g.gl.SelectedContractListNum);
+        Assert.Equal(3001, g.gl.SelectedContractList[0].idx);
+
+        // The cargo box with the contract list open shows the cargo.
+        Collider cargo = GameObject.Find("PortManager/ContractObjects/0/Item").GetComponent<Collider>();
+        Input.TapObject(cargo);
+        Engine.Run(0.2f);
+        Assert.Equal("Singapore", game.Find<ContractDetailVC>().textToPort.text);
+        Assert.Equal("20,000 t", game.Find<ContractDetailVC>().textWeight.text);
+        game.Find<ContractDetailVC>().OnClose();
+        Engine.Run(0.2f);
+
+        // With the departure panel open, the first tap on the box chooses its port.
+        g.port_vc._ShipInfo.OnCastOff();
+        Input.TapObject(cargo);
+        Engine.Run(0.2f);
+        Assert.Equal("Singapore", g.port_vc._CastOff.textToPort.text);
+        Assert.Null(game.Find<ContractDetailVC>());
+    }
+
+    [Fact]
     public void ADepartureNeedsFuelForTheVoyage()
     {
         // 5 t does not take the empty ship (3.2 t a day) to Singapore.
