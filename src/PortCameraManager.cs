@@ -593,6 +593,7 @@ public class PortCameraManager : MonoBehaviour
 		g.port_vc.rightButtonObjects.gameObject.SetActive (true);
 		g.port_vc._ShipInfo.gameObject.SetActive (true);
 		g.port_vc._PortInfo.gameObject.SetActive (true);
+		Instantiate(Resources.Load<GameObject>("Subview/Port/BuyPortCompleteVC"));
 
 		if(g.gl.TutorialOn)
 		{	
@@ -693,6 +694,7 @@ public class PortCameraManager : MonoBehaviour
 			g.port_vc._PortInfo.gameObject.SetActive (true);
 			g.port_vc._PortManager._ParticleBranchOpen.SetActive (false);
 			g.port_vc._PortSubBuildingInfo.gameObject.SetActive (true);
+			Instantiate(Resources.Load<GameObject>("Subview/Port/BuyPortCompleteVC"));
 	}
 	
 	public void SetContractListMode(bool _show)

@@ -54,6 +54,9 @@ public class PortVC : MonoBehaviour
         currentPortShipsIdxList = new List<int>[4];
         for (int i = 0; i < currentPortShipsIdxList.Length; i++)
             currentPortShipsIdxList[i] = new List<int>();
+
+        _ShipInfo.buttonPreviousShip.onClick.AddListener(OnPreviousShip);
+        _ShipInfo.buttonNextShip.onClick.AddListener(OnNextShip);
     }
 
     void Start()
@@ -151,9 +154,88 @@ public class PortVC : MonoBehaviour
         show_cast_off = show;
         _CastOff.gameObject.SetActive(show);
         if (show)
+        {
+            // No cargo box is chosen yet, so the first tap on any box chooses its port.
+            _PortCameraManager.pre_contract_idx = -1;
             _CastOff.updateView(g.gl.SelectedPortIdx);
+        }
         else
             _PortManager.ShowSelectedContractPointer(false);
+    }
+
+    public void OnPreviousShip()
+    {
+        changeSelectedShip(-1);
+    }
+
+    public void OnNextShip()
+    {
+        changeSelectedShip(1);
+    }
+
+    /// <summary>
+    /// Selects the ship step places away, in the order ShipInfo counts "(n/m)" in, going round at
+    /// either end; an open contract list or departure panel closes first.
+    /// </summary>
+    private void changeSelectedShip(int step)
+    {
+        List<int> ships = new List<int>();
+        for (int i = 0; i < currentPortShipsIdxList.Length; i++)
+            ships.AddRange(currentPortShipsIdxList[i]);
+        if (ships.Count < 2 || g.gl.SelectedShipIdx < 0)
+            return;
+
+        closeShipPanels();
+
+        g.gl.SelectedShipIdx = ships[(ships.IndexOf(g.gl.SelectedShipIdx) + step + ships.Count) % ships.Count];
+        updateCurrentPortData();
+        _PortManager.updateSelectedShipModel(g.gl.UserShip[g.gl.SelectedShipIdx].model);
+        _PortManager.updateContractObject(g.gl.SelectedShipIdx, g.gl.UserShip[g.gl.SelectedShipIdx].contract_item);
+        _ShipInfo.updateView();
+        _PortCameraManager.SetDefaultShipCamera();
+    }
+
+    /// <summary>
+    /// The long-term contracts on offer at this port, for bidding. The list gives the port and
+    /// ship panels back when it closes.
+    /// </summary>
+    public void OnBiddingList()
+    {
+        g.gl.BiddingListByPort = true;
+        hidePanelsForList();
+        Instantiate(Resources.Load<GameObject>("Subview/Port/BiddingListVC"));
+    }
+
+    /// <summary>
+    /// The player's long-term contracts, all of them or those of this port.
+    /// </summary>
+    public void OnLongTermContractList()
+    {
+        g.gl.LongTermContractListByPort = true;
+        hidePanelsForList();
+        Instantiate(Resources.Load<GameObject>("Subview/Port/LongTermContractListVC"));
+    }
+
+    private void hidePanelsForList()
+    {
+        closeShipPanels();
+        _PortInfo.gameObject.SetActive(false);
+        _ShipInfo.gameObject.SetActive(false);
+    }
+
+    // Closes the contract list and the departure panel, as a tap on the open water does.
+    private void closeShipPanels()
+    {
+        if (show_contract_list)
+        {
+            g.gl.IsChangedContractList = false;
+            OnCloseContractList();
+        }
+        if (show_cast_off)
+        {
+            showCastOff(false);
+            _ShipInfo.SetButtonAnimation(true);
+        }
     }
 
     public void OnWorldMap()

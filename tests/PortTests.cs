@@ -47,6 +47,15 @@ public class PortTests
         Assert.NotNull(GameObject.Find("PortManager/other_company_ship_model_16"));
         Assert.Equal(2, g.port_vc.totalShipNum);
 
+        // Previous / next ship go round the player's ships in the port.
+        g.port_vc._ShipInfo.buttonNextShip.onClick.Invoke();
+        Assert.Equal("Morning Calm (2/2)", g.port_vc._ShipInfo.textShipName.text);
+        Assert.Equal(5, g.gl.SelectedShipIdx);
+        g.port_vc._ShipInfo.buttonNextShip.onClick.Invoke();
+        Assert.Equal("Sea Pioneer (1/2)", g.port_vc._ShipInfo.textShipName.text);
+        g.port_vc._ShipInfo.buttonPreviousShip.onClick.Invoke();
+        Assert.Equal("Morning Calm (2/2)", g.port_vc._ShipInfo.textShipName.text);
+
         g.port_vc.OnWorldMap();
         Assert.True(game.RunUntil(() => SceneManager.GetActiveScene().name == "GameMain" && g.port_vc == null, 5));
     }
@@ -133,6 +142,7 @@ public class PortTests
         Assert.True(g.port_vc._PortManager._ParticleBranchOpen.activeSelf);
         Engine.Run(6);
         Assert.False(g.port_vc._PortManager._ParticleBranchOpen.activeSelf);
+        Assert.Equal("A new branch has opened in Incheon.", game.Find<BuyPortCompleteVC>().textMessage.text);
 
         // Los Angeles (67) is a branch with no facilities.
         EnterPort(67);
@@ -194,6 +204,31 @@ public class PortTests
         Assert.Equal(1, g.gl.UserPort[2].warehouse);
         Assert.Equal(250000000 - g.gl.PortInfo[2].warehouse_price, g.gl.User.company_cash);
         Assert.True(g.port_vc._PortManager._PortBuidings[3].activeSelf);
+    }
+
+    [Fact]
+    public void ThePortsOwnContractLists()
+    {
+        // Busan offers contracts 901 (to Shanghai) and 902 (to Singapore) for bidding.
+        EnterPort(0);
+        g.port_vc.OnBiddingList();
+        Engine.Run(0.5f);
+        Assert.True(g.gl.BiddingListByPort);
+        Assert.NotNull(game.Find<BiddingListUnit>());
+        Assert.Equal("Busan", game.Find<BiddingListUnit>().textFromPort.text);
+        Assert.False(g.port_vc._PortInfo.gameObject.activeSelf);
+        game.Find<BiddingListVC>().OnClose();
+        Engine.Run(0.2f);
+        Assert.True(g.port_vc._PortInfo.gameObject.activeSelf);
+
+        g.port_vc.OnLongTermContractList();
+        Engine.Run(0.5f);
+        Assert.True(g.gl.LongTermContractListByPort);
+        Assert.NotNull(game.Find<LongTermContractListVC>());
+        Assert.False(g.port_vc._PortInfo.gameObject.activeSelf);
+        game.Find<LongTermContractListVC>().OnClose();
+        Engine.Run(0.2f);
+        Assert.True(g.port_vc._PortInfo.gameObject.activeSelf);
     }
 
     [Fact]
