@@ -47,6 +47,8 @@ public class PortVC : MonoBehaviour
     [System.NonSerialized]
     public List<int>[] currentPortShipsIdxList;
 
+    private bool ask_new_ship_name = false;
+
     void Awake()
     {
         g.port_vc = this;
@@ -77,7 +79,11 @@ public class PortVC : MonoBehaviour
         _CastOff.gameObject.SetActive(false);
         _PortSubBuildingInfo.gameObject.SetActive(false);
 
-        if (g.gl.SelectedShipIdx >= 0)
+        if (g.gl.SelectedShipIdx >= 0 && g.gl.UserShip[g.gl.SelectedShipIdx].status == (int)Global.SHIP_STATUS.ORDER_DONE)
+        {
+            showNewShip();
+        }
+        else if (g.gl.SelectedShipIdx >= 0)
         {
             _ShipInfo.gameObject.SetActive(true);
             _ShipInfo.updateView();
@@ -88,6 +94,36 @@ public class PortVC : MonoBehaviour
             _ShipInfo.gameObject.SetActive(false);
             _PortCameraManager.SetDefaultCameraView(0);
         }
+    }
+
+    void Update()
+    {
+        // In the tutorial the new ship's name is asked at step 32, after the notes on the port.
+        if (ask_new_ship_name && (!g.gl.TutorialOn || g.gl.TutorialIdx == 32))
+        {
+            ask_new_ship_name = false;
+            RegisterNicknameVC name_vc = Instantiate(Resources.Load<GameObject>("Subview/Title/RegisterNicknameVC")).GetComponent<RegisterNicknameVC>();
+            name_vc.InitView(RegisterNicknameVC.USE_CASE.NICKNAME_MODIFY);
+            name_vc.AddRegisterDoneListener(name => _PortCameraManager.FinishSetShipNameAnimation());
+        }
+    }
+
+    /// <summary>
+    /// A new ship's arrival (status ORDER_DONE, from WorldMapVC's deployment or its notice): the
+    /// camera shows the ship with the panels hidden and asks its name; once named, the new-ship
+    /// animation plays and its end gives the panels back.
+    /// </summary>
+    private void showNewShip()
+    {
+        leftButtonObjects.SetActive(false);
+        rightButtonObjects.SetActive(false);
+        _ShipInfo.gameObject.SetActive(false);
+        _PortInfo.gameObject.SetActive(false);
+        _PortCameraManager.NewShipCameraView();
+        ask_new_ship_name = true;
+
+        if (g.gl.TutorialOn && g.gl.TutorialIdx == 26)
+            g.tutorial_mgr.updateNextTutorial();
     }
 
     void OnDestroy()

@@ -155,6 +155,7 @@ public class ShipActionList : NetworkObject
                 } else {
                     g.gl.PlayEffect(SFX.SHIP_PORT_SELECT);
                     g.gl.SelectedPortIdx = g.gl.UserShip[user_ship_idx].port[1];
+                    g.gl.SelectedShipIdx = user_ship_idx;
                     g.game_mgr.GoPort();
                 }
             }

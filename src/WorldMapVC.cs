@@ -1343,6 +1343,7 @@ public class WorldMapVC : NetworkObject
                     g.gl.UserShip[selected_ship_idx].port[0] = g.gl.UserShip[selected_ship_idx].port[1] = selected_port;
 
                     g.gl.SelectedPortIdx = g.gl.UserShip[selected_ship_idx].port[1];
+                    g.gl.SelectedShipIdx = selected_ship_idx;
                     g.game_mgr.GoPort();
                 }
                 else

@@ -165,6 +165,58 @@ public class AccountTests
         Assert.False(g.gl.TutorialOn);
     }
 
+    [Fact]
+    public void ANewShipArrivesInPortThroughTheTutorialsPortSteps()
+    {
+        RegisterNewPlayer("Captain Seo");
+        CreateCompany("Seo Lines");
+        while (g.gl.TutorialIdx < 10)
+        {
+            g.tutorial_mgr.OnNext();
+        }
+
+        // The shipyard, and a rush order paid from the start credit.
+        g.game_main_vc.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.BUY_SHIP);
+        Engine.Run(0.5f);
+        if (game.Find<MessageVC>() != null)
+        {
+            game.PressOk();
+        }
+        Assert.True(game.RunUntil(() => game.Find<BuyShipVC>() != null, 10), "no shipyard");
+        g.tutorial_mgr.OnNext();
+        g.tutorial_mgr.OnNext();
+        game.Find<BuyShipVC>().OnBuy();
+        game.Find<BuyShipVC>().OnConfirmBuy(1);
+        game.WaitForMessage(82).buttonClose.onClick.Invoke();
+        game.Find<BuyShipVC>().OnWorldMap();
+        Assert.True(game.RunUntil(() => InScene("GameMain") && g.gl.TutorialIdx == 22, 10), "not back on the main screen");
+
+        // Its delivery notice opens the deployment map; the headquarters port takes it.
+        Assert.True(game.RunUntil(() => game.Find<ShipActionListUnit>() != null, 10), "no delivery notice");
+        game.Find<ShipActionListUnit>().buttonConfirm.onClick.Invoke();
+        Engine.Run(0.5f);
+        game.Find<WorldMapVC>().OnTouchPort(3);
+        game.Find<WorldMapVC>().OnConfirm();
+        Assert.True(game.RunUntil(() => InScene("Port") && g.port_vc != null, 10), "the port did not open");
+        Engine.Run(0.5f);
+        Assert.Contains(game.Requests, r => r.StartsWith("port/get_port_data_3.php` 3` 1` "));
+        Assert.Equal(28, g.gl.TutorialIdx);
+        Assert.Equal(0, g.gl.SelectedShipIdx);
+        Assert.False(g.port_vc._ShipInfo.gameObject.activeSelf);
+        Assert.Null(game.Find<RegisterNicknameVC>());
+
+        // Notes 28 and 30, then step 32 asks the name.
+        g.tutorial_mgr.OnNext();
+        g.tutorial_mgr.OnNext();
+        game.Rename("Seo Star");
+        Engine.Run(7.5f);
+        Assert.Equal(34, g.gl.TutorialIdx);
+        Assert.Equal("The 10,000 t Bulk Carrier Seo Star has been delivered.", game.Find<BuyPortCompleteVC>().textMessage.text);
+        Assert.Equal("Seo Star", g.port_vc._ShipInfo.textShipName.text);
+        Assert.Equal(0, g.gl.UserShip[0].status);
+        Assert.Equal(0, game.Server.World.Ships.Find(s => s.Name == "Seo Star").Status);
+    }
+
     // A second player of the seeded world, with a company, for the sign-in cases.
     ServerPlayer SeedPlayer(string user_id, string social_id)
     {

@@ -208,6 +208,9 @@ namespace Server
             return "tutorial_done_ok";
         }
 
+        /// <summary>
+        /// The reply gives the ship's status and times: status, depart_time, arrival_time.
+        /// </summary>
         // RID` ship idx` name` UserID` Passwd
         private string ChangeShipName(string[] f)
         {
@@ -218,7 +221,17 @@ namespace Server
                 return "no_ship";
             }
             s.Name = f[2];
-            return "change_ship_name_ok";
+            // Named, a new ship goes to work: anchored in its port, or a drill ship exploring its
+            // field from its deployment.
+            if (s.Status == -1)
+            {
+                s.Status = s.Model == 21 ? 8 : 0;
+                if (s.Model == 21)
+                {
+                    s.ArrivalTime = World.AddDays(s.DepartTime, world.SettingLong("exploration_days"));
+                }
+            }
+            return Reply(s.Status, s.DepartTime, s.ArrivalTime, "change_ship_name_ok");
         }
 
         // RID` nickname` UserID` Passwd

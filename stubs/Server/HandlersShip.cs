@@ -137,6 +137,7 @@ namespace Server
             }
             int port = I(f[2]);
             s.Status = -1;
+            s.DepartTime = L(f[3]);
             s.Port[0] = port;
             s.Port[1] = s.Model == 21 ? s.Port[1] : port;
             return "deploy_new_ship_ok";
