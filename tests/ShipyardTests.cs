@@ -557,6 +557,13 @@ public class ShipyardTests
         Assert.Equal(g.sub_lang.getString("ship_name_text"), game.Find<RegisterNicknameVC>().textTitle.text);
         game.Rename("Deep Digger");
         Assert.Equal("Deep Digger", g.gl.UserShip[ShipSlot(rig.Idx)].name);
+
+        // Named, it explores its field for the world's exploration days from its deployment.
+        Assert.Equal((int)Global.SHIP_STATUS.EXPLORING, rig.Status);
+        Assert.Equal(World.AddDays(rig.DepartTime, world.SettingLong("exploration_days")), rig.ArrivalTime);
+        Assert.Equal(rig.Status, g.gl.UserShip[ShipSlot(rig.Idx)].status);
+        Assert.Equal(rig.DepartTime, g.gl.UserShip[ShipSlot(rig.Idx)].depart_time);
+        Assert.Equal(rig.ArrivalTime, g.gl.UserShip[ShipSlot(rig.Idx)].arrival_time);
     }
 
     // A finished order of that model: its notice's confirm, then port (or oil field) 0 on the world map.
