@@ -3,8 +3,9 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Main view of the Port scene, g.port_vc. It lists the player's ships at g.gl.SelectedPortIdx by
-/// wharf slot and opens or closes the port panels: the contract list, the departure panel and the
-/// sub-building panel.
+/// wharf slot, steps through them (previous / next ship), shows a new ship's arrival, and opens or
+/// closes the port panels: the contract list, the departure panel, the sub-building panel and the
+/// port's bidding and long-term contract lists.
 /// </summary>
 public class PortVC : MonoBehaviour
 {
