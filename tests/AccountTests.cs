@@ -51,19 +51,6 @@ public class AccountTests
     }
 
     [Fact]
-    public void NewInstallRegistersANicknameAndLogsIn()
-    {
-        RegisterNewPlayer("Captain Lee");
-
-        string user_id = PlayerPrefs.GetString("CHECK_USER_ID");
-        Assert.Equal(10, user_id.Length);
-        Assert.Equal(ServerPlayerOf(user_id).Password, PlayerPrefs.GetString("CHECK_USER_PW"));
-        Assert.Equal("Captain Lee", ServerPlayerOf(user_id).Nickname);
-        Assert.Contains(game.Requests, r => r.StartsWith("account/register_user.php` Captain Lee"));
-        Assert.Contains(game.Requests, r => r.StartsWith("login/check_login_3.php") && r.EndsWith(user_id + "` " + PlayerPrefs.GetString("CHECK_USER_PW")));
-    }
-
-    [Fact]
     public void EmptyOrTakenNicknameIsRefusedAndNothingIsStored()
     {
         game.StartGame(new_install: true);
@@ -107,9 +94,15 @@ public class AccountTests
     public void NewCompanyGetsItsProfileAndHeadquartersThenTheMainScreen()
     {
         RegisterNewPlayer("Captain Park");
-        CreateCompany("Park Lines");
+        string user_id = PlayerPrefs.GetString("CHECK_USER_ID");
+        ServerPlayer p = ServerPlayerOf(user_id);
+        Assert.Equal(10, user_id.Length);
+        Assert.Equal(p.Password, PlayerPrefs.GetString("CHECK_USER_PW"));
+        Assert.Equal("Captain Park", p.Nickname);
+        Assert.Contains(game.Requests, r => r.StartsWith("account/register_user.php` Captain Park"));
+        Assert.Contains(game.Requests, r => r.StartsWith("login/check_login_3.php") && r.EndsWith(user_id + "` " + p.Password));
 
-        ServerPlayer p = ServerPlayerOf(g.gl.UserID);
+        CreateCompany("Park Lines");
         Assert.Equal("Park Lines", g.gl.User.company_name);
         Assert.Equal("Park Lines", g.money_vc.textCompanyName.text);
         Assert.Equal(3, g.gl.User.main_port);

@@ -195,6 +195,7 @@ public class MainScreenTests
     {
         game.StartAtMainScreen();
         var player = game.Server.World.Player;
+        Assert.Equal(player.CompanyName, g.money_vc.textCompanyName.text);
         Assert.Equal(Currency.currencyL(player.Cash), g.money_vc.textCompanyCash.text);
         Assert.Equal(Currency.currencyL(player.Value), g.money_vc.textCompanyValue.text);
         Assert.Equal(Currency.currency(player.Credit), g.money_vc.textCredit.text);

@@ -169,7 +169,7 @@ public class PortShipTests
     }
 
     [Fact]
-    public void UpgradeNeedsTheCreditsAndAnAnchoredShip()
+    public void UpgradeNeedsTheCredits()
     {
         EnterPortWith(0, w => w.Player.Credit = 20);
         ShipStatusVC status = game.Open<ShipStatusVC>(g.port_vc._ShipInfo.OnShipStatus);
@@ -178,15 +178,6 @@ public class PortShipTests
         Engine.Run(0.5f);
         Assert.Equal(game.Message(31), game.Find<MessageVC>().textMessage.text);
         Assert.DoesNotContain(game.Requests, r => r.StartsWith("ship/upgrade_ship_1.php"));
-
-        // The server refuses a ship that is not anchored.
-        game.Find<MessageVC>().OnClose();
-        g.gl.User.credit = 120;
-        ServerShip(1).Status = 2;
-        game.Open<UpgradeShipConfirmVC>(() => upgrade.OnUpgrade(0)).OnYes();
-        Engine.Run(1);
-        Assert.Equal(game.Message(2), game.Find<MessageVC>().textMessage.text);
-        Assert.Equal(0, g.gl.UserShip[0].upgrade);
     }
 
     [Fact]

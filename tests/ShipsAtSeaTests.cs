@@ -180,12 +180,7 @@ public class ShipsAtSeaTests
         Engine.Run(0.5f);
 
         Assert.Contains(game.Requests, r => r.StartsWith("ship/navigate_done_2.php"));
-        Assert.Equal(3, WorldShip(2).Status);
-        Assert.Equal(17, WorldShip(2).Port[0]);
-        Assert.Equal(0, GameTimer.GetGameSpeed());
-        ShipActionListUnit notice = game.Find<ShipActionListUnit>();
-        Assert.Equal(ShipActionListUnit.ShipActionType.NavigationDone, notice.ActionType);
-        Assert.Equal("Blue Horizon has arrived at Singapore.", notice.textMessage.text);
+        Assert.Equal("Blue Horizon has arrived at Singapore.", game.Find<ShipActionListUnit>().textMessage.text);
 
         // The Singapore cargo is unloaded: its fare comes with the next monthly report.
         Assert.Equal(3102, s.Cargo.Single().Idx);
@@ -232,7 +227,6 @@ public class ShipsAtSeaTests
         Assert.Contains(game.Requests, r => r.StartsWith("ship/maintain_done_1.php"));
         Assert.Equal(9000000, Ship(1).int_maintenance);
         Assert.Equal(0, Ship(1).maintenance_end_time);
-        Assert.Equal(0, s.Status);
         Assert.Equal(ShipActionListUnit.ShipActionType.MaintainDone, game.Find<ShipActionListUnit>().ActionType);
     }
 

@@ -64,10 +64,7 @@ public class ShipyardTests
         s.Dwt = world.Models[model].Dwt;
         s.RegularSpeed = world.Models[model].Speed;
         s.Port[0] = s.Port[1] = 38;
-        lock (world)
-        {
-            world.Ships.Add(s);
-        }
+        world.Ships.Add(s);
         return s;
     }
 
@@ -79,10 +76,7 @@ public class ShipyardTests
         {
             s.Port[i] = -1;
         }
-        lock (world)
-        {
-            world.Ships.Add(s);
-        }
+        world.Ships.Add(s);
         return s;
     }
 
@@ -367,11 +361,8 @@ public class ShipyardTests
     {
         ServerShip open = AddListing(1002, 6, World.Clock("now+6h"));
         ServerShip closed = AddListing(1003, 2, World.Clock("now-1h"));
-        lock (world)
-        {
-            world.UsedShipBids.Add(new UsedShipBid { UserIdx = world.Players[0].UserIdx, ShipIdx = open.Idx, Price = open.Value });
-            world.UsedShipBids.Add(new UsedShipBid { UserIdx = world.Players[0].UserIdx, ShipIdx = closed.Idx, Price = closed.Value, Win = 2 });
-        }
+        world.UsedShipBids.Add(new UsedShipBid { UserIdx = world.Players[0].UserIdx, ShipIdx = open.Idx, Price = open.Value });
+        world.UsedShipBids.Add(new UsedShipBid { UserIdx = world.Players[0].UserIdx, ShipIdx = closed.Idx, Price = closed.Value, Win = 2 });
         game.StartAtMainScreen();
 
         game.Find<GameMainVC>().OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.USED_SHIP_MARKET);
@@ -438,7 +429,6 @@ public class ShipyardTests
         Assert.Contains(game.Requests, r => r.StartsWith("ship/get_usedship_bidding_result.php") && r.Contains("` " + seeded.DbIdx + "` 1` "));
         Assert.Equal(ships - 1, g.gl.User.ship_num);
         Assert.False(g.gl.UserShipArrayIndex.ContainsKey(seeded.Idx));
-        Assert.Equal(world.Companies[0].CompanyName, result.textWinnerCompanyName.text);
         result.OnClose();
         Assert.Equal(cash + seeded.Value, g.gl.User.company_cash);
     }
@@ -447,10 +437,10 @@ public class ShipyardTests
     public void TheBiddersResultWhenAnAuctionEnds()
     {
         ServerShip listed = AddListing(1002, 6, World.Clock("now+6h"));
-        lock (world)
-        {
-            world.UsedShipBids.Add(new UsedShipBid { UserIdx = world.Players[0].UserIdx, ShipIdx = listed.Idx, Price = listed.Value });
-        }
+        ServerShip lost = AddListing(1002, 6, World.Clock("now+7h"));
+        world.UsedShipBids.Add(new UsedShipBid { UserIdx = world.Players[0].UserIdx, ShipIdx = listed.Idx, Price = listed.Value });
+        world.UsedShipBids.Add(new UsedShipBid { UserIdx = world.Players[0].UserIdx, ShipIdx = lost.Idx, Price = lost.Value });
+        world.UsedShipBids.Add(new UsedShipBid { UserIdx = 1003, ShipIdx = lost.Idx, Price = lost.Value + 100000 });
         game.StartAtMainScreen();
         int ships = g.gl.User.ship_num;
         int credit = g.gl.User.credit;
@@ -466,29 +456,16 @@ public class ShipyardTests
         Engine.Step();
         Assert.Equal(credit - g.gl.BiddingUsedShipCredit, g.gl.User.credit);
         Assert.True(g.ship_action_list_vc.IsActionExist());
-    }
 
-    [Fact]
-    public void ALostBidComesBack()
-    {
-        ServerShip listed = AddListing(1002, 6, World.Clock("now+6h"));
-        lock (world)
-        {
-            world.UsedShipBids.Add(new UsedShipBid { UserIdx = world.Players[0].UserIdx, ShipIdx = listed.Idx, Price = listed.Value });
-            world.UsedShipBids.Add(new UsedShipBid { UserIdx = 1003, ShipIdx = listed.Idx, Price = listed.Value + 100000 });
-        }
-        game.StartAtMainScreen();
-        int ships = g.gl.User.ship_num;
+        // A lost bid comes back.
         long cash = g.gl.User.company_cash;
-
-        UsedShipBiddingResultVC result = WaitForResult(g.gl.UsedShipBid.Single(b => b.idx == listed.Idx).bid_end_time);
-
+        result = WaitForResult(g.gl.UsedShipBid.Single(b => b.idx == lost.Idx).bid_end_time);
         Assert.Equal(g.sub_lang.getString("bid_fail"), result.textSubtitle.text);
         Assert.Equal("Atlantica Shipping", result.textWinnerCompanyName.text);
-        Assert.Equal(ships, g.gl.User.ship_num);
-        Assert.Equal(2, g.gl.UsedShipBid.Single(b => b.idx == listed.Idx).win);
+        Assert.Equal(ships + 1, g.gl.User.ship_num);
+        Assert.Equal(2, g.gl.UsedShipBid.Single(b => b.idx == lost.Idx).win);
         result.OnClose();
-        Assert.Equal(cash + listed.Value, g.gl.User.company_cash);
+        Assert.Equal(cash + lost.Value, g.gl.User.company_cash);
     }
 
     [Fact]

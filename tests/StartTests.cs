@@ -14,17 +14,6 @@ public class StartTests
     }
 
     [Fact]
-    public void SeededPlayerLogsInAndMainScreenShowsTheCompany()
-    {
-        game.StartAtMainScreen();
-
-        Assert.Equal(game.Server.World.Player.CompanyName, g.gl.User.company_name);
-        Assert.Equal(game.Server.World.Player.Cash, g.gl.User.company_cash);
-        Assert.Equal(game.Server.World.Player.CompanyName, g.money_vc.textCompanyName.text);
-        Assert.Equal(Currency.currencyL(game.Server.World.Player.Cash), g.money_vc.textCompanyCash.text);
-    }
-
-    [Fact]
     public void ServerUnderMaintenanceShowsMessage11AndStaysOnTitle()
     {
         game.Server.VersionOverride = "0.0.0";
