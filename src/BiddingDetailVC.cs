@@ -656,7 +656,9 @@ public class BiddingDetailVC : NetworkObject {
 					}
 				}
 
-				g.bidding_list_vc.updateUserBiddingContractData ();
+				if (!g.gl.BiddingListByPort) {
+					g.bidding_list_vc.updateUserBiddingContractData ();
+				}
 				g.bidding_list_vc.UpdateScrollView ();
 
 				OnClose ();
@@ -671,7 +673,9 @@ public class BiddingDetailVC : NetworkObject {
 					}
 				}
 
-				g.bidding_list_vc.updateUserBiddingContractData ();
+				if (!g.gl.BiddingListByPort) {
+					g.bidding_list_vc.updateUserBiddingContractData ();
+				}
 				g.bidding_list_vc.UpdateScrollView ();
 
 				OnClose ();
@@ -712,7 +716,9 @@ public class BiddingDetailVC : NetworkObject {
 					}
 				}
 
-				g.bidding_list_vc.updateUserBiddingContractData ();
+				if (!g.gl.BiddingListByPort) {
+					g.bidding_list_vc.updateUserBiddingContractData ();
+				}
 				g.bidding_list_vc.UpdateScrollView ();
 
 				OnClose ();

@@ -170,6 +170,7 @@ public class ContractTests
         detail.OnBidding();
         Engine.Run(1);
         Assert.Equal(18000000, world.Bids.Single(b => b.ContractIdx == 902).Price);
+        Assert.Equal(-1, Row(0, 907));
 
         detail = OpenDetail(list, 902);
         detail.OnCancelBidding();
@@ -210,6 +211,7 @@ public class ContractTests
         world.Offers.Single(o => o.Idx == 901).Closed = true;
         detail.OnBidding();
         game.WaitForMessage(129);
+        Assert.Equal(-1, Row(0, 907));
 
         // 123: too many open bids for the fleet (6 ships: 8).
         for (int i = 0; i < 7; i++)
