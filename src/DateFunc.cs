@@ -78,6 +78,9 @@ public static class DateFunc
 
     public static DateTime LongToDateTime(long time)
     {
+        // A time of 0 (no contract, no end time) is the earliest time rather than an error.
+        if (time == 0)
+            return DateTime.MinValue;
         return DateTime.ParseExact(time.ToString(), "yyyyMMddHHmmss", System.Globalization.CultureInfo.InvariantCulture);
     }
 

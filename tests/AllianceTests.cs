@@ -168,6 +168,10 @@ public class AllianceTests
         Assert.Equal("Haneul Union", vc.textAllianceName.text);
         Assert.Equal(3, vc.user_position);
         Assert.Null(game.Find<CreateAllianceVC>());
+        // With no contract running, the server clock keeps ticking.
+        long server_time = g.gl.CurrentServerTime;
+        Engine.Run(3);
+        Assert.True(g.gl.CurrentServerTime >= DateFunc.getTimeSince(server_time, 2));
 
         vc.OnChangeAllianceName();
         game.Rename("Haneul Alliance");
