@@ -29,6 +29,7 @@ public class CreateAllianceVC : NetworkObject
     {
         if (inputAllianceName.text.Trim().Length == 0)
         {
+            ShowMessageBox(1, 4);
             return;
         }
         if (g.gl.User.credit < g.gl.StartAllianceCredit)
@@ -77,6 +78,10 @@ public class CreateAllianceVC : NetworkObject
             GameObject sub_vc_object = (GameObject)Instantiate(Resources.Load("Subview/Alliance/AllianceVC"));
             g.game_mgr.AddSubviewId(sub_vc_object.GetInstanceID());
             Destroy(gameObject);
+        }
+        else if (tokens[tokens.Length - 1].Equals("exist_name"))
+        {
+            ShowMessageBox(1, 5);
         }
         else
         {

@@ -116,7 +116,7 @@ namespace Server
             }
             if (world.Alliances.Exists(x => x.Name == f[1]))
             {
-                return "exist_alliance_name";
+                return "exist_name";
             }
             int credit = (int)world.SettingLong("StartAllianceCredit");
             if (p.Credit < credit)
