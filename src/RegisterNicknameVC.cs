@@ -128,6 +128,8 @@ public class RegisterNicknameVC : NetworkObject
                 status.SendMessage("updateView", SendMessageOptions.DontRequireReceiver);
             if (g.port_vc != null)
                 g.port_vc._ShipInfo.updateView();
+            if (g.game_main_vc != null)
+                g.game_main_vc.UpdateShipList();
         }
         else if (result.Equals("change_nickname_ok"))
         {
