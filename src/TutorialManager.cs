@@ -20,6 +20,9 @@ public class TutorialManager : NetworkObject
 
     void Awake()
     {
+        // Logging in again starts the tutorial with a new overlay; the one kept from before goes.
+        if (g.tutorial_mgr != null)
+            Destroy(g.tutorial_mgr.gameObject);
         g.tutorial_mgr = this;
         DontDestroyOnLoad(gameObject);
     }
