@@ -170,7 +170,10 @@ public class RegularOperationConfigurationVC : NetworkObject
         if (value[value.Length - 1].Equals("set_regular_operation_ok"))
         {
             // The liner loop (GameTimer) takes the anchored ship from here: maintenance, cargo, departure.
+            // A ship whose voyage has just ended is anchored for it.
             int ship_idx = g.gl.SelectedShipIdx;
+            if (g.gl.UserShip[ship_idx].status == (int)Global.SHIP_STATUS.DONE_NAVIGATE)
+                g.gl.UserShip[ship_idx].status = (int)Global.SHIP_STATUS.ANCHOR;
             g.gl.UserShip[ship_idx].regular_operation = 1;
             g.gl.UserShip[ship_idx].port[2] = temp_port_a;
             g.gl.UserShip[ship_idx].port[3] = temp_port_b;

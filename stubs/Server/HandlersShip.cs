@@ -642,6 +642,10 @@ namespace Server
             {
                 s.Port[2 + i] = I(f[2 + i]);
             }
+            if (s.Status == 3)
+            {
+                s.Status = 0;
+            }
             return "set_regular_operation_ok";
         }
     }
