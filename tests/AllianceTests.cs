@@ -172,6 +172,7 @@ public class AllianceTests
         long server_time = g.gl.CurrentServerTime;
         Engine.Run(3);
         Assert.True(g.gl.CurrentServerTime >= DateFunc.getTimeSince(server_time, 2));
+        Assert.False(vc.textTimer.gameObject.activeInHierarchy);
 
         vc.OnChangeAllianceName();
         game.Rename("Haneul Alliance");
