@@ -392,6 +392,7 @@ namespace Server
             s.IntLifetime = I(f[2]);
             s.IntMaintenance = I(f[3]);
             s.IntFuelLevel = L(f[4]);
+            p.CurrentTime = L(f[5]);
             s.Status = 3;
             s.Port[0] = s.Port[1];
             foreach (ShortContract c in s.Cargo.FindAll(x => x.To == s.Port[1]))
@@ -415,6 +416,7 @@ namespace Server
             {
                 return "no_ship";
             }
+            p.CurrentTime = L(f[2]);
             s.Status = 0;
             s.IntMaintenance = (int)Math.Round(MaintenanceCap(s) * 100000);
             s.MaintenanceEndTime = 0;
