@@ -119,9 +119,12 @@ public class RegisterNicknameVC : NetworkObject
         {
             g.gl.UserShip[g.gl.SelectedShipIdx].name = new_name;
             // Named, a new ship goes to work: anchored, or a drill ship exploring until arrival_time.
-            g.gl.UserShip[g.gl.SelectedShipIdx].status = int.Parse(split[0]);
-            g.gl.UserShip[g.gl.SelectedShipIdx].depart_time = long.Parse(split[1]);
-            g.gl.UserShip[g.gl.SelectedShipIdx].arrival_time = long.Parse(split[2]);
+            if (g.gl.UserShip[g.gl.SelectedShipIdx].status == (int)Global.SHIP_STATUS.ORDER_DONE)
+            {
+                g.gl.UserShip[g.gl.SelectedShipIdx].status = int.Parse(split[0]);
+                g.gl.UserShip[g.gl.SelectedShipIdx].depart_time = long.Parse(split[1]);
+                g.gl.UserShip[g.gl.SelectedShipIdx].arrival_time = long.Parse(split[2]);
+            }
             // In port, the ship status window (named by ShipInfo) and the ship panel show the new name.
             GameObject status = GameObject.Find("ShipStatusVC");
             if (status != null)
