@@ -2545,6 +2545,30 @@ public class GameTimer : NetworkObject
 
 				g.gl.UserShip[ary_idx].status = (int)Global.SHIP_STATUS.DONE_NAVIGATE;
 
+				// 도착 항구로 가는 화물을 내린다
+				int[][] slots = {
+					g.gl.UserShip[ary_idx].contract_id, g.gl.UserShip[ary_idx].contract_type, g.gl.UserShip[ary_idx].contract_item,
+					g.gl.UserShip[ary_idx].contract_weight, g.gl.UserShip[ary_idx].contract_fare, g.gl.UserShip[ary_idx].contract_port_from,
+					g.gl.UserShip[ary_idx].contract_port_to, g.gl.UserShip[ary_idx].contract_earn_trust, g.gl.UserShip[ary_idx].contract_earn_exp };
+				int kept = 0;
+				for (int j = 0; j < g.gl.UserShip[ary_idx].contract_num; j++) {
+					if (g.gl.UserShip[ary_idx].contract_port_to[j] == g.gl.UserShip[ary_idx].port[1]) {
+						g.gl.UserShip[ary_idx].loads -= g.gl.UserShip[ary_idx].contract_weight[j];
+						continue;
+					}
+					foreach (int[] slot in slots) {
+						slot[kept] = slot[j];
+					}
+					g.gl.UserShip[ary_idx].contract_deadline[kept++] = g.gl.UserShip[ary_idx].contract_deadline[j];
+				}
+				for (int j = kept; j < g.gl.UserShip[ary_idx].contract_num; j++) {
+					foreach (int[] slot in slots) {
+						slot[j] = 0;
+					}
+					g.gl.UserShip[ary_idx].contract_deadline[j] = 0L;
+				}
+				g.gl.UserShip[ary_idx].contract_num = kept;
+
 				ShowShipAction(g.gl.UserShip[ary_idx].idx, ShipActionListUnit.ShipActionType.NavigationDone);
 
 				if (g.game_main_vc != null) {

@@ -75,6 +75,13 @@ public class ShipsAtSeaTests
         Assert.Equal(Sub("item_35"), detail.contract_item_pointers[0].textContractItem.text);
         Assert.True(detail.contract_item_pointers[0].gameObject.activeSelf);
 
+        // Renamed at sea, the liner keeps its voyage.
+        long arrival = Ship(2).arrival_time;
+        detail.OnChangeShipName();
+        game.Rename("Blue Star");
+        Assert.Equal((int)Global.SHIP_STATUS.NAVIGATING, Ship(2).status);
+        Assert.Equal(arrival, Ship(2).arrival_time);
+
         game.MarkRequests();
         detail.OnStopNextPort();
         Engine.Run(0.5f);
@@ -187,6 +194,14 @@ public class ShipsAtSeaTests
         Assert.Equal(12000, s.Loads);
         Assert.Equal(trust + 3, world.Player.Trust);
         Assert.Equal(experience + 40, world.Player.Experience);
+        Assert.Equal(1, Ship(2).contract_num);
+        Assert.Equal(3102, Ship(2).contract_id[0]);
+        Assert.Equal(12000, Ship(2).loads);
+
+        // A new login right after the arrival keeps the date.
+        long date = g.gl.CurrentTime;
+        game.StartAtMainScreen(same_device: true);
+        Assert.Equal(date, g.gl.CurrentTime);
         g.gl.CurrentTime = 2025033199;
         Play();
         Assert.True(game.RunUntil(() => g.gl.User.company_cash == cash + 600000, 5), "the fare was not booked");
