@@ -160,6 +160,7 @@ public static class Program
     }
 
     // set <Type>.<controlField>.<member> <value>: the value of a UI control that a window holds in a public field
+    // (or set <Type>.<textField>.text <value>: the text of the InputField whose textComponent that Text is)
     private static void Set(string arg)
     {
         string[] words = arg.Split(' ', 2);
@@ -172,6 +173,12 @@ public static class Program
         }
         FieldInfo field = names.Length == 3 ? target.GetType().GetField(names[1], BindingFlags.Public | BindingFlags.Instance) : null;
         UnityEngine.UI.Selectable control = field != null ? field.GetValue(target) as UnityEngine.UI.Selectable : null;
+        // A Text that shows an InputField's text: typing goes into that InputField.
+        UnityEngine.UI.Text shown = field != null ? field.GetValue(target) as UnityEngine.UI.Text : null;
+        if (shown != null)
+        {
+            control = Engine.Objects.SelectMany(o => o.GetComponents<UnityEngine.UI.InputField>()).FirstOrDefault(f => f.textComponent == shown);
+        }
         if (control == null || !Control_Values.Contains(control.GetType().Name + "." + names[2]))
         {
             Console.WriteLine("not the value of a UI control in a public field (InputField.text, Toggle.isOn, Slider.value): " + words[0]);
