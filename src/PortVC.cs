@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// closes the port panels: the contract list, the departure panel, the sub-building panel and the
 /// port's bidding and long-term contract lists.
 /// </summary>
-public class PortVC : MonoBehaviour
+public class PortVC : BaseObject
 {
     public ShipInfo _ShipInfo;
     public PortManager _PortManager;
@@ -238,6 +238,11 @@ public class PortVC : MonoBehaviour
     /// </summary>
     public void OnBiddingList()
     {
+        if (g.gl.User.license < (int)Global.LICENSE.OPERATIONS_OFFICE)
+        {
+            ShowMessageBox(1, (int)Global.MESSAGE.LACK_LICENSE_LEVEL, null);
+            return;
+        }
         g.gl.BiddingListByPort = true;
         hidePanelsForList();
         Instantiate(Resources.Load<GameObject>("Subview/Port/BiddingListVC"));
@@ -248,6 +253,11 @@ public class PortVC : MonoBehaviour
     /// </summary>
     public void OnLongTermContractList()
     {
+        if (g.gl.User.license < (int)Global.LICENSE.OPERATIONS_OFFICE)
+        {
+            ShowMessageBox(1, (int)Global.MESSAGE.LACK_LICENSE_LEVEL, null);
+            return;
+        }
         g.gl.LongTermContractListByPort = true;
         hidePanelsForList();
         Instantiate(Resources.Load<GameObject>("Subview/Port/LongTermContractListVC"));
