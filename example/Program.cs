@@ -226,7 +226,7 @@ public static class Program
         Console.WriteLine(obj.name + " (" + types + ")");
         foreach (UnityEngine.UI.Text text in obj.GetComponentsInChildren<UnityEngine.UI.Text>())
         {
-            if (!string.IsNullOrEmpty(text.text))
+            if (text.enabled && !string.IsNullOrEmpty(text.text))
             {
                 Console.WriteLine("  " + text.gameObject.name + ": " + text.text);
             }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI's InputField: keeps the text the player typed ("" when set to null) and shows it in its textComponent.
+// Stand-in for UnityEngine.UI's InputField: keeps the text the player typed ("" when set to null) and shows it in its textComponent, its placeholder only while empty.
 namespace UnityEngine.UI
 {
     public class InputField : Selectable
@@ -17,6 +17,10 @@ namespace UnityEngine.UI
                 if (textComponent != null)
                 {
                     textComponent.text = m_Text;
+                }
+                if (placeholder != null)
+                {
+                    placeholder.enabled = m_Text.Length == 0;
                 }
             }
         }
