@@ -77,7 +77,7 @@ namespace Server
 
         /// <summary>
         /// The monthly account: a new month when the month of the sent time differs from the month
-        /// of the last report; the report then carries zeroed figures.
+        /// of the last report or load; the report then carries zeroed figures.
         /// </summary>
         // RID` CurrentTime` UserID` Passwd
         private string UpdateCompanyData(string[] f)
@@ -112,7 +112,7 @@ namespace Server
             {
                 r.Add(world.Ports[i].FuelPrice);
             }
-            // The world's news dated since the last report.
+            // The world's news dated since the last report or load.
             List<News> news = world.News.FindAll(n => n.Date > last_time / 100 && n.Date <= time / 100);
             r.Add(news.Count);
             foreach (News n in news)

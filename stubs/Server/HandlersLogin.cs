@@ -625,8 +625,9 @@ namespace Server
                 return "no_userid";
             }
             Reply r = new Reply();
-            // News dated later come with the monthly report of their month.
+            // News dated later come with the next monthly report, which sends those dated since this load.
             List<News> news = world.News.FindAll(n => n.Date <= p.CurrentTime / 100);
+            p.ReportTime = p.CurrentTime;
             r.Add(news.Count);
             foreach (News n in news)
             {
