@@ -153,7 +153,8 @@ namespace Server
 
         /// <summary>
         /// Names the company and sets its colours; a player without a company starts a new one,
-        /// with the start cash, credit and time, still to choose its headquarters.
+        /// with the start cash, credit (only the account's first company, still in its tutorial) and
+        /// time, still to choose its headquarters.
         /// </summary>
         // RID` company_name` color0` color1` UserID` Passwd
         private string UpdateCompanyProfile(string[] f)
@@ -172,7 +173,7 @@ namespace Server
                 p.HasCompany = true;
                 p.MainPort = -1;
                 p.Cash = world.SettingLong("start_cash");
-                AddCredit(p, (int)world.SettingLong("start_credit"));
+                AddCredit(p, p.TutorialDone ? 0 : (int)world.SettingLong("start_credit"));
                 p.Value = p.Cash;
                 p.CurrentTime = world.SettingLong("start_time");
                 p.ReportTime = p.CurrentTime;
