@@ -342,12 +342,14 @@ namespace Server
                 r.AddAll(world.Setting("reward"), p.Star);
             }
             r.Add("load_ok");
-            if (p.LoginBonus)
+            // The client shows the login bonus and then the chest only with the tutorial done and
+            // the game not ended; until then they wait.
+            if (p.LoginBonus && p.TutorialDone && !game_end)
             {
                 AddCredit(p, (int)world.SettingLong("LoginBonusCredit"));
                 p.LoginBonus = false;
+                ApplyDailyBonus(p);
             }
-            ApplyDailyBonus(p);
             return r.ToString();
         }
 
