@@ -151,6 +151,14 @@ namespace Server
             r.AddAll(c == null ? 0 : UserAllianceContractIdx(c), me == null ? 0 : me.CompleteWeight / 2, me == null ? 0 : me.Hold);
         }
 
+        /// <summary>
+        /// The company's place by value among all companies, as info/get_rank_1.php ranks them.
+        /// </summary>
+        protected int RankOf(Player p)
+        {
+            return 1 + world.Companies.FindAll(c => c.Value > p.Value).Count + world.Players.FindAll(q => q.HasCompany && q.Value > p.Value).Count;
+        }
+
         protected static int UserAllianceContractIdx(AllianceContract c)
         {
             return 500000 + c.Idx;

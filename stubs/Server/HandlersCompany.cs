@@ -386,7 +386,7 @@ namespace Server
                 p.FinishHistory.Add(new FinishedGame
                 {
                     Space = I(world.Setting("space_num")), Channel = I(world.Setting("channel_num")), CompanyName = p.CompanyName,
-                    Rank = p.Rank, Value = p.Value, Ships = world.Ships.FindAll(s => s.OwnerIdx == p.UserIdx).Count,
+                    Rank = RankOf(p), Value = p.Value, Ships = world.Ships.FindAll(s => s.OwnerIdx == p.UserIdx).Count,
                     Weight = p.TotalVolume, Star = p.Star, Date = I(DateTime.Now.ToString("yyyyMMdd"))
                 });
             }

@@ -332,7 +332,7 @@ namespace Server
             {
                 r.Add(p.VolumeHistory != null ? p.VolumeHistory[j] : j == 0 ? p.TotalVolume : 0);
             }
-            r.AddAll(p.LoginBonus, p.DailyBonusType, p.DailyBonusAmount, p.Rank, p.PreRank);
+            r.AddAll(p.LoginBonus, p.DailyBonusType, p.DailyBonusAmount, RankOf(p), p.PreRank);
             // A game ends for everyone at the channel's end time, a single play one until it is
             // continued; GameEnd marks a game that ended otherwise.
             bool game_end = p.GameEnd || end != "0" && World.Clock(end) <= World.Clock("now");
