@@ -331,7 +331,9 @@ namespace Server
         }
 
         /// <summary>
-        /// The pair becomes the alliance's running contracts; running ones before it end.
+        /// The pair becomes the alliance's running contracts; running ones before it end: a success
+        /// (3) with its weight delivered, adding the points the contract detail reports, else a
+        /// failure (4), taking off the level's point decrease.
         /// </summary>
         // RID` pair idx` CurrentTime` UserID` Passwd
         private string SelectAllianceContract(string[] f)
@@ -347,8 +349,13 @@ namespace Server
             {
                 if (old.Status == 2)
                 {
-                    old.Status = 3;
+                    old.Status = old.CompleteWeight >= old.Weight ? 3 : 4;
+                    a.Point += old.Status == 3 ? old.CompleteWeight / 10 + 1 : -world.AllianceLevels[a.Level, 3];
                 }
+            }
+            while (a.Level < 10 && a.Point >= world.AllianceLevels[a.Level + 1, 0])
+            {
+                a.Level++;
             }
             long start = World.Clock("now");
             AllianceContract c0 = new AllianceContract { Idx = pair.Idx, From = pair.From, To = pair.To, Item = pair.Item[0], Status = 2, Period = pair.Period, Weight = pair.Weight[0], Fare = pair.Fare[0], StartTime = start };
