@@ -213,7 +213,6 @@ namespace Server
             }
             world.Branches.Add(new Branch { UserIdx = p.UserIdx, Port = port, Level = 2 });
             p.Cash -= cost;
-            p.Value -= cost;
             return Reply(cost, "open_branch_ok");
         }
 
