@@ -178,6 +178,7 @@ public class ShipsAtSeaTests
         WorldShip(4).ArrivalTime = 2025041050;
         s.Cargo.Add(new ShortContract { Port = 2, Idx = 3101, Item = 5, Weight = 20000, Fare = 600000, To = 17, Trust = 3, Exp = 40 });
         s.Cargo.Add(new ShortContract { Port = 2, Idx = 3102, Item = 7, Weight = 12000, Fare = 400000, To = 38, Trust = 2, Exp = 30 });
+        s.Loads = 32000;
         long cash = world.Player.Cash;
         int trust = world.Player.Trust;
         int experience = world.Player.Experience;
@@ -211,6 +212,7 @@ public class ShipsAtSeaTests
     public void TrampVoyageEnds_PortStrikeDelaysTheArrival()
     {
         WorldShip(2).ArrivalTime = 2025031510;
+        WorldShip(2).Loads = 32000;
         world.News.Add(new News { Msg = 13, Arg0 = 17, Arg1 = 20250320, Arg2 = 5, Arg3 = 150, Date = 20250301 });
         game.StartAtMainScreen();
         Play();
