@@ -1,6 +1,7 @@
 // Stand-in for the game server's alliance php scripts.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Server
 {
@@ -331,9 +332,10 @@ namespace Server
         }
 
         /// <summary>
-        /// The pair becomes the alliance's running contracts; running ones before it end: a success
-        /// (3) with its weight delivered, adding the points the contract detail reports, else a
-        /// failure (4), taking off the level's point decrease.
+        /// The pair becomes the alliance's running contracts; running ones before it end, judged
+        /// together as AllianceContractStateVC judges them: a success (3) with their weight
+        /// delivered, adding the points the contract detail reports, else a failure (4), taking off
+        /// the level's point decrease once.
         /// </summary>
         // RID` pair idx` CurrentTime` UserID` Passwd
         private string SelectAllianceContract(string[] f)
@@ -345,14 +347,14 @@ namespace Server
                 return "other_alliance_contracted";
             }
             world.AlliancePairs.Remove(pair);
-            foreach (AllianceContract old in a.Contracts)
+            List<AllianceContract> ended = a.Contracts.FindAll(c => c.Status == 2);
+            bool success = ended.Sum(c => c.CompleteWeight) >= ended.Sum(c => c.Weight);
+            foreach (AllianceContract old in ended)
             {
-                if (old.Status == 2)
-                {
-                    old.Status = old.CompleteWeight >= old.Weight ? 3 : 4;
-                    a.Point += old.Status == 3 ? old.CompleteWeight / 10 + 1 : -world.AllianceLevels[a.Level, 3];
-                }
+                old.Status = success ? 3 : 4;
+                a.Point += success ? old.CompleteWeight / 10 + 1 : 0;
             }
+            a.Point -= success ? 0 : world.AllianceLevels[a.Level, 3];
             while (a.Level < 10 && a.Point >= world.AllianceLevels[a.Level + 1, 0])
             {
                 a.Level++;
@@ -389,7 +391,7 @@ namespace Server
                     continue;
                 }
                 AllianceContract c = list[k];
-                r.AddAll(c.Idx, c.From, c.To, c.Item, c.Status, c.Period, c.Weight, c.Fare, c.StartTime, c.CompleteWeight, c.CompleteWeight / 10, 1);
+                r.AddAll(c.Idx, c.From, c.To, c.Item, c.Status, c.Period, c.Weight, c.Fare, c.StartTime, c.CompleteWeight, c.CompleteWeight / 10, c.Status == 4 ? world.AllianceLevels[a.Level, 3] : 1);
                 if (slot < 2)
                 {
                     AddShare(r, c, me);
