@@ -2371,6 +2371,7 @@ public class GameTimer : NetworkObject
 					g.gl.User.maintenance_exp[2] = g.gl.User.maintenance_exp[1];
 					g.gl.User.depreciation_exp[2] = g.gl.User.depreciation_exp[1];
 					g.gl.User.asset_sales_loss[2] = g.gl.User.asset_sales_loss[1];
+					g.gl.User.contract_penalty_exp[2] = g.gl.User.contract_penalty_exp[1];
 
 					g.gl.User.freight_income[1] = long.Parse(tmp[idx++]);
 					g.gl.User.subsidiary_income[1] = long.Parse(tmp[idx++]);

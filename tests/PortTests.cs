@@ -35,8 +35,11 @@ public class PortTests
     {
         // Sea Pioneer (UserShip 0) lies at Busan (port 0) with Morning Calm and a rival's Sakura Maru.
         game.StartAtMainScreen();
+        game.Find<GameTimer>().OnPlayPause();
+        Engine.Run(10);
         game.Find<GameMainManager>().SelectShipOnMap(0);
         GoPort();
+        long date = g.gl.CurrentTime;
 
         Assert.Contains(game.Requests, r => r.StartsWith("port/get_port_data_3.php"));
         Assert.Equal("Busan", g.port_vc._PortInfo.textPortName.text);
@@ -58,6 +61,10 @@ public class PortTests
 
         g.port_vc.OnWorldMap();
         Assert.True(game.RunUntil(() => SceneManager.GetActiveScene().name == "GameMain" && g.port_vc == null, 5));
+
+        // A new login after the visit keeps the date the visit saved.
+        game.StartAtMainScreen(same_device: true);
+        Assert.Equal(date, g.gl.CurrentTime);
     }
 
     [Fact]

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 
 namespace Server
 {
@@ -123,11 +124,38 @@ namespace Server
         }
 
         /// <summary>
-        /// The alliance's running contracts (at most 2); in the player's own alliance with the
-        /// player's contract index, share of the weight and hold.
+        /// Ends the alliance's running pair (unless a new pair is picked, only once its time is up),
+        /// judged together as AllianceContractStateVC judges it: a success (3) with its weight
+        /// delivered, adding the points the contract detail reports, else a failure (4), taking off
+        /// the level's point decrease once; the alliance then levels up as a takeover levels it.
         /// </summary>
-        protected static void AddRunningContracts(Reply r, Alliance a, Player p, bool own)
+        protected void EndRunningContracts(Alliance a, bool time_up_only)
         {
+            List<AllianceContract> ended = a == null ? new List<AllianceContract>() : a.Contracts.FindAll(c => c.Status == 2);
+            if (ended.Count == 0 || time_up_only && ended.Exists(c => DateTime.ParseExact(c.StartTime.ToString(CultureInfo.InvariantCulture), "yyyyMMddHHmm", CultureInfo.InvariantCulture).AddDays(c.Period) > DateTime.Now))
+            {
+                return;
+            }
+            bool success = ended.Sum(c => c.CompleteWeight) >= ended.Sum(c => c.Weight);
+            foreach (AllianceContract old in ended)
+            {
+                old.Status = success ? 3 : 4;
+                a.Point += success ? old.CompleteWeight / 10 + 1 : 0;
+            }
+            a.Point -= success ? 0 : world.AllianceLevels[a.Level, 3];
+            while (a.Level < 10 && a.Point >= world.AllianceLevels[a.Level + 1, 0])
+            {
+                a.Level++;
+            }
+        }
+
+        /// <summary>
+        /// The alliance's running contracts (at most 2), once a pair whose time is up has ended; in
+        /// the player's own alliance with the player's contract index, share of the weight and hold.
+        /// </summary>
+        protected void AddRunningContracts(Reply r, Alliance a, Player p, bool own)
+        {
+            EndRunningContracts(a, true);
             List<AllianceContract> running = a == null ? new List<AllianceContract>() : a.Contracts.FindAll(c => c.Status == 2);
             if (running.Count > 2)
             {
@@ -152,11 +180,22 @@ namespace Server
         }
 
         /// <summary>
-        /// The company's place by value among all companies, as info/get_rank_1.php ranks them.
+        /// All companies, highest value first (on a tie, in the world's order), as
+        /// info/get_rank_1.php ranks them.
+        /// </summary>
+        protected List<Company> ByValue()
+        {
+            List<Company> all = new List<Company>(world.Companies);
+            all.AddRange(world.Players.Where(q => q.HasCompany).Select(q => world.CompanyOf(q.UserIdx)));
+            return all.OrderByDescending(c => c.Value).ToList();
+        }
+
+        /// <summary>
+        /// The company's place in that ranking.
         /// </summary>
         protected int RankOf(Player p)
         {
-            return 1 + world.Companies.FindAll(c => c.Value > p.Value).Count + world.Players.FindAll(q => q.HasCompany && q.Value > p.Value).Count;
+            return ByValue().FindIndex(c => c.UserIdx == p.UserIdx) + 1;
         }
 
         protected static int UserAllianceContractIdx(AllianceContract c)

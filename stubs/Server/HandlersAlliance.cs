@@ -40,7 +40,9 @@ namespace Server
 
         private Alliance AllianceOf(Player p)
         {
-            return p == null || p.AllianceId <= 0 ? null : world.FindAlliance(p.AllianceId);
+            Alliance a = p == null || p.AllianceId <= 0 ? null : world.FindAlliance(p.AllianceId);
+            EndRunningContracts(a, true);
+            return a;
         }
 
         private void SetAllianceId(int user_idx, int alliance_id)
@@ -332,10 +334,8 @@ namespace Server
         }
 
         /// <summary>
-        /// The pair becomes the alliance's running contracts; running ones before it end, judged
-        /// together as AllianceContractStateVC judges them: a success (3) with their weight
-        /// delivered, adding the points the contract detail reports, else a failure (4), taking off
-        /// the level's point decrease once.
+        /// The pair becomes the alliance's running contracts, the running pair before it ending
+        /// (EndRunningContracts); each member starts it at 0 t delivered.
         /// </summary>
         // RID` pair idx` CurrentTime` UserID` Passwd
         private string SelectAllianceContract(string[] f)
@@ -347,18 +347,8 @@ namespace Server
                 return "other_alliance_contracted";
             }
             world.AlliancePairs.Remove(pair);
-            List<AllianceContract> ended = a.Contracts.FindAll(c => c.Status == 2);
-            bool success = ended.Sum(c => c.CompleteWeight) >= ended.Sum(c => c.Weight);
-            foreach (AllianceContract old in ended)
-            {
-                old.Status = success ? 3 : 4;
-                a.Point += success ? old.CompleteWeight / 10 + 1 : 0;
-            }
-            a.Point -= success ? 0 : world.AllianceLevels[a.Level, 3];
-            while (a.Level < 10 && a.Point >= world.AllianceLevels[a.Level + 1, 0])
-            {
-                a.Level++;
-            }
+            EndRunningContracts(a, false);
+            a.Members.ForEach(m => m.CompleteWeight = 0);
             long start = World.Clock("now");
             AllianceContract c0 = new AllianceContract { Idx = pair.Idx, From = pair.From, To = pair.To, Item = pair.Item[0], Status = 2, Period = pair.Period, Weight = pair.Weight[0], Fare = pair.Fare[0], StartTime = start };
             AllianceContract c1 = new AllianceContract { Idx = pair.Idx + 1, From = pair.To, To = pair.From, Item = pair.Item[1], Status = 2, Period = pair.Period, Weight = pair.Weight[1], Fare = pair.Fare[1], StartTime = start };
@@ -391,7 +381,10 @@ namespace Server
                     continue;
                 }
                 AllianceContract c = list[k];
-                r.AddAll(c.Idx, c.From, c.To, c.Item, c.Status, c.Period, c.Weight, c.Fare, c.StartTime, c.CompleteWeight, c.CompleteWeight / 10, c.Status == 4 ? world.AllianceLevels[a.Level, 3] : 1);
+                // A finished contract reports its pair's points (the window reads the pair's first):
+                // the delivered tenths and 1 a contract that EndRunningContracts adds on a success.
+                List<AllianceContract> pair = slot < 2 ? new List<AllianceContract> { c } : list.GetRange(k - k % 2, Math.Min(2, list.Count - k + k % 2));
+                r.AddAll(c.Idx, c.From, c.To, c.Item, c.Status, c.Period, c.Weight, c.Fare, c.StartTime, c.CompleteWeight, pair.Sum(x => x.CompleteWeight / 10), c.Status == 4 ? world.AllianceLevels[a.Level, 3] : pair.Count);
                 if (slot < 2)
                 {
                     AddShare(r, c, me);

@@ -101,6 +101,7 @@ namespace Server
                     r.Add(0);
                 }
                 r.AddAll(p.Value, 0);
+                KeepNewMonth(p);
                 List<Branch> branches = world.Branches.FindAll(b => b.UserIdx == p.UserIdx);
                 r.Add(branches.Count);
                 foreach (Branch b in branches)
@@ -122,6 +123,40 @@ namespace Server
             r.AddAll(0, 0);
             r.Add("update_company_data_ok");
             return r.ToString();
+        }
+
+        /// <summary>
+        /// Keeps a new month's report as the client keeps it: each figure's last month moves to the
+        /// month before (the four two-month figures have none) and takes the reported 0; the value
+        /// and volume history move one on and take the reported value and 0.
+        /// </summary>
+        private static void KeepNewMonth(Player p)
+        {
+            if (p.AccountBook == null)
+            {
+                p.AccountBook = new long[38];
+                p.ValueHistory = new long[41];
+                p.VolumeHistory = new long[41];
+                Array.Fill(p.ValueHistory, p.Value);
+                p.VolumeHistory[0] = p.TotalVolume;
+            }
+            // Where each figure's last month stands in the 38 figures that the load sends.
+            int[] last_month = { 1, 3, 6, 8, 11, 14, 17, 20, 22, 25, 28, 31, 33, 35, 37 };
+            for (int k = 0; k < last_month.Length; k++)
+            {
+                if (k < 11)
+                {
+                    p.AccountBook[last_month[k] + 1] = p.AccountBook[last_month[k]];
+                }
+                p.AccountBook[last_month[k]] = 0;
+            }
+            for (int i = 39; i >= 1; i--)
+            {
+                p.ValueHistory[i + 1] = p.ValueHistory[i];
+                p.VolumeHistory[i + 1] = p.VolumeHistory[i];
+            }
+            p.ValueHistory[1] = p.Value;
+            p.VolumeHistory[1] = 0;
         }
 
         // RID` next_level` UserID` Passwd
@@ -267,10 +302,8 @@ namespace Server
             {
                 return "no_userid";
             }
-            List<Company> all = new List<Company>(world.Companies);
-            all.AddRange(world.Players.Where(q => q.HasCompany).Select(q => world.CompanyOf(q.UserIdx)));
-            List<Company> by_value = new List<Company>(all);
-            by_value.Sort((a, b) => b.Value.CompareTo(a.Value));
+            List<Company> by_value = ByValue();
+            List<Company> all = new List<Company>(by_value);
             List<Company> by_traffic = new List<Company>(all);
             by_traffic.Sort((a, b) => b.Traffic.CompareTo(a.Traffic));
             Reply r = new Reply();
@@ -392,6 +425,7 @@ namespace Server
             }
             p.HasCompany = false;
             p.GameEnd = false;
+            p.PreRank = 0;
             p.License = p.Experience = p.Trust = p.TrustReward = p.CouponShip = p.CouponFuel = p.CouponMaintenance = 0;
             p.TotalVolume = p.TotalDistance = p.BidBlockTime = 0;
             p.AccountBook = p.ValueHistory = p.VolumeHistory = null;

@@ -342,13 +342,15 @@ namespace Server
                 r.AddAll(world.Setting("reward"), p.Star);
             }
             r.Add("load_ok");
-            // The client shows the login bonus and then the chest only with the tutorial done and
-            // the game not ended; until then they wait.
-            if (p.LoginBonus && p.TutorialDone && !game_end)
+            // The client shows the login bonus and then the chest only with the tutorial done, the
+            // game not ended and the company not bankrupt (value below 0); until then they wait.
+            // The chest's rank is the previous rank at the next chest.
+            if (p.LoginBonus && p.TutorialDone && !game_end && p.Value >= 0)
             {
                 AddCredit(p, (int)world.SettingLong("LoginBonusCredit"));
                 p.LoginBonus = false;
                 ApplyDailyBonus(p);
+                p.PreRank = RankOf(p);
             }
             return r.ToString();
         }

@@ -102,6 +102,7 @@ namespace Server
             }
             int port = I(f[0]);
             long time = L(f[2]);
+            p.CurrentTime = time;
             PortState s = world.Ports[port];
             Reply r = new Reply();
             r.AddAll(World.Now(), world.Setting("channel_proceed_time"));
