@@ -132,7 +132,7 @@ namespace Server
         protected void EndRunningContracts(Alliance a, bool time_up_only)
         {
             List<AllianceContract> ended = a == null ? new List<AllianceContract>() : a.Contracts.FindAll(c => c.Status == 2);
-            if (ended.Count == 0 || time_up_only && ended.Exists(c => DateTime.ParseExact(c.StartTime.ToString(CultureInfo.InvariantCulture), "yyyyMMddHHmm", CultureInfo.InvariantCulture).AddDays(c.Period) > DateTime.Now))
+            if (ended.Count == 0 || time_up_only && ended.Exists(c => c.StartTime > World.Clock("now-" + c.Period + "d")))
             {
                 return;
             }

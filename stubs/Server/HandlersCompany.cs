@@ -303,12 +303,11 @@ namespace Server
                 return "no_userid";
             }
             List<Company> by_value = ByValue();
-            List<Company> all = new List<Company>(by_value);
-            List<Company> by_traffic = new List<Company>(all);
+            List<Company> by_traffic = new List<Company>(by_value);
             by_traffic.Sort((a, b) => b.Traffic.CompareTo(a.Traffic));
             Reply r = new Reply();
             r.Add(p.UserIdx);
-            r.AddAll(p.TotalVolume, by_value.FindIndex(c => c.UserIdx == p.UserIdx) + 1, by_traffic.FindIndex(c => c.UserIdx == p.UserIdx) + 1, p.Star, all.Find(c => c.UserIdx == p.UserIdx).TotalTons);
+            r.AddAll(p.TotalVolume, by_value.FindIndex(c => c.UserIdx == p.UserIdx) + 1, by_traffic.FindIndex(c => c.UserIdx == p.UserIdx) + 1, p.Star, by_value.Find(c => c.UserIdx == p.UserIdx).TotalTons);
             foreach (List<Company> tab in new List<Company>[] { by_value, by_traffic })
             {
                 r.Add(tab.Count);
@@ -317,7 +316,7 @@ namespace Server
                     r.AddAll(c.UserIdx, c.Nickname, c.CompanyName, c.Value, c.Ships, c.Traffic, c.Star, c.TotalTons);
                 }
             }
-            r.Add(all.Count);
+            r.Add(by_value.Count);
             r.Add("get_rank_ok");
             return r.ToString();
         }
