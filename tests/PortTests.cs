@@ -151,6 +151,10 @@ public class PortTests
         Assert.False(g.port_vc._PortManager._ParticleBranchOpen.activeSelf);
         Assert.Equal("A new branch has opened in Incheon.", game.Find<BuyPortCompleteVC>().textMessage.text);
 
+        // The next login's company news ticker tells of it.
+        game.StartAtMainScreen();
+        Assert.Equal("Haneul Shipping has opened a branch in Incheon.", g.game_main_vc.textUserNews.text);
+
         // Los Angeles (67) is a branch with no facilities.
         EnterPort(67);
         g.port_vc.OnPortSubBuilding();

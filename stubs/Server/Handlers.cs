@@ -111,6 +111,28 @@ namespace Server
         }
 
         /// <summary>
+        /// The acting company's news, as the main screen's ticker names them (1 a new ship, 2 a
+        /// branch, 3 a port, 4 a ship licence, 5 the operations office licence, 6 a new drill ship).
+        /// </summary>
+        protected void AddCompanyNews(Player p, int msg, int arg0)
+        {
+            world.CompanyNews.Add(new CompanyNews { CompanyName = p.CompanyName, Msg = msg, Arg0 = arg0 });
+        }
+
+        /// <summary>
+        /// The companies' news from the given one on, which the player has then been sent.
+        /// </summary>
+        protected void AddCompanyNewsFrom(Reply r, Player p, int from)
+        {
+            r.Add(world.CompanyNews.Count - from);
+            for (int i = from; i < world.CompanyNews.Count; i++)
+            {
+                r.AddAll(world.CompanyNews[i].CompanyName, world.CompanyNews[i].Msg, world.CompanyNews[i].Arg0, 0);
+            }
+            p.CompanyNewsSent = world.CompanyNews.Count;
+        }
+
+        /// <summary>
         /// The player's own long-term contracts passed to the alliance: their count and indexes.
         /// </summary>
         protected void AddPassedContracts(Reply r, Player p)
@@ -127,7 +149,8 @@ namespace Server
         /// Ends the alliance's running pair (unless a new pair is picked, only once its time is up),
         /// judged together as AllianceContractStateVC judges it: a success (3) with its weight
         /// delivered, adding the points the contract detail reports, else a failure (4), taking off
-        /// the level's point decrease once; the alliance then levels up as a takeover levels it.
+        /// the level's point decrease once; the alliance then levels up as a takeover levels it. Each
+        /// ended contract keeps the members' delivered weights.
         /// </summary>
         protected void EndRunningContracts(Alliance a, bool time_up_only)
         {
@@ -140,6 +163,7 @@ namespace Server
             foreach (AllianceContract old in ended)
             {
                 old.Status = success ? 3 : 4;
+                old.Members = a.Members.FindAll(m => m.Accepted > 0).ConvertAll(m => new AllianceMember { UserIdx = m.UserIdx, CompleteWeight = m.CompleteWeight });
                 a.Point += success ? old.CompleteWeight / 10 + 1 : 0;
             }
             a.Point -= success ? 0 : world.AllianceLevels[a.Level, 3];

@@ -382,14 +382,15 @@ namespace Server
                 }
                 AllianceContract c = list[k];
                 // A finished contract reports its pair's points (the window reads the pair's first):
-                // the delivered tenths and 1 a contract that EndRunningContracts adds on a success.
+                // on a success the delivered tenths and 1 a contract that EndRunningContracts adds,
+                // on a failure no penalty fare (none is taken) and the level's point decrease.
                 List<AllianceContract> pair = slot < 2 ? new List<AllianceContract> { c } : list.GetRange(k - k % 2, Math.Min(2, list.Count - k + k % 2));
-                r.AddAll(c.Idx, c.From, c.To, c.Item, c.Status, c.Period, c.Weight, c.Fare, c.StartTime, c.CompleteWeight, pair.Sum(x => x.CompleteWeight / 10), c.Status == 4 ? world.AllianceLevels[a.Level, 3] : pair.Count);
+                r.AddAll(c.Idx, c.From, c.To, c.Item, c.Status, c.Period, c.Weight, c.Fare, c.StartTime, c.CompleteWeight, c.Status == 4 ? 0 : pair.Sum(x => x.CompleteWeight / 10), c.Status == 4 ? world.AllianceLevels[a.Level, 3] : pair.Count);
                 if (slot < 2)
                 {
                     AddShare(r, c, me);
                 }
-                List<AllianceMember> members = a.Members.FindAll(m => m.Accepted > 0);
+                List<AllianceMember> members = slot < 2 || c.Members == null ? a.Members.FindAll(m => m.Accepted > 0) : c.Members;
                 r.Add(members.Count);
                 foreach (AllianceMember m in members)
                 {

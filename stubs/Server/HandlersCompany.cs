@@ -120,7 +120,8 @@ namespace Server
             {
                 r.AddAll(n.Msg, n.Arg0, n.Arg1, n.Arg2, n.Arg3, n.Date);
             }
-            r.AddAll(0, 0);
+            AddCompanyNewsFrom(r, p, p.CompanyNewsSent);
+            r.Add(0);
             r.Add("update_company_data_ok");
             return r.ToString();
         }
@@ -173,6 +174,7 @@ namespace Server
             }
             p.License++;
             AddCredit(p, (int)world.SettingLong("GetLicenseCredit"));
+            AddCompanyNews(p, p.License == 2 ? 5 : 4, p.License);
             return Reply(p.License, "update_license_ok");
         }
 

@@ -214,6 +214,7 @@ namespace Server
             }
             world.Branches.Add(new Branch { UserIdx = p.UserIdx, Port = port, Level = 2 });
             p.Cash -= cost;
+            AddCompanyNews(p, 2, port);
             return Reply(cost, "open_branch_ok");
         }
 
@@ -309,6 +310,7 @@ namespace Server
             int credit = (int)world.SettingLong("BuyPortCredit");
             world.Ports[I(f[1])].OwnerIdx = p.UserIdx;
             AddCredit(p, -credit);
+            AddCompanyNews(p, 3, I(f[1]));
             return Reply(credit, "buy_port_ok");
         }
 

@@ -140,6 +140,7 @@ namespace Server
             s.DepartTime = L(f[3]);
             s.Port[0] = port;
             s.Port[1] = s.Model == 21 ? s.Port[1] : port;
+            AddCompanyNews(p, s.Model == 21 ? 6 : 1, s.Model);
             return "deploy_new_ship_ok";
         }
 

@@ -58,6 +58,7 @@ namespace Server
         public long[] AccountBook;
         public long[] ValueHistory;
         public long[] VolumeHistory;
+        public int CompanyNewsSent;
     }
 
     /// <summary>
@@ -271,6 +272,7 @@ namespace Server
         public int Fare;
         public long StartTime;
         public int CompleteWeight;
+        public List<AllianceMember> Members;
     }
 
     public class AllianceMember
@@ -336,6 +338,13 @@ namespace Server
         public long Arg3;
         public long Date;
         public int PortNum;
+    }
+
+    public class CompanyNews
+    {
+        public string CompanyName;
+        public int Msg;
+        public int Arg0;
     }
 
     public class Notice
@@ -407,6 +416,7 @@ namespace Server
         public List<UsedShipBid> UsedShipBids = new List<UsedShipBid>();
         public List<Alarm> Alarms = new List<Alarm>();
         public List<News> News = new List<News>();
+        public List<CompanyNews> CompanyNews = new List<CompanyNews>();
         public List<Notice> Notices = new List<Notice>();
         public List<Mail> Mails = new List<Mail>();
         public int NextId = 100000;
