@@ -150,7 +150,7 @@ namespace Server
         /// judged together as AllianceContractStateVC judges it: a success (3) with its weight
         /// delivered, adding the points the contract detail reports, else a failure (4), taking off
         /// the level's point decrease once; the alliance then levels up as a takeover levels it. Each
-        /// ended contract keeps the members' delivered weights.
+        /// ended contract keeps the members' delivered weights and the decrease taken.
         /// </summary>
         protected void EndRunningContracts(Alliance a, bool time_up_only)
         {
@@ -160,13 +160,15 @@ namespace Server
                 return;
             }
             bool success = ended.Sum(c => c.CompleteWeight) >= ended.Sum(c => c.Weight);
+            int deducted = success ? 0 : world.AllianceLevels[a.Level, 3];
             foreach (AllianceContract old in ended)
             {
                 old.Status = success ? 3 : 4;
                 old.Members = a.Members.FindAll(m => m.Accepted > 0).ConvertAll(m => new AllianceMember { UserIdx = m.UserIdx, CompleteWeight = m.CompleteWeight });
+                old.Deducted = deducted;
                 a.Point += success ? old.CompleteWeight / 10 + 1 : 0;
             }
-            a.Point -= success ? 0 : world.AllianceLevels[a.Level, 3];
+            a.Point -= deducted;
             while (a.Level < 10 && a.Point >= world.AllianceLevels[a.Level + 1, 0])
             {
                 a.Level++;

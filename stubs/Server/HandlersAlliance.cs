@@ -383,9 +383,9 @@ namespace Server
                 AllianceContract c = list[k];
                 // A finished contract reports its pair's points (the window reads the pair's first):
                 // on a success the delivered tenths and 1 a contract that EndRunningContracts adds,
-                // on a failure no penalty fare (none is taken) and the level's point decrease.
+                // on a failure no penalty fare (none is taken) and the point decrease taken (a seeded one, the level's).
                 List<AllianceContract> pair = slot < 2 ? new List<AllianceContract> { c } : list.GetRange(k - k % 2, Math.Min(2, list.Count - k + k % 2));
-                r.AddAll(c.Idx, c.From, c.To, c.Item, c.Status, c.Period, c.Weight, c.Fare, c.StartTime, c.CompleteWeight, c.Status == 4 ? 0 : pair.Sum(x => x.CompleteWeight / 10), c.Status == 4 ? world.AllianceLevels[a.Level, 3] : pair.Count);
+                r.AddAll(c.Idx, c.From, c.To, c.Item, c.Status, c.Period, c.Weight, c.Fare, c.StartTime, c.CompleteWeight, c.Status == 4 ? 0 : pair.Sum(x => x.CompleteWeight / 10), c.Status == 4 ? c.Deducted ?? world.AllianceLevels[a.Level, 3] : pair.Count);
                 if (slot < 2)
                 {
                     AddShare(r, c, me);

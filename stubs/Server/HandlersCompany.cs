@@ -120,7 +120,7 @@ namespace Server
             {
                 r.AddAll(n.Msg, n.Arg0, n.Arg1, n.Arg2, n.Arg3, n.Date);
             }
-            AddCompanyNewsFrom(r, p, p.CompanyNewsSent);
+            AddCompanyNewsFrom(r, p, Math.Max(p.CompanyNewsSent, world.CompanyNews.Count - 10));
             r.Add(0);
             r.Add("update_company_data_ok");
             return r.ToString();
@@ -435,6 +435,7 @@ namespace Server
             world.Branches.RemoveAll(b => b.UserIdx == p.UserIdx);
             world.LongContracts.RemoveAll(c => c.UserIdx == p.UserIdx);
             world.Bids.RemoveAll(b => b.UserIdx == p.UserIdx);
+            world.UsedShipBids.RemoveAll(b => b.UserIdx == p.UserIdx);
             return "remove_userinfo_in_channel_ok";
         }
 

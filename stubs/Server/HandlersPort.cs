@@ -169,22 +169,31 @@ namespace Server
             int price = world.Ports[port].FuelPrice;
             // The discounts add up as the client shows them: coupon, 10% with a fuel tank there, alliance level.
             long discount = 0;
+            float coupon = 0f, fuel_tank = 0f, alliance = 0f;
             if (I(f[3]) == 1)
             {
                 discount += world.SettingLong("DiscountRateOfFuelPriceCoupon");
+                coupon = world.SettingLong("DiscountRateOfFuelPriceCoupon") * 0.01f;
                 p.CouponFuel--;
             }
             if (world.Branches.Exists(b => b.UserIdx == p.UserIdx && b.Port == port && b.FuelTank > 0))
             {
                 discount += 10;
+                fuel_tank = 0.1f;
             }
             Alliance a = world.FindAlliance(Math.Abs(p.AllianceId));
             if (p.AllianceId > 0 && a != null)
             {
                 discount += world.AllianceLevels[a.Level, 2];
+                alliance = world.AllianceLevels[a.Level, 2] / 100f;
             }
+            // The charge is FuelVC's total, from its float figures: the tons between the window's
+            // current and set levels, the port's price and the discounts, rounded to the dollar.
+            int tons = (int)(tank / 100000);
+            float set_ton = tons * Math.Min(1f, Math.Max(0f, float.Parse(f[2].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture)));
+            float current_ton = tons * ((float)s.IntFuelLevel / 100000 / tons);
+            long charge = added > 0 ? (long)Math.Round((set_ton - current_ton) * price * (1.0f - coupon - fuel_tank - alliance)) : 0;
             price = (int)(price * (100 - discount) / 100);
-            long charge = added * price / 100000;
             if (target > 0)
             {
                 s.AvgFuelCost = (s.IntFuelLevel * s.AvgFuelCost + added * (float)price) / Math.Max(1, target);

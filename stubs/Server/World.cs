@@ -273,6 +273,7 @@ namespace Server
         public long StartTime;
         public int CompleteWeight;
         public List<AllianceMember> Members;
+        public int? Deducted;
     }
 
     public class AllianceMember
