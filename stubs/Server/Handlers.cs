@@ -120,10 +120,12 @@ namespace Server
         }
 
         /// <summary>
-        /// The companies' news from the given one on, which the player has then been sent.
+        /// The companies' news from the given one on, at most the latest ten (the client keeps ten),
+        /// which the player has then been sent.
         /// </summary>
         protected void AddCompanyNewsFrom(Reply r, Player p, int from)
         {
+            from = Math.Max(from, world.CompanyNews.Count - 10);
             r.Add(world.CompanyNews.Count - from);
             for (int i = from; i < world.CompanyNews.Count; i++)
             {

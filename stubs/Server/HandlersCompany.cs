@@ -120,7 +120,7 @@ namespace Server
             {
                 r.AddAll(n.Msg, n.Arg0, n.Arg1, n.Arg2, n.Arg3, n.Date);
             }
-            AddCompanyNewsFrom(r, p, Math.Max(p.CompanyNewsSent, world.CompanyNews.Count - 10));
+            AddCompanyNewsFrom(r, p, p.CompanyNewsSent);
             r.Add(0);
             r.Add("update_company_data_ok");
             return r.ToString();

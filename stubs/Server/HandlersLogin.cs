@@ -644,7 +644,7 @@ namespace Server
             {
                 r.AddAll(n.Title, n.Msg, n.Date);
             }
-            AddCompanyNewsFrom(r, p, Math.Max(0, world.CompanyNews.Count - 10));
+            AddCompanyNewsFrom(r, p, 0);
             r.AddAll(world.Setting("ShipUpgradeDwtRatio"), world.Setting("ShipUpgradeFuelConsumptionRatio"), world.Setting("ShipUpgradeSpeedRatio"));
             r.Add(20);
             for (int i = 0; i < 4; i++)

@@ -163,7 +163,8 @@ namespace Server
                 return "no_ship";
             }
             long tank = world.Models[s.Model].IntFuelTank;
-            long target = (long)(tank * Math.Min(1.0, Math.Max(0.0, double.Parse(f[2].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture))));
+            double fraction = Math.Min(1.0, Math.Max(0.0, double.Parse(f[2].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture)));
+            long target = (long)(tank * fraction);
             long added = Math.Max(0, target - s.IntFuelLevel);
             int port = s.Port[1] >= 0 ? s.Port[1] : 0;
             int price = world.Ports[port].FuelPrice;
@@ -190,7 +191,7 @@ namespace Server
             // The charge is FuelVC's total, from its float figures: the tons between the window's
             // current and set levels, the port's price and the discounts, rounded to the dollar.
             int tons = (int)(tank / 100000);
-            float set_ton = tons * Math.Min(1f, Math.Max(0f, float.Parse(f[2].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture)));
+            float set_ton = tons * (float)fraction;
             float current_ton = tons * ((float)s.IntFuelLevel / 100000 / tons);
             long charge = added > 0 ? (long)Math.Round((set_ton - current_ton) * price * (1.0f - coupon - fuel_tank - alliance)) : 0;
             price = (int)(price * (100 - discount) / 100);
