@@ -565,7 +565,7 @@ public class UserShipBiddingDetailVC : NetworkObject
             if (contentString[contentString.Length - 1].Equals("bid_used_ship_ok"))
             {
                 int ret_company_cash = int.Parse(contentString[0]);
-                int ret_avg_bid_price = int.Parse(contentString[0]);
+                int ret_avg_bid_price = int.Parse(contentString[1]);
 
                 tempUsedShip.bid_price = ret_company_cash;
                 tempUsedShip.win = 0;

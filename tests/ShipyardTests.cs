@@ -246,6 +246,7 @@ public class ShipyardTests
     public void BidChangeAndCancelABidOnAUsedShip()
     {
         ServerShip listed = AddListing(1002, 6, World.Clock("now+6h"));
+        world.UsedShipBids.Add(new UsedShipBid { UserIdx = 1003, ShipIdx = listed.Idx, Price = listed.Value });
         game.StartAtMainScreen();
         OpenShipyard();
         BuyShipVC vc = g.buy_ship_vc;
@@ -269,6 +270,7 @@ public class ShipyardTests
         Assert.Contains(game.Requests, r => r.StartsWith("ship/bid_used_ship.php") && r.Contains("` " + listed.Idx + "` " + min_price + "` "));
         Assert.Equal(cash - min_price, g.gl.User.company_cash);
         Assert.Equal(min_price, g.gl.UsedShipBid.Last().bid_price);
+        Assert.Equal((min_price + listed.Value) / 2, g.gl.UsedShipBid.Last().avg_bid_price);
         Ok();
 
         vc.OnBidding();
@@ -280,7 +282,7 @@ public class ShipyardTests
         int step = 10000;
         Assert.Contains(game.Requests, r => r.StartsWith("ship/change_usedship_bid_price.php") && r.Contains("` " + (min_price + step) + "` "));
         Assert.Equal(cash - min_price - step, g.gl.User.company_cash);
-        Assert.Equal(min_price + step, world.UsedShipBids.Find(b => b.ShipIdx == listed.Idx).Price);
+        Assert.Equal(min_price + step, world.UsedShipBids.Find(b => b.ShipIdx == listed.Idx && b.UserIdx == world.Players[0].UserIdx).Price);
 
         vc.OnBidding();
         Engine.Step();

@@ -181,7 +181,7 @@ namespace Server
             world.UsedShipBids.RemoveAll(b => b.ShipIdx == idx && b.UserIdx == p.UserIdx);
             world.UsedShipBids.Add(new UsedShipBid { UserIdx = p.UserIdx, ShipIdx = idx, Price = price });
             p.Cash -= price;
-            return Reply(price, "bid_used_ship_ok");
+            return Reply(price, AverageBid(idx), "bid_used_ship_ok");
         }
 
         // RID` used ship idx` price` UserID` Passwd
