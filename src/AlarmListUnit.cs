@@ -20,8 +20,8 @@ public class AlarmListUnit : ScrollViewUnit
     public Button buttonDelete;
 
     /// <summary>
-    /// Index into UserShip or UserLongContract. It is set only when a lookup finds a match;
-    /// otherwise the value from the previous update stays.
+    /// Index into UserShip or UserLongContract. Each lookup sets it, and it is -1 when the
+    /// lookup finds no match.
     /// </summary>
     private int _detail_array_idx;
 
@@ -49,6 +49,7 @@ public class AlarmListUnit : ScrollViewUnit
         // the port in port[1].
         if (g.gl.Alarm[_main_idx].msg_index == 7)
         {
+            _detail_array_idx = -1;
             for (int i = 0; i < g.gl.User.ship_num; ++i)
             {
                 if (g.gl.UserShip[i].idx == g.gl.Alarm[_main_idx].arg[0])
@@ -58,7 +59,7 @@ public class AlarmListUnit : ScrollViewUnit
                 }
             }
             imageItem.gameObject.SetActive(false);
-            textShipName.text = string.Format(g.sub_lang.getString("alarm_msg_" + g.gl.Alarm[_main_idx].msg_index), g.gl.UserShip[_detail_array_idx].name, g.gl.PortInfo[(int)g.gl.UserShip[_detail_array_idx].port[1]].name);
+            textShipName.text = _detail_array_idx < 0 ? string.Empty : string.Format(g.sub_lang.getString("alarm_msg_" + g.gl.Alarm[_main_idx].msg_index), g.gl.UserShip[_detail_array_idx].name, g.gl.PortInfo[(int)g.gl.UserShip[_detail_array_idx].port[1]].name);
         }
         else if(g.gl.Alarm[_main_idx].msg_index == 8)
         {
@@ -102,6 +103,7 @@ public class AlarmListUnit : ScrollViewUnit
             }
             else
             {
+                _detail_array_idx = -1;
                 for (int i = 0; i < g.gl.UserLongContractNum; ++i)
                 {
                     if (g.gl.UserLongContract[i].idx == g.gl.Alarm[_main_idx].arg[0])
@@ -109,6 +111,13 @@ public class AlarmListUnit : ScrollViewUnit
                         _detail_array_idx = i;
                         break;
                     }
+                }
+                if (_detail_array_idx < 0)
+                {
+                    imageItem.gameObject.SetActive(false);
+                    textShipName.text = string.Empty;
+                    buttonDetail.gameObject.SetActive(false);
+                    return;
                 }
                 item = g.gl.UserLongContract[_detail_array_idx].item;
                 port_from = g.gl.UserLongContract[_detail_array_idx].port_from;
