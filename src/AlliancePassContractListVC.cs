@@ -115,8 +115,8 @@ public class AlliancePassContractListVC : NetworkObject
         speed_by_ship_type[(int)Global.SHIP_TYPE.CONTAINER_LINER] = 22f;
 
         string_sort_by = new string[6];
-        string_sort_by[0] = g.sub_lang.getString("arrival_city");
-        string_sort_by[1] = g.sub_lang.getString("departure_city");
+        string_sort_by[0] = g.sub_lang.getString("departure_city");
+        string_sort_by[1] = g.sub_lang.getString("arrival_city");
         string_sort_by[2] = g.sub_lang.getString("weight");
         string_sort_by[3] = g.sub_lang.getString("shipping_fee");
         string_sort_by[4] = g.sub_lang.getString("contract_time");
