@@ -466,6 +466,7 @@ public class BuyShipVC : NetworkObject
 				// Hours are not wrapped at 24. For example, 3725 seconds shows 01:02:05, and 90000
 				// seconds shows 25:00:00.
 				textRemainTime.text = $"{timeInterval / 3600:00}:{timeInterval % 3600 / 60:00}:{timeInterval % 3600 % 60:00}";
+				buttonBidding.gameObject.SetActive(true);
 			}
 			else if (timeInterval <= 60 && timeInterval > 0)
 			{

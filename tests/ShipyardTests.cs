@@ -225,6 +225,7 @@ public class ShipyardTests
     [Fact]
     public void BrowseUsedShipsForSale()
     {
+        AddListing(1003, 6, World.Clock("now-1m"));
         game.StartAtMainScreen();
         OpenShipyard();
         BuyShipVC vc = g.buy_ship_vc;
@@ -239,6 +240,14 @@ public class ShipyardTests
         Assert.Equal(listed.Model, vc.selected_ship_model);
         Assert.Equal(listed.Idx, vc.usedShipsList[1][0].idx);
         Assert.Equal(Currency.currency(listed.Value), vc.textPrice.text);
+        Assert.True(vc.buttonBidding.gameObject.activeSelf);
+
+        // An ended auction hides the bid button; the next listing, still open, shows it again.
+        vc.OnNext();
+        Engine.Run(1);
+        Assert.False(vc.buttonBidding.gameObject.activeSelf);
+        vc.OnNext();
+        Engine.Run(1);
         Assert.True(vc.buttonBidding.gameObject.activeSelf);
     }
 
