@@ -346,7 +346,7 @@ public class FuelVC : NetworkObject
 			request_idx = REQUEST.FUEL_CHARGE;
 			// The fields are joined by "` ", the same separator the response is split on.
 			string send = string.Format("{0}` {1}` {2}` {3}` {4}` {5}", 
-				Global.GetRequestID(), g.gl.UserShip[g.gl.SelectedShipIdx].idx, set_fuel_per.ToString(), i_coupon_on, g.gl.UserID, g.gl.Passwd);
+				Global.GetRequestID(), g.gl.UserShip[g.gl.SelectedShipIdx].idx, set_fuel_per.ToString(System.Globalization.CultureInfo.InvariantCulture), i_coupon_on, g.gl.UserID, g.gl.Passwd);
 			
 			RequestToServer("port/charge_fuel_2.php", send, true);
 		}
@@ -364,7 +364,7 @@ public class FuelVC : NetworkObject
 				// cost, charge, new level.
 				if ( words[words.Length-1].Equals("charge_fuel_ok") )
 				{
-					float avg_fuel_cost = float.Parse(words[idx++]);
+					float avg_fuel_cost = float.Parse(words[idx++], System.Globalization.CultureInfo.InvariantCulture);
 					long fuel_charge = long.Parse(words[idx++]);
 					long fuel_level= long.Parse(words[idx++]);
 				

@@ -1,5 +1,6 @@
 extern alias server;
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -65,6 +66,33 @@ public class PortShipTests
         Assert.Equal(1, g.gl.User.fuel_price_discount_coupon);
         Assert.Equal(g.gl.ShipInfo[1].int_fuel_tank, g.gl.UserShip[0].int_fuel_level);
         Assert.Equal("100%", g.port_vc._ShipInfo.textFuel.text);
+    }
+
+    [Fact]
+    public void Refuel_OnADeviceThatWritesADecimalComma()
+    {
+        CultureInfo device = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            EnterPortWith(0);
+            // The login's decimals read as the server wrote them.
+            Assert.Equal(0.1f, g.gl.WharfValueRatio[0, 1]);
+            FuelVC fuel = game.Open<FuelVC>(g.port_vc._ShipInfo.OnFuel);
+            fuel.OnPlusFuel();
+            long cost = Number(fuel.textTotalCost.text);
+
+            fuel.OnBuyFuel();
+            Engine.Run(2);
+
+            // The fraction to fill is sent with a point, so the charge is the window's.
+            Assert.Equal(250000000 - cost, g.gl.User.company_cash);
+            Assert.Equal(ServerShip(1).AvgFuelCost, g.gl.UserShip[0].avg_fuel_cost);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = device;
+        }
     }
 
     [Fact]

@@ -163,7 +163,7 @@ namespace Server
                 return "no_ship";
             }
             long tank = world.Models[s.Model].IntFuelTank;
-            double fraction = Math.Min(1.0, Math.Max(0.0, double.Parse(f[2].Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture)));
+            double fraction = Math.Min(1.0, Math.Max(0.0, double.Parse(f[2], System.Globalization.CultureInfo.InvariantCulture)));
             long target = (long)(tank * fraction);
             long added = Math.Max(0, target - s.IntFuelLevel);
             int port = s.Port[1] >= 0 ? s.Port[1] : 0;
