@@ -480,8 +480,8 @@ public class GameMainVC : NetworkObject {
 			// CurrentServerTime is read as a packed number whose last four digits are minutes then
 			// seconds, e.g. ...HHMMSS. With a value ending in 1345, min = 13 and sec = 45, so the
 			// text shows 00:15.
-			long min = (g.gl.CurrentServerTime/10000) % 100 ;
-			long sec = (g.gl.CurrentServerTime/100) % 100;
+			long min = (g.gl.CurrentServerTime/100) % 100 ;
+			long sec = g.gl.CurrentServerTime % 100;
 			
 			// Counts down to the next even minute. An even minute shows 01:xx and an odd one shows
 			// 00:xx, so the text reaches 00:00 at each two-minute boundary. When sec is 0 the
