@@ -389,13 +389,13 @@ public class Global : MonoBehaviour
         public long int_fuel_tank;
         /// <summary>
         /// fuel_tank is stored scaled by ChangeUnit in a long. The getter truncates, so a stored
-        /// 150000 reads back as 1. The setter multiplies in int before widening, so values above
-        /// about 21474 overflow before they reach the long field.
+        /// 150000 reads back as 1. The setter widens to long before multiplying, so any int value
+        /// fits in the long field.
         /// </summary>
         public int fuel_tank
         {
             get { return (int)(int_fuel_tank / ChangeUnit); }
-            set { int_fuel_tank = value * ChangeUnit; }
+            set { int_fuel_tank = (long)value * ChangeUnit; }
         }
 
         public int int_fuel_consumption;
