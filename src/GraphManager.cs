@@ -283,6 +283,11 @@ public class GraphManager : MonoBehaviour
 
 		y_grid_min_value = setted_min_value;
 
+		while(y_grid_min_value + (base_grid_value * y_grid_points_num) < max)
+		{
+			base_grid_value = setCeil(base_grid_value + 1);
+		}
+
 		Debug.Log("y_grid_min_value : " + y_grid_min_value);
 
 
@@ -915,15 +920,15 @@ public class GraphManager : MonoBehaviour
 			y_grid_height = graph_frame_height - (y_grid_gap * 2);
 		}
 
-		// The float path divides by y_grid_points_num - 1, so its labels run from min to max
+		// The float path divides by y_grid_points_num, so its labels run from min to max
 		// exactly. The integer path divides by y_grid_points_num and rounds the step instead.
-		y_grid_offset = y_grid_height / (y_grid_points_num - 1);
+		y_grid_offset = y_grid_height / y_grid_points_num;
 
-		// Equal minimum and maximum make this divide by zero, giving an infinite or NaN scale.
-		// Only the labels handle that case, through is_one_data.
-		value_offset = y_grid_height / (y_grid_max_value_float - y_grid_min_value_float);	
+		// Equal minimum and maximum give a zero scale, so every point sits on the lowest tick.
+		// The labels handle that case through is_one_data.
+		value_offset = (y_grid_max_value_float == y_grid_min_value_float) ? 0 : y_grid_height / (y_grid_max_value_float - y_grid_min_value_float);	
 
-		grid_value = (y_grid_max_value_float - y_grid_min_value_float) / (y_grid_points_num - 1);
+		grid_value = (y_grid_max_value_float - y_grid_min_value_float) / y_grid_points_num;
 	}
 
 	/// <summary>
@@ -981,10 +986,22 @@ public class GraphManager : MonoBehaviour
 		x_grid_width =  graph_frame_width - (x_grid_gap * 2);
 		x_grid_offset = x_grid_width / (x_grid_points_num - 1);
 
-		//Offset
-		value_offset = y_grid_height / (y_grid_max_value_float - y_grid_min_value_float);	
+		//Y 라인
+		if(y_grid_min_value_float == 0)
+		{
+			y_grid_height = graph_frame_height - y_grid_gap;
+		}
+		else
+		{
+			y_grid_height = graph_frame_height - (y_grid_gap * 2);
+		}
 
-		grid_value = (y_grid_max_value_float - y_grid_min_value_float) / (y_grid_points_num - 1);
+		y_grid_offset = y_grid_height / y_grid_points_num;
+
+		//Offset
+		value_offset = (y_grid_max_value_float == y_grid_min_value_float) ? 0 : y_grid_height / (y_grid_max_value_float - y_grid_min_value_float);	
+
+		grid_value = (y_grid_max_value_float - y_grid_min_value_float) / y_grid_points_num;
 
 	}
 
