@@ -750,6 +750,7 @@ public class LongTermContractDetailVC : NetworkObject {
 				// Registering a hand-over also marks the contract as held locally.
 				g.gl.UserLongContract[array_idx].alliance_id = g.gl.User.alliance_id;
                 g.gl.UserLongContract[array_idx].hold = 1;
+				g.game_timer.ResumeTimer(false);
 				if (g.long_term_contract_list_vc != null) {
 					g.long_term_contract_list_vc.UpdateScrollView ();
 				}

@@ -304,6 +304,7 @@ public class ContractTests
         // A liner between Busan and Shanghai serves contract 701.
         world.Ships.Add(new ServerShip { OwnerIdx = world.Player.UserIdx, DbIdx = 5090, Idx = 90, Model = 6, Name = "Liner One", RegularOperation = 1, Port = new[] { 0, 0, 0, 2, -1, -1 }, Speed = 3, IntLifetime = 9000000, IntMaintenance = 9000000, Dwt = 40000, RegularSpeed = 20, IntFuelLevel = 100000000, Value = 16000000 });
         game.StartAtMainScreen();
+        game.Find<GameTimer>().OnPlayPause();
         g.game_main_vc.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.LONG_CONTRACT_LIST);
         Engine.Run(1);
 
@@ -332,6 +333,8 @@ public class ContractTests
         detail.OnContractPass();
         game.WaitForMessage(233);
         game.PressOk();
+        // The game clock, stopped while the hand-over was sent, runs again.
+        Assert.Equal(1, GameTimer.GetGameSpeed());
         Assert.Equal(7, g.gl.UserLongContract[LongContractIndex(702)].alliance_id);
         Assert.Equal(7, world.LongContracts.Single(c => c.Idx == 702).AllianceId);
 
