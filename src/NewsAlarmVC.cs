@@ -93,7 +93,7 @@ public class NewsAlarmVC : MonoBehaviour
         }
         else
         {
-            // All three are busy. Started by name so the coroutine can stop itself by name.
+            // All three are busy. Started by name; each run ends itself without stopping the others.
             StartCoroutine("UpdateNewNewsAlarm", news_array_idx);
         }
     }
@@ -143,6 +143,8 @@ public class NewsAlarmVC : MonoBehaviour
     /// </summary>
     IEnumerator UpdateNewNewsAlarm(int news_array_idx)
     {
+        // Keep this run's oldest unit so a later news cannot change it mid-animation.
+        int old_alarm_array_idx = this.old_alarm_array_idx;
         bool _on_ani = true;
 
         // The body runs once; _on_ani is cleared inside it.
@@ -170,7 +172,7 @@ public class NewsAlarmVC : MonoBehaviour
             }
             unit_array[2] = temp;
 
-            StopCoroutine("UpdateNewNewsAlarm");
+            yield break;
         }
     }
 
