@@ -99,10 +99,10 @@ public class NewsListUnit : ScrollViewUnit
 			}
 			else if (g.gl.News[main_idx].msg_index == 15) //조선소 출고
 			{
-				Sprite spr = Instantiate(Resources.Load<Sprite>(string.Format("Image/News/news_{0}_{1}", g.gl.News[main_idx].msg_index, g.gl.News[main_idx].arg[0])));
+				Sprite spr = Resources.Load<Sprite>(string.Format("Image/News/news_{0}_{1}", g.gl.News[main_idx].msg_index, g.gl.News[main_idx].arg[0]));
 				// Sprite chosen per ship, using arg[0] as the ShipInfo index.
 				if (spr != null)
-					imageNews.sprite = spr;
+					imageNews.sprite = Instantiate(spr);
 				textNewsMsg.text = string.Format(g.sub_lang.getString(string.Format("news_msg_{0}", g.gl.News[main_idx].msg_index)),
 					g.sub_lang.getString(string.Format("ship_type_{0}", g.gl.ShipInfo[g.gl.News[main_idx].arg[0]].type)),
 					g.sub_lang.getString(string.Format("ship_class_{0}_{1}", g.gl.ShipInfo[g.gl.News[main_idx].arg[0]].type, g.gl.ShipInfo[g.gl.News[main_idx].arg[0]]._class)),
