@@ -54,6 +54,13 @@ public class NewsListUnit : ScrollViewUnit
 						(g.gl.News[main_idx].date + 300000 * (newsSeason - 1)) % 10000 % 100);
 				}
 			}
+			else
+			{
+				textDate.text = string.Format("{0}.{1:00}.{2:00}",
+						g.gl.News[main_idx].date / 10000,
+						g.gl.News[main_idx].date % 10000 / 100,
+						g.gl.News[main_idx].date % 10000 % 100);
+			}
 		}
 
 		if (g.gl.News[main_idx].msg_index < 10)	//초보자팁

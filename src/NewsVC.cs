@@ -68,6 +68,11 @@ public class NewsVC : MonoBehaviour
 						on_news_num++;
 					}
 				}
+				else if (g.gl.News[i].date <= g.gl.CurrentTime / 100L && g.gl.News[i].date / 10000 >= g.gl.CurrentTime / 1000000L - 5L)
+				{
+					currentNewsArrayIdxList[on_news_num] = i;
+					on_news_num++;
+				}
 			}
 		}
 	}

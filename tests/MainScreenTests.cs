@@ -250,6 +250,13 @@ public class MainScreenTests
         Assert.Equal(shown, Engine.Objects.Count(o => o.activeInHierarchy && o.GetComponent<NewsListUnit>() != null));
         Assert.Equal((g.gl.CurrentTime / 100).ToString(), PlayerPrefs.GetString("CHECK_NEWS_DATE", ""));
         Assert.False(g.gl.IsNewNews);
+
+        // From 2030 a port's opening is listed on its own date, as the list orders it.
+        game.Server.World.Player.CurrentTime = 2031061500;
+        game.Server.World.News.Add(new News { Msg = 1, Arg0 = 3, Date = 20310601 });
+        game.StartAtMainScreen();
+        game.Open<NewsVC>(() => g.game_main_vc.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.NEWS));
+        Assert.Contains(Engine.Objects, o => o.activeInHierarchy && o.GetComponent<NewsListUnit>() != null && o.GetComponent<NewsListUnit>().textDate.text == "2031.06.01");
     }
 
     [Fact]
