@@ -657,7 +657,8 @@ public class PortCameraManager : MonoBehaviour
 		_CameraObject.position = _PortManager._WharfPosition[_PortVC.selected_ship_type].transform.position + Vector3.forward * -20; 
 
 		_CameraObject.eulerAngles = defaultCameraRotation;
-		_MainCamera.transform.localPosition = new Vector3(0, 0, g.gl.ShipInfo[g.gl.UserShip[g.gl.SelectedShipIdx].model].default_camera_zoom);
+		if (g.gl.SelectedShipIdx >= 0)
+			_MainCamera.transform.localPosition = new Vector3(0, 0, g.gl.ShipInfo[g.gl.UserShip[g.gl.SelectedShipIdx].model].default_camera_zoom);
 		isFullView = false;
 
 		if (g.gl.SelectedShipIdx != -1)
