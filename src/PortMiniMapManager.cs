@@ -207,6 +207,7 @@ public class PortMiniMapManager : MonoBehaviour {
 
 			StartNavigation (idx_0, idx_1);
 			SetCameraPosition (idx_0, idx_1);
+			ShowRouteLine (false);
 			ShowRouteLine (true);
 		}
 	}	
