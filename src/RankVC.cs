@@ -62,6 +62,7 @@ public class RankVC : NetworkObject
     }
     int userNum;
     int user_num;
+    int[] tab_user_num = new int[2];
 
     /// <summary>
     /// Anchored positions of the tab highlight, indexed by sort_by (0 value, 1 traffic).
@@ -109,8 +110,8 @@ public class RankVC : NetworkObject
 
         setLang();
 
-        // InitView runs while userNum is still 0, so the scroll view starts with an empty order
-        // until the response arrives.
+        // InitView runs while each tab's row count is still 0, so the scroll view starts with an
+        // empty order until the response arrives.
         InitView();
         my_rank = new int[2];
 
@@ -182,6 +183,7 @@ public class RankVC : NetworkObject
                 for (int tab_num = (g.gl.IsGameEnd ? 1 : 2), i = 0; i < tab_num; i++)
                 {
                     userNum = int.Parse(st_input[j++]);
+                    tab_user_num[i] = userNum;
 
                     //사용자 수만큼 정보 저장
                     for (int k = 0; k < userNum; k++)
@@ -231,8 +233,7 @@ public class RankVC : NetworkObject
                 // Total user count, shown as text; it can exceed the number of listed rows.
                 user_num = int.Parse(st_input[j++]);
 
-                // Orders both tabs using userNum, which at this point holds the count of the last
-                // tab parsed.
+                // Orders the current tab using the row count parsed for that tab.
                 scrollView.SetItemOrder(GetOrder());
 
                 if (my_order >= 0)
@@ -258,7 +259,7 @@ public class RankVC : NetworkObject
     //기업가치/컨테이너 물동량 탭에 따라 순위 변경
     private int[] GetOrder()
     {
-        data_order = new int[userNum];
+        data_order = new int[tab_user_num[sort_by]];
         for (int i = 0; i < data_order.Length; i++) data_order[i] = 0;
         if (sort_by == 0)
         {
