@@ -6,6 +6,7 @@ using System.Text;
 using Vectrosity;
 using System;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 /// <summary>
 /// Works out and draws sea routes between 90 ports on a NavMesh. A second map copy sits 267.8 units
@@ -63,8 +64,8 @@ public class RouteFinder : NetworkObject
         {
             string[] item = Regex.Split(line_Port[i], "\t");
             Vector3 position;
-            position.x = float.Parse(item[3]);
-            position.z = float.Parse(item[4]);
+            position.x = float.Parse(item[3], CultureInfo.InvariantCulture);
+            position.z = float.Parse(item[4], CultureInfo.InvariantCulture);
             position.y = 0;
             Port[i].position = position;
         }
@@ -145,15 +146,15 @@ public class RouteFinder : NetworkObject
                 for (int i = 0; i < path_points.Count; ++i)
                 {
                     s.Append(",");
-                    s.Append(path_points[i].x);
+                    s.Append(path_points[i].x.ToString(CultureInfo.InvariantCulture));
                     s.Append(",");
-                    s.Append(path_points[i].z);
+                    s.Append(path_points[i].z.ToString(CultureInfo.InvariantCulture));
                 }
 
                 route_points[a, b] = new List<Vector3>(path_points);
                 float dist2 = Function.GetRouteDistance(path_points);
                 s.Append(",");
-                s.Append(dist2);
+                s.Append(dist2.ToString(CultureInfo.InvariantCulture));
             }
         }
 
@@ -175,7 +176,7 @@ public class RouteFinder : NetworkObject
         // CalculatePath runs from the agent's position, so the agent is moved to start first.
         nav_mesh_agent.Warp(start);
         bool path_exist = nav_mesh_agent.CalculatePath(destination, path);
-        if (!path_exist)
+        if (!path_exist || path.status != NavMeshPathStatus.PathComplete)
         {
             Debug.Log("path not exist: " + start + " : " + destination);
             return null;

@@ -1,9 +1,18 @@
 // Stand-in for UnityEngine.AI's NavMeshAgent and NavMeshPath: there is no navigation mesh, so a path is the straight line between its ends and agents move only when warped.
 namespace UnityEngine.AI
 {
+    public enum NavMeshPathStatus
+    {
+        PathComplete,
+        PathPartial,
+        PathInvalid
+    }
+
     public class NavMeshPath
     {
         public Vector3[] corners { get; internal set; } = new Vector3[0];
+
+        public NavMeshPathStatus status { get; internal set; } = NavMeshPathStatus.PathInvalid;
 
         public void ClearCorners()
         {
@@ -28,6 +37,7 @@ namespace UnityEngine.AI
         public bool CalculatePath(Vector3 targetPosition, NavMeshPath path)
         {
             path.corners = new Vector3[] { transform.position, targetPosition };
+            path.status = NavMeshPathStatus.PathComplete;
             return true;
         }
 
