@@ -937,7 +937,7 @@ public class ShipInfo : NetworkObject {
                         sliderFuel.value = g.gl.UserShip[g.gl.SelectedShipIdx].fuel_level / g.gl.ShipInfo[g.gl.UserShip[g.gl.SelectedShipIdx].model].fuel_tank;
                     }
                 }
-            } else if (g.port_vc.show_cast_off) {
+            } else if (g.port_vc.show_cast_off && g.port_vc._CastOff.selected_to_port_idx >= 0) {
                 imageSliderFuelBackground.enabled = false;
                 if (g.port_vc._CastOff.selected_to_port_idx > g.gl.SelectedPortIdx) {
                     from_port = g.gl.SelectedPortIdx;
