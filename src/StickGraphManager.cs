@@ -221,8 +221,8 @@ public class StickGraphManager : MonoBehaviour
     public void setMinMaxBaseValue(long min, long max)
     {
         long _difference_value = max - min;
-        // Integer division: a range smaller than the point count gives 0, and setCeil keeps 0.
-        _difference_value /= y_grid_points_num;
+        // Divided by the gaps and rounded up: only an empty range gives 0, and setCeil keeps 0.
+        _difference_value = (_difference_value + y_grid_points_num - 2) / (y_grid_points_num - 1);
         Debug.Log("_difference_value : " + _difference_value);
         long _set_grid_value;
 
@@ -235,6 +235,11 @@ public class StickGraphManager : MonoBehaviour
         else
         {
             _set_grid_value = setCeil(_difference_value);
+        }
+        // A zero step becomes 1 so the ticks stay apart.
+        if (_set_grid_value == 0)
+        {
+            _set_grid_value = 1;
         }
         Debug.Log("base _set_grid_value: " + _set_grid_value);
 
