@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Text;
 using System.IO;
 using System.Text.RegularExpressions;
+using System.Globalization;
 using GalroVo;
 
 public static class TextFileMgr
@@ -37,9 +38,9 @@ public static class TextFileMgr
                     for (int k = 0; k < count; k++)
                     {
                         strStream.Append(",");
-                        strStream.Append(g.gl.RoutePoints[i, j][k].x);
+                        strStream.Append(g.gl.RoutePoints[i, j][k].x.ToString(CultureInfo.InvariantCulture));
                         strStream.Append(",");
-                        strStream.Append(g.gl.RoutePoints[i, j][k].y);
+                        strStream.Append(g.gl.RoutePoints[i, j][k].y.ToString(CultureInfo.InvariantCulture));
                     }
                 }
             }
@@ -49,7 +50,7 @@ public static class TextFileMgr
                 for (int j = i + 1; j < 90; j++)
                 {
                     strStream.Append(",");
-                    strStream.Append(g.gl.RouteDistance[i, j]);
+                    strStream.Append(g.gl.RouteDistance[i, j].ToString(CultureInfo.InvariantCulture));
                 }
             }
 
@@ -101,8 +102,8 @@ public static class TextFileMgr
                             for (int k = 0; k < routePointCount; k++)
                             {
                                 Vector2 route;
-                                route.x = float.Parse(file[index++]);
-                                route.y = float.Parse(file[index++]);
+                                route.x = float.Parse(file[index++], CultureInfo.InvariantCulture);
+                                route.y = float.Parse(file[index++], CultureInfo.InvariantCulture);
                                 g.gl.RoutePoints[i, j].Add(route);
                             }
                         }
@@ -112,7 +113,7 @@ public static class TextFileMgr
                     {
                         for (int j = i + 1; j < 90; j++)
                         {
-                            g.gl.RouteDistance[i, j] = float.Parse(file[index++]);
+                            g.gl.RouteDistance[i, j] = float.Parse(file[index++], CultureInfo.InvariantCulture);
                             // Only i < j is stored. The distance is mirrored to [j, i]; the route
                             // points are not.
                             g.gl.RouteDistance[j, i] = g.gl.RouteDistance[i, j];
