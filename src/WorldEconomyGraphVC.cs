@@ -81,10 +81,11 @@ public class WorldEconomyGraphVC : MonoBehaviour {
 		for (int j = 0; j < 40; j++) {
 			d_point_list [j] = (long)(g.gl.RegionEconomy [_local_idx].value [j] * 100F);
 		}
-		// The width stays multiplied on the graph manager after this, so each further call widens
-		// the lines again.
+		// The width is multiplied on the graph manager for the chosen line only, then restored.
+		float saved_line_width = _EconomyGraph.line_width;
 		_EconomyGraph.line_width *= 2.5F;
 		_EconomyGraph.drawGraph (d_point_list, colorLines [_local_idx]);
+		_EconomyGraph.line_width = saved_line_width;
 	}
 
 	public void OnClose(){
