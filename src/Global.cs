@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using DG.Tweening;
 using UnityEngine;
 
@@ -1432,8 +1433,8 @@ public class Global : MonoBehaviour
 
             PortInfo[i].country_idx = int.Parse(port_info[0]);
             Vector3 pos;
-            pos.x = float.Parse(port_info[3]);
-            pos.z = float.Parse(port_info[4]);
+            pos.x = float.Parse(port_info[3], CultureInfo.InvariantCulture);
+            pos.z = float.Parse(port_info[4], CultureInfo.InvariantCulture);
             pos.y = 0;
             PortInfo[i].position = pos;
             PortInfo[i].texture_type = int.Parse(port_info[5]);

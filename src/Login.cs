@@ -3,6 +3,7 @@ using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 public class Login : NetworkObject {
     private LoadingVC loading_vc = null;
@@ -245,8 +246,8 @@ public class Login : NetworkObject {
                         int p0 = int.Parse(split[i++]);
                         int p1 = int.Parse(split[i++]);
                         Vector2 v;
-                        v.x = float.Parse(split[i++]);
-                        v.y = float.Parse(split[i++]);
+                        v.x = float.Parse(split[i++], CultureInfo.InvariantCulture);
+                        v.y = float.Parse(split[i++], CultureInfo.InvariantCulture);
                         g.gl.RoutePoints[p0, p1].Add(v);
                     }
 
@@ -254,7 +255,7 @@ public class Login : NetworkObject {
                     for (int j = 0; j < distance_count; j++) {
                         int p0 = int.Parse(split[i++]);
                         int p1 = int.Parse(split[i++]);
-                        g.gl.RouteDistance[p0, p1] = float.Parse(split[i++]);
+                        g.gl.RouteDistance[p0, p1] = float.Parse(split[i++], CultureInfo.InvariantCulture);
                         // Distances are mirrored, so RouteDistance is symmetric and lookups work
                         // in either direction.
                         g.gl.RouteDistance[p1, p0] = g.gl.RouteDistance[p0, p1];
@@ -394,7 +395,7 @@ public class Login : NetworkObject {
                     g.gl.UserShip[j].regular_fare = int.Parse(split[i++]);
                     g.gl.UserShip[j].int_fuel_level = long.Parse(split[i++]);
                     g.gl.UserShip[j].int_depart_fuel_level = long.Parse(split[i++]);
-                    g.gl.UserShip[j].avg_fuel_cost = float.Parse(split[i++]);
+                    g.gl.UserShip[j].avg_fuel_cost = float.Parse(split[i++], CultureInfo.InvariantCulture);
                     g.gl.UserShip[j].int_maintenance = int.Parse(split[i++]);
                     g.gl.UserShip[j].maintenance_end_time = long.Parse(split[i++]);
                     g.gl.UserShip[j].int_depart_maintenance = int.Parse(split[i++]);
@@ -575,7 +576,7 @@ public class Login : NetworkObject {
                     g.gl.RegionEconomy[p].trend[0] = int.Parse(split[i++]);
                     g.gl.RegionEconomy[p].trend[1] = int.Parse(split[i++]);
                     for (int k = 0; k < 40; k++)
-                        g.gl.RegionEconomy[p].value[k] = float.Parse(split[i++]);
+                        g.gl.RegionEconomy[p].value[k] = float.Parse(split[i++], CultureInfo.InvariantCulture);
                 }
             } else if (req_idx == REQUEST.LOAD_USER_DATA_5) {
                 // 뉴스
@@ -707,7 +708,7 @@ public class Login : NetworkObject {
                     int i1 = int.Parse(split[i++]);
                     int i2 = int.Parse(split[i++]);
                     g.gl.MaxShipDWTByWharfLevel[i1, i2] = int.Parse(split[i++]);
-                    g.gl.WharfValueRatio[i1, i2] = float.Parse(split[i++]);
+                    g.gl.WharfValueRatio[i1, i2] = float.Parse(split[i++], CultureInfo.InvariantCulture);
                 }
 
                 int alliance_level_num = int.Parse(split[i++]);
@@ -938,7 +939,7 @@ public class Login : NetworkObject {
             if (split[split.Length - 1].Equals("update_user_data_ok")) {
                 // Data loading starts only after the server update succeeds. The five steps then
                 // chain, each requested only after the previous one parsed.
-                g.game_mgr.SkippedDays = float.Parse(split[0]);
+                g.game_mgr.SkippedDays = float.Parse(split[0], CultureInfo.InvariantCulture);
                 RequestUserData(REQUEST.LOAD_USER_DATA_1);
             }
             else {
