@@ -747,7 +747,7 @@ public class GameManager : NetworkObject {
     }
 
     private void CheckPlayTimeChargeTime() {
-        var min = (g.gl.CurrentServerTime / 10000) % 100;
+        var min = (g.gl.CurrentServerTime / 100) % 100;
         var hour = g.gl.CurrentServerTime / 10000;
 
         if (min % 2 == 0 && hour == 0) {
