@@ -751,7 +751,7 @@ public class BiddingDetailVC : NetworkObject {
             if (parsed[parsed.Length - 1].Equals("bid_contract_special_ok"))
             {
                 g.gl.User.credit = int.Parse(parsed[0]);
-                int final_bid_count = int.Parse(parsed[1]);
+                int final_bid_price = int.Parse(parsed[1]);
                 g.gl.User.reward_credit = int.Parse(parsed[2]);
 
                 g.money_vc.UpdateValue();
@@ -765,7 +765,7 @@ public class BiddingDetailVC : NetworkObject {
                 g.gl.ContractBid[idx].port_from = g.gl.PortLongContract[g.gl.SelectedLongContractShipType, g.gl.SelectedBiddingIdx].port_from;
                 g.gl.ContractBid[idx].port_to = g.gl.PortLongContract[g.gl.SelectedLongContractShipType, g.gl.SelectedBiddingIdx].port_to;
                 g.gl.ContractBid[idx].item = g.gl.PortLongContract[g.gl.SelectedLongContractShipType, g.gl.SelectedBiddingIdx].item;
-                g.gl.ContractBid[idx].bid_price = final_bid_count;
+                g.gl.ContractBid[idx].bid_price = final_bid_price;
                 g.gl.ContractBid[idx].period = g.gl.PortLongContract[g.gl.SelectedLongContractShipType, g.gl.SelectedBiddingIdx].period;
                 g.gl.ContractBid[idx].weight_year = g.gl.PortLongContract[g.gl.SelectedLongContractShipType, g.gl.SelectedBiddingIdx].weight_year;
                 g.gl.ContractBid[idx].max_bid_price = g.gl.PortLongContract[g.gl.SelectedLongContractShipType, g.gl.SelectedBiddingIdx].max_bid_price;

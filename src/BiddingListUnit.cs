@@ -221,8 +221,8 @@ public class BiddingListUnit : ScrollViewUnit
             // once the deadline has passed.
             if (g.gl.PortLongContract[g.gl.SelectedLongContractShipType, main_idx].bid_price == 0)
             {
-                // This text is overwritten straight away by line 200, and then again in the branch
-                // below.
+                // This text is overwritten straight away two lines below, and then again in the
+                // branch below.
                 textBiddingFinish.text = g.sub_lang.getString("cancel_bidding");
                 textCost.text = string.Empty;
 

@@ -274,8 +274,8 @@ public class GameMainManager : NetworkObject
                 // The day interval is scaled by 100 so it can be subtracted from event_period.
                 // This moves the icon back along the ship's heading by the distance covered since
                 // the storm. Example: period 50, 0.2 days elapsed gives 50 - 20 = 30 to rewind.
-                float iDelayTime = g.gl.UserShip[ship_idx].event_period - DateFunc.getDayInterval(g.gl.CurrentTime, g.gl.UserShip[ship_idx].event_time) * 100f;
-                vDelayPos -= iDelayTime * ships[ship_idx].MoveSpeed * 0.08f * ships[ship_idx].GetCloneDirection();
+                float fDelayTime = g.gl.UserShip[ship_idx].event_period - DateFunc.getDayInterval(g.gl.CurrentTime, g.gl.UserShip[ship_idx].event_time) * 100f;
+                vDelayPos -= fDelayTime * ships[ship_idx].MoveSpeed * 0.08f * ships[ship_idx].GetCloneDirection();
                 vIconPos = vDelayPos + ships[ship_idx].GetCloneDirection()*2f + new Vector3(0, 4.1f, 0);
             }
             else
@@ -771,10 +771,10 @@ public class GameMainManager : NetworkObject
             g.gl.SpaceUserShip[i].status = (int)USER_SHIP_STATUS.ON_ROUTE;
 
             float fTotalRouteTime = g.gl.RouteDistance[g.gl.SpaceUserShip[i].port[0], g.gl.SpaceUserShip[i].port[1]] / (g.gl.SpaceUserShip[i].regular_speed * g.gl.ShipSpeedLevel[g.gl.SpaceUserShip[i].speed] * 24f);
-            int fTotalRouteSec = Mathf.RoundToInt(fTotalRouteTime * 100f);
+            int iTotalRouteSec = Mathf.RoundToInt(fTotalRouteTime * 100f);
             // The arrival is set a random number of time units ahead, so background ships start at
             // random points along their routes. Range(1, n) excludes n.
-            int sec = UnityEngine.Random.Range(1, fTotalRouteSec);
+            int sec = UnityEngine.Random.Range(1, iTotalRouteSec);
             g.gl.SpaceUserShip[i].arrival_time = DateFunc.addSecToDate(g.gl.CurrentTime, sec);
 
             //Maintenance

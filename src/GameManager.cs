@@ -1187,7 +1187,7 @@ public class GameManager : NetworkObject {
                     }
 
                     if (g.game_main_vc != null) {
-                        g.game_main_vc.ship_list.ResetShitListUnit();
+                        g.game_main_vc.ship_list.ResetShipListUnit();
                     }
 
                     if (g.ship_detail1_vc != null) {
@@ -1198,17 +1198,17 @@ public class GameManager : NetworkObject {
                         g.drill_ship_vc.ResetShipIdx(ship_idx);
                     }
 
-                    var win = new UsedShipBiddingResultVC.usedship_bidding_result();
-                    win.model = int.Parse(split[p++]);
-                    win.lifetime = int.Parse(split[p++]) / 100000.0f;
-                    win.value = int.Parse(split[p++]);
-                    win.winner_company_name = split[p++];
-                    win.winner_bid_price = int.Parse(split[p++]);
-                    win.win = 0;
-                    win.ship_id = -1;
+                    var result = new UsedShipBiddingResultVC.usedship_bidding_result();
+                    result.model = int.Parse(split[p++]);
+                    result.lifetime = int.Parse(split[p++]) / 100000.0f;
+                    result.value = int.Parse(split[p++]);
+                    result.winner_company_name = split[p++];
+                    result.winner_bid_price = int.Parse(split[p++]);
+                    result.win = 0;
+                    result.ship_id = -1;
                     var obj = Instantiate(Resources.Load<GameObject>("SubView/BuyShip/UsedShipBiddingResultVC"));
                     var subview = obj.GetComponent<UsedShipBiddingResultVC>();
-                    subview.updateView(win, 0);
+                    subview.updateView(result, 0);
                 }
             }
             else {
@@ -1264,7 +1264,7 @@ public class GameManager : NetworkObject {
 
                         result.ship_id = g.gl.UserShip[new_ship_ary_idx].idx;
                         if (g.game_main_vc != null) {
-                            g.game_main_vc.ship_list.ResetShitListUnit();
+                            g.game_main_vc.ship_list.ResetShipListUnit();
                         }
 
                         g.gl.PlayEffect(SFX.BID_RESULT_SUCCESS);
@@ -1311,15 +1311,15 @@ public class GameManager : NetworkObject {
                     var old_long_term_contract_num = g.gl.UserLongContractNum;
                     for (var i = g.gl.UserLongContractNum - 1; i >= 0; i--) {
                         if (g.gl.UserLongContract[i].alliance_id > 0) {
-                            var exist = true;
+                            var no_longer_listed = true;
                             for (var j = 0; j < my_contract_cup; j++) {
                                 if (g.gl.UserLongContract[i].idx == tmp_my_contract_list[j]) {
-                                    exist = false;
+                                    no_longer_listed = false;
                                     break;
                                 }
                             }
 
-                            if (exist) {
+                            if (no_longer_listed) {
                                 for (var j = g.gl.Alarm.Count - 1; j >= 0; j--) {
                                     if (g.gl.Alarm[j].msg_index <= 6) {
                                         if (g.gl.Alarm[j].arg[0] == g.gl.UserLongContract[i].idx) {

@@ -623,21 +623,21 @@ public class GameTimer : NetworkObject
 				g.gl.UserShip[i].arrival_time != 0L &&
 				g.gl.UserShip[i].arrival_time <= g.gl.CurrentTime)
 			{
-				int port_idx = -1;
+				int strike_news_idx = -1;
 
 				// 항구 파업
 				if (g.gl.UserShip[i].status == (int)Global.SHIP_STATUS.NAVIGATING) {
-					port_idx = g.game_mgr.CheckPortStrike(g.gl.UserShip[i].port[1]);
+					strike_news_idx = g.game_mgr.CheckPortStrike(g.gl.UserShip[i].port[1]);
 				}
 
 				// 항구 파업 발생하여 파업 일수만큼 도착 날짜를 지연시킴
-				if (port_idx >= 0) {
+				if (strike_news_idx >= 0) {
 					g.gl.UserShip[i].status = (int)Global.SHIP_STATUS.PROCEEDING;
-					g.gl.UserShip[i].arrival_time = DateFunc.addSecToDate(g.gl.UserShip[i].arrival_time, (int)g.gl.News[port_idx].arg[3]);
+					g.gl.UserShip[i].arrival_time = DateFunc.addSecToDate(g.gl.UserShip[i].arrival_time, (int)g.gl.News[strike_news_idx].arg[3]);
 					g.gl.UserShip[i].event_type = (int)Global.SHIP_EVENT.STRIKE;
 					g.gl.UserShip[i].event_time = g.gl.UserShip[i].arrival_time;
-					g.gl.UserShip[i].event_period = (int)g.gl.News[port_idx].arg[3];
-					g.gl.UserShip[i].event_arg0 = (int)g.gl.News[port_idx].arg[2];
+					g.gl.UserShip[i].event_period = (int)g.gl.News[strike_news_idx].arg[3];
+					g.gl.UserShip[i].event_arg0 = (int)g.gl.News[strike_news_idx].arg[2];
 
 					if (g.gl.UserShip[i].loads > 0) {
 						StopTimer(0);
@@ -962,21 +962,21 @@ public class GameTimer : NetworkObject
 				if (g.gl.UserShip[i].IsOnRoute()) {
 					// 도착
 					if (g.gl.UserShip[i].arrival_time != 0L && g.gl.UserShip[i].arrival_time <= g.gl.CurrentTime) {
-						int port_idx = -1;
+						int strike_news_idx = -1;
 
 						// 항구 파업
 						if (g.gl.UserShip[i].status == (int)Global.SHIP_STATUS.NAVIGATING) {
-							port_idx = g.game_mgr.CheckPortStrike(g.gl.UserShip[i].port[1]);
+							strike_news_idx = g.game_mgr.CheckPortStrike(g.gl.UserShip[i].port[1]);
 						}
 
 						// 항구 파업 발생하여 파업 일수만큼 도착 날짜를 지연시킴
-						if (port_idx >= 0) {
+						if (strike_news_idx >= 0) {
 							g.gl.UserShip[i].status = (int)Global.SHIP_STATUS.PROCEEDING;
-							g.gl.UserShip[i].arrival_time = DateFunc.addSecToDate(g.gl.UserShip[i].arrival_time, (int)g.gl.News[port_idx].arg[3]);
+							g.gl.UserShip[i].arrival_time = DateFunc.addSecToDate(g.gl.UserShip[i].arrival_time, (int)g.gl.News[strike_news_idx].arg[3]);
 							g.gl.UserShip[i].event_type = (int)Global.SHIP_EVENT.STRIKE;
 							g.gl.UserShip[i].event_time = g.gl.UserShip[i].arrival_time;
-							g.gl.UserShip[i].event_period = (int)g.gl.News[port_idx].arg[3];
-							g.gl.UserShip[i].event_arg0 = (int)g.gl.News[port_idx].arg[2];
+							g.gl.UserShip[i].event_period = (int)g.gl.News[strike_news_idx].arg[3];
+							g.gl.UserShip[i].event_arg0 = (int)g.gl.News[strike_news_idx].arg[2];
 
 							if (g.gl.UserShip[i].loads > 0) {
 								StopTimer(0);
@@ -1363,14 +1363,14 @@ public class GameTimer : NetworkObject
 									}
 
 									if (!ignore) {
-										long dDay;
-										int iAddedDay;
+										long base_date;
+										int added_years;
 
 										// 수주 대기 - 체결일 이후 1년을 채워야 한다.
 										int add_day = 0;
 										if (g.gl.UserLongContract[j].status == (int)Global.LT_STATUS.WAITING_EXECUTION) {
-											dDay = g.gl.UserLongContract[j].contract_time;
-											iAddedDay = 1;
+											base_date = g.gl.UserLongContract[j].contract_time;
+											added_years = 1;
 
 											// 수주에 대한 대기는 향후 1년을 지키기 위한 것이므로
 											// 전체계약중 가장 시간여유가 많은 것을 선택하기 위해
@@ -1379,11 +1379,11 @@ public class GameTimer : NetworkObject
 										}
 										// 수주 완료 - 차년 계약 기산일로 부터 1년을 채워야 한다.
 										else {
-											dDay = g.gl.UserLongContract[j].start_time;
-											iAddedDay = g.gl.UserLongContract[j].current_period;
+											base_date = g.gl.UserLongContract[j].start_time;
+											added_years = g.gl.UserLongContract[j].current_period;
 										}
 
-										long target_date = DateFunc.addYearToDate(dDay, iAddedDay);
+										long target_date = DateFunc.addYearToDate(base_date, added_years);
 										// 아직 기간이 소진되지 않은 계약 중 잔여기간이 최소인 계약
 										if (g.gl.CurrentTime < target_date) {
 											add_day += (int)DateFunc.getDayInterval(g.gl.CurrentTime, target_date);
@@ -1635,9 +1635,9 @@ public class GameTimer : NetworkObject
 							g.gl.UserShip[i].arrival_time = DateFunc.addSecToDate(g.gl.CurrentTime, travel_sec);
 
 							// 이벤트 발생 여부
-							bool treasure_map = g.game_mgr.MakeShipEvent(i, current_port_idx, to_port_idx, travel_sec * 0.01f);
+							bool is_event_made = g.game_mgr.MakeShipEvent(i, current_port_idx, to_port_idx, travel_sec * 0.01f);
 
-							if (treasure_map) {
+							if (is_event_made) {
 								long current_time =  AddOneSecond(g.gl.CurrentTime);
 
 								// 통신 후 서버에서 확인
@@ -1879,19 +1879,19 @@ public class GameTimer : NetworkObject
 		for (int i = 0; i < g.gl.UserLongContractNum; i++) {
 			// 대기 중 또는 운송 중인 컨테이너
 			if (g.gl.UserLongContract[i].status <= (int)Global.LT_STATUS.EXECUTING) {
-				long dDay;
-				int iAddedDay;
+				long base_date;
+				int added_years;
 
 				if (g.gl.UserLongContract[i].status == (int)Global.LT_STATUS.WAITING_EXECUTION) {
-					dDay = g.gl.UserLongContract[i].contract_time;
-					iAddedDay = 1;
+					base_date = g.gl.UserLongContract[i].contract_time;
+					added_years = 1;
 				}
 				else {
-					dDay = g.gl.UserLongContract[i].start_time;
-					iAddedDay = g.gl.UserLongContract[i].current_period;
+					base_date = g.gl.UserLongContract[i].start_time;
+					added_years = g.gl.UserLongContract[i].current_period;
 				}
 
-				long target_date = DateFunc.addYearToDate(dDay, iAddedDay);
+				long target_date = DateFunc.addYearToDate(base_date, added_years);
 
 				// 해당 계약의 체결일로 부터 1년이 지났는 지 계산.
 				if (g.gl.CurrentTime >= target_date) {

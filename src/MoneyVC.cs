@@ -104,15 +104,15 @@ public class MoneyVC : BaseObject
 	{
 		if (company_cash[1] != g.gl.User.company_cash)
 		{
-			long new_cash = g.gl.User.company_cash - company_cash[1];
-			if (new_cash >= 0)
+			long cash_change = g.gl.User.company_cash - company_cash[1];
+			if (cash_change >= 0)
 			{
-				textCompanyCashChange.text = string.Format("+{0}", Currency.currencyL(new_cash));
+				textCompanyCashChange.text = string.Format("+{0}", Currency.currencyL(cash_change));
 				textCompanyCashChange.color = new Color32(128, 255, 128, 255);
 			}
 			else
 			{
-				textCompanyCashChange.text = Currency.currencyL(new_cash);
+				textCompanyCashChange.text = Currency.currencyL(cash_change);
 				textCompanyCashChange.color = new Color32(255, 128, 128, 255);
 			}
 

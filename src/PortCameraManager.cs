@@ -53,7 +53,7 @@ public class PortCameraManager : MonoBehaviour
 
 	Vector3 BranchCameraPosition = new Vector3(-245f, 130, 600);
 	Vector3 BranchCameraRotation = new Vector3(-30f, 210f, 0);
-	float BranchOpemCameraZoom = -155;
+	float BranchOpenCameraZoom = -155;
 
 	Vector3 backupCameraPosition = Vector3.zero;
 	Vector3 backupCameraRotation = Vector3.zero;
@@ -675,7 +675,7 @@ public class PortCameraManager : MonoBehaviour
 		g.port_vc._PortInfo.gameObject.SetActive (false);	
 		_CameraObject.position = BranchCameraPosition;
 		_CameraObject.eulerAngles = BranchCameraRotation;
-		_MainCamera.transform.localPosition = new Vector3(0, 0, BranchOpemCameraZoom);
+		_MainCamera.transform.localPosition = new Vector3(0, 0, BranchOpenCameraZoom);
 
 		isAnimationPlay = true;
 		g.port_vc._PortManager._ParticleBranchOpen.SetActive (true);

@@ -32,8 +32,7 @@ public class ReportFrameWorldEconomy : MonoBehaviour
 
     public void OnEconomyGraph(int _local_idx)
     {
-        // This local g hides the global g inside this method.
-        WorldEconomyGraphVC g = Instantiate(Resources.Load<GameObject>("Subview/GameMain/WorldEconomyGraphVC")).GetComponent<WorldEconomyGraphVC>();
-        g.updateView(_local_idx);
+        WorldEconomyGraphVC graph_vc = Instantiate(Resources.Load<GameObject>("Subview/GameMain/WorldEconomyGraphVC")).GetComponent<WorldEconomyGraphVC>();
+        graph_vc.updateView(_local_idx);
     }
 }

@@ -71,7 +71,7 @@ public class SellShipConfirmVC : NetworkObject
             if (g.gm_mgr != null)
                 g.gm_mgr.RemoveShipObject(ship_idx);
             if (g.game_main_vc != null)
-                g.game_main_vc.ship_list.ResetShitListUnit();
+                g.game_main_vc.ship_list.ResetShipListUnit();
 
             // In port the ship leaves the wharf as a listed ship does.
             if (g.port_vc != null)

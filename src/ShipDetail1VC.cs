@@ -120,7 +120,7 @@ public class ShipDetail1VC : NetworkObject
             }
         }
 
-        int ship_type = g.gl.UserShip[selected_ship_idx].regular_operation;
+        int operation_type = g.gl.UserShip[selected_ship_idx].regular_operation;
         if (g.gl.UserShip[selected_ship_idx].regular_operation == 0) 
         { 
             textOperationType.text = g.sub_lang.getString("unregular_operation");
@@ -225,7 +225,7 @@ public class ShipDetail1VC : NetworkObject
 
             bool is_warning = false;
 
-            if (ship_type == (int)GlobalInfo.SHIP_OPERATION_TYPE.UNREGULAR)
+            if (operation_type == (int)GlobalInfo.SHIP_OPERATION_TYPE.UNREGULAR)
             {
                 int dest_port_idx = g.gl.UserShip[selected_ship_idx].contract_port_to[i];
                 contract_item_pointers[i].imageContractItemNationalFlag.sprite = g.gl.GetNationalFlagSprite(g.gl.PortInfo[dest_port_idx].country_idx);
@@ -251,7 +251,7 @@ public class ShipDetail1VC : NetworkObject
             contract_item_pointers[i].imageContractWarning.gameObject.SetActive(is_warning);
         }
 
-        if (ship_type == (int)GlobalInfo.SHIP_OPERATION_TYPE.UNREGULAR)
+        if (operation_type == (int)GlobalInfo.SHIP_OPERATION_TYPE.UNREGULAR)
         {
             buttonStopNextPort.gameObject.SetActive(false);
             buttonStopEveryPort.gameObject.SetActive(false);
@@ -326,8 +326,8 @@ public class ShipDetail1VC : NetworkObject
     /// </summary>
     public void UpdateView()
 	{
-        int ship_type = g.gl.UserShip[selected_ship_idx].regular_operation;
-        if (ship_type == (int)GlobalInfo.SHIP_OPERATION_TYPE.UNREGULAR)
+        int operation_type = g.gl.UserShip[selected_ship_idx].regular_operation;
+        if (operation_type == (int)GlobalInfo.SHIP_OPERATION_TYPE.UNREGULAR)
         {
             for (int i = 0; i < 6; i++)
             {
@@ -635,14 +635,13 @@ public class ShipDetail1VC : NetworkObject
             // resumes it, so arrival_time cannot move while the change is in flight.
             g.game_timer.StopTimer(0);
  
-            int is_regular = 0;
-            // The server gets 1 when the ship is on route. The name is_regular is used as it
-            // stands, though its value comes from IsOnRoute, not from the operation type.
-            if (g.gl.UserShip[selected_ship_idx].IsOnRoute()) is_regular = 1;
+            // The server gets 1 when the ship is on route.
+            int is_on_route = 0;
+            if (g.gl.UserShip[selected_ship_idx].IsOnRoute()) is_on_route = 1;
                         
             // request to the server
             string message = string.Format("{0}` {1}` {2}` {3}` {4}` {5}` {6}",
-                    Global.GetRequestID(), g.gl.UserShip[selected_ship_idx].idx, new_speed, is_regular, g.gl.CurrentTime, g.gl.UserID, g.gl.Passwd);
+                    Global.GetRequestID(), g.gl.UserShip[selected_ship_idx].idx, new_speed, is_on_route, g.gl.CurrentTime, g.gl.UserID, g.gl.Passwd);
             
             RequestToServer("ship/change_speed_1.php", message, true, (int)REQUEST.CHANGE_SPEED);                    
         }

@@ -685,8 +685,8 @@ public class ShipInfo : NetworkObject {
     private bool checkEnableRoute(int _from_port, int _to_port) {
         float distance = g.gl.RouteDistance[_from_port, _to_port];
         float speed = g.gl.UserShip[g.gl.SelectedShipIdx].regular_speed * g.gl.ShipSpeedLevel[(int)sliderSpeed.value];
-        float m_day_int = distance / speed / 24;
-        float used_fuel = g.gl.UserShip[g.gl.SelectedShipIdx].fuel_consumption * g.gl.ShipUsedFuelBySpeed[(int)sliderSpeed.value] * m_day_int;
+        float m_day = distance / speed / 24;
+        float used_fuel = g.gl.UserShip[g.gl.SelectedShipIdx].fuel_consumption * g.gl.ShipUsedFuelBySpeed[(int)sliderSpeed.value] * m_day;
         if (g.gl.ShipInfo[g.gl.UserShip[g.gl.SelectedShipIdx].model].fuel_tank - used_fuel < 0) {
             return false;
         } else {

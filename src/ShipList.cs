@@ -276,7 +276,7 @@ public class ShipList : NetworkObject
     /// Rebuilds the order from the current ships, which is needed after ships are added, removed or
     /// changed.
     /// </summary>
-    public void ResetShitListUnit()
+    public void ResetShipListUnit()
     {
         scrollView.SetItemOrder(GetOrder());
         UpdateView();

@@ -30,11 +30,11 @@ public class ShipUpgradeVC : MonoBehaviour {
 	private void Start() {
 		g.gl.PlayEffect(SFX.OPEN_WINDOW);
 		// Names and credit cost must be loaded before updateView fills the labels.
-		inidData();
+		initData();
 		updateView();
 	}
 
-	private void inidData() {
+	private void initData() {
 		upgrade_credit = g.gl.ShipInfo[g.gl.UserShip[g.gl.SelectedShipIdx].model].upgrade_credit;
 		upgrade_name[0] = g.sub_lang.getString("speed");
 		upgrade_name[1] = g.sub_lang.getString("fuel_efficiency");
