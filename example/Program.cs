@@ -137,7 +137,7 @@ public static class Program
         {
             // A Button field: press it, as the player would.
             UnityEngine.UI.Button button = GetMember(target, names[1]) as UnityEngine.UI.Button;
-            if (button != null && !IsOn(button))
+            if (button != null && !IsUsable(button))
             {
                 Console.WriteLine("button is off: " + words[0]);
                 return;
@@ -184,7 +184,7 @@ public static class Program
             Console.WriteLine("not the value of a UI control in a public field (InputField.text, Toggle.isOn, Slider.value): " + words[0]);
             return;
         }
-        if (!IsOn(control))
+        if (!IsUsable(control))
         {
             Console.WriteLine("control is off: " + words[0]);
             return;
@@ -194,7 +194,7 @@ public static class Program
     }
 
     // A control the player can reach: shown, enabled and interactable.
-    private static bool IsOn(UnityEngine.UI.Selectable control)
+    private static bool IsUsable(UnityEngine.UI.Selectable control)
     {
         return control.gameObject.activeInHierarchy && control.enabled && control.interactable;
     }

@@ -427,23 +427,23 @@ namespace Server
         {
             float ax = pa.X, bx = pb.X;
             float best = Length(ax, pa.Z, bx, pb.Z);
-            float sax = ax, sbx = bx;
+            float from_x = ax, to_x = bx;
             if (ax >= bx && Length(ax - 267.8f, pa.Z, bx, pb.Z) < best)
             {
                 best = Length(ax - 267.8f, pa.Z, bx, pb.Z);
-                sax = ax - 267.8f;
+                from_x = ax - 267.8f;
             }
             if (bx >= ax && Length(ax, pa.Z, bx - 267.8f, pb.Z) < best)
             {
                 best = Length(ax, pa.Z, bx - 267.8f, pb.Z);
-                sbx = bx - 267.8f;
+                to_x = bx - 267.8f;
             }
             int n = Math.Max(2, (int)(best / 10) + 2);
             List<float[]> line = new List<float[]>();
             for (int k = 0; k < n; k++)
             {
                 float t = k / (float)(n - 1);
-                line.Add(new float[] { sax + (sbx - sax) * t, pa.Z + (pb.Z - pa.Z) * t });
+                line.Add(new float[] { from_x + (to_x - from_x) * t, pa.Z + (pb.Z - pa.Z) * t });
             }
             return line;
         }

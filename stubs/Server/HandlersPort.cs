@@ -170,30 +170,30 @@ namespace Server
             int price = world.Ports[port].FuelPrice;
             // The discounts add up as the client shows them: coupon, 10% with a fuel tank there, alliance level.
             long discount = 0;
-            float coupon = 0f, fuel_tank = 0f, alliance = 0f;
+            float coupon_rate = 0f, fuel_tank_rate = 0f, alliance_rate = 0f;
             if (I(f[3]) == 1)
             {
                 discount += world.SettingLong("DiscountRateOfFuelPriceCoupon");
-                coupon = world.SettingLong("DiscountRateOfFuelPriceCoupon") * 0.01f;
+                coupon_rate = world.SettingLong("DiscountRateOfFuelPriceCoupon") * 0.01f;
                 p.CouponFuel--;
             }
             if (world.Branches.Exists(b => b.UserIdx == p.UserIdx && b.Port == port && b.FuelTank > 0))
             {
                 discount += 10;
-                fuel_tank = 0.1f;
+                fuel_tank_rate = 0.1f;
             }
             Alliance a = world.FindAlliance(Math.Abs(p.AllianceId));
             if (p.AllianceId > 0 && a != null)
             {
                 discount += world.AllianceLevels[a.Level, 2];
-                alliance = world.AllianceLevels[a.Level, 2] / 100f;
+                alliance_rate = world.AllianceLevels[a.Level, 2] / 100f;
             }
             // The charge is FuelVC's total, from its float figures: the tons between the window's
             // current and set levels, the port's price and the discounts, rounded to the dollar.
             int tons = (int)(tank / 100000);
             float set_ton = tons * (float)fraction;
             float current_ton = tons * ((float)s.IntFuelLevel / 100000 / tons);
-            long charge = added > 0 ? (long)Math.Round((set_ton - current_ton) * price * (1.0f - coupon - fuel_tank - alliance)) : 0;
+            long charge = added > 0 ? (long)Math.Round((set_ton - current_ton) * price * (1.0f - coupon_rate - fuel_tank_rate - alliance_rate)) : 0;
             price = (int)(price * (100 - discount) / 100);
             if (target > 0)
             {
