@@ -59,7 +59,7 @@ public class AlarmListUnit : ScrollViewUnit
                 }
             }
             imageItem.gameObject.SetActive(false);
-            textShipName.text = _detail_array_idx < 0 ? string.Empty : string.Format(g.sub_lang.getString("alarm_msg_" + g.gl.Alarm[_main_idx].msg_index), g.gl.UserShip[_detail_array_idx].name, g.gl.PortInfo[(int)g.gl.UserShip[_detail_array_idx].port[1]].name);
+            textShipName.text = _detail_array_idx < 0 ? string.Empty : string.Format(g.sub_lang.getString("alarm_msg_" + g.gl.Alarm[_main_idx].msg_index), g.gl.UserShip[_detail_array_idx].name, g.gl.PortInfo[g.gl.UserShip[_detail_array_idx].port[1]].name);
         }
         else if(g.gl.Alarm[_main_idx].msg_index == 8)
         {

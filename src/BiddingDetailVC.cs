@@ -146,7 +146,7 @@ public class BiddingDetailVC : NetworkObject {
 				int show_notice = PlayerPrefs.GetInt ("BIDDING_NOTICE_SHOW", 1);
 				if (show_notice == 1)
 				{
-					GameObject bidding_notice = (GameObject)Instantiate (Resources.Load<GameObject> ("Subview/Port/BiddingNoticeVC"));
+					GameObject bidding_notice = Instantiate (Resources.Load<GameObject> ("Subview/Port/BiddingNoticeVC"));
 				}
 			}
 		} else { 

@@ -202,7 +202,7 @@ public class BiddingListUnit : ScrollViewUnit
                     // non-zero. win is used directly as an index into spriteResult.
                     if (remain_time <= 0 && g.gl.ContractBid[i].win != 0)
                     {
-                        imageResult.sprite = spriteResult[(int)g.gl.ContractBid[i].win];
+                        imageResult.sprite = spriteResult[g.gl.ContractBid[i].win];
                         imageResult.gameObject.SetActive(true);
                     }
                 }
@@ -271,9 +271,9 @@ public class BiddingListUnit : ScrollViewUnit
                     }
                     if (i >= 0 && g.gl.ContractBid[i].win != 0)
                     {
-                        if (spriteResult[(int)g.gl.ContractBid[i].win] != null)
+                        if (spriteResult[g.gl.ContractBid[i].win] != null)
                         {
-                            imageResult.sprite = spriteResult[(int)g.gl.ContractBid[i].win];
+                            imageResult.sprite = spriteResult[g.gl.ContractBid[i].win];
                             imageResult.gameObject.SetActive(true);
                         }
                         else

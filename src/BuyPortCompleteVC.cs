@@ -37,7 +37,7 @@ public class BuyPortCompleteVC : MonoBehaviour {
 		// window could stay open.
 		while (boom_time > 0) {
 			if (boom_time > 2.4f) {
-				GameObject particle_boom = Instantiate (prefabParticleBoom) as GameObject;
+				GameObject particle_boom = Instantiate (prefabParticleBoom);
 				particle_boom.transform.SetParent (_Background);
 				// Random.Range on ints excludes the upper bound, so x runs -14 to 14 and y -8 to
 				// 8.

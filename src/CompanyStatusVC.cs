@@ -189,7 +189,7 @@ public class CompanyStatusVC : NetworkObject {
 		// others need experience. The loop breaks once the button is placed.
 		for (int i = 0; i < License_Num; i++) {
 			
-			if (i == (int)g.gl.User.license) {
+			if (i == g.gl.User.license) {
 				if (i != 1 && g.gl.User.experience >= g.gl.LicenseValue[i] ||
 				    i == 1 && g.gl.User.trust >= g.gl.LicenseValue[i]) {
 					imageLicenseBg[i].sprite = spriteLicenseBg[1];
@@ -353,14 +353,14 @@ public class CompanyStatusVC : NetworkObject {
 				
 				// get license cut scene
 				GameObject prefab_get_license = Resources.Load<GameObject>("Subview/GameMain/GetLicense");
-				GameObject genObj_get_license = Instantiate(prefab_get_license) as GameObject;	// 새 복사본
+				GameObject genObj_get_license = Instantiate(prefab_get_license);	// 새 복사본
 				GetLicenseVC get_license_vc = genObj_get_license.GetComponentInChildren<GetLicenseVC>();
 				// Plays the licence cutscene. The credit itself is added later by CreditBonusVC
 				// type 1, not here.
 				get_license_vc.InitView(g.gl.User.license);
 
 				GameObject prefab_credit_bonus = Resources.Load<GameObject>("Subview/GameMain/CreditBonusVC");
-				GameObject genObj_credit_bonus = Instantiate(prefab_credit_bonus) as GameObject;	// 새 복사본
+				GameObject genObj_credit_bonus = Instantiate(prefab_credit_bonus);	// 새 복사본
 				CreditBonusVC credit_bonus_vc = genObj_credit_bonus.GetComponent<CreditBonusVC>();
 				credit_bonus_vc.UpdateView(1);
 			}
@@ -392,7 +392,7 @@ public class CompanyStatusVC : NetworkObject {
 				
 				// get trust bonus cut scene
 				GameObject prefab_credit_bonus = Resources.Load<GameObject>("Subview/GameMain/CreditBonusVC");
-				GameObject genObj_credit_bonus = Instantiate(prefab_credit_bonus) as GameObject;	// 새 복사본
+				GameObject genObj_credit_bonus = Instantiate(prefab_credit_bonus);	// 새 복사본
 				CreditBonusVC credit_bonus_vc = genObj_credit_bonus.GetComponent<CreditBonusVC>();
 				credit_bonus_vc.UpdateView(2);
 			}

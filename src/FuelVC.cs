@@ -235,7 +235,7 @@ public class FuelVC : NetworkObject
 			g.gl.PlayEffect(SFX.NUMBER);
 			// The first step from a level that is not a round tenth rounds up to the next tenth.
 			// Example: 0.437 becomes 0.5, and later steps add 0.1.
-			if (set_fuel_per == current_fuel_per && (int)(Mathf.RoundToInt(set_fuel_per * 100000) % 10000) > 0)
+			if (set_fuel_per == current_fuel_per && Mathf.RoundToInt(set_fuel_per * 100000) % 10000 > 0)
 			{
 				set_fuel_per += ( 1000 - ( set_fuel_per * 10000 % 1000 ) ) / 10000.0f;
 			}

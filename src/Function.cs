@@ -90,7 +90,7 @@ public static class Function
     {
         // Items 0–29 map to type 0, 30–59 to 1 and 60–70 to 2. Above 70 the type gets one more, so
         // item 75 is type 3.
-        int type = (int)item / 30;
+        int type = item / 30;
 
         if(item > 70) type++;
 

@@ -207,12 +207,12 @@ public class GameMainManager : NetworkObject
                 long idx = g.gl.News[i].arg[0];
                 Vector3 vPos = new Vector3(g.gl.PortInfo[idx].position.x, 4.1f, g.gl.PortInfo[idx].position.z);
 
-                Transform trNewDot = Instantiate(prefabStrikePortDot) as Transform;
+                Transform trNewDot = Instantiate(prefabStrikePortDot);
                 trNewDot.position = vPos + prefabStrikePortDot.localPosition;
                 trNewDot.SetParent(worldMaps[1], false);
                 tr_strike_port_dots.Add(trNewDot);
 
-                Transform trClonePortDot = Instantiate(prefabStrikePortDot) as Transform;
+                Transform trClonePortDot = Instantiate(prefabStrikePortDot);
                 trClonePortDot.position = vPos + prefabStrikePortDot.localPosition;
                 tr_strike_port_dots.Add(trClonePortDot);
                 if (vPos.x < 0f)
@@ -252,7 +252,7 @@ public class GameMainManager : NetworkObject
         List<Vector3> clone_pos = ships[ship_idx].GetClonePosition();
         for (int i = 0; i < clone_pos.Count; i++)
         {
-            Transform trIconClone = Instantiate(prefabStorm) as Transform;
+            Transform trIconClone = Instantiate(prefabStorm);
 
 
             Storm new_storm = new Storm();

@@ -513,7 +513,7 @@ public class GameMainVC : NetworkObject {
 
 	public void OnLoadShipDetail1VC(){
 		g.gl.PlayEffect (SFX.OPEN_WINDOW);
-		GameObject detail_obj = Instantiate(Resources.Load<GameObject>("Subview/GameMain/ShipDetail1VC")) as GameObject;
+		GameObject detail_obj = Instantiate(Resources.Load<GameObject>("Subview/GameMain/ShipDetail1VC"));
 		ShipDetail1VC detail_tmp = detail_obj.GetComponent<ShipDetail1VC>();
 		detail_tmp.Load();
 	}
@@ -583,11 +583,11 @@ public class GameMainVC : NetworkObject {
 			} else {
 				GameObject subview_id;
 				if(g.gl.User.alliance_id == 0){
-					subview_id = Instantiate(Resources.Load<GameObject>("Subview/Alliance/AllianceListVC")) as GameObject;
+					subview_id = Instantiate(Resources.Load<GameObject>("Subview/Alliance/AllianceListVC"));
 				} else {
 					// alliance_id can be negative, and its absolute value is used as the index.
 					g.gl.SelectedAllianceIdx = System.Math.Abs(g.gl.User.alliance_id);
-					subview_id = Instantiate(Resources.Load<GameObject>("Subview/Alliance/AllianceVC")) as GameObject;
+					subview_id = Instantiate(Resources.Load<GameObject>("Subview/Alliance/AllianceVC"));
 				}
 				
 				// Registering the subview id and stopping the timer pause the game while the
@@ -627,7 +627,7 @@ public class GameMainVC : NetworkObject {
 	public void OnTouchUpperButton(int idx){
 		switch (idx) {
 		case (int)Global.MAINUPPERBUTTON.RANK:
-			GameObject subview_id = Instantiate(Resources.Load<GameObject>("Subview/GameMain/RankVC")) as GameObject;
+			GameObject subview_id = Instantiate(Resources.Load<GameObject>("Subview/GameMain/RankVC"));
 			g.game_mgr.AddSubviewId(subview_id.GetInstanceID());
 			g.game_timer.StopTimer(0);
 			break;
@@ -641,7 +641,7 @@ public class GameMainVC : NetworkObject {
 			g.gl.IsNewNotice = false;
 			UpdateNewMark();
 			
-			subview_id = Instantiate(Resources.Load<GameObject>("Subview/GameMain/AlarmVC")) as GameObject;
+			subview_id = Instantiate(Resources.Load<GameObject>("Subview/GameMain/AlarmVC"));
 			g.game_mgr.AddSubviewId(subview_id.GetInstanceID());
 			g.game_timer.StopTimer(0);
 			break;
@@ -649,7 +649,7 @@ public class GameMainVC : NetworkObject {
 			g.gl.IsNewMail = false;
 			UpdateNewMark();
 			
-			subview_id = Instantiate(Resources.Load<GameObject>("Subview/Mail/MailVC")) as GameObject;
+			subview_id = Instantiate(Resources.Load<GameObject>("Subview/Mail/MailVC"));
 			g.game_mgr.AddSubviewId(subview_id.GetInstanceID());
 			g.game_timer.StopTimer(0);
 			break;
@@ -687,19 +687,19 @@ public class GameMainVC : NetworkObject {
 		switch (idx) {
 		case 0:
 			g.gl.PlayEffect(SFX.OPEN_WINDOW);
-			GameObject subview_obj = Instantiate(Resources.Load<GameObject>("Subview/Option/CompanyProfile")) as GameObject;
+			GameObject subview_obj = Instantiate(Resources.Load<GameObject>("Subview/Option/CompanyProfile"));
 			g.game_mgr.AddSubviewId(subview_obj.GetInstanceID());
 			g.game_timer.StopTimer(0);
 			break;
 		case 1:
 			g.gl.PlayEffect(SFX.OPEN_WINDOW);
-			subview_obj = Instantiate(Resources.Load<GameObject>("Subview/Option/OptionVC")) as GameObject;
+			subview_obj = Instantiate(Resources.Load<GameObject>("Subview/Option/OptionVC"));
 			g.game_mgr.AddSubviewId(subview_obj.GetInstanceID());
 			g.game_timer.StopTimer(0);
 			break;
 		case 2:
 			g.gl.PlayEffect(SFX.OPEN_WINDOW);
-			subview_obj = Instantiate(Resources.Load<GameObject>("Subview/Option/UserProfileVC")) as GameObject;
+			subview_obj = Instantiate(Resources.Load<GameObject>("Subview/Option/UserProfileVC"));
 			
 			g.game_mgr.AddSubviewId(subview_obj.GetInstanceID());
 			g.game_timer.StopTimer(0);
@@ -720,7 +720,7 @@ public class GameMainVC : NetworkObject {
 	}
 
 	public void OnWithdrawFromChannel(){
-		GameObject obj = Instantiate(Resources.Load<GameObject>("SubView/Misc/DoubleConfirmMessageVC")) as GameObject;
+		GameObject obj = Instantiate(Resources.Load<GameObject>("SubView/Misc/DoubleConfirmMessageVC"));
 		DoubleConfirmMessageVC dcm_vc = obj.GetComponent<DoubleConfirmMessageVC>();
 		dcm_vc.UpdateView (1);
 		dcm_vc.AddCofirmListener (OnConfirmFromDoubleConfirmMessage);

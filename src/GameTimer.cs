@@ -1231,11 +1231,11 @@ public class GameTimer : NetworkObject
 						// 출발 날짜 기록
 						g.gl.UserShip[i].depart_time = g.gl.CurrentTime;
 						g.gl.UserShip[i].maintenance_end_time = DateFunc.addSecToDate(g.gl.CurrentTime, consume_time);
-						g.gl.UserShip[i].profit[0] -= (int)maintenance_cost;
+						g.gl.UserShip[i].profit[0] -= maintenance_cost;
 						// 손익계산업데이트
 						// 회사 가치 동기화
-						g.gl.User.company_cash -= (int)maintenance_cost;
-						g.gl.User.company_value -= (int)maintenance_cost;
+						g.gl.User.company_cash -= maintenance_cost;
+						g.gl.User.company_value -= maintenance_cost;
 
 						ship_status_change = true;
 					}
@@ -2157,9 +2157,9 @@ public class GameTimer : NetworkObject
 		time++;
 
 		if (time % 100 == 0) {
-			long year = (long)(time / 1000000);
-			long month = (long)((time % 1000000) / 10000L);
-			long day = (long)((time % 10000)/100L);
+			long year = time / 1000000;
+			long month = (time % 1000000) / 10000L;
+			long day = (time % 10000)/100L;
 
 			if ((month==1 || month==3 || month==5 || month==7 || month==8 || month==10 || month==12 ) && day >= 32
 				|| (month==4 || month==6 || month==9 || month==11 ) && day >= 31
@@ -2173,7 +2173,7 @@ public class GameTimer : NetworkObject
 				}
 			}
 
-			time = (long)(year * 1000000L + month * 10000L + day * 100L);
+			time = year * 1000000L + month * 10000L + day * 100L;
 		}
 
 		return time;

@@ -538,7 +538,7 @@ public class GraphManager : MonoBehaviour
 				line_list[line_count + i].rectTransform.anchoredPosition = Vector2.zero;
 
 				//Text Prefab 생성
-				GameObject textObject = (GameObject)Instantiate(_TextObject);
+				GameObject textObject = Instantiate(_TextObject);
 				textObject.name = string.Format("x grid {0}", i);
 
 				textObject.transform.SetParent(_RectGraphFrame.transform);
@@ -674,7 +674,7 @@ public class GraphManager : MonoBehaviour
 
 
 			//Text Prefab 생성
-			GameObject textObject = (GameObject)Instantiate(_TextObject);
+			GameObject textObject = Instantiate(_TextObject);
 			textObject.name = string.Format("y grid {0}", i);
 
 			textObject.transform.SetParent(_RectGraphFrame.transform);

@@ -886,7 +886,7 @@ public class Login : NetworkObject {
                     g.gl.User.paid_account = int.Parse(split[1]);
                     CloseLoadingVC();
                     GameObject prefab = Resources.Load<GameObject>("Subview/Title/SelectPlayModeVC");
-                    GameObject clone = Instantiate(prefab) as GameObject;
+                    GameObject clone = Instantiate(prefab);
                 }
                 else if (split[split.Length - 1].Equals("login_ok_ch")) {
                     g.gl.PlayMode = int.Parse(split[1]);
@@ -1001,7 +1001,7 @@ public class Login : NetworkObject {
             }
             else {
                 GameObject prefab = Resources.Load<GameObject>("SubView/Misc/DoubleConfirmMessageVC");
-                GameObject clone = Instantiate(prefab) as GameObject;
+                GameObject clone = Instantiate(prefab);
                 DoubleConfirmMessageVC double_confirm_message_vc = clone.GetComponent<DoubleConfirmMessageVC>();
                 double_confirm_message_vc.UpdateView(0);
                 double_confirm_message_vc.AddCofirmListener(OnConfirmFromDoubleConfirmMessage);
@@ -1022,7 +1022,7 @@ public class Login : NetworkObject {
         }
         else if (message_index == 18) {
             GameObject prefab = Resources.Load<GameObject>("SubView/Misc/DoubleConfirmMessageVC");
-            GameObject clone = Instantiate(prefab) as GameObject;
+            GameObject clone = Instantiate(prefab);
             DoubleConfirmMessageVC double_confirm_message_vc = clone.GetComponent<DoubleConfirmMessageVC>();
             double_confirm_message_vc.UpdateView(2);
             double_confirm_message_vc.AddCofirmListener(OnConfirmFromDoubleConfirmMessage);
@@ -1114,7 +1114,7 @@ public class Login : NetworkObject {
     private void LoadLoadingVC(bool show_background_img = false) {
         if (loading_vc == null) {
             GameObject prefab = Resources.Load<GameObject>("Subview/Misc/LoadingVC");
-            GameObject clone = Instantiate(prefab) as GameObject;
+            GameObject clone = Instantiate(prefab);
             loading_vc = clone.GetComponent<LoadingVC>();
             loading_vc.Init(show_background_img);
         }

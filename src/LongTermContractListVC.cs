@@ -329,7 +329,7 @@ public class LongTermContractListVC : NetworkObject {
 
     if (contract_list_type == 0) { // 전체 계약일 경우.
       for (int j = 0; j < g.gl.UserLongContractNum; ++j) {
-        int type = (int)g.gl.UserLongContract[j].item / 30;
+        int type = g.gl.UserLongContract[j].item / 30;
         if (g.gl.UserLongContract[j].item >= 70) type += 1;
         // In "all" mode every contract is listed, so the position equals j. The per-type lists
         // append in contract order.
@@ -346,7 +346,7 @@ public class LongTermContractListVC : NetworkObject {
         if (g.gl.UserLongContract[j].port_from != g.gl.UserLongContract[j].port_to) {
           if ((g.gl.UserLongContract[j].port_from == g.gl.SelectedPortIdx)
             || (g.gl.UserLongContract[j].port_to == g.gl.SelectedPortIdx)) {
-            int type = (int)g.gl.UserLongContract[j].item / 30;
+            int type = g.gl.UserLongContract[j].item / 30;
             if (g.gl.UserLongContract[j].item >= 70) type += 1;
             userLongContractListByShipType[0, userLongContractNumByShipType[0]] = j;
             userLongContractListByShipType[type, userLongContractNumByShipType[type]] = j;

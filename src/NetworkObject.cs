@@ -179,7 +179,7 @@ public class NetworkObject : BaseObject
     {
         if (connecting_vc == null)
         {
-            connecting_vc = (GameObject)GameObject.Instantiate(Resources.Load<GameObject>("Subview/Misc/ConnectingVC"));
+            connecting_vc = GameObject.Instantiate(Resources.Load<GameObject>("Subview/Misc/ConnectingVC"));
         }
     }
     private void CloseConnectingVC()

@@ -217,7 +217,7 @@ public class PortCameraManager : MonoBehaviour
                     g.gl.SelectedContractInShip = temp_id;
 
                     if (_PortVC.show_contract_list) {
-						GameObject aboutContract = (GameObject)Instantiate(Resources.Load<GameObject>("Subview/Port/ContractDetailVC"));
+						GameObject aboutContract = Instantiate(Resources.Load<GameObject>("Subview/Port/ContractDetailVC"));
 						aboutContract.GetComponent<ContractDetailVC>().updateView(temp_id);
 					}
 					else if (_PortVC.show_cast_off ) {		
@@ -231,13 +231,13 @@ public class PortCameraManager : MonoBehaviour
 							_PortManager.ShowSelectedContractPointer(true);
 							g.gl.PlayEffect(SFX.SHIP_PORT_SELECT);
 						} else {
-							GameObject aboutContract = (GameObject)Instantiate(Resources.Load<GameObject>("Subview/Port/ContractDetailVC"));
+							GameObject aboutContract = Instantiate(Resources.Load<GameObject>("Subview/Port/ContractDetailVC"));
 							aboutContract.GetComponent<ContractDetailVC>().updateView(g.gl.SelectedShipIdx,temp_id);
 						}
 						pre_contract_idx = temp_id;
 					}
 					else {
-						GameObject aboutContract = (GameObject)Instantiate(Resources.Load<GameObject>("Subview/Port/ContractDetailVC"));
+						GameObject aboutContract = Instantiate(Resources.Load<GameObject>("Subview/Port/ContractDetailVC"));
 						aboutContract.GetComponent<ContractDetailVC>().updateView(g.gl.SelectedShipIdx,temp_id);
 
                         if (g.game_tip != null)
@@ -577,7 +577,7 @@ public class PortCameraManager : MonoBehaviour
 	public void FinishSetShipNameAnimation()
 	{
 			isAnimationPlay = true;
-			_particle = (GameObject)Instantiate(Resources.Load<GameObject>("Particles/ParticleNewShip"));
+			_particle = Instantiate(Resources.Load<GameObject>("Particles/ParticleNewShip"));
 			_particle.transform.position = _CameraObject.position + Vector3.up * 160 + Vector3.forward * -100;
 			g.gl.CompleteWindowsType = 20; 
 			// Called by name; renaming EndSetShipNameAnimation breaks it silently. Update ignores

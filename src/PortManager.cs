@@ -209,7 +209,7 @@ public class PortManager : MonoBehaviour {
                 // Each slot holds at most one ship, so a second ship of the same slot is not shown
                 // while the slot is filled.
                 if (_Ships [ship_type] == null) {
-                    _SelectedShipObject = GameObject.Instantiate (Resources.Load<GameObject> (string.Format ("Ships/Ship_{0}", selectedShipModel))) as GameObject;
+                    _SelectedShipObject = GameObject.Instantiate (Resources.Load<GameObject> (string.Format ("Ships/Ship_{0}", selectedShipModel)));
 
                     _SelectedShipObject.transform.SetParent (this.transform);
                     _SelectedShipObject.name = string.Format ("ship_model_{0}", selectedShipModel);
@@ -284,7 +284,7 @@ public class PortManager : MonoBehaviour {
                             ship_type = g.gl.ShipInfo[g.gl.UserShip [i].model].type - 1;
                         }
                         if (_Ships [ship_type] == null) {
-                            _ShipObject = GameObject.Instantiate (Resources.Load<GameObject> (string.Format ("Ships/Ship_{0}", g.gl.UserShip [i].model))) as GameObject;
+                            _ShipObject = GameObject.Instantiate (Resources.Load<GameObject> (string.Format ("Ships/Ship_{0}", g.gl.UserShip [i].model)));
 
                             _ShipObject.transform.SetParent (this.transform);
                             _ShipObject.name = string.Format ("ship_model_{0}", g.gl.UserShip [i].model);
@@ -328,7 +328,7 @@ public class PortManager : MonoBehaviour {
 
                 if (ship_model >= 0)
                 {
-                    GameObject _ShipObject = GameObject.Instantiate(Resources.Load<GameObject>(string.Format("Ships/Ship_{0}", ship_model))) as GameObject;
+                    GameObject _ShipObject = GameObject.Instantiate(Resources.Load<GameObject>(string.Format("Ships/Ship_{0}", ship_model)));
 
                     _ShipObject.transform.SetParent(this.transform);
                     _ShipObject.name = string.Format("other_company_ship_model_{0}", ship_model);
@@ -574,7 +574,7 @@ public class PortManager : MonoBehaviour {
                 Destroy(_Ships[ship_type]);
             }
 
-            _SelectedShipObject = GameObject.Instantiate (Resources.Load<GameObject> (string.Format ("Ships/Ship_{0}", model))) as GameObject;
+            _SelectedShipObject = GameObject.Instantiate (Resources.Load<GameObject> (string.Format ("Ships/Ship_{0}", model)));
             _SelectedShipObject.transform.SetParent (this.transform);
             _SelectedShipObject.name = string.Format ("ship_model_{0}", model);
 
@@ -664,7 +664,7 @@ public class PortManager : MonoBehaviour {
 			// A value above 0 is an item id to load from Model/Item. A slot with 0 stays hidden.
 			if (ship_contracts [i] > 0) {
 				_Contracts [i].SetActive (true);
-				_ItemObject = GameObject.Instantiate (Resources.Load<GameObject> (string.Format ("Model/Item/Item_{0}", ship_contracts [i]))) as GameObject;
+				_ItemObject = GameObject.Instantiate (Resources.Load<GameObject> (string.Format ("Model/Item/Item_{0}", ship_contracts [i])));
 				_ItemObject.name = "Item";
 				_ItemObject.transform.SetParent (_Contracts [i].transform);
 				_ItemObject.transform.localPosition = Vector3.zero;
@@ -841,7 +841,7 @@ public class PortManager : MonoBehaviour {
         {
 			if (_EndingShips [i] != -1) {
 				int ship_model = _EndingShips [i];
-				GameObject _ShipObject = GameObject.Instantiate (Resources.Load<GameObject> (string.Format("Ships/Ship_{0}",ship_model))) as GameObject;
+				GameObject _ShipObject = GameObject.Instantiate (Resources.Load<GameObject> (string.Format("Ships/Ship_{0}",ship_model)));
 
 				_ShipObject.transform.SetParent (this.transform);
 				_ShipObject.name = string.Format("ship_model_{0}",ship_model);

@@ -40,14 +40,14 @@ public class PortMiniMapManager : MonoBehaviour {
 			if( g.gl.PortInfo[i].exist == 1 ){
 				Vector2 fl = new Vector2( g.gl.PortInfo[i].position.x * map_scale, g.gl.PortInfo[i].position.z * map_scale );  
 
-				Transform new_dot = Instantiate(prefabCityDot) as Transform;
+				Transform new_dot = Instantiate(prefabCityDot);
 				new_dot.name = i.ToString();
 				new_dot.position = fl;  // Vector3
 				// Each port gets a dot on worldMaps[1]. A second copy goes to worldMaps[2] when x
 				// is negative and to worldMaps[0] otherwise.
 				new_dot.SetParent( worldMaps[1], false );
 
-				Transform new_dot2 = Instantiate(prefabCityDot) as Transform;
+				Transform new_dot2 = Instantiate(prefabCityDot);
 				new_dot2.name = i.ToString();
 				new_dot2.position = fl;  // Vector3
 				if (fl.x < 0) {

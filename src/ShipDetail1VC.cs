@@ -519,7 +519,7 @@ public class ShipDetail1VC : NetworkObject
 
 		// Title View 호출 후 코드 수행해야 함
 		GameObject prefab = (GameObject)Resources.Load("Subview/Title/RegisterNicknameVC");
-		GameObject go = Instantiate(prefab) as GameObject;
+		GameObject go = Instantiate(prefab);
 		go.GetComponent<RegisterNicknameVC>().AddRegisterDoneListener(UpdateShipName);
 		go.GetComponent<RegisterNicknameVC>().InitView(3);
         // Child views sit one sorting order above this canvas, so they draw on top.
@@ -651,7 +651,7 @@ public class ShipDetail1VC : NetworkObject
 	{
 		g.gl.SelectedShipIdx = selected_ship_idx;
 		GameObject prefab = (GameObject)Resources.Load("Subview/Port/ShipStatisticsVC");
-		GameObject go = Instantiate(prefab) as GameObject;
+		GameObject go = Instantiate(prefab);
 		go.name = "ShipStatisticsVC";
         int cur_sorting_order = GetComponent<Canvas>().sortingOrder;
         go.GetComponent<Canvas>().sortingOrder = cur_sorting_order + 1;

@@ -588,7 +588,7 @@ public class ShipInfo : NetworkObject {
     }
     
     public void OnShipStatus() {
-        GameObject obj = Instantiate(Resources.Load<GameObject> ("Subview/Port/ShipStatusVC")) as GameObject;
+        GameObject obj = Instantiate(Resources.Load<GameObject> ("Subview/Port/ShipStatusVC"));
         obj.name = "ShipStatusVC";
         if (g.game_tip != null) {
             g.game_tip.OnClose();
@@ -596,7 +596,7 @@ public class ShipInfo : NetworkObject {
     }
     
     public void OnShipStatistics() {
-        GameObject obj = Instantiate(Resources.Load<GameObject>("Subview/Port/ShipStatisticsVC")) as GameObject;
+        GameObject obj = Instantiate(Resources.Load<GameObject>("Subview/Port/ShipStatisticsVC"));
         obj.name = "ShipStatisticsVC";
         if (g.game_tip != null) {
             g.game_tip.OnClose();

@@ -261,7 +261,7 @@ public class StickGraphManager : MonoBehaviour
             }
             else
             {
-                _y_grid_min_value = ((long)(_y_grid_min_value / _set_grid_value) * _set_grid_value);
+                _y_grid_min_value = (_y_grid_min_value / _set_grid_value) * _set_grid_value;
             }
         }
 
@@ -420,7 +420,7 @@ public class StickGraphManager : MonoBehaviour
 			line_list[_line_list_index + i].rectTransform.anchorMax = Vector2.zero;
 			line_list[_line_list_index + i].rectTransform.anchoredPosition = Vector2.zero;
 
-			GameObject _text = Instantiate(_TextObject) as GameObject;
+			GameObject _text = Instantiate(_TextObject);
 			_text.name = string.Format("x grid {0}", i);
 			_text.transform.SetParent(_RectGraphFrame.transform);
 			textXGrid[i] = _text.GetComponent<Text>();
@@ -489,7 +489,7 @@ public class StickGraphManager : MonoBehaviour
                 }
             }
 
-            GameObject _graph = Instantiate(_StickObject) as GameObject;
+            GameObject _graph = Instantiate(_StickObject);
             _graph.name = string.Format("graph {0}", i);
             _graph.transform.SetParent(_RectGraphFrame.transform);
             stickGraph[i] = _graph.GetComponent<Image>();
@@ -537,7 +537,7 @@ public class StickGraphManager : MonoBehaviour
             }
 			line_list[_line_list_index + i].rectTransform.anchoredPosition = Vector2.zero;
 
-			GameObject _text = Instantiate(_TextObject) as GameObject;
+			GameObject _text = Instantiate(_TextObject);
 			_text.name = string.Format("y grid {0}", i);
 			_text.transform.SetParent(_RectGraphFrame.transform);
 			textYGrid[i] = _text.GetComponent<Text>();
@@ -652,7 +652,7 @@ public class StickGraphManager : MonoBehaviour
             line_list.Clear();
         }
 
-        GameObject _canvas = GameObject.Find("VectorCanvas") as GameObject;
+        GameObject _canvas = GameObject.Find("VectorCanvas");
 
         if (_canvas != null)
         {

@@ -127,7 +127,7 @@ public class UserProfileVC : NetworkObject
 
     public void OnChangeNickname()
     {
-        GameObject changeWinNicknamePref = Instantiate(Resources.Load<GameObject>("Subview/Title/RegisterNicknameVC")) as GameObject;
+        GameObject changeWinNicknamePref = Instantiate(Resources.Load<GameObject>("Subview/Title/RegisterNicknameVC"));
         RegisterNicknameVC register = changeWinNicknamePref.GetComponent<RegisterNicknameVC>();
         register.AddRegisterDoneListener(UpdateNickname);
         register.InitView(4);

@@ -1200,7 +1200,7 @@ public class WorldMapVC : NetworkObject
 				{
 					if (g.gl.PortInfo[selected_port].export_items[i] > 0)
 					{
-                        int item_level = (int)(g.gl.PortInfo[selected_port].export_items[i] / 30);
+                        int item_level = g.gl.PortInfo[selected_port].export_items[i] / 30;
                         if(Function.IsValidShipment(g.gl.UserShip[selected_ship_idx].model, g.gl.PortInfo[selected_port].export_items[i]) && g.gl.PortInfo[selected_port].pier_level[item_level] > 0)
                         {
                             rectTrExportItemsBg[loadable_item_cnt].gameObject.SetActive(true);
@@ -1298,7 +1298,7 @@ public class WorldMapVC : NetworkObject
     {
         g.gl.LongTermContractListByPort = false;
 
-        GameObject goView = (GameObject)Instantiate(Resources.Load<GameObject>("Subview/Port/LongTermContractListVC"));
+        GameObject goView = Instantiate(Resources.Load<GameObject>("Subview/Port/LongTermContractListVC"));
         goView.GetComponent<Canvas>().sortingOrder = rectTrCanvas.GetComponent<Canvas>().sortingOrder + 1;
         LongTermContractListVC subview = goView.GetComponent<LongTermContractListVC>();
         subview.close_event.AddListener(OnSubviewClose);
@@ -1355,7 +1355,7 @@ public class WorldMapVC : NetworkObject
 
                     g.gl.SelectedShipIdx = selected_ship_idx;
 
-                    GameObject goView = (GameObject)Instantiate(Resources.Load<GameObject>("Subview/Title/RegisterNicknameVC"));
+                    GameObject goView = Instantiate(Resources.Load<GameObject>("Subview/Title/RegisterNicknameVC"));
                     RegisterNicknameVC subview = goView.GetComponent<RegisterNicknameVC>();
                     subview.InitView(2);
                     goView.GetComponent<Canvas>().sortingOrder = 60;
