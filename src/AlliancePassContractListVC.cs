@@ -413,7 +413,7 @@ public class AlliancePassContractListVC : NetworkObject
 
             if (g.gl.User.license < required_license)
             {
-                ShowMessageBox(1, 120);
+                ShowMessageBox(1, (int)Global.MESSAGE.LACK_LICENSE_LEVEL);
             }
             else
             {

@@ -445,9 +445,9 @@ public class BiddingDetailVC : NetworkObject {
                 total_contract_num++;
             }
         }
-        if (g.gl.UserLongContractNum + total_contract_num >= 400)
+        if (g.gl.UserLongContractNum + total_contract_num >= Global.MaxLongContractNum)
         {
-            ShowMessageBox(MSG_BOX.OK, 122, 400.ToString());
+            ShowMessageBox(MSG_BOX.OK, 122, Global.MaxLongContractNum.ToString());
             return;
         }
 
@@ -457,7 +457,7 @@ public class BiddingDetailVC : NetworkObject {
 			license_idx++;
 		
 		if (g.gl.User.license < license_idx) {
-			ShowMessageBox (MSG_BOX.OK, 120);
+			ShowMessageBox (MSG_BOX.OK, (int)Global.MESSAGE.LACK_LICENSE_LEVEL);
 
 			return;
 		}
@@ -519,9 +519,9 @@ public class BiddingDetailVC : NetworkObject {
                 total_contract_num++;
             }
         }
-        if (g.gl.UserLongContractNum + total_contract_num >= 400)
+        if (g.gl.UserLongContractNum + total_contract_num >= Global.MaxLongContractNum)
         {
-            ShowMessageBox(MSG_BOX.OK, 122, 400.ToString());
+            ShowMessageBox(MSG_BOX.OK, 122, Global.MaxLongContractNum.ToString());
             return;
         }
 
@@ -533,7 +533,7 @@ public class BiddingDetailVC : NetworkObject {
 
         if (g.gl.User.license < license_idx)
         {
-            ShowMessageBox(MSG_BOX.OK, 120);
+            ShowMessageBox(MSG_BOX.OK, (int)Global.MESSAGE.LACK_LICENSE_LEVEL);
             return;
         }
 

@@ -134,7 +134,7 @@ public class BranchList : NetworkObject
 
         branch_ary_idx_list.Clear();
         // 90 is the fixed size of the UserPort and PortInfo tables.
-        for (int i = 0; i < 90; i++) {
+        for (int i = 0; i < Global.PortNum; i++) {
             if (g.gl.UserPort[i].branch > 0) {
                 branch_ary_idx_list.Add(i);
             }
@@ -337,7 +337,7 @@ public class BranchList : NetworkObject
         string[] split_str = Regex.Split(content, "` ");
 
         if (split_str[ split_str.Length - 1 ].Equals("get_all_contract_info_ok")) {
-            for (int i = 0; i < 90; i++) {
+            for (int i = 0; i < Global.PortNum; i++) {
                 for (int j = 0; j < 4; j++) {
                     // Clears every port's cache before filling it, so contracts missing from the
                     // response do not linger.

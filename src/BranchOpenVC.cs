@@ -37,7 +37,7 @@ public class BranchOpenVC : NetworkObject {
 		if (g.gl.ChannelVersion > 0) {
 			// Counting starts at 1 so the branch being opened is included.
 			int branch_num = 1;
-			for (int i=0; i<90; ++i) {
+			for (int i=0; i<Global.PortNum; ++i) {
 				if (g.gl.UserPort [i].branch == 2) {
 					branch_num++;
 				}

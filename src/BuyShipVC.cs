@@ -379,7 +379,7 @@ public class BuyShipVC : NetworkObject
 			textBidder.text = $"{g.sub_lang.getString("bidder")} : {usedShipsList[selected_used_ship_type][selected_used_ship_idx].bid_count}";
 			// Model 21 has no cargo, fuel or cost stats, so those labels are blanked and the speed
 			// frame is hidden.
-			if (selected_ship_model != 21)
+			if (selected_ship_model != (int)Global.SHIP_KIND.DRILL)
 			{
 				FrameShipSpeed.gameObject.SetActive(true);
 				textDWTText.text = g.sub_lang.getString("dead_weight_ton");
@@ -417,7 +417,7 @@ public class BuyShipVC : NetworkObject
 			textClass.text = g.sub_lang.getString($"ship_class_{g.gl.ShipInfo[selected_ship_model].type}_{g.gl.ShipInfo[selected_ship_model]._class}");
 			textRemainTime.text = string.Empty;
 			textBidder.text = string.Empty;
-			if (selected_ship_model != 21)
+			if (selected_ship_model != (int)Global.SHIP_KIND.DRILL)
 			{
 				FrameShipSpeed.gameObject.SetActive(true);
 				textDWTText.text = g.sub_lang.getString("dead_weight_ton");
@@ -554,7 +554,7 @@ public class BuyShipVC : NetworkObject
 		}
 		// selected_ship_model was just refreshed by updateShipInfo for non-empty lists, so the
 		// camera matches the displayed model.
-		if (selected_ship_model != 21)
+		if (selected_ship_model != (int)Global.SHIP_KIND.DRILL)
 		{
 			_BuyShipCamera.setCameraMode(used_market_mode);
 		}
@@ -632,7 +632,7 @@ public class BuyShipVC : NetworkObject
 				surface.UpdateColor(0, usedShipsList[selected_used_ship_type][selected_used_ship_idx].color0);
 				surface.UpdateColor(1, usedShipsList[selected_used_ship_type][selected_used_ship_idx].color1);
 			}
-			if (selected_ship_model != 21)
+			if (selected_ship_model != (int)Global.SHIP_KIND.DRILL)
 			{
 				// Height comes from the model's wharf position so each hull sits at its own
 				// waterline. X and Z come from the scene anchor.
@@ -682,7 +682,7 @@ public class BuyShipVC : NetworkObject
 				surface.updateShipModel(selected_ship_model);
 				surface.UpdateShipNameTexture(-1);
 			}
-			if (selected_ship_model != 21)
+			if (selected_ship_model != (int)Global.SHIP_KIND.DRILL)
 			{
 				ship.transform.position = new Vector3(shipPosition.transform.position.x, g.gl.ShipInfo[selected_ship_model].wharf_pos.y, shipPosition.transform.position.z);
 				if (selected_ship_type == 0 || selected_ship_type == 4)
@@ -735,12 +735,12 @@ public class BuyShipVC : NetworkObject
 			return;
 		}
 		// Model 21 is capped at 14 owned units, counted across the whole fleet.
-		if (selected_ship_model == 21)
+		if (selected_ship_model == (int)Global.SHIP_KIND.DRILL)
 		{
 			int rigCount = 0;
 			for (int j = 0; j < g.gl.User.ship_num; j++)
 			{
-				if (g.gl.UserShip[j].model == 21)
+				if (g.gl.UserShip[j].model == (int)Global.SHIP_KIND.DRILL)
 				{
 					rigCount++;
 				}
@@ -810,7 +810,7 @@ public class BuyShipVC : NetworkObject
 			int rigCount = 0;
 			for (int i = 0; i < g.gl.User.ship_num; i++)
 			{
-				if (g.gl.UserShip[i].model == 21)
+				if (g.gl.UserShip[i].model == (int)Global.SHIP_KIND.DRILL)
 				{
 					rigCount++;
 				}

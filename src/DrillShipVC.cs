@@ -99,7 +99,7 @@ public class DrillShipVC : MonoBehaviour
 		water_material.SetColor ("_BaseColor", new Color (R1 / 255, G1 / 255, B1 / 255, 1));
 		water_material.SetColor ("_ReflectionColor", new Color (R2 / 255, G2 / 255, B2 / 255, 1));
 
-		ship_surface.updateShipModel (21);
+		ship_surface.updateShipModel ((int)Global.SHIP_KIND.DRILL);
 		ship_surface.UpdateShipNameTexture (g.gl.UserShip [selected_ship_idx].idx);
 
 		UpdateView ();

@@ -209,7 +209,7 @@ public class EndingVC : MonoBehaviour
 		
 		// Walks a fixed 90 ports, so UserPort must hold at least 90 entries; only ports with a
 		// branch are listed.
-		for (int i = 0; i < 90; i++)
+		for (int i = 0; i < Global.PortNum; i++)
 		{
 			if (g.gl.UserPort[i].branch > 0)
 			{

@@ -64,7 +64,7 @@ public class GameCompleteVC: MonoBehaviour
 		long buCost = 0;
 		// Fixed bound of 90 ports; UserPort and PortInfo must hold at least 90 entries or this
 		// throws.
-		for (int i=0; i<90; i++)
+		for (int i=0; i<Global.PortNum; i++)
 		{
 			// Warehouse and trailer only count at ports where a branch exists. Example: branch
 			// with warehouse 500 and trailer 200 adds 700; the same assets without a branch add 0.

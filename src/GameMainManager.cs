@@ -47,7 +47,7 @@ public class GameMainManager : NetworkObject
     /*Map*/
     void InitMap()
     {
-        tr_port_dots = new Transform[90];
+        tr_port_dots = new Transform[Global.PortNum];
         tr_branch_dots = new List<Transform>();
         tr_strike_port_dots = new List<Transform>();
         storm_list = new List<Storm>();
@@ -72,7 +72,7 @@ public class GameMainManager : NetworkObject
     }
     public void UpdatePortDots()
     {
-        for (int i = 0; i < 90; i++) {
+        for (int i = 0; i < Global.PortNum; i++) {
             // The null check stops an existing dot from being made twice, so this can be called
             // again to add newly existing ports.
             if (g.gl.PortInfo[i].exist == 1 && tr_port_dots[i] == null) {
@@ -160,7 +160,7 @@ public class GameMainManager : NetworkObject
         }
         tr_branch_dots.Clear();
 
-        for (int i = 0; i < 90; i++)
+        for (int i = 0; i < Global.PortNum; i++)
         {
             if (g.gl.UserPort[i].branch > 0)
             {
@@ -717,8 +717,8 @@ public class GameMainManager : NetworkObject
             // apart, both with a pier for this ship type.
             while (true)
             {
-                iPortStart = Random.Range(0, 90);
-                iPortEnd = Random.Range(0, 90);
+                iPortStart = Random.Range(0, Global.PortNum);
+                iPortEnd = Random.Range(0, Global.PortNum);
 
                 if (iPortStart == iPortEnd)
                     continue;

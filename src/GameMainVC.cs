@@ -155,13 +155,13 @@ public class GameMainVC : NetworkObject {
 
 		// The used-ship auction button appears only while such a bid is open. After the game has
 		// ended it is always hidden.
-		buttonBottom [6].gameObject.SetActive (on_used_ship_bid);
+		buttonBottom [(int)Global.MAINBOTTOMBUTTON.USED_SHIP_MARKET].gameObject.SetActive (on_used_ship_bid);
 
 		if (g.gl.PlayMode == (int)Global.PLAY_MODE.SINGLE_PLAY) {
 			// Single play has no alliance button.
-			buttonBottom [7].gameObject.SetActive (false);
+			buttonBottom [(int)Global.MAINBOTTOMBUTTON.ALLIANCE].gameObject.SetActive (false);
 		} else {
-			buttonBottom [7].gameObject.SetActive (true);
+			buttonBottom [(int)Global.MAINBOTTOMBUTTON.ALLIANCE].gameObject.SetActive (true);
 		}
 
 		// License levels 0 and 1 have no branches, so the list, its toggle and the close button

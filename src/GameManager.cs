@@ -146,7 +146,7 @@ public class GameManager : NetworkObject {
         g.gl.SelectedShipIdxInLongTermContractDetail = -1;
         g.gl.NavigationStartShipIdx = -1;
         g.gl.AllPortLongContractDownloadTime = 0;
-        for (var port_idx = 0; port_idx < 90; port_idx++) {
+        for (var port_idx = 0; port_idx < Global.PortNum; port_idx++) {
             for (var class_idx = 0; class_idx < 4; class_idx++) {
                 g.gl.AllPortLongContract[port_idx, class_idx].Clear();
             }
@@ -720,7 +720,7 @@ public class GameManager : NetworkObject {
 
     public bool CheckNewPort() {
         var found = false;
-        for (var i = 0; i < 90; i++) {
+        for (var i = 0; i < Global.PortNum; i++) {
             if (g.gl.PortInfo[i].exist > 1 &&
                 g.gl.PortInfo[i].exist <= g.gl.CurrentTime / (long) 100) {
                 g.gl.PortInfo[i].exist = 1;

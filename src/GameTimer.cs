@@ -2423,7 +2423,7 @@ public class GameTimer : NetworkObject
 				}
 
 
-				for (int i = 0; i < 90; i++) {
+				for (int i = 0; i < Global.PortNum; i++) {
 					for (int j = 11; j > 0; j--) {
 						g.gl.PortInfo[i].fuel_price[j] = g.gl.PortInfo[i].fuel_price[j-1];
 					}

@@ -1057,8 +1057,8 @@ public class Global : MonoBehaviour
         // RoutePoints is filled only for i < j, an upper triangle over port pairs. The first index
         // stops at 89 because the last port has no higher partner, and a lookup with i >= j finds
         // null.
-        RoutePoints = new List<Vector2>[89, PortNum];
-        for (int i = 0; i < 89; i++)
+        RoutePoints = new List<Vector2>[PortNum - 1, PortNum];
+        for (int i = 0; i < PortNum - 1; i++)
             for (int j = i + 1; j < PortNum; j++)
                 RoutePoints[i, j] = new List<Vector2>();
 
@@ -1081,7 +1081,7 @@ public class Global : MonoBehaviour
         PortLongContractNum = new int[PierNum + 1];
 
         // 4 = PierNum.  |  90 = PortNum
-        AllPortLongContract = new List<long_contract_list>[90, 4];
+        AllPortLongContract = new List<long_contract_list>[PortNum, PierNum];
         for (int port_idx = 0; port_idx < PortNum; port_idx++)
         {
             for (int pier_idx = 0; pier_idx < PierNum; pier_idx++)

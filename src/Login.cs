@@ -236,8 +236,8 @@ public class Login : NetworkObject {
                 if (g.gl.RoutePointsVersion != version) {
                     // Only the upper triangle (j < k) of the 90-port point table is cleared.
                     // Points are added under whatever (p0, p1) order the server sends.
-                    for (int j = 0; j < 89; j++) {
-                        for (int k = j+1; k < 90; k++)
+                    for (int j = 0; j < Global.PortNum - 1; j++) {
+                        for (int k = j+1; k < Global.PortNum; k++)
                             g.gl.RoutePoints[j, k].Clear();
                     }
 
@@ -497,14 +497,14 @@ public class Login : NetworkObject {
                 for (int j = 0; j < 14; j++)
                     g.gl.UserOilField[j].status = 0;
                 for (int j = 0; j < g.gl.User.ship_num; j++) {
-                    if((g.gl.UserShip[j].model == 21)
+                    if((g.gl.UserShip[j].model == (int)Global.SHIP_KIND.DRILL)
                         && (g.gl.UserShip[j].port[0] >= 0))
                         g.gl.UserOilField[g.gl.UserShip[j].port[0]].status = 1;
                 }
             } else if (req_idx == REQUEST.LOAD_USER_DATA_4) {
                 // All 90 ports are reset before parsing, so ports missing from the reply read as
                 // not existing and not owned.
-                for (int j = 0; j < 90; j++) {
+                for (int j = 0; j < Global.PortNum; j++) {
                     g.gl.PortInfo[j].exist = 0;
                     for (int k = 0; k < 4; k++)
                         g.gl.PortInfo[j].pier_level[k] = 0;
@@ -544,7 +544,7 @@ public class Login : NetworkObject {
                 }
 
                 // 항구 유가
-                for (int j = 0; j < 90; j++) {
+                for (int j = 0; j < Global.PortNum; j++) {
                     int o = int.Parse(split[i++]);
                     for (int k = 0; k < 12; k++)
                         g.gl.PortInfo[o].fuel_price[k] = int.Parse(split[i++]);

@@ -18,7 +18,7 @@ public static class NotificationManager
 
         // Delays are chosen in hours from where ChannelProceedTime falls, then turned into seconds
         // below.
-        if(g.gl.ChannelProceedTime <= 2009121600L || g.gl.PlayMode == 1) {
+        if(g.gl.ChannelProceedTime <= 2009121600L || g.gl.PlayMode == (int)Global.PLAY_MODE.SINGLE_PLAY) {
             fromHour = 23;
             toHour = 47;
         }

@@ -36,7 +36,7 @@ public class PortMiniMapManager : MonoBehaviour {
 
 	void InitPortDot(){
 		// Only the first 90 PortInfo slots are read, and only entries whose exist is 1 get dots.
-		for(int i=0; i<90; i++){
+		for(int i=0; i<Global.PortNum; i++){
 			if( g.gl.PortInfo[i].exist == 1 ){
 				Vector2 fl = new Vector2( g.gl.PortInfo[i].position.x * map_scale, g.gl.PortInfo[i].position.z * map_scale );  
 

@@ -169,7 +169,7 @@ public class ReportVC : MonoBehaviour {
 
 		// A fixed count of 90 ports is scanned; PortInfo and UserPort must hold at least 90
 		// entries.
-		for (int i = 0; i < 90; i++) {
+		for (int i = 0; i < Global.PortNum; i++) {
 			if (g.gl.PortInfo [i].owner_idx == g.gl.User.user_idx) {
 				long	originalValue = g.gl.PortInfo [i].value;
 				// A port's value is 0.61 of its base value plus, for each of the four pier levels,
@@ -188,7 +188,7 @@ public class ReportVC : MonoBehaviour {
 		int	subsidiaryNum = 0;
 		long	subsidiaryValue = 0;
 
-		for (int i = 0; i < 90; i++) {
+		for (int i = 0; i < Global.PortNum; i++) {
 			// Trailer and warehouse values are counted only in ports that have a branch, each
 			// nonzero one adding one subsidiary, so a port adds 0-2 to the count.
 			if (g.gl.UserPort [i].branch > 0) {

@@ -39,11 +39,11 @@ public class RouteFinder : NetworkObject
         nav_mesh_agent = GetComponent<NavMeshAgent>();
 
         // The port count is fixed at 90 throughout this class.
-        Port = new port[90];
-        for(int i=0;i<90;i++) {
+        Port = new port[Global.PortNum];
+        for(int i=0;i<Global.PortNum;i++) {
             Port[i] = new port();
         }
-        route_points = new List<Vector3>[90, 90];
+        route_points = new List<Vector3>[Global.PortNum, Global.PortNum];
         lines = new List<VectorLine>();
 
         LoadPortData();
@@ -78,9 +78,9 @@ public class RouteFinder : NetworkObject
         s.Append("0");
 
         // Each unordered pair is visited once: 89 * 90 / 2 = 4005 pairs, which is the final index.
-        for (int a = 0; a < 89; ++a)
+        for (int a = 0; a < Global.PortNum - 1; ++a)
         {
-            for (int b = a+1; b < 90; ++b)
+            for (int b = a+1; b < Global.PortNum; ++b)
             {
                 ++index;
                 List<Vector3> path_points = new List<Vector3>();
@@ -277,7 +277,7 @@ public class RouteFinder : NetworkObject
         lines.Clear();
 
         for (int a = port_step; a < port_step + 5; ++a) {
-            for (int b = a+1; b < 90; ++b) {
+            for (int b = a+1; b < Global.PortNum; ++b) {
                 AddRouteLine(a, b);
             }
         }
@@ -305,11 +305,11 @@ public class RouteFinder : NetworkObject
     /// </summary>
     public void UpdatePortDots()
     {
-        TextPointer[] tp = new TextPointer[90];
-        Transform[] tranDot = new Transform[90];
+        TextPointer[] tp = new TextPointer[Global.PortNum];
+        Transform[] tranDot = new Transform[Global.PortNum];
 
         // 항구 표시
-        for (int i = 0; i < 90; ++i) {
+        for (int i = 0; i < Global.PortNum; ++i) {
             if (tranDot[i] == null) {
                 Vector3 pos = new Vector3(g.gl.PortInfo[i].position.x, 4f, g.gl.PortInfo[i].position.z);
                 tranDot[i] = Instantiate(prefabPortDot);

@@ -133,7 +133,7 @@ public class ShipActionList : NetworkObject
             if (g.gl.UserShip[user_ship_idx].status == -2 || g.gl.UserShip[user_ship_idx].status == 7) {
                 Transform temp_trans = Instantiate(Resources.Load<Transform>("Subview/Misc/WorldMapVC"));
                 WorldMapVC worldmap_vc = temp_trans.GetComponent<WorldMapVC>();
-                if (g.gl.UserShip[user_ship_idx].model == 21) {
+                if (g.gl.UserShip[user_ship_idx].model == (int)Global.SHIP_KIND.DRILL) {
                     worldmap_vc.Init(WorldMapVC.MAP_MODE.DEPLOY_DRILL_SHIP);
                 } else {
                     worldmap_vc.Init(WorldMapVC.MAP_MODE.DEPLOY_NEW_SHIP);
@@ -141,7 +141,7 @@ public class ShipActionList : NetworkObject
                 }
                 worldmap_vc.SetSelectedShipIdx(g.gl.UserShipArrayIndex[unit_list[0].ShipIdx]);
             } else if (g.gl.UserShip[user_ship_idx].status == -1) {
-                if (g.gl.UserShip[user_ship_idx].model == 21) {
+                if (g.gl.UserShip[user_ship_idx].model == (int)Global.SHIP_KIND.DRILL) {
                     g.gl.SelectedShipIdx = g.gl.UserShipArrayIndex[unit_list[0].ShipIdx];
 
                     // instantiate nickname view

@@ -83,7 +83,7 @@ public class ShipActionListUnit : MonoBehaviour
 			textShipName.text = g.gl.UserShip [user_ship_idx].name;
 		}
 		// Model 21 has no deadweight figure, so the tonnage field is blanked.
-		if (g.gl.UserShip [user_ship_idx].model == 21) {
+		if (g.gl.UserShip [user_ship_idx].model == (int)Global.SHIP_KIND.DRILL) {
 			imageDWT.enabled = false;
 			textDWT.text = string.Empty;
 		} else {
@@ -102,7 +102,7 @@ public class ShipActionListUnit : MonoBehaviour
 		case ShipActionType.OrderDone:
 			string ship_type_str = g.sub_lang.getString (string.Format ("ship_type_{0}", g.gl.ShipInfo [g.gl.UserShip [user_ship_idx].model].type));
 			int shipdwt;
-			if (g.gl.UserShip [user_ship_idx].model == 21) {
+			if (g.gl.UserShip [user_ship_idx].model == (int)Global.SHIP_KIND.DRILL) {
 				textMessage.text = string.Format ("{0}\n{1}", g.sub_lang.getString ("order_done"), ship_type_str);
 			} else {
 				shipdwt = g.gl.ShipInfo [g.gl.UserShip [user_ship_idx].model].dwt;

@@ -95,7 +95,7 @@ public class ShipListUnit : ScrollViewUnit
                 textShipName.text = "New Ship";
 
             // Model 21 rows never show tonnage or the regular-route icon.
-            if (g.gl.UserShip[main_idx].model == 21)
+            if (g.gl.UserShip[main_idx].model == (int)Global.SHIP_KIND.DRILL)
                 textShipDWT.text = string.Empty;
             else
                 textShipDWT.text = string.Format("{0}t", Currency.currency(g.gl.UserShip[main_idx].dwt));
@@ -104,7 +104,7 @@ public class ShipListUnit : ScrollViewUnit
         else
         {
             textShipName.text = g.gl.UserShip[main_idx].name;
-            if (g.gl.UserShip[main_idx].model == 21)
+            if (g.gl.UserShip[main_idx].model == (int)Global.SHIP_KIND.DRILL)
             {
                 textShipDWT.text = string.Empty;
                 imageRegular.gameObject.SetActive(false);

@@ -74,7 +74,7 @@ public class ShipModelView : MonoBehaviour {
 
 		// Model 21 skips surface, animation and name setup, gets a higher camera position, and is
 		// drawn without a tonnage graph elsewhere.
-		if (model != 21) {
+		if (model != (int)Global.SHIP_KIND.DRILL) {
 			ShipSurface ship_surface = ship_model.GetComponent<ShipSurface>();
 			if (ship_surface != null) {
 				ship_surface.updateShipModel(model);
@@ -147,13 +147,13 @@ public class ShipModelView : MonoBehaviour {
 
 		// The layer is applied to every descendant so the preview camera's culling picks up the
 		// whole model.
-		if (model != 21 && view != 2 && view != 5 && g.gl.SelectedShipIdx >= 0)  //리소스 정책 변경
+		if (model != (int)Global.SHIP_KIND.DRILL && view != 2 && view != 5 && g.gl.SelectedShipIdx >= 0)  //리소스 정책 변경
 			ship_model.SendMessage("UpdateShipNameTexture", g.gl.UserShip[g.gl.SelectedShipIdx].idx, SendMessageOptions.DontRequireReceiver);
 
 		// The per-model ui_size is set first; the view 3 reduction of 0.3 must come after it or it
 		// would be overwritten.
 		_Camera.orthographicSize = g.gl.ShipInfo[model].ui_size;
-		if (model != 21)
+		if (model != (int)Global.SHIP_KIND.DRILL)
 			_Camera.transform.localPosition = new Vector3(0f, 0.7f, -20f);
 		else
 			_Camera.transform.localPosition = new Vector3(0f, 1.5f, -20f);

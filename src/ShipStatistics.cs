@@ -58,7 +58,7 @@ public class ShipStatistics : MonoBehaviour {
 
 		_TonGraph.setDefaultGraphValue(12, 6, shippingValue);
 		_TonGraph.drawDefaultGraphFrame();
-		if (g.gl.UserShip[g.gl.SelectedShipIdx].model != 21)    //고물
+		if (g.gl.UserShip[g.gl.SelectedShipIdx].model != (int)Global.SHIP_KIND.DRILL)    //고물
 			_TonGraph.drawGraph(shippingValue);
 
 		textTotalDistanceText.text = g.sub_lang.getString("total_distance");
@@ -77,7 +77,7 @@ public class ShipStatistics : MonoBehaviour {
 
 		// Model 21 hides the volume and totals frames and blanks the volume label, though the
 		// values above are still computed.
-		if (g.gl.UserShip[g.gl.SelectedShipIdx].model == 21) {
+		if (g.gl.UserShip[g.gl.SelectedShipIdx].model == (int)Global.SHIP_KIND.DRILL) {
 			FrameWeight.SetActive(false);
 			FrameTotalDistance.SetActive(false);
 			FrameTotalWeight.SetActive(false);

@@ -27,9 +27,9 @@ public static class TextFileMgr
             StringBuilder strStream = new StringBuilder();
             strStream.Append(version);
 
-            for (int i = 0; i < 89; i++)
+            for (int i = 0; i < Global.PortNum - 1; i++)
             {
-                for (int j = i + 1; j < 90; j++)
+                for (int j = i + 1; j < Global.PortNum; j++)
                 {
                     int count = g.gl.RoutePoints[i, j].Count;
                     strStream.Append(",");
@@ -45,9 +45,9 @@ public static class TextFileMgr
                 }
             }
 
-            for (int i = 0; i < 89; i++)
+            for (int i = 0; i < Global.PortNum - 1; i++)
             {
-                for (int j = i + 1; j < 90; j++)
+                for (int j = i + 1; j < Global.PortNum; j++)
                 {
                     strStream.Append(",");
                     strStream.Append(g.gl.RouteDistance[i, j].ToString(CultureInfo.InvariantCulture));
@@ -91,9 +91,9 @@ public static class TextFileMgr
 
                 if (version >= 0)
                 {
-                    for (int i = 0; i < 89; i++)
+                    for (int i = 0; i < Global.PortNum - 1; i++)
                     {
-                        for (int j = i + 1; j < 90; j++)
+                        for (int j = i + 1; j < Global.PortNum; j++)
                         {
                             int routePointCount = int.Parse(file[index++]);
                             // A failure part way returns -1, with the pairs already read left
@@ -109,9 +109,9 @@ public static class TextFileMgr
                         }
                     }
 
-                    for (int i = 0; i < 89; i++)
+                    for (int i = 0; i < Global.PortNum - 1; i++)
                     {
-                        for (int j = i + 1; j < 90; j++)
+                        for (int j = i + 1; j < Global.PortNum; j++)
                         {
                             g.gl.RouteDistance[i, j] = float.Parse(file[index++], CultureInfo.InvariantCulture);
                             // Only i < j is stored. The distance is mirrored to [j, i]; the route

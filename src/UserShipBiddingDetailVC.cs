@@ -416,7 +416,7 @@ public class UserShipBiddingDetailVC : NetworkObject
 
         if (g.gl.User.license < ship_license_type)
         {
-            ShowMessageBox(1, 120);
+            ShowMessageBox(1, (int)Global.MESSAGE.LACK_LICENSE_LEVEL);
             return;
         }
 

@@ -629,7 +629,7 @@ public class WorldMapVC : NetworkObject
 
         Color lock_color = new Color(0.5f, 0.5f, 0.5f, 1f);
 
-        for (int i = 0; i < 90; i++)
+        for (int i = 0; i < Global.PortNum; i++)
         {
             if (g.gl.PortInfo[i].exist != 1)
                 continue;
