@@ -51,8 +51,7 @@ public class AllianceBoardUnit : ScrollViewUnit
         // The memo window reads selected_memo_idx when it opens, so it is set before
         // instantiating.
         g.alliance_board_vc.selected_memo_idx = this.main_idx;
-        GameObject obj = Resources.Load<GameObject>("Subview/Alliance/AllianceMemoVC");
-        GameObject.Instantiate(obj);
+        GameObject.Instantiate(Resources.Load<GameObject>("Subview/Alliance/AllianceMemoVC"));
     }
 
     public void OnCheckMemo()

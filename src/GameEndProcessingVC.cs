@@ -19,8 +19,7 @@ public class GameEndProcessingVC: MonoBehaviour
 	/// </summary>
 	private IEnumerator CountRemainingTime ()
 	{
-		int count = 20;
-		int i = count;
+		int i = 20;
 		while (i > 0)
 		{
 			// "00" pads single digits, e.g. 5 shows as 0:05.

@@ -825,8 +825,7 @@ public class GameManager : NetworkObject {
     }
 
     public long GetGameOverCash() {
-        var limit = -Math.Max(g.gl.GameOverCash, (long) (g.gl.User.company_value * 0.01f * g.gl.GameOverValuePercent));
-        return limit;
+        return -Math.Max(g.gl.GameOverCash, (long) (g.gl.User.company_value * 0.01f * g.gl.GameOverValuePercent));
     }
 
     public void RequestBankrupt() {

@@ -1080,7 +1080,6 @@ public class Global : MonoBehaviour
         PortLongContract = new long_contract_list[PierNum + 1, MaxLongContractNum];
         PortLongContractNum = new int[PierNum + 1];
 
-        // 4 = PierNum.  |  90 = PortNum
         AllPortLongContract = new List<long_contract_list>[PortNum, PierNum];
         for (int port_idx = 0; port_idx < PortNum; port_idx++)
         {

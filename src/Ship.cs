@@ -291,8 +291,7 @@ public class Ship : MonoBehaviour {
 	{
 		// Scales game speed into map units: e.g. speed 8, 100 map units over a route distance of
 		// 50 gives 2 per unit time.
-		float clone_speed = _ship_speed * _total_distance / route_distance / 8;
-		return clone_speed;
+		return _ship_speed * _total_distance / route_distance / 8;
 	}
 
 	/// <summary>
@@ -388,8 +387,7 @@ public class Ship : MonoBehaviour {
 
 	public Vector3 GetPosition()
 	{
-		Vector3 pos = ship_clones [0].TR.position;
-		return pos;
+		return ship_clones [0].TR.position;
 	}
 
 	public List<Vector3> GetClonePosition()
