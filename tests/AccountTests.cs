@@ -206,8 +206,8 @@ public class AccountTests
         Assert.Equal(34, g.gl.TutorialIdx);
         Assert.Equal("The 10,000 t Bulk Carrier Seo Star has been delivered.", game.Find<BuyPortCompleteVC>().textMessage.text);
         Assert.Equal("Seo Star", g.port_vc._ShipInfo.textShipName.text);
-        Assert.Equal(0, g.gl.UserShip[0].status);
-        Assert.Equal(0, game.Server.World.Ships.Find(s => s.Name == "Seo Star").Status);
+        Assert.Equal((int)Global.SHIP_STATUS.ANCHOR, g.gl.UserShip[0].status);
+        Assert.Equal((int)Global.SHIP_STATUS.ANCHOR, game.Server.World.Ships.Find(s => s.Name == "Seo Star").Status);
     }
 
     // A second player of the seeded world, with a company, for the sign-in cases.

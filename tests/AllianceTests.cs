@@ -351,7 +351,7 @@ public class AllianceTests
         // A ship in regular operation at Busan on the alliance route, and an own contract passed
         // to the alliance over a year ago, which a rival then takes over.
         server::Server.Ship ship = world.FindShip(world.Player.UserIdx, 2);
-        ship.Status = 0;
+        ship.Status = (int)Global.SHIP_STATUS.ANCHOR;
         ship.RegularOperation = 1;
         ship.Port = new[] { 0, 0, 0, 38, -1, -1 };
         server::Server.LongContract passed = world.LongContracts.Find(c => c.Idx == 702);

@@ -334,7 +334,7 @@ public class ContractTests
         game.WaitForMessage(233);
         game.PressOk();
         // The game clock, stopped while the hand-over was sent, runs again.
-        Assert.Equal(1, GameTimer.GetGameSpeed());
+        Assert.Equal((int)Global.TIME_SPEED.NORMAL_SPEED, GameTimer.GetGameSpeed());
         Assert.Equal(7, g.gl.UserLongContract[LongContractIndex(702)].alliance_id);
         Assert.Equal(7, world.LongContracts.Single(c => c.Idx == 702).AllianceId);
 

@@ -26,7 +26,7 @@ public class MainScreenTests
         player.Cash += 1000000;
         game.Server.World.News.Add(new News { Msg = 5, Arg0 = 3, Date = 20250401 });
         timer.OnPlayPause();
-        Assert.Equal(1, GameTimer.GetGameSpeed());
+        Assert.Equal((int)Global.TIME_SPEED.NORMAL_SPEED, GameTimer.GetGameSpeed());
         timer.OnChangeGameSpeed(1);
         timer.OnChangeGameSpeed(1);
         timer.OnChangeGameSpeed(1);
@@ -142,14 +142,14 @@ public class MainScreenTests
         game.Open<NewsVC>(() => main.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.NEWS));
         game.Open<BiddingListVC>(() => main.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.LIVE_MARKET));
         game.Open<UsedShipBiddingListVC>(() => main.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.USED_SHIP_MARKET));
-        Assert.Equal(1, GameTimer.GetGameSpeed());
+        Assert.Equal((int)Global.TIME_SPEED.NORMAL_SPEED, GameTimer.GetGameSpeed());
 
         // Windows registered as subviews pause time until they close.
         AllianceVC alliance = game.Open<AllianceVC>(() => main.OnTouchBottomButton((int)Global.MAINBOTTOMBUTTON.ALLIANCE));
         Assert.Equal(0, GameTimer.GetGameSpeed());
         alliance.OnClose();
         Engine.Run(0.5f);
-        Assert.Equal(1, GameTimer.GetGameSpeed());
+        Assert.Equal((int)Global.TIME_SPEED.NORMAL_SPEED, GameTimer.GetGameSpeed());
 
         RankVC rank = game.Open<RankVC>(() => main.OnTouchUpperButton((int)Global.MAINUPPERBUTTON.RANK));
         Assert.Equal(0, GameTimer.GetGameSpeed());
@@ -313,7 +313,7 @@ public class MainScreenTests
         g.ship_action_list_vc.OnCloseUnit();
         Engine.Run(0.5f);
         Assert.False(g.ship_action_list_vc.IsActionExist());
-        Assert.Equal(1, GameTimer.GetGameSpeed());
+        Assert.Equal((int)Global.TIME_SPEED.NORMAL_SPEED, GameTimer.GetGameSpeed());
 
         Assert.True(game.RunUntil(() => g.ship_action_list_vc.IsActionExist(), 60), "no second ship arrived");
         int ship = g.gl.UserShipArrayIndex[game.Find<ShipActionListUnit>().ShipIdx];

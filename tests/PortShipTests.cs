@@ -112,8 +112,8 @@ public class PortShipTests
 
         Assert.Contains(game.Requests, r => r.StartsWith("ship/start_maintenance_2.php"));
         Assert.Equal(250000000 - 1440, g.gl.User.company_cash);
-        Assert.Equal(2, g.gl.UserShip[0].status);
-        Assert.Equal(2, ServerShip(1).Status);
+        Assert.Equal((int)Global.SHIP_STATUS.UNDER_MAINTENANCE, g.gl.UserShip[0].status);
+        Assert.Equal((int)Global.SHIP_STATUS.UNDER_MAINTENANCE, ServerShip(1).Status);
         Assert.Equal(g.sub_lang.getString("running_maintenance"), g.port_vc._ShipInfo.textMaintenanceText.text);
     }
 
@@ -243,9 +243,9 @@ public class PortShipTests
         Engine.Run(1);
 
         Assert.Contains(game.Requests, r => r.StartsWith("ship/depart_ship.php"));
-        Assert.Equal(1, g.gl.UserShip[0].status);
+        Assert.Equal((int)Global.SHIP_STATUS.NAVIGATING, g.gl.UserShip[0].status);
         Assert.Equal(2, g.gl.UserShip[0].port[1]);
-        Assert.Equal(1, ServerShip(1).Status);
+        Assert.Equal((int)Global.SHIP_STATUS.NAVIGATING, ServerShip(1).Status);
         Assert.Equal(2, ServerShip(1).Port[1]);
         Assert.DoesNotContain(game.Server.World.ShortContracts, c => c.Idx == 3001);
         Assert.False(info.gameObject.activeSelf);
@@ -253,7 +253,7 @@ public class PortShipTests
 
         // The ship at sea keeps its cargo through a new login.
         game.StartAtMainScreen(same_device: true);
-        Assert.Equal(1, g.gl.UserShip[0].status);
+        Assert.Equal((int)Global.SHIP_STATUS.NAVIGATING, g.gl.UserShip[0].status);
         Assert.Equal(8000, g.gl.UserShip[0].loads);
         Assert.Equal(1, g.gl.UserShip[0].contract_num);
         Assert.Equal(3001, g.gl.UserShip[0].contract_id[0]);
@@ -307,7 +307,7 @@ public class PortShipTests
         Engine.Run(0.5f);
 
         Assert.Equal(game.Message(106), game.Find<MessageVC>().textMessage.text);
-        Assert.Equal(0, g.gl.UserShip[0].status);
+        Assert.Equal((int)Global.SHIP_STATUS.ANCHOR, g.gl.UserShip[0].status);
         Assert.DoesNotContain(game.Requests, r => r.StartsWith("ship/depart_ship.php"));
     }
 

@@ -31,7 +31,7 @@ public class ShipsAtSeaTests
     {
         ServerShip s = WorldShip(2);
         s.RegularOperation = 1;
-        s.Status = 0;
+        s.Status = (int)Global.SHIP_STATUS.ANCHOR;
         s.Loads = 0;
         s.Port = new int[] { 0, 0, 0, 2, -1, -1 };
         s.IntLifetime = 10000000;
@@ -233,7 +233,7 @@ public class ShipsAtSeaTests
         // At lifetime 40 the maintenance reaches 90.
         ServerShip s = WorldShip(1);
         s.IntLifetime = 4000000;
-        s.Status = 2;
+        s.Status = (int)Global.SHIP_STATUS.UNDER_MAINTENANCE;
         s.IntMaintenance = 4000000;
         s.MaintenanceEndTime = 2025031510;
         game.StartAtMainScreen();
@@ -273,7 +273,7 @@ public class ShipsAtSeaTests
         Assert.Equal(2025031555, Ship(2).event_time);
         Assert.Equal(2025031779, Ship(2).arrival_time);
         Assert.Equal(s.ArrivalTime, Ship(2).arrival_time);
-        Assert.Equal(5, s.Status);
+        Assert.Equal((int)Global.SHIP_STATUS.EVENT, s.Status);
     }
 
     [Fact]
@@ -308,7 +308,7 @@ public class ShipsAtSeaTests
         Assert.Equal((int)Global.SHIP_STATUS.NAVIGATING, Ship(4).status);
         Assert.Equal(-(int)Global.SHIP_EVENT.STORM, Ship(4).event_type);
         Assert.Equal(maintenance - 3000000, Ship(4).int_maintenance);
-        Assert.Equal(1, WorldShip(4).Status);
+        Assert.Equal((int)Global.SHIP_STATUS.NAVIGATING, WorldShip(4).Status);
         Assert.Equal(2, game.Requests.Count(r => r.StartsWith("ship/confirm_event.php")));
     }
 
@@ -318,7 +318,7 @@ public class ShipsAtSeaTests
         // Blue Horizon, a liner, comes back loaded from Shanghai to Busan; Pacific Bridge, a worn-out liner
         // anchored at Rotterdam, off its Busan-Shanghai route, leaves at once for Busan.
         ServerShip s = SeedLinerAtBusan();
-        s.Status = 1;
+        s.Status = (int)Global.SHIP_STATUS.NAVIGATING;
         s.Port[0] = 2;
         s.Loads = 20000;
         s.RegularFare = 5000000;
@@ -326,7 +326,7 @@ public class ShipsAtSeaTests
         s.ArrivalTime = 2025031510;
         ServerShip worn = WorldShip(4);
         worn.RegularOperation = 1;
-        worn.Status = 0;
+        worn.Status = (int)Global.SHIP_STATUS.ANCHOR;
         worn.Loads = 0;
         worn.Port = new int[] { 38, 38, 0, 2, -1, -1 };
         worn.IntMaintenance = 0;

@@ -71,7 +71,7 @@ public class ShipyardTests
     // A ship of that model under construction until that game time, as an order leaves it.
     ServerShip SeedOrder(int model, long arrival_time)
     {
-        ServerShip s = new ServerShip { OwnerIdx = world.Players[0].UserIdx, DbIdx = world.NewId(), Idx = world.NewId(), Model = model, Name = "Building", Status = -2, Value = world.Models[model].Price, IntLifetime = 10000000, IntMaintenance = 10000000, Dwt = world.Models[model].Dwt, RegularSpeed = world.Models[model].Speed, IntFuelConsumption = world.Models[model].IntFuelConsumption, Speed = 3, ArrivalTime = arrival_time };
+        ServerShip s = new ServerShip { OwnerIdx = world.Players[0].UserIdx, DbIdx = world.NewId(), Idx = world.NewId(), Model = model, Name = "Building", Status = (int)Global.SHIP_STATUS.ORDERING, Value = world.Models[model].Price, IntLifetime = 10000000, IntMaintenance = 10000000, Dwt = world.Models[model].Dwt, RegularSpeed = world.Models[model].Speed, IntFuelConsumption = world.Models[model].IntFuelConsumption, Speed = 3, ArrivalTime = arrival_time };
         for (int i = 0; i < 6; i++)
         {
             s.Port[i] = -1;
@@ -152,9 +152,9 @@ public class ShipyardTests
         Assert.Equal(cash - discounted, g.gl.User.company_cash);
         Assert.Equal(0, g.gl.User.buy_ship_cost_discount_coupon);
         Assert.Equal(ships + 1, g.gl.User.ship_num);
-        Assert.Equal(-2, g.gl.UserShip[ships].status);
+        Assert.Equal((int)Global.SHIP_STATUS.ORDERING, g.gl.UserShip[ships].status);
         Assert.Equal("Building", g.gl.UserShip[ships].name);
-        Assert.Equal(-2, world.Ships.Find(s => s.Idx == g.gl.UserShip[ships].idx).Status);
+        Assert.Equal((int)Global.SHIP_STATUS.ORDERING, world.Ships.Find(s => s.Idx == g.gl.UserShip[ships].idx).Status);
 
         // Urgent, for credit.
         vc.toggleCoupon.isOn = false;
@@ -462,7 +462,7 @@ public class ShipyardTests
         Assert.Equal(g.sub_lang.getString("bid_success"), result.textSubtitle.text);
         Assert.Equal(ships + 1, g.gl.User.ship_num);
         Assert.Equal(listed.Idx, g.gl.UserShip[ships].idx);
-        Assert.Equal(7, g.gl.UserShip[ships].status);
+        Assert.Equal((int)Global.SHIP_STATUS.USED_SHIP, g.gl.UserShip[ships].status);
         result.OnClose();
         Engine.Step();
         Assert.Equal(credit - g.gl.BiddingUsedShipCredit, g.gl.User.credit);
@@ -527,7 +527,7 @@ public class ShipyardTests
         Assert.True(game.RunUntil(() => SceneManager.GetActiveScene().name == "Port" && g.port_vc != null, 10), "the port did not open");
 
         Assert.Contains(game.Requests, r => r.StartsWith("ship/deploy_new_ship.php") && r.Contains("` " + order.Idx + "` 0` "));
-        Assert.Equal(-1, g.gl.UserShip[ShipSlot(order.Idx)].status);
+        Assert.Equal((int)Global.SHIP_STATUS.ORDER_DONE, g.gl.UserShip[ShipSlot(order.Idx)].status);
         Assert.Equal(0, g.gl.UserShip[ShipSlot(order.Idx)].port[1]);
         Assert.Equal(0, g.gl.SelectedPortIdx);
         Assert.Equal(0, order.Port[1]);

@@ -162,6 +162,6 @@ public class StoreTests
         store.OnClose();
         Engine.Run(1);
         Assert.Null(game.Find<InAppVC>());
-        Assert.Equal(1, GameTimer.GetGameSpeed());
+        Assert.Equal((int)Global.TIME_SPEED.NORMAL_SPEED, GameTimer.GetGameSpeed());
     }
 }
