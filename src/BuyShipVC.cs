@@ -178,7 +178,7 @@ public class BuyShipVC : NetworkObject
 		initData();
 		// The used market button exists only in play mode 0, and it is disabled when no used ships
 		// are listed.
-		if (g.gl.PlayMode == 0)
+		if (g.gl.PlayMode == (int)Global.PLAY_MODE.MULTI_PLAY)
 		{
 			buttonUsedShip.gameObject.SetActive(true);
 			if (g.gl.UsedShipNum > 0)
@@ -928,7 +928,7 @@ public class BuyShipVC : NetworkObject
 			int buildingCount = 0;
 			for (int i = 0; i < g.gl.User.ship_num; i++)
 			{
-				if (g.gl.UserShip[i].status == -2)
+				if (g.gl.UserShip[i].status == (int)Global.SHIP_STATUS.ORDERING)
 				{
 					buildingCount++;
 					if (buildingCount >= 2)
@@ -1056,7 +1056,7 @@ public class BuyShipVC : NetworkObject
 				g.gl.UserShip[ship_num].upgrade = 0;
 				// Status -2 marks a ship still being built. The build-slot check in OnConfirmBuy
 				// counts this value.
-				g.gl.UserShip[ship_num].status = -2;
+				g.gl.UserShip[ship_num].status = (int)Global.SHIP_STATUS.ORDERING;
 				g.gl.UserShip[ship_num].regular_operation = 0;
 				g.gl.UserShip[ship_num].int_fuel_consumption = g.gl.ShipInfo[selected_ship_model].int_fuel_consumption;
 				for (int i = 0; i < 6; i++)

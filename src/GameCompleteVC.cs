@@ -106,7 +106,7 @@ public class GameCompleteVC: MonoBehaviour
 		Sequence mySeq = DOTween.Sequence ();
 		// Mode 0 also reveals stars and reward credits; other modes skip them and go from rank to
 		// company value.
-		if (g.gl.PlayMode == 0)
+		if (g.gl.PlayMode == (int)Global.PLAY_MODE.MULTI_PLAY)
 		{
 			// Each Append waits for the previous step; each Join runs alongside the Append before
 			// it, so an icon and its labels fade together.

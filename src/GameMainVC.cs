@@ -182,7 +182,7 @@ public class GameMainVC : NetworkObject {
 		// Only the first User.ship_num entries of UserShip are read. Status 0 ships are counted as
 		// anchored and split by whether regular operation is set.
 		for (int i = 0; i < g.gl.User.ship_num; i++) {
-			if (g.gl.UserShip[i].status == 0) {
+			if (g.gl.UserShip[i].status == (int)Global.SHIP_STATUS.ANCHOR) {
 				if (g.gl.UserShip [i].regular_operation == 0) {
 					unregular_anchor_ship_num++;
 				} else {

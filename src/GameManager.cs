@@ -164,7 +164,7 @@ public class GameManager : NetworkObject {
 
     private IEnumerator StartGame_Coroutine() {
         yield return StartCoroutine(CreateNameTexture());
-        if (g.gl.PlayMode == 1) {
+        if (g.gl.PlayMode == (int)Global.PLAY_MODE.SINGLE_PLAY) {
             CheckNewPort();
         }
 
@@ -185,16 +185,16 @@ public class GameManager : NetworkObject {
         else {
             g.gl.TutorialOn = false;
             show_bankrupt_caution = g.gl.User.company_cash < 0;
-            show_play_time_end = g.gl.CurrentTime >= g.gl.PlayEndTime && g.gl.PlayMode == 0;
+            show_play_time_end = g.gl.CurrentTime >= g.gl.PlayEndTime && g.gl.PlayMode == (int)Global.PLAY_MODE.MULTI_PLAY;
             show_time_pass_caution = false;
-            if (g.gl.PlayMode == 0 && g.gl.ChannelProceedTime >= (long) 2007010100) {
+            if (g.gl.PlayMode == (int)Global.PLAY_MODE.MULTI_PLAY && g.gl.ChannelProceedTime >= (long) 2007010100) {
                 var channel_proceed_date = DateFunc.addYearToDate(g.gl.CurrentTime, 2);
                 if (channel_proceed_date < g.gl.ChannelProceedTime) {
                     show_time_pass_caution = true;
                 }
             }
 
-            if (g.gl.PlayMode == 0) {
+            if (g.gl.PlayMode == (int)Global.PLAY_MODE.MULTI_PLAY) {
                 var alliance_level = PlayerPrefs.GetInt("ALLIANCE_LEVEL", 0);
                 show_alliance_level_up = g.gl.User.alliance_level > alliance_level && g.gl.User.alliance_level > 1;
                 PlayerPrefs.SetInt("ALLIANCE_LEVEL", g.gl.User.alliance_level);
@@ -335,7 +335,7 @@ public class GameManager : NetworkObject {
                 }
             }
 
-            if (g.gl.PlayMode == 0) {
+            if (g.gl.PlayMode == (int)Global.PLAY_MODE.MULTI_PLAY) {
                 if (g.game_main_vc != null) {
                     g.game_main_vc.UpdateChannelEndTime();
                     g.game_main_vc.UpdatePlayTimeChargeTime();
@@ -666,7 +666,7 @@ public class GameManager : NetworkObject {
         var dep_list = new List<int>();
         for (var i = g.gl.News.Count - 1; i >= 0; i--) {
             var found = false;
-            if (g.gl.PlayMode == 0 && g.gl.News[i].msg_index <= 10) {
+            if (g.gl.PlayMode == (int)Global.PLAY_MODE.MULTI_PLAY && g.gl.News[i].msg_index <= 10) {
                 if (g.gl.News[i].read == 0 && g.gl.News[i].date <= g.gl.CurrentTime / (long) 100) {
                     g.gl.News[i].read = 1;
                     found = true;
@@ -843,7 +843,7 @@ public class GameManager : NetworkObject {
     }
 
     public void ResetLocalData() {
-        if (g.gl.PlayMode == 0) {
+        if (g.gl.PlayMode == (int)Global.PLAY_MODE.MULTI_PLAY) {
             PlayerPrefs.SetString("CHECK_ALARM_DATE", "0");
             PlayerPrefs.SetString("CHECK_NEWS_DATE", "0");
             PlayerPrefs.SetInt("CHECK_ENDING", 0);

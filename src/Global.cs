@@ -1591,7 +1591,7 @@ public class Global : MonoBehaviour
         UserShip[ary_idx].dwt = 0;
         UserShip[ary_idx].regular_speed = 0;
         UserShip[ary_idx].upgrade = 0;
-        UserShip[ary_idx].status = 0;
+        UserShip[ary_idx].status = (int)SHIP_STATUS.ANCHOR;
         UserShip[ary_idx].regular_operation = 0;
         UserShip[ary_idx].int_fuel_consumption = 0;
         for (int i = 0; i < UserShipPortSlotNum; ++i)

@@ -76,7 +76,7 @@ public class HelpVC : MonoBehaviour
 			if (g.gl.HelpIdx == 4)
 			{
 				// Topic 4 takes 6 when PlayMode is 0 and 2 otherwise.
-				if (g.gl.PlayMode == 0)
+				if (g.gl.PlayMode == (int)Global.PLAY_MODE.MULTI_PLAY)
 				{
 					textMessage[0].text = string.Format(g.sub_lang.getString(string.Format("help_msg_{0}",g.gl.HelpIdx)), 6);
 				}

@@ -584,7 +584,7 @@ public class Login : NetworkObject {
                 // Play mode 0 and the other modes keep separate last-seen dates in PlayerPrefs, so
                 // one mode's "seen" state doesn't hide news in the other. The alarm dates below
                 // follow the same split.
-                if (g.gl.PlayMode == 0) {
+                if (g.gl.PlayMode == (int)Global.PLAY_MODE.MULTI_PLAY) {
                     last_check_news_date = long.Parse(PlayerPrefs.GetString("CHECK_NEWS_DATE", "0"));
                 } else {
                     last_check_news_date = long.Parse(PlayerPrefs.GetString("CHECK_NEWS_DATE_S", "0"));
@@ -637,7 +637,7 @@ public class Login : NetworkObject {
 
 				// 알람
 				long last_check_alarm_date;
-				if (g.gl.PlayMode == 0) {
+				if (g.gl.PlayMode == (int)Global.PLAY_MODE.MULTI_PLAY) {
 					last_check_alarm_date = long.Parse(PlayerPrefs.GetString("CHECK_ALARM_DATE", "0"));
 				}
 				else {

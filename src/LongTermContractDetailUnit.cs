@@ -41,23 +41,23 @@ public class LongTermContractDetailUnit : ScrollViewUnit
         // they must stay within spriteStatus.
         int status_idx = g.gl.UserShip[ship_array_idx].status;
 
-        if(g.gl.UserShip[ship_array_idx].status == -2)
+        if(g.gl.UserShip[ship_array_idx].status == (int)Global.SHIP_STATUS.ORDERING)
         {
             status_idx = 3;
         }
-        else if(g.gl.UserShip[ship_array_idx].status == -1)
+        else if(g.gl.UserShip[ship_array_idx].status == (int)Global.SHIP_STATUS.ORDER_DONE)
         {
             status_idx = 0;
         }
-        else if(g.gl.UserShip[ship_array_idx].status == 3)
+        else if(g.gl.UserShip[ship_array_idx].status == (int)Global.SHIP_STATUS.DONE_NAVIGATE)
         {
             status_idx = 0;
         }
-        else if(g.gl.UserShip[ship_array_idx].status == 4)
+        else if(g.gl.UserShip[ship_array_idx].status == (int)Global.SHIP_STATUS.PROCEEDING)
         {
             status_idx = 4;
         }
-        else if(g.gl.UserShip[ship_array_idx].status == 5)
+        else if(g.gl.UserShip[ship_array_idx].status == (int)Global.SHIP_STATUS.EVENT)
         {
             // Status 5 splits by event type: event 1 uses slot 2, any other uses slot 4.
             if(g.gl.UserShip[ship_array_idx].event_type == 1)

@@ -248,7 +248,7 @@ public class LongTermContractDetailVC : NetworkObject {
             buttonContractCancel.gameObject.SetActive(true);
             SetGui.SetButtonEnable(buttonContractCancel);
 
-            if (g.gl.PlayMode == 0) {
+            if (g.gl.PlayMode == (int)Global.PLAY_MODE.MULTI_PLAY) {
                 if (g.gl.User.alliance_id > 0) {
                     buttonContractPass.gameObject.SetActive(true);
                     if (g.gl.UserLongContract[array_idx].alliance_id > 0) {
@@ -365,7 +365,7 @@ public class LongTermContractDetailVC : NetworkObject {
 					} else {
 						buttonContractCancel.gameObject.SetActive (true);
 						SetGui.SetButtonEnable (buttonContractCancel);
-                        if (g.gl.PlayMode == 0) {
+                        if (g.gl.PlayMode == (int)Global.PLAY_MODE.MULTI_PLAY) {
                             if (g.gl.User.alliance_id > 0) {
                                 buttonContractPass.gameObject.SetActive(true);
                                 if (g.gl.UserLongContract[array_idx].alliance_id > 0) {
@@ -406,7 +406,7 @@ public class LongTermContractDetailVC : NetworkObject {
 					} else {
 						buttonContractCancel.gameObject.SetActive (true);
 						SetGui.SetButtonEnable (buttonContractCancel);
-                        if (g.gl.PlayMode == 0) {
+                        if (g.gl.PlayMode == (int)Global.PLAY_MODE.MULTI_PLAY) {
                             if (g.gl.User.alliance_id > 0) {
                                 buttonContractPass.gameObject.SetActive(true);
                                 if (g.gl.UserLongContract[array_idx].alliance_id > 0) {

@@ -159,7 +159,7 @@ public class MaintenanceVC : NetworkObject {
 					g.gl.User.maintenance_cost_discount_coupon--;
 				}
 
-				g.gl.UserShip[g.gl.SelectedShipIdx].status = 2;
+				g.gl.UserShip[g.gl.SelectedShipIdx].status = (int)Global.SHIP_STATUS.UNDER_MAINTENANCE;
 				// The condition at departure is recorded so that later progress can be measured
 				// from it.
 				g.gl.UserShip[g.gl.SelectedShipIdx].int_depart_maintenance = g.gl.UserShip[g.gl.SelectedShipIdx].int_maintenance;

@@ -175,7 +175,7 @@ public class MoneyVC : BaseObject
 			int remian_day = 0;
 			if (g.gl.CurrentTime < g.gl.ChannelProceedTime)
 			{
-				if (g.gl.PlayMode == 0 && g.gl.CurrentTime >= g.gl.PlayEndTime)
+				if (g.gl.PlayMode == (int)Global.PLAY_MODE.MULTI_PLAY && g.gl.CurrentTime >= g.gl.PlayEndTime)
 				{
 					remian_day = 0;
 				}

@@ -273,7 +273,7 @@ public class PortManager : MonoBehaviour {
 		// 동일 항구에 정박중이거나 출항한 배들은 표시
 		for (int i = 0; i < g.gl.User.ship_num; i++) {
 			if (g.gl.SelectedShipIdx != i && g.gl.UserShip [i].port [1] == g.gl.SelectedPortIdx) {
-				if (g.gl.UserShip [i].status == 0 || g.gl.UserShip [i].status == -1 || g.gl.UserShip [i].status == 2 || g.gl.UserShip [i].status == 3) {
+				if (g.gl.UserShip [i].status == (int)Global.SHIP_STATUS.ANCHOR || g.gl.UserShip [i].status == (int)Global.SHIP_STATUS.ORDER_DONE || g.gl.UserShip [i].status == (int)Global.SHIP_STATUS.UNDER_MAINTENANCE || g.gl.UserShip [i].status == (int)Global.SHIP_STATUS.DONE_NAVIGATE) {
                     GameObject _ShipObject = GameObject.Find (string.Format ("PortManager/ship_model_{0}", g.gl.UserShip [i].model));
                     if(_ShipObject == null)
                     {

@@ -87,9 +87,9 @@ public class PortSimpleInfo : BaseObject
                 {
                     // Ships whose port[1] is this port, with status 0, -1 or 2, let the player go
                     // to the port.
-                    if (g.gl.UserShip[i].status == 0 ||
-                        g.gl.UserShip[i].status == -1 ||
-                        g.gl.UserShip[i].status == 2)
+                    if (g.gl.UserShip[i].status == (int)Global.SHIP_STATUS.ANCHOR ||
+                        g.gl.UserShip[i].status == (int)Global.SHIP_STATUS.ORDER_DONE ||
+                        g.gl.UserShip[i].status == (int)Global.SHIP_STATUS.UNDER_MAINTENANCE)
                     {
                         isPortTransfer = true;
                         break;

@@ -147,7 +147,7 @@ public class PortVC : BaseObject
         {
             if (g.gl.UserShip[i].port[1] == g.gl.SelectedPortIdx)
             {
-                if (g.gl.UserShip[i].status == 0 || g.gl.UserShip[i].status == -1 || g.gl.UserShip[i].status == 2 || g.gl.UserShip[i].status == 3)
+                if (g.gl.UserShip[i].status == (int)Global.SHIP_STATUS.ANCHOR || g.gl.UserShip[i].status == (int)Global.SHIP_STATUS.ORDER_DONE || g.gl.UserShip[i].status == (int)Global.SHIP_STATUS.UNDER_MAINTENANCE || g.gl.UserShip[i].status == (int)Global.SHIP_STATUS.DONE_NAVIGATE)
                 {
                     // Types 0-2 keep their slot, type 3 shares slot 2 and type 4 uses slot 3.
                     int ship_type = g.gl.ShipInfo[g.gl.UserShip[i].model].type;

@@ -300,7 +300,7 @@ public class RankVC : NetworkObject
         scrollView.UpdateScrollView();
 
         //레벨, 채널 텍스트
-        if (g.gl.PlayMode == 0)
+        if (g.gl.PlayMode == (int)Global.PLAY_MODE.MULTI_PLAY)
             textSpace.text = $"{g.sub_lang.getString("space")} {g.gl.SpaceNum}";
         else
             textSpace.text = string.Empty;

@@ -130,7 +130,7 @@ public class ShipActionList : NetworkObject
         // other -1 goes to the arrival port.
         if (unit_list[0].ActionType == ShipActionListUnit.ShipActionType.OrderDone || unit_list[0].ActionType == ShipActionListUnit.ShipActionType.UsedShip) {
             int user_ship_idx = g.gl.UserShipArrayIndex[unit_list[0].ShipIdx];
-            if (g.gl.UserShip[user_ship_idx].status == -2 || g.gl.UserShip[user_ship_idx].status == 7) {
+            if (g.gl.UserShip[user_ship_idx].status == (int)Global.SHIP_STATUS.ORDERING || g.gl.UserShip[user_ship_idx].status == (int)Global.SHIP_STATUS.USED_SHIP) {
                 Transform temp_trans = Instantiate(Resources.Load<Transform>("Subview/Misc/WorldMapVC"));
                 WorldMapVC worldmap_vc = temp_trans.GetComponent<WorldMapVC>();
                 if (g.gl.UserShip[user_ship_idx].model == (int)Global.SHIP_KIND.DRILL) {
@@ -140,7 +140,7 @@ public class ShipActionList : NetworkObject
                     g.gl.NewShipType = g.gl.ShipInfo[g.gl.UserShip[user_ship_idx].model].type;
                 }
                 worldmap_vc.SetSelectedShipIdx(g.gl.UserShipArrayIndex[unit_list[0].ShipIdx]);
-            } else if (g.gl.UserShip[user_ship_idx].status == -1) {
+            } else if (g.gl.UserShip[user_ship_idx].status == (int)Global.SHIP_STATUS.ORDER_DONE) {
                 if (g.gl.UserShip[user_ship_idx].model == (int)Global.SHIP_KIND.DRILL) {
                     g.gl.SelectedShipIdx = g.gl.UserShipArrayIndex[unit_list[0].ShipIdx];
 

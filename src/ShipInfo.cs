@@ -312,7 +312,7 @@ public class ShipInfo : NetworkObject {
         // rule apart from the status test, which it makes inside.
         if (g.gl.UserShip[g.gl.SelectedShipIdx].maintenance < max_maintenance && 
             g.gl.UserShip[g.gl.SelectedShipIdx].regular_operation == 0 &&
-            g.gl.UserShip[g.gl.SelectedShipIdx].status != 2 &&
+            g.gl.UserShip[g.gl.SelectedShipIdx].status != (int)Global.SHIP_STATUS.UNDER_MAINTENANCE &&
             (g.gl.UserShip[g.gl.SelectedShipIdx].lifetime > 0f || 
             (g.gl.UserShip[g.gl.SelectedShipIdx].lifetime <= 0 &&
             g.gl.UserShip[g.gl.SelectedShipIdx].contract_num > 0))) {
@@ -394,7 +394,7 @@ public class ShipInfo : NetworkObject {
 
         // Status 2 means maintenance is in progress. Loading and departure are hidden during it.
         // The schedule button stays for license 2 and above on non-type-0 ships.
-        if (g.gl.UserShip[g.gl.SelectedShipIdx].status == 2) {
+        if (g.gl.UserShip[g.gl.SelectedShipIdx].status == (int)Global.SHIP_STATUS.UNDER_MAINTENANCE) {
             FrameMaintenance.SetActive(true);
             
             if (g.gl.User.license >= 2) {
@@ -522,7 +522,7 @@ public class ShipInfo : NetworkObject {
     /// 75.
     /// </summary>
     public void updateMaintenanceState() {
-        if (g.gl.UserShip[g.gl.SelectedShipIdx].status == 2) {
+        if (g.gl.UserShip[g.gl.SelectedShipIdx].status == (int)Global.SHIP_STATUS.UNDER_MAINTENANCE) {
             float new_max_maintenance = 0f;
             if (g.gl.UserShip[g.gl.SelectedShipIdx].lifetime >= 80) {
                 new_max_maintenance = 100;
@@ -549,7 +549,7 @@ public class ShipInfo : NetworkObject {
                 // end of maintenance
                 if (sliderMaintenance.value >= sliderMaxMaintenance.value && 
                     g.gl.UserShip[g.gl.SelectedShipIdx].regular_operation == 1) {
-                    g.gl.UserShip[g.gl.SelectedShipIdx].status = 1;
+                    g.gl.UserShip[g.gl.SelectedShipIdx].status = (int)Global.SHIP_STATUS.NAVIGATING;
 					g.port_vc._PortManager.CastOffSelectedShip(g.gl.SelectedShipIdx);
                     g.port_vc.updateCurrentPortData();
                     g.port_vc._ShipInfo.gameObject.SetActive(false);
@@ -707,7 +707,7 @@ public class ShipInfo : NetworkObject {
             (g.gl.UserShip[g.gl.SelectedShipIdx].lifetime <= 0 &&
             g.gl.UserShip[g.gl.SelectedShipIdx].contract_num > 0))) {
                 if (g.gl.UserShip[g.gl.SelectedShipIdx].regular_operation == 0
-                    && g.gl.UserShip[g.gl.SelectedShipIdx].status != 2) {
+                    && g.gl.UserShip[g.gl.SelectedShipIdx].status != (int)Global.SHIP_STATUS.UNDER_MAINTENANCE) {
 				Instantiate(Resources.Load<GameObject>("Subview/Port/MaintenanceVC"));
 				if (g.game_tip != null) {
 					g.game_tip.OnClose();
@@ -862,7 +862,7 @@ public class ShipInfo : NetworkObject {
         }
         
         // Timer 1 is stopped before the schedule window opens while the ship is in maintenance.
-        if (g.gl.UserShip[g.gl.SelectedShipIdx].status == 2) {
+        if (g.gl.UserShip[g.gl.SelectedShipIdx].status == (int)Global.SHIP_STATUS.UNDER_MAINTENANCE) {
             g.game_timer.StopTimer(1);
         }
         

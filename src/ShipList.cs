@@ -193,7 +193,7 @@ public class ShipList : NetworkObject
             // order at the front, and all the others follow, also in list order.
             int k = 0;
             for (int i = 0; i < g.gl.User.ship_num; i++)
-                if ((g.gl.UserShip[i].int_maintenance <= 6000000 && g.gl.UserShip[i].status != 2) || g.gl.UserShip[i].int_lifetime <= 1000000)
+                if ((g.gl.UserShip[i].int_maintenance <= 6000000 && g.gl.UserShip[i].status != (int)Global.SHIP_STATUS.UNDER_MAINTENANCE) || g.gl.UserShip[i].int_lifetime <= 1000000)
                 {
                     order[i] = k;
                     k++;
@@ -247,7 +247,7 @@ public class ShipList : NetworkObject
 
         // Status -2 is the only state that offers cancelling. Status 6 shows message 48, and any
         // other negative status does nothing.
-        if (g.gl.UserShip[main_idx].status == -2)
+        if (g.gl.UserShip[main_idx].status == (int)Global.SHIP_STATUS.ORDERING)
         {
             ShowMessageBox(MessageBoxTYPE.YES_OR_NO, 155, g.gl.CancelOrderShipCredit.ToString());
         }
@@ -305,7 +305,7 @@ public class ShipList : NetworkObject
             {
                 // The status is checked again so the request is only sent while the ship is still
                 // under construction.
-                if (g.gl.UserShip[main_idx].status == -2)
+                if (g.gl.UserShip[main_idx].status == (int)Global.SHIP_STATUS.ORDERING)
                 {
                     // The game timer is stopped while the request is in flight and resumed only
                     // when the cancel succeeds.

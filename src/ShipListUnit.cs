@@ -51,9 +51,9 @@ public class ShipListUnit : ScrollViewUnit
     /// </summary>
     void Update()
     {
-        if (g.gl.UserShip[main_idx].status == 1)
+        if (g.gl.UserShip[main_idx].status == (int)Global.SHIP_STATUS.NAVIGATING)
             tr_status.Rotate(rotation_vec * Time.deltaTime);
-        else if (g.gl.UserShip[main_idx].status == 2 || (g.gl.UserShip[main_idx].status == 5 && g.gl.UserShip[main_idx].event_type == 1))
+        else if (g.gl.UserShip[main_idx].status == (int)Global.SHIP_STATUS.UNDER_MAINTENANCE || (g.gl.UserShip[main_idx].status == (int)Global.SHIP_STATUS.EVENT && g.gl.UserShip[main_idx].event_type == 1))
         {
             // localEulerAngles.z is in the range 0 to 360, so going below zero wraps to about 360
             // and passes the > 30 test, which reverses the rotation either way.
@@ -87,9 +87,9 @@ public class ShipListUnit : ScrollViewUnit
 
         //ship name
 
-        if (g.gl.UserShip[main_idx].status == -2 || g.gl.UserShip[main_idx].status == -1 || g.gl.UserShip[main_idx].status == 7)
+        if (g.gl.UserShip[main_idx].status == (int)Global.SHIP_STATUS.ORDERING || g.gl.UserShip[main_idx].status == (int)Global.SHIP_STATUS.ORDER_DONE || g.gl.UserShip[main_idx].status == (int)Global.SHIP_STATUS.USED_SHIP)
         {
-            if(g.gl.UserShip[main_idx].status == -2)
+            if(g.gl.UserShip[main_idx].status == (int)Global.SHIP_STATUS.ORDERING)
                 textShipName.text = string.Format("{0}", g.sub_lang.getString("building"));
             else
                 textShipName.text = "New Ship";
@@ -118,7 +118,7 @@ public class ShipListUnit : ScrollViewUnit
         }
 
         //load weight
-        if (g.gl.UserShip[main_idx].status == -2)
+        if (g.gl.UserShip[main_idx].status == (int)Global.SHIP_STATUS.ORDERING)
         {
             float interval = 0;
             if (g.gl.CurrentTime < g.gl.UserShip[main_idx].arrival_time)
@@ -130,7 +130,7 @@ public class ShipListUnit : ScrollViewUnit
         else
         {
             textShipLoadWeight.color = new Color32(85, 219, 85, 255);
-            if (g.gl.UserShip[main_idx].loads > 0 || g.gl.UserShip[main_idx].status == 1)
+            if (g.gl.UserShip[main_idx].loads > 0 || g.gl.UserShip[main_idx].status == (int)Global.SHIP_STATUS.NAVIGATING)
                 textShipLoadWeight.text = string.Format("{0}", Currency.currency(g.gl.UserShip[main_idx].loads));
             else
                 textShipLoadWeight.text = " ";
@@ -140,15 +140,15 @@ public class ShipListUnit : ScrollViewUnit
         int status_index = g.gl.UserShip[main_idx].status;
         // Maps the server status to a sprite slot; statuses 1 and 2 fall through and use their own
         // value.
-        if (g.gl.UserShip[main_idx].status == -2 || g.gl.UserShip[main_idx].status == 7)
+        if (g.gl.UserShip[main_idx].status == (int)Global.SHIP_STATUS.ORDERING || g.gl.UserShip[main_idx].status == (int)Global.SHIP_STATUS.USED_SHIP)
             status_index = 3;  
-        else if (g.gl.UserShip[main_idx].status == -1)
+        else if (g.gl.UserShip[main_idx].status == (int)Global.SHIP_STATUS.ORDER_DONE)
             status_index = 0;
-        else if (g.gl.UserShip[main_idx].status == 3)
+        else if (g.gl.UserShip[main_idx].status == (int)Global.SHIP_STATUS.DONE_NAVIGATE)
             status_index = 0;
-        else if (g.gl.UserShip[main_idx].status == 4)
+        else if (g.gl.UserShip[main_idx].status == (int)Global.SHIP_STATUS.PROCEEDING)
             status_index = 4;
-        else if (g.gl.UserShip[main_idx].status == 5)
+        else if (g.gl.UserShip[main_idx].status == (int)Global.SHIP_STATUS.EVENT)
         {
             if (g.gl.UserShip[main_idx].event_type == 1)
                 status_index = 2;
@@ -166,7 +166,7 @@ public class ShipListUnit : ScrollViewUnit
 
         int game_speed = GameTimer.GetGameSpeed();
 
-        if (g.gl.UserShip[main_idx].status == 1)
+        if (g.gl.UserShip[main_idx].status == (int)Global.SHIP_STATUS.NAVIGATING)
         {
             if (game_speed > 0)
             {
@@ -178,7 +178,7 @@ public class ShipListUnit : ScrollViewUnit
             else
                 enabled = false;
         }
-        else if (g.gl.UserShip[main_idx].status == 2 || (g.gl.UserShip[main_idx].status == 5 && g.gl.UserShip[main_idx].event_type == 1))
+        else if (g.gl.UserShip[main_idx].status == (int)Global.SHIP_STATUS.UNDER_MAINTENANCE || (g.gl.UserShip[main_idx].status == (int)Global.SHIP_STATUS.EVENT && g.gl.UserShip[main_idx].event_type == 1))
         {
             if (game_speed > 0)
             {
@@ -198,7 +198,7 @@ public class ShipListUnit : ScrollViewUnit
         }
 
         // Must match the warning test in ShipList.GetOrder for sort_by 4.
-        if ((g.gl.UserShip[main_idx].int_maintenance <= 6000000 && g.gl.UserShip[main_idx].status != 2) || g.gl.UserShip[main_idx].int_lifetime <= 1000000)
+        if ((g.gl.UserShip[main_idx].int_maintenance <= 6000000 && g.gl.UserShip[main_idx].status != (int)Global.SHIP_STATUS.UNDER_MAINTENANCE) || g.gl.UserShip[main_idx].int_lifetime <= 1000000)
             imageWarning.gameObject.SetActive(true);
         else
             imageWarning.gameObject.SetActive(false);

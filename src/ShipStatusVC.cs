@@ -109,7 +109,7 @@ public class ShipStatusVC : NetworkObject {
             buttonSell.gameObject.SetActive(false);
 			buttonMarket.gameObject.SetActive(false);
 		}
-        else if (g.gl.UserShip[g.gl.SelectedShipIdx].status == 2) {
+        else if (g.gl.UserShip[g.gl.SelectedShipIdx].status == (int)Global.SHIP_STATUS.UNDER_MAINTENANCE) {
             buttonSell.gameObject.SetActive(false);
 		    buttonMarket.gameObject.SetActive(false);
         } else {
@@ -117,7 +117,7 @@ public class ShipStatusVC : NetworkObject {
 		    textButtonSell.text = g.sub_lang.getString("sell");
 
             //현재는 서버에서 선박 인수대수의 제한이 있기 때문에
-		    if (g.gl.PlayMode == 0) {
+		    if (g.gl.PlayMode == (int)Global.PLAY_MODE.MULTI_PLAY) {
 			    buttonHelp.gameObject.SetActive(true);
 			    buttonMarket.gameObject.SetActive(true);
 			    textButtonMarket.text = g.sub_lang.getString("register_market");

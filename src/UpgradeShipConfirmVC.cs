@@ -101,7 +101,7 @@ public class UpgradeShipConfirmVC : NetworkObject
 				// Only upgrades with upgrade_idx of 3 or more can set navigate_ready, and only for
 				// a ship on regular operation with status 0 and no pending maintenance.
 				if(g.gl.UserShip[g.gl.SelectedShipIdx].regular_operation == 1 &&
-				   g.gl.UserShip[g.gl.SelectedShipIdx].status == 0 &&
+				   g.gl.UserShip[g.gl.SelectedShipIdx].status == (int)Global.SHIP_STATUS.ANCHOR &&
 				   g.gl.UserShip[g.gl.SelectedShipIdx].maintain_ready == false && 
 				   upgrade_idx >= 3 )
 				{

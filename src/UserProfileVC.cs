@@ -54,7 +54,7 @@ public class UserProfileVC : NetworkObject
 
         // Play mode 0 shows the space number. Other modes leave the server label as a single
         // space.
-        if (g.gl.PlayMode == 0)
+        if (g.gl.PlayMode == (int)Global.PLAY_MODE.MULTI_PLAY)
         {
             textServer.text = string.Format("{0} {1}", g.sub_lang.getString("space"), g.gl.SpaceNum);
             textChannel.text = string.Format("{0}  {1}", g.sub_lang.getString("channel"), g.gl.ChannelNum);
@@ -65,7 +65,7 @@ public class UserProfileVC : NetworkObject
             textChannel.text = string.Format("{0} : {1}", g.sub_lang.getString("channel"), g.gl.ChannelNum);
         }
 
-        if (g.gl.PlayMode == 1)
+        if (g.gl.PlayMode == (int)Global.PLAY_MODE.SINGLE_PLAY)
         {
             textPlayMode.text = g.sub_lang.getString("single_mode");
         }

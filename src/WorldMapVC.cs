@@ -1181,7 +1181,7 @@ public class WorldMapVC : NetworkObject
 			}
             else if(map_mode == MAP_MODE.SELECT_HEADQUARTER)
             {
-                if (g.gl.PlayMode == 0)
+                if (g.gl.PlayMode == (int)Global.PLAY_MODE.MULTI_PLAY)
                 {
                     rectTrRouteDistanceBg.gameObject.SetActive(true);
                 }
@@ -1331,7 +1331,7 @@ public class WorldMapVC : NetworkObject
         {
             if (content.Equals("deploy_new_ship_ok"))
             {
-                g.gl.UserShip[selected_ship_idx].status = -1;
+                g.gl.UserShip[selected_ship_idx].status = (int)Global.SHIP_STATUS.ORDER_DONE;
 
                 if (g.game_timer != null)
                 {
