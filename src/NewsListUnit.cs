@@ -15,9 +15,9 @@ public class NewsListUnit : ScrollViewUnit
 		main_idx = g.news_vc.currentNewsArrayIdxList[_main_idx];
 
 		textNewsTitle.text = g.sub_lang.getString(string.Format("news_title_{0}", g.gl.News[main_idx].msg_index));
-		// News dates are YYYYMMDD. Before 2030 they show as stored, e.g. 20310715 gives
-		// "2031.07.15".
-		if (g.gl.CurrentTime / 1000000L < 2030L)
+		// News dates are YYYYMMDD. Before 2030, and for news types 1 and 15 always, they show as
+		// stored, e.g. 20310715 gives "2031.07.15".
+		if (g.gl.CurrentTime / 1000000L < 2030L || g.gl.News[main_idx].msg_index == 1 || g.gl.News[main_idx].msg_index == 15)
 		{
 			textDate.text = string.Format("{0}.{1:00}.{2:00}",
 						g.gl.News[main_idx].date / 10000,
@@ -53,13 +53,6 @@ public class NewsListUnit : ScrollViewUnit
 						(g.gl.News[main_idx].date + 300000 * (newsSeason - 1)) % 10000 / 100,
 						(g.gl.News[main_idx].date + 300000 * (newsSeason - 1)) % 10000 % 100);
 				}
-			}
-			else
-			{
-				textDate.text = string.Format("{0}.{1:00}.{2:00}",
-						g.gl.News[main_idx].date / 10000,
-						g.gl.News[main_idx].date % 10000 / 100,
-						g.gl.News[main_idx].date % 10000 % 100);
 			}
 		}
 
