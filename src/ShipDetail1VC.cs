@@ -631,8 +631,8 @@ public class ShipDetail1VC : NetworkObject
                 return;
             }
             
-            // The game timer stops before the request. The success branch of ResponseFromServer
-            // resumes it, so arrival_time cannot move while the change is in flight.
+            // The game timer stops before the request. ResponseFromServer resumes it, so
+            // arrival_time cannot move while the change is in flight.
             g.game_timer.StopTimer(0);
  
             // The server gets 1 when the ship is on route.
@@ -767,9 +767,10 @@ public class ShipDetail1VC : NetworkObject
             }
             else
             {
-                // On failure the slider is reset to the unchanged stored speed. Nothing here
-                // resumes the timer that was stopped before the request.
+                // On failure the slider is reset to the unchanged stored speed, and the timer that
+                // was stopped before the request resumes.
                 sliderSpeed.value = (float)g.gl.UserShip[selected_ship_idx].speed;
+                g.game_timer.ResumeTimer(true);
                 ShowNetworkErrorMessage(content);
             }
         }

@@ -107,6 +107,16 @@ public class ShipsAtSeaTests
         detail.OnShowShipStatistics();
         Engine.Run(0.5f);
         Assert.NotNull(game.Find<ShipStatistics>());
+
+        // Refused (the ship gone from the server, as a new game on another device leaves it), the clock plays on.
+        Play();
+        world.Ships.Remove(WorldShip(2));
+        detail.sliderSpeed.value = 3;
+        detail.OnUpdateSliderSpeed();
+        Engine.Run(0.5f);
+        Assert.EndsWith("[no_ship]", game.ShownMessage());
+        Assert.Equal(5, Ship(2).speed);
+        Assert.Equal((int)Global.TIME_SPEED.NORMAL_SPEED, GameTimer.GetGameSpeed());
     }
 
     [Fact]
